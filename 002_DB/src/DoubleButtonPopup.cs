@@ -1,0 +1,150 @@
+using System;
+using UnityEngine;
+using UI;
+
+public class DoubleButtonPopup : Popup
+{
+	/// <summary>
+	/// Bit flags. Parameter.setType picks which fields OnShow copies. A field whose bit is clear
+	/// keeps whatever the prefab or an earlier show left there.
+	/// </summary>
+	public enum SetType
+	{
+		title = 0x1,
+		description = 0x2,
+		leftButtonEvent = 0x4,
+		leftButtonText = 0x8,
+		rightButtonEvent = 0x10,
+		rightButtonText = 0x20
+	}
+
+	public class Parameter : PopupParameter
+	{
+		public Action leftButtonClickEvent;
+
+		public Action rightButtonClickEvent;
+
+		public string leftButtonText;
+
+		public string rightButtonText;
+
+		public string description;
+
+		public string title;
+
+		public Action closeButtonCallbackEvent;
+
+		public SetType setType = BASIC_TYPE;
+
+		/// <summary>
+		/// BASIC_TYPE leaves both button labels as authored in the prefab.
+		/// </summary>
+		public const SetType BASIC_TYPE = SetType.title | SetType.description | SetType.leftButtonEvent | SetType.rightButtonEvent;
+
+		public const SetType SET_BUTTON_TEXT = SetType.title | SetType.description | SetType.leftButtonEvent | SetType.leftButtonText | SetType.rightButtonEvent | SetType.rightButtonText;
+	}
+
+	[Serializable]
+	protected class Panel
+	{
+		public UILabel LB_title;
+
+		public UILabel LB_description;
+
+		public UILabel LB_leftButtonText;
+
+		public UILabel LB_rightButtonText;
+
+		public UIButton BTN_leftButton;
+
+		public UIButton BTN_rightButton;
+
+		public UIButton BTN_closeButton;
+	}
+
+	private Action onLeftButtonClick;
+
+	private Action onRightButtonClick;
+
+	private Action onCloseButtonClick;
+
+	[SerializeField]
+	private Panel panel;
+
+	public void OnCloseButtonClick()
+	{
+		if (onCloseButtonClick != null)
+		{
+			onCloseButtonClick();
+		}
+		UIManager.inst.ClosePopup(ID, null);
+	}
+
+	/// <summary>
+	/// Runs the left-button action and closes, but without the confirm sound that OnLeftButtonClick
+	/// plays.
+	/// </summary>
+	public void OnButtonClick()
+	{
+		if (onLeftButtonClick != null)
+		{
+			onLeftButtonClick();
+		}
+		UIManager.inst.ClosePopup(ID, null);
+	}
+
+	public void OnLeftButtonClick()
+	{
+		if (onLeftButtonClick != null)
+		{
+			onLeftButtonClick();
+		}
+		AudioManager.Instance.PlaySound("sfx_ui_comfirm");
+		UIManager.inst.ClosePopup(ID, null);
+	}
+
+	public void OnRightButtonClick()
+	{
+		if (onRightButtonClick != null)
+		{
+			onRightButtonClick();
+		}
+		AudioManager.Instance.PlaySound("sfx_ui_cancel");
+		UIManager.inst.ClosePopup(ID, null);
+	}
+
+	public override void OnShow(UIParameter orgParam)
+	{
+		base.OnShow(orgParam);
+		// orgParam must be a DoubleButtonPopup.Parameter, because setType is read from it
+		// unconditionally.
+		Parameter parameter = orgParam as Parameter;
+		if ((parameter.setType & SetType.title) > 0)
+		{
+			panel.LB_title.text = parameter.title;
+		}
+		if ((parameter.setType & SetType.description) > 0)
+		{
+			panel.LB_description.text = parameter.description;
+		}
+		if ((parameter.setType & SetType.leftButtonEvent) > 0)
+		{
+			onLeftButtonClick = parameter.leftButtonClickEvent;
+		}
+		if ((parameter.setType & SetType.leftButtonText) > 0)
+		{
+			panel.LB_leftButtonText.text = parameter.leftButtonText;
+		}
+		if ((parameter.setType & SetType.rightButtonEvent) > 0)
+		{
+			onRightButtonClick = parameter.rightButtonClickEvent;
+		}
+		if ((parameter.setType & SetType.rightButtonText) > 0)
+		{
+			panel.LB_rightButtonText.text = parameter.rightButtonText;
+		}
+		// The close callback is replaced on every show regardless of setType, so passing null
+		// clears an earlier one.
+		onCloseButtonClick = parameter.closeButtonCallbackEvent;
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Carries only a title id.
+/// </summary>
+public class LevelUpPara
+{
+	public string titleId;
+}

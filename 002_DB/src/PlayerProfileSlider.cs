@@ -1,0 +1,6 @@
+[System.Serializable]
+public class PlayerProfileSlider 
+{
+	public UISlider slider;
+	public UILabel contextLable;
+}

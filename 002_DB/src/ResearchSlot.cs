@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class ResearchSlot : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
