@@ -1,14 +1,15 @@
 using System.Diagnostics;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
-public class DebugLog {
+public class D {
     public static string Filter = null;
     public static int Level = 0;
 
     [Conditional("DEBUG_LEVEL_LOG")]
     [Conditional("DEBUG_LEVEL_TRACE")]
     [Conditional("DEBUG_LEVEL_WARN")]
-    public static void Warn(object format, params object[] paramList) {
+    public static void warn(object format, params object[] paramList) {
         // Braces in format are only interpreted when arguments follow; otherwise the object is
         // logged unchanged.
         if (paramList != null && paramList.Length > 0 && format is string) {

@@ -1,0 +1,303 @@
+// Stand-in for the Unity engine: assets. Prefabs are not shipped; the loader builds a blank view from
+// the view map (002_DB/data/views.txt, "path Type" a line) and text assets from files under
+// Application.dataPath; art is a blank placeholder object.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		readonly byte[] data;
+
+		public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text ?? ""))
+		{
+		}
+
+		internal TextAsset(byte[] data)
+		{
+			this.data = data;
+		}
+
+		public string text
+		{
+			get { return System.Text.Encoding.UTF8.GetString(data); }
+		}
+
+		public byte[] bytes
+		{
+			get { return data; }
+		}
+	}
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+
+		public virtual int height { get; set; }
+	}
+
+	public class Texture2D : Texture
+	{
+		Color[] pixels;
+
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+		}
+
+		/// <summary>A blank placeholder texture: every pixel is clear.</summary>
+		public Color[] GetPixels()
+		{
+			if (pixels == null)
+				pixels = new Color[width * height];
+			return (Color[])pixels.Clone();
+		}
+	}
+
+	public class Sprite : Object
+	{
+	}
+
+	public class AudioClip : Object
+	{
+		public float length { get; set; }
+	}
+
+	public class Mesh : Object
+	{
+	}
+
+	public class Shader : Object
+	{
+		public static int globalMaximumLOD { get; set; } = int.MaxValue;
+	}
+
+	public class Material : Object
+	{
+		readonly System.Collections.Generic.Dictionary<string, object> properties = new System.Collections.Generic.Dictionary<string, object>();
+
+		public Color color { get; set; } = Color.white;
+
+		public void SetVector(string name, Vector4 value)
+		{
+			properties[name] = value;
+		}
+
+		public void SetTextureOffset(string name, Vector2 value)
+		{
+			properties[name + "_ST.offset"] = value;
+		}
+
+		public void SetTextureScale(string name, Vector2 value)
+		{
+			properties[name + "_ST.scale"] = value;
+		}
+
+		public Texture mainTexture { get; set; }
+
+		public Shader shader { get; set; }
+	}
+
+	public class AnimationClip : Object
+	{
+		public float length { get; set; }
+	}
+
+	public static class Resources
+	{
+		static Dictionary<string, string> views;
+		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml" };
+		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		static Dictionary<string, string> Views
+		{
+			get
+			{
+				if (views == null)
+				{
+					views = new Dictionary<string, string>();
+					string file = Path.Combine(Application.dataPath, "views.txt");
+					if (File.Exists(file))
+					{
+						foreach (string raw in File.ReadAllLines(file))
+						{
+							string line = raw.Trim();
+							if (line.Length == 0 || line.StartsWith("#"))
+								continue;
+							int space = line.LastIndexOf(' ');
+							if (space > 0)
+								views[line.Substring(0, space).Trim()] = line.Substring(space + 1).Trim();
+						}
+					}
+				}
+				return views;
+			}
+		}
+
+		public static Object Load(string path)
+		{
+			return Load(path, typeof(Object));
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path, typeof(T)) as T;
+		}
+
+		public static Object Load(string path, Type type)
+		{
+			if (path == null)
+				return null;
+			string key = type.FullName + ":" + path;
+			if (loaded.TryGetValue(key, out Object cached) && cached)
+				return cached;
+			Object asset = Build(path, type);
+			if (asset != null)
+			{
+				asset.name = Path.GetFileName(path);
+				loaded[key] = asset;
+			}
+			return asset;
+		}
+
+		static Object Build(string path, Type type)
+		{
+			if (Views.TryGetValue(path, out string typeName))
+				return BuildView(path, typeName, type);
+			if (typeof(TextAsset).IsAssignableFrom(type) || type == typeof(Object))
+			{
+				foreach (string ext in textExtensions)
+				{
+					string file = Path.Combine(Application.dataPath, path + ext);
+					if (File.Exists(file))
+						return new TextAsset(File.ReadAllBytes(file));
+				}
+				if (type != typeof(Object))
+					return null;
+			}
+			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+				return BuildView(path, null, type);
+			if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
+				return null;
+			return (Object)Activator.CreateInstance(type);
+		}
+
+		static Object BuildView(string path, string typeName, Type asked)
+		{
+			GameObject root = new GameObject(Path.GetFileName(path), true);
+			if (typeName != null)
+			{
+				Type t = FindType(typeName);
+				if (t == null)
+					Debug.LogError("views.txt: no component type " + typeName + " for " + path);
+				else
+				{
+					Component c = root.AddComponent(t);
+					FillFields(c, 0);
+				}
+			}
+			if (typeof(Component).IsAssignableFrom(asked))
+				return root.GetComponent(asked);
+			return root;
+		}
+
+		internal static Type FindType(string name)
+		{
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type t = a.GetType(name, false);
+				if (t != null)
+					return t;
+			}
+			return null;
+		}
+
+		// Each serialized field of a Component or GameObject type (or an array of them) gets a child of
+		// its own, named after the field; the game's own components are filled the same way below them.
+		static void FillFields(Component c, int depth)
+		{
+			foreach (FieldInfo f in Cloner.SerializedFields(c.GetType()))
+			{
+				Type ft = f.FieldType;
+				if (ft.IsArray && IsViewType(ft.GetElementType()))
+				{
+					Array arr = Array.CreateInstance(ft.GetElementType(), 1);
+					arr.SetValue(Child(c, f.Name, ft.GetElementType(), depth), 0);
+					f.SetValue(c, arr);
+				}
+				else if (IsViewType(ft) && f.GetValue(c) == null)
+				{
+					f.SetValue(c, Child(c, f.Name, ft, depth));
+				}
+			}
+		}
+
+		static bool IsViewType(Type t)
+		{
+			return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Component));
+		}
+
+		static object Child(Component parent, string name, Type type, int depth)
+		{
+			GameObject go = new GameObject(name, true);
+			go.transform.SetParent(parent.transform, false);
+			if (type == typeof(GameObject))
+				return go;
+			if (type == typeof(Transform))
+				return go.transform;
+			Component c = go.AddComponent(type);
+			if (depth < 3 && type.Assembly != typeof(Object).Assembly)
+				FillFields(c, depth + 1);
+			return c;
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			return new AsyncOperation();
+		}
+	}
+
+	public class AssetBundle : Object
+	{
+		public static AssetBundle CreateFromFile(string path)
+		{
+			return File.Exists(path) ? new AssetBundle { name = Path.GetFileNameWithoutExtension(path) } : null;
+		}
+
+		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
+		{
+			return new AssetBundleCreateRequest { assetBundle = binary == null ? null : new AssetBundle() };
+		}
+
+		/// <summary>A bundle's assets are the views and text assets the loader builds by name.</summary>
+		public Object LoadAsset(string assetName, Type type)
+		{
+			return Resources.Load(assetName, type);
+		}
+
+		public AssetBundleRequest LoadAssetAsync(string assetName, Type type)
+		{
+			return new AssetBundleRequest { asset = LoadAsset(assetName, type) };
+		}
+
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			destroyed = true;
+		}
+	}
+
+	public class AssetBundleCreateRequest : AsyncOperation
+	{
+		public AssetBundle assetBundle { get; internal set; }
+	}
+
+	public class AssetBundleRequest : AsyncOperation
+	{
+		public Object asset { get; internal set; }
+	}
+}

@@ -1,0 +1,412 @@
+// Stand-in for the Unity engine: the built-in components that the game names. Nothing is drawn, played
+// or simulated; each keeps the state that the game sets and reads back.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Camera : Behaviour
+	{
+		static readonly List<Camera> cameras = new List<Camera>();
+
+		public Camera()
+		{
+			cameras.Add(this);
+		}
+
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera c in cameras)
+				{
+					if (c && c.isActiveAndEnabled && c.CompareTag("MainCamera"))
+						return c;
+				}
+				return null;
+			}
+		}
+
+		public bool orthographic { get; set; } = true;
+
+		public float orthographicSize { get; set; } = 1f;
+
+		public float fieldOfView { get; set; } = 60f;
+
+		public float nearClipPlane { get; set; } = 0.3f;
+
+		public float farClipPlane { get; set; } = 1000f;
+
+		public float depth { get; set; }
+
+		public int cullingMask { get; set; } = -1;
+
+		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+
+		public float aspect
+		{
+			get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; }
+		}
+
+		// Orthographic projection: a screen point maps onto the camera's view plane, centred on it.
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			float unit = Screen.height == 0 ? 0f : orthographicSize * 2f / Screen.height;
+			Vector3 local = new Vector3((position.x - Screen.width / 2f) * unit, (position.y - Screen.height / 2f) * unit, position.z);
+			return transform.TransformPoint(new Vector3(local.x / transform.lossyScale.x, local.y / transform.lossyScale.y, local.z / transform.lossyScale.z));
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 local = Vector3.Scale(transform.InverseTransformPoint(position), transform.lossyScale);
+			float unit = Screen.height == 0 ? 1f : orthographicSize * 2f / Screen.height;
+			return new Vector3(local.x / unit + Screen.width / 2f, local.y / unit + Screen.height / 2f, local.z);
+		}
+
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.forward);
+		}
+	}
+
+	public class Renderer : Component
+	{
+		Material own;
+
+		public bool enabled { get; set; } = true;
+
+		public Material sharedMaterial { get; set; }
+
+		public Material material
+		{
+			get
+			{
+				if (own == null)
+				{
+					own = new Material();
+					if (sharedMaterial != null)
+					{
+						own.color = sharedMaterial.color;
+						own.mainTexture = sharedMaterial.mainTexture;
+						own.shader = sharedMaterial.shader;
+					}
+				}
+				return own;
+			}
+			set { own = value; }
+		}
+
+		public int sortingOrder { get; set; }
+
+		public string sortingLayerName { get; set; } = "Default";
+	}
+
+	public class MeshRenderer : Renderer
+	{
+	}
+
+	public class SkinnedMeshRenderer : Renderer
+	{
+	}
+
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite { get; set; }
+
+		public Color color { get; set; } = Color.white;
+	}
+
+	public class MeshFilter : Component
+	{
+		public Mesh mesh { get; set; }
+
+		public Mesh sharedMesh { get; set; }
+	}
+
+	public class TextMesh : Component
+	{
+		public string text { get; set; }
+
+		public Color color { get; set; } = Color.white;
+	}
+
+	public class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+
+		public Vector3 size { get; set; } = Vector3.one;
+	}
+
+	public class Collider2D : Behaviour
+	{
+	}
+
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size { get; set; } = Vector2.one;
+
+		public Vector2 offset { get; set; }
+	}
+
+	public struct RaycastHit
+	{
+		public Collider collider { get; set; }
+
+		public Vector3 point { get; set; }
+
+		public Transform transform
+		{
+			get { return collider == null ? null : collider.transform; }
+		}
+	}
+
+	public static class Physics
+	{
+		// Hits the nearest enabled box collider of the given layers that the ray passes through.
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
+			hitInfo = new RaycastHit();
+			float best = maxDistance;
+			bool hit = false;
+			foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
+			{
+				if (!box.enabled || (layerMask & (1 << box.gameObject.layer)) == 0)
+					continue;
+				Vector3 o = box.transform.InverseTransformPoint(ray.origin) - box.center;
+				Vector3 d = box.transform.InverseTransformPoint(ray.origin + ray.direction) - box.transform.InverseTransformPoint(ray.origin);
+				Vector3 half = box.size * 0.5f;
+				float tmin = float.NegativeInfinity;
+				float tmax = float.PositiveInfinity;
+				bool miss = false;
+				for (int i = 0; i < 3 && !miss; i++)
+				{
+					if (Math.Abs(d[i]) < 1e-8f)
+					{
+						miss = o[i] < -half[i] || o[i] > half[i];
+						continue;
+					}
+					float t1 = (-half[i] - o[i]) / d[i];
+					float t2 = (half[i] - o[i]) / d[i];
+					tmin = Math.Max(tmin, Math.Min(t1, t2));
+					tmax = Math.Min(tmax, Math.Max(t1, t2));
+				}
+				if (miss || tmax < Math.Max(tmin, 0f))
+					continue;
+				float dist = Math.Max(tmin, 0f);
+				if (dist <= best)
+				{
+					best = dist;
+					hit = true;
+					hitInfo = new RaycastHit { collider = box, point = ray.GetPoint(dist) };
+				}
+			}
+			return hit;
+		}
+	}
+
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+		public float speed { get; set; } = 1f;
+
+		/// <summary>The state last asked for by Play.</summary>
+		public string currentState { get; private set; }
+
+		public void Play(string stateName)
+		{
+			currentState = stateName;
+		}
+
+		public void Play(string stateName, int layer, float normalizedTime = 0f)
+		{
+			currentState = stateName;
+		}
+
+		public void SetTrigger(string name)
+		{
+			parameters[name] = true;
+		}
+
+		public void SetBool(string name, bool value)
+		{
+			parameters[name] = value;
+		}
+
+		public bool GetBool(string name)
+		{
+			return parameters.TryGetValue(name, out object v) && v is bool b && b;
+		}
+
+		public void SetInteger(string name, int value)
+		{
+			parameters[name] = value;
+		}
+
+		public void SetFloat(string name, float value)
+		{
+			parameters[name] = value;
+		}
+
+		public float GetFloat(string name)
+		{
+			return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
+		}
+
+		public static int StringToHash(string name)
+		{
+			int hash = 0;
+			foreach (char c in name)
+				hash = hash * 31 + c;
+			return hash;
+		}
+	}
+
+	public class AnimationState
+	{
+		public string name { get; set; }
+
+		public float speed { get; set; } = 1f;
+
+		public float time { get; set; }
+
+		public float length { get; set; }
+
+		public AnimationClip clip { get; set; }
+
+		public static implicit operator bool(AnimationState state)
+		{
+			return state != null;
+		}
+	}
+
+	public class Animation : Behaviour
+	{
+		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		string playing;
+
+		public AnimationClip clip { get; set; }
+
+		public bool isPlaying
+		{
+			get { return playing != null; }
+		}
+
+		public AnimationState this[string name]
+		{
+			get
+			{
+				if (!states.TryGetValue(name, out AnimationState s))
+				{
+					s = new AnimationState { name = name };
+					states[name] = s;
+				}
+				return s;
+			}
+		}
+
+		public bool Play()
+		{
+			playing = clip != null ? clip.name : "";
+			return true;
+		}
+
+		public bool Play(string animation)
+		{
+			playing = animation;
+			return true;
+		}
+
+		public void Stop()
+		{
+			playing = null;
+		}
+
+		public void CrossFade(string animation, float fadeLength)
+		{
+			playing = animation;
+		}
+
+		public void Rewind()
+		{
+			foreach (AnimationState s in states.Values)
+				s.time = 0f;
+		}
+
+		public void Sample()
+		{
+		}
+
+		public bool IsPlaying(string name)
+		{
+			return playing == name;
+		}
+	}
+
+	public class ParticleSystem : Component
+	{
+		bool running;
+
+		public float startSpeed { get; set; } = 5f;
+
+		public float duration { get; set; } = 5f;
+
+		public bool loop { get; set; } = true;
+
+		public bool isPlaying
+		{
+			get { return running; }
+		}
+
+		public void Play()
+		{
+			running = true;
+		}
+
+		public void Stop()
+		{
+			running = false;
+		}
+
+		public void Clear()
+		{
+		}
+	}
+
+	public class AudioSource : Behaviour
+	{
+		bool running;
+
+		public AudioClip clip { get; set; }
+
+		public float volume { get; set; } = 1f;
+
+		public bool loop { get; set; }
+
+		public bool mute { get; set; }
+
+		public bool isPlaying
+		{
+			get { return running; }
+		}
+
+		public void Play()
+		{
+			running = clip != null;
+		}
+
+		public void Stop()
+		{
+			running = false;
+		}
+
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+		{
+		}
+	}
+}
