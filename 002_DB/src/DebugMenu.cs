@@ -224,7 +224,7 @@ public class DebugMenu : MonoBehaviour
 
         if (GUILayout.Button("Show HelpShift ShowConversation", GUILayout.Width(100), GUILayout.Height(100)))
         {
-            List<Ixnelix.IxnelixProduct> data = PaymentManager.Instance.ProductList;
+            List<Funplus.FunplusProduct> data = PaymentManager.Instance.ProductList;
             string pay_id = string.Empty;
             for (int i = 0; i < data.Count; ++i)
             {

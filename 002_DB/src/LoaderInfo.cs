@@ -7,6 +7,9 @@ using System.Collections.Concurrent;
  * 网络请求数据
  */
 public class LoaderInfo  {
+	public const int HTTP = LoaderManager.TYPE_REQUEST;
+	public const int ASSET = LoaderManager.TYPE_ASSET;
+	public const int CONFIG = LoaderManager.TYPE_CONFIG;
 
 	private string _url;
 	private string _action;

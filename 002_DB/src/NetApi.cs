@@ -93,7 +93,7 @@ public class NetApi
   /// </summary>		
   public static string GetCurrentUrl()
   {
-    return DefaultServerURL;
+    return PlayerPrefs.GetString(ServerUrlField, DefaultServerURL);
   }
 
   public static string GetCurrentToolUrl()

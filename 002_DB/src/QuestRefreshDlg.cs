@@ -2,7 +2,7 @@ using UI;
 using DB;
 using I2.Loc;
 using UnityEngine;
-using Ixnelix;
+using Funplus;
 
 /// <summary>
 /// Popup offering to use an owned item, or to buy and use it when none is owned; the item is found

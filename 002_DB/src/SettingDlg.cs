@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Generic;
-using Ixnelix;
+using Funplus;
 using I2.Loc;
 using UI;
 using UnityEngine;
@@ -120,7 +120,7 @@ public class SettingDlg : Dialog
 
                 break;
             case 1:
-                IxnelixAccount.Instance.ShowUserCenter();
+                FunplusAccount.Instance.ShowUserCenter();
                 break;
             case 2:
 				NGUITools.SetActive(tabSettingMenuContent, true);

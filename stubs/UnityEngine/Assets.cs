@@ -70,6 +70,18 @@ namespace UnityEngine
 
 	public class Mesh : Object
 	{
+		public Vector3[] vertices { get; set; } = new Vector3[0];
+
+		public Vector2[] uv { get; set; } = new Vector2[0];
+
+		public int[] triangles { get; set; } = new int[0];
+
+		public void Clear()
+		{
+			vertices = new Vector3[0];
+			uv = new Vector2[0];
+			triangles = new int[0];
+		}
 	}
 
 	public class Shader : Object

@@ -354,6 +354,10 @@ namespace UnityEngine
 
 		public float startSpeed { get; set; } = 5f;
 
+		public float startLifetime { get; set; } = 5f;
+
+		public bool enableEmission { get; set; } = true;
+
 		public float duration { get; set; } = 5f;
 
 		public bool loop { get; set; } = true;

@@ -20,6 +20,9 @@ namespace UnityEngine
 			public float resumeAt;
 			public bool done;
 			public Coroutine handle;
+			// The frame and the end-of-frame step in which it last yielded: a yield never resumes in the same step.
+			public int frame = -1;
+			public bool atEndOfFrame;
 		}
 
 		class Timer
@@ -75,6 +78,12 @@ namespace UnityEngine
 				Frame();
 			}
 			while (Time.time < end - 1e-4f);
+		}
+
+		/// <summary>The scene's root objects, for the host.</summary>
+		public static GameObject[] Roots()
+		{
+			return GameObject.SceneObjects().Where(g => g.transform.parent == null).ToArray();
 		}
 
 		/// <summary>Sends OnApplicationPause to every live behaviour, as the host does when it goes to the background.</summary>
@@ -249,6 +258,8 @@ namespace UnityEngine
 					continue;
 				}
 				r.wait = y;
+				r.frame = Time.frameCount;
+				r.atEndOfFrame = inEndOfFrame;
 				if (y is WaitForSeconds w)
 					r.resumeAt = Time.time + w.seconds;
 				return;
@@ -272,11 +283,16 @@ namespace UnityEngine
 			return true;
 		}
 
+		static bool inEndOfFrame;
+
 		static void StepRoutines(bool endOfFrame)
 		{
+			inEndOfFrame = endOfFrame;
 			foreach (Routine r in routines.ToArray())
 			{
 				if (r.done)
+					continue;
+				if (r.frame == Time.frameCount && (!endOfFrame || r.atEndOfFrame))
 					continue;
 				if (r.owner.destroyed || !r.owner.gameObject.activeInHierarchy)
 				{
@@ -289,6 +305,7 @@ namespace UnityEngine
 					Advance(r);
 			}
 			routines = routines.Where(r => !r.done).ToList();
+			inEndOfFrame = false;
 		}
 
 		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)

@@ -11,6 +11,11 @@ namespace DB
         protected const string NEW_LINE = "\n";
         protected const string TAB_SPACE = "\t";
 
+        /// <summary>
+        /// Time of the last accepted payload for this row.
+        /// </summary>
+        protected long _updateTime;
+
         public struct UpdateProcess
         {
             /// <summary>
@@ -79,12 +84,23 @@ namespace DB
         }
 
         /// <summary>
-        /// Passes null for the data, so the result rests on updateTime and on how DatabaseTools
-        /// treats a null record. WorldMapDB.Remove uses this overload.
+        /// Rejects a time older than the row's stored _updateTime; DatabaseTools gets null for the
+        /// data. WorldMapDB.Remove uses this overload.
         /// </summary>
         public bool CheckUpdateTime(long updateTime)
         {
-            return DatabaseTools.CheckUpdateTime(null, updateTime);
+            return updateTime >= _updateTime && DatabaseTools.CheckUpdateTime(null, updateTime);
+        }
+
+        /// <summary>
+        /// Stores updateTime as the row's time when CheckUpdateTime accepts it.
+        /// </summary>
+        public bool CheckAndResetUpdateTime(long updateTime)
+        {
+            if (!CheckUpdateTime(updateTime))
+                return false;
+            _updateTime = updateTime;
+            return true;
         }
     }
 }

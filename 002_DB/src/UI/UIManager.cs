@@ -1,0 +1,468 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace UI
+{
+	/// <summary>
+	/// Runs the views of the 2D UI under uiRoot, in three layers from bottom to top: the dialog
+	/// stack (full-screen dialogs; only the top one is shown), the popup stack (popups over the
+	/// dialogs, each one's panels above the last) and the system blockers (one per name, over
+	/// everything). Views are loaded by path under the layer's folder (DIALOG_ROOT, POPUP_ROOT,
+	/// BLOCKER_ROOT) and destroyed when they close.
+	/// </summary>
+	public class UIManager : MonoBehaviour
+	{
+		public const string DIALOG_ROOT = "Prefab/UI/Dialogs/";
+
+		public const string POPUP_ROOT = "Prefab/UI/Popups/";
+
+		public const string BLOCKER_ROOT = "Prefab/UI/SystemBlockers/";
+
+		/// <summary>
+		/// Panel depth above which the first popup's panels are placed.
+		/// </summary>
+		public const int POPUP_BASE_DEPTH = 100;
+
+		private const string NET_ERROR_BLOCKER = "NetErrorBlocker";
+
+		private const string MANUAL_BLOCKER = "ManualBlocker";
+
+		public static UIManager inst;
+
+		public UIRoot uiRoot;
+
+		public Camera ui2DCamera;
+
+		public Camera ui2DOverlayCamera;
+
+		public Camera ui3DCamera;
+
+		public UIAtlas atlasBasicGui;
+
+		public UIAtlas atlasGUI_2;
+
+		/// <summary>
+		/// The one-line banner that callers show directly (see Toast.Show).
+		/// </summary>
+		public Toast toast;
+
+		public PriorityPopupQueue priorityPopupQueue = new PriorityPopupQueue();
+
+		/// <summary>
+		/// Raised with true when the last popup on the stack has closed.
+		/// </summary>
+		public event Action<bool> onAllPopupClosed;
+
+		/// <summary>
+		/// Raised with true when the last system blocker has been hidden.
+		/// </summary>
+		public event Action<bool> onAllSystemBlockerClosed;
+
+		private List<Dialog> m_DialogStack = new List<Dialog>();
+
+		private List<Popup> m_PopupStack = new List<Popup>();
+
+		/// <summary>
+		/// The highest panel depth of each open popup; the next popup goes above the top one's.
+		/// </summary>
+		private Dictionary<Popup, int> m_TopDepths = new Dictionary<Popup, int>();
+
+		private Dictionary<string, SystemBlocker> m_Blockers = new Dictionary<string, SystemBlocker>();
+
+		private int m_NextPopupID = 1;
+
+		public int dialogStackCount
+		{
+			get { return m_DialogStack.Count; }
+		}
+
+		public int popupStackCount
+		{
+			get { return m_PopupStack.Count; }
+		}
+
+		public bool HasSystemBlocker
+		{
+			get { return m_Blockers.Count > 0; }
+		}
+
+		private void Awake()
+		{
+			inst = this;
+		}
+
+		#region Dialogs
+
+		/// <summary>
+		/// Loads the dialog at DIALOG_ROOT + path, puts it on top of the dialog stack and runs its
+		/// create, open and show with the parameter. The dialog beneath is hidden when hidePreDlg is
+		/// set; the popups close first when closeAllPopup is set; useTransition goes to the
+		/// dialog's UseTransition when it fades (a global Dialog). Returns null, with an error
+		/// logged, when the path loads no dialog.
+		/// </summary>
+		public Dialog OpenDlg(string path, UIControler.UIParameter param = null, bool hidePreDlg = true, bool closeAllPopup = true, bool useTransition = true)
+		{
+			Dialog dlg = Load<Dialog>(DIALOG_ROOT + path);
+			if (dlg == null)
+			{
+				return null;
+			}
+			if (closeAllPopup)
+			{
+				CloseAllPopup(null);
+			}
+			Dialog pre = TopDialog;
+			if (pre != null && hidePreDlg)
+			{
+				pre.RunHide(null);
+			}
+			dlg.dialogType = dlg.name;
+			global::Dialog fading = dlg as global::Dialog;
+			if (fading != null)
+			{
+				fading.UseTransition = useTransition;
+			}
+			m_DialogStack.Add(dlg);
+			dlg.RunCreate(param);
+			dlg.RunOpen(param);
+			dlg.RunShow(param);
+			return dlg;
+		}
+
+		/// <summary>
+		/// Closes every dialog on the stack, top first, so the UI returns to the bare scene.
+		/// </summary>
+		public void CloseDlg(UIControler.UIParameter param = null)
+		{
+			CloseAllPopup(null);
+			while (m_DialogStack.Count > 0)
+			{
+				PopDialog(param);
+			}
+		}
+
+		/// <summary>
+		/// Closes the top dialog with closeParam and shows the one beneath with showParam. With a
+		/// single dialog this is CloseDlg.
+		/// </summary>
+		public void BackToPreDlg(UIControler.UIParameter closeParam = null, UIControler.UIParameter showParam = null)
+		{
+			CloseAllPopup(null);
+			if (m_DialogStack.Count == 0)
+			{
+				return;
+			}
+			PopDialog(closeParam);
+			Dialog pre = TopDialog;
+			if (pre != null)
+			{
+				pre.RunShow(showParam);
+			}
+		}
+
+		/// <summary>
+		/// Whether the top dialog was loaded from a path ending in this name.
+		/// </summary>
+		public bool IsTheCurrentDialog(string dialogType)
+		{
+			Dialog top = TopDialog;
+			return top != null && top.dialogType == LastPart(dialogType);
+		}
+
+		private Dialog TopDialog
+		{
+			get { return m_DialogStack.Count > 0 ? m_DialogStack[m_DialogStack.Count - 1] : null; }
+		}
+
+		private void PopDialog(UIControler.UIParameter param)
+		{
+			Dialog dlg = TopDialog;
+			m_DialogStack.RemoveAt(m_DialogStack.Count - 1);
+			if (dlg.gameObject.activeSelf)
+			{
+				dlg.RunHide(param);
+			}
+			dlg.RunClose(param);
+			dlg.RunFinalize(param);
+			Destroy(dlg.gameObject);
+		}
+
+		#endregion
+
+		#region Popups
+
+		/// <summary>
+		/// Loads the popup at POPUP_ROOT + path over the dialogs and the other popups, gives it the
+		/// next ID and runs its create, open and show. Returns null, with an error logged, when the
+		/// path loads no popup.
+		/// </summary>
+		public Popup OpenPopup(string path, UIControler.UIParameter param = null)
+		{
+			Popup popup = Load<Popup>(POPUP_ROOT + path);
+			if (popup == null)
+			{
+				return null;
+			}
+			int baseDepth = POPUP_BASE_DEPTH;
+			if (m_PopupStack.Count > 0)
+			{
+				Popup top = m_PopupStack[m_PopupStack.Count - 1];
+				baseDepth = m_TopDepths[top];
+			}
+			m_TopDepths[popup] = Math.Max(popup.ResetPanelDepth(baseDepth), baseDepth + 1);
+			popup.popupType = popup.name;
+			popup.ID = m_NextPopupID++;
+			m_PopupStack.Add(popup);
+			popup.RunCreate(param);
+			popup.RunOpen(param);
+			popup.RunShow(param);
+			return popup;
+		}
+
+		/// <summary>
+		/// Closes the popup with this ID wherever it is on the stack; an unknown ID does nothing.
+		/// </summary>
+		public void ClosePopup(int id, UIControler.UIParameter param = null)
+		{
+			for (int i = m_PopupStack.Count - 1; i >= 0; i--)
+			{
+				if (m_PopupStack[i].ID == id)
+				{
+					ClosePopupAt(i, param);
+					break;
+				}
+			}
+			if (m_PopupStack.Count == 0 && onAllPopupClosed != null)
+			{
+				onAllPopupClosed(true);
+			}
+		}
+
+		public void CloseTopPopup()
+		{
+			if (m_PopupStack.Count > 0)
+			{
+				ClosePopup(m_PopupStack[m_PopupStack.Count - 1].ID, null);
+			}
+		}
+
+		/// <summary>
+		/// Closes every popup, top first. onAllPopupClosed is raised only when there were popups.
+		/// </summary>
+		public void CloseAllPopup(UIControler.UIParameter param = null)
+		{
+			if (m_PopupStack.Count == 0)
+			{
+				return;
+			}
+			while (m_PopupStack.Count > 0)
+			{
+				ClosePopupAt(m_PopupStack.Count - 1, param);
+			}
+			if (onAllPopupClosed != null)
+			{
+				onAllPopupClosed(true);
+			}
+		}
+
+		public bool IsTopPopup(int id)
+		{
+			return m_PopupStack.Count > 0 && m_PopupStack[m_PopupStack.Count - 1].ID == id;
+		}
+
+		/// <summary>
+		/// The popup leaves the stack before its hooks run, so a hook that opens or closes popups
+		/// sees the stack without it.
+		/// </summary>
+		private void ClosePopupAt(int index, UIControler.UIParameter param)
+		{
+			Popup popup = m_PopupStack[index];
+			m_PopupStack.RemoveAt(index);
+			m_TopDepths.Remove(popup);
+			if (popup.gameObject.activeSelf)
+			{
+				popup.RunHide(param);
+			}
+			popup.RunClose(param);
+			popup.RunFinalize(param);
+			Destroy(popup.gameObject);
+		}
+
+		#endregion
+
+		#region System blockers
+
+		/// <summary>
+		/// Shows the blocker at BLOCKER_ROOT + name over everything. A blocker of that name already
+		/// up is shown again with the new parameter rather than loaded twice.
+		/// </summary>
+		public void ShowSystemBlocker(string name, UIControler.UIParameter param = null)
+		{
+			SystemBlocker blocker;
+			if (m_Blockers.TryGetValue(name, out blocker))
+			{
+				blocker.RunShow(param);
+				return;
+			}
+			blocker = Load<SystemBlocker>(BLOCKER_ROOT + name);
+			if (blocker == null)
+			{
+				return;
+			}
+			m_Blockers[name] = blocker;
+			blocker.RunCreate(param);
+			blocker.RunOpen(param);
+			blocker.RunShow(param);
+		}
+
+		/// <summary>
+		/// Takes down the blocker of that name; hiding one that is not up does nothing, so callers
+		/// may hide more than once.
+		/// </summary>
+		public void HideSystemBlocker(string name, UIControler.UIParameter param = null)
+		{
+			SystemBlocker blocker;
+			if (!m_Blockers.TryGetValue(name, out blocker))
+			{
+				return;
+			}
+			m_Blockers.Remove(name);
+			if (blocker.gameObject.activeSelf)
+			{
+				blocker.RunHide(param);
+			}
+			blocker.RunClose(param);
+			blocker.RunFinalize(param);
+			Destroy(blocker.gameObject);
+			if (m_Blockers.Count == 0 && onAllSystemBlockerClosed != null)
+			{
+				onAllSystemBlockerClosed(true);
+			}
+		}
+
+		/// <summary>
+		/// A full-screen wait that its caller takes down with HideManualBlocker, apart from the
+		/// request loader's own wait.
+		/// </summary>
+		public void ShowManualBlocker()
+		{
+			ShowSystemBlocker(MANUAL_BLOCKER, null);
+		}
+
+		public void HideManualBlocker()
+		{
+			HideSystemBlocker(MANUAL_BLOCKER, null);
+		}
+
+		/// <summary>
+		/// Shows the network error box. The labels go to the left (or centre) and right buttons;
+		/// buttons picks which show. yesOrOk answers the right and centre buttons, no the left one,
+		/// close the close button.
+		/// </summary>
+		public void ShowNetErrorBox(string title, string message, string yesOrOkLabel, string noLabel, NetErrorBlocker.ButtonState buttons, Action yesOrOk, Action no, Action close)
+		{
+			NetErrorBlocker.Parameter param = new NetErrorBlocker.Parameter();
+			param.title = title;
+			param.message = message;
+			param.yesOrOklabel_left = yesOrOkLabel;
+			param.nolabel_right = noLabel;
+			param.buttonState = buttons;
+			param.yesOrOkHandler_right = yesOrOk;
+			param.noHandler_left = no;
+			param.closeHandler = close;
+			ShowSystemBlocker(NET_ERROR_BLOCKER, param);
+		}
+
+		public void HideNetErrorBox()
+		{
+			HideSystemBlocker(NET_ERROR_BLOCKER, null);
+		}
+
+		#endregion
+
+		/// <summary>
+		/// The device's back key. A system blocker swallows it; otherwise it closes the top popup,
+		/// or else goes back from the top dialog (or closes it when it is the only one), as the
+		/// dialog's own back and close buttons would. Returns false when there was nothing to take
+		/// it, so the caller can offer to quit.
+		/// </summary>
+		public bool OnEscapeHandler()
+		{
+			if (m_Blockers.Count > 0)
+			{
+				return true;
+			}
+			if (m_PopupStack.Count > 0)
+			{
+				CloseTopPopup();
+				return true;
+			}
+			Dialog top = TopDialog;
+			if (top == null)
+			{
+				return false;
+			}
+			if (m_DialogStack.Count > 1)
+			{
+				top.OnBackKeyPress();
+			}
+			else
+			{
+				top.OnCloseKeyPress();
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The game goes to the background: popups waiting for an answer are closed, since what
+		/// they asked about may be stale on return.
+		/// </summary>
+		public void OnLostDevice()
+		{
+			CloseAllPopup(null);
+		}
+
+		/// <summary>
+		/// Takes down every view and forgets the listeners, for a restart.
+		/// </summary>
+		public void Dispose()
+		{
+			onAllPopupClosed = null;
+			onAllSystemBlockerClosed = null;
+			CloseAllPopup(null);
+			while (m_DialogStack.Count > 0)
+			{
+				PopDialog(null);
+			}
+			foreach (string name in new List<string>(m_Blockers.Keys))
+			{
+				HideSystemBlocker(name, null);
+			}
+			priorityPopupQueue = new PriorityPopupQueue();
+		}
+
+		/// <summary>
+		/// Loads the view at path and puts a copy under the UI root; null, with an error logged,
+		/// when the view has no T at its root.
+		/// </summary>
+		private T Load<T>(string path) where T : UIControler
+		{
+			GameObject prefab = AssetManager.Instance.HandyLoad(path, typeof(GameObject)) as GameObject;
+			if (prefab == null || prefab.GetComponent<T>() == null)
+			{
+				Debug.LogError("UIManager: no " + typeof(T).Name + " at " + path);
+				return null;
+			}
+			GameObject go = NGUITools.AddChild(uiRoot.gameObject, prefab);
+			go.name = LastPart(path);
+			return go.GetComponent<T>();
+		}
+
+		private static string LastPart(string path)
+		{
+			int slash = path.LastIndexOf('/');
+			return slash < 0 ? path : path.Substring(slash + 1);
+		}
+	}
+}

@@ -1,0 +1,211 @@
+// The start: stands in for the Unity player that hosted the game. It does the engine host's part and no
+// more: takes the server from --server URL into the ServerURL preference, builds the boot scene's
+// objects, runs the player loop at a fixed step in real time, and reads commands from standard input,
+// one a line:
+//   frames N            run N frames
+//   wait S              run frames for S seconds of game time
+//   show                print the active UI (labels, sprites, inputs, toggles, sliders, buttons)
+//   tap PATH            a touch on that object (NGUI's OnPress/OnClick, as UICamera sends them)
+//   type PATH TEXT      set that UIInput's value and submit it
+//   send PATH METHOD [ARG]   Unity's SendMessage
+//   quit
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace UnityPlayer
+{
+	public static class Program
+	{
+		// The boot scene: each object by name, built from the view map like a prefab.
+		static readonly string[][] BootScene =
+		{
+			new[] { "GameEngine", "Boot/GameEngine" },
+			new[] { "UIManager", "Boot/UIManager" },
+		};
+
+		public static int Main(string[] args)
+		{
+			for (int i = 0; i + 1 < args.Length; i++)
+			{
+				if (args[i] == "--server")
+					PlayerPrefs.SetString("ServerURL", args[i + 1]);
+			}
+			Application.quitHandler = () => quitting = true;
+			Application.levelLoader = name => reload = true;
+			LoadBootScene();
+			BlockingCollection<string> commands = new BlockingCollection<string>();
+			Thread reader = new Thread(() =>
+			{
+				string line;
+				while ((line = Console.In.ReadLine()) != null)
+					commands.Add(line);
+				commands.Add("quit");
+			});
+			reader.IsBackground = true;
+			reader.Start();
+			while (!quitting)
+			{
+				if (commands.TryTake(out string command))
+					Execute(command.Trim());
+				else
+					Frames(1);
+			}
+			PlayerLoop.Quit();
+			return 0;
+		}
+
+		static bool quitting;
+		static bool reload;
+		static readonly Stopwatch clock = Stopwatch.StartNew();
+		static double nextFrame;
+
+		static void LoadBootScene()
+		{
+			foreach (string[] entry in BootScene)
+			{
+				GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(entry[1], typeof(GameObject)));
+				go.name = entry[0];
+			}
+		}
+
+		// Frames at the fixed step, paced to real time so that the network and the game's clock agree.
+		static void Frames(int count)
+		{
+			for (int i = 0; i < count && !quitting; i++)
+			{
+				double wait = nextFrame - clock.Elapsed.TotalSeconds;
+				if (wait > 0)
+					Thread.Sleep(TimeSpan.FromSeconds(wait));
+				nextFrame = Math.Max(nextFrame, clock.Elapsed.TotalSeconds - PlayerLoop.Step) + PlayerLoop.Step;
+				PlayerLoop.Frame();
+				if (reload)
+				{
+					reload = false;
+					PlayerLoop.Quit();
+					LoadBootScene();
+				}
+			}
+		}
+
+		static void Execute(string command)
+		{
+			string[] parts = command.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0)
+				return;
+			switch (parts[0])
+			{
+				case "frames":
+					Frames(parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 1);
+					break;
+				case "wait":
+					float seconds = parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1f;
+					Frames(Math.Max(1, (int)Math.Ceiling(seconds / PlayerLoop.Step)));
+					break;
+				case "show":
+					foreach (GameObject root in PlayerLoop.Roots())
+						Show(root.transform, "");
+					break;
+				case "tap":
+					Tap(command.Substring(4).Trim());
+					break;
+				case "type":
+					Type(parts);
+					break;
+				case "send":
+					Send(command.Substring(5).Trim());
+					break;
+				case "quit":
+					quitting = true;
+					break;
+				default:
+					Console.WriteLine("unknown command: " + parts[0]);
+					break;
+			}
+		}
+
+		static GameObject Find(string path)
+		{
+			GameObject go = GameObject.Find(path);
+			if (go == null)
+				Console.WriteLine("no active object at " + path);
+			return go;
+		}
+
+		static void Tap(string path)
+		{
+			GameObject go = Find(path);
+			if (go != null && !UICamera.Tap(go))
+				Console.WriteLine("the touch did not reach " + path);
+		}
+
+		static void Type(string[] parts)
+		{
+			GameObject go = parts.Length > 1 ? Find(parts[1]) : null;
+			UIInput input = go == null ? null : go.GetComponent<UIInput>();
+			if (input == null)
+			{
+				Console.WriteLine("no UIInput there");
+				return;
+			}
+			input.value = parts.Length > 2 ? parts[2] : "";
+			input.Submit();
+		}
+
+		// send PATH METHOD [ARG]: the path is everything before the last one or two words.
+		static void Send(string rest)
+		{
+			string[] words = rest.Split(' ');
+			for (int argCount = 1; argCount >= 0; argCount--)
+			{
+				int methodIndex = words.Length - 1 - argCount;
+				if (methodIndex < 1)
+					continue;
+				string path = string.Join(" ", words, 0, methodIndex);
+				GameObject go = GameObject.Find(path);
+				if (go == null)
+					continue;
+				if (argCount == 0)
+					go.SendMessage(words[methodIndex]);
+				else
+					go.SendMessage(words[methodIndex], words[methodIndex + 1]);
+				return;
+			}
+			Console.WriteLine("no active object for " + rest);
+		}
+
+		static void Show(Transform t, string parent)
+		{
+			GameObject go = t.gameObject;
+			if (!go.activeSelf)
+				return;
+			string path = parent.Length == 0 ? go.name : parent + "/" + go.name;
+			StringBuilder line = new StringBuilder(path);
+			UILabel label = go.GetComponent<UILabel>();
+			if (label != null && label.enabled)
+				line.Append("  \"").Append(label.text).Append('"');
+			UISprite sprite = go.GetComponent<UISprite>();
+			if (sprite != null && sprite.enabled)
+				line.Append("  sprite:").Append(sprite.spriteName);
+			UIInput input = go.GetComponent<UIInput>();
+			if (input != null)
+				line.Append("  input:\"").Append(input.value).Append('"');
+			UIToggle toggle = go.GetComponent<UIToggle>();
+			if (toggle != null)
+				line.Append("  toggle:").Append(toggle.value ? "on" : "off");
+			UIProgressBar bar = go.GetComponent<UIProgressBar>();
+			if (bar != null)
+				line.Append("  value:").Append(bar.value.ToString("0.##", CultureInfo.InvariantCulture));
+			UIButton button = go.GetComponent<UIButton>();
+			if (button != null)
+				line.Append(button.isEnabled ? "  [button]" : "  [button off]");
+			Console.WriteLine(line.ToString());
+			for (int i = 0; i < t.childCount; i++)
+				Show(t.GetChild(i), path);
+		}
+	}
+}
