@@ -78,6 +78,7 @@ public class ConfigManager
 	public ConfigItemCompose DB_ItemCompose;
 	public ConfigTile_Statistics DB_Tile_Statistics;
 	public ConfigSignIn DB_SignIn;
+	public ConfigDropMain DB_DropMain;
 	public ConfigGveBoss DB_GveBoss;
 	public ConfigEffect DB_Effect;
 
@@ -141,6 +142,7 @@ public class ConfigManager
 		DB_ItemCompose = new ConfigItemCompose();
 		DB_Tile_Statistics = new ConfigTile_Statistics();
 		DB_SignIn = new ConfigSignIn();
+		DB_DropMain = new ConfigDropMain();
 		DB_GveBoss = new ConfigGveBoss();
 		DB_Effect = new ConfigEffect();
 		m_DataByInternalId.Clear();
@@ -321,6 +323,9 @@ public class ConfigManager
 				break;
 			case ConfigConst.str_config_file_sign_in:
 				DB_SignIn.BuildDB(data);
+				break;
+			case ConfigConst.str_config_file_drop_main:
+				DB_DropMain.BuildDB(data);
 				break;
 			case "gve_boss":
 				DB_GveBoss.BuildDB(data);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
@@ -487,6 +488,107 @@ public static class Utils
 	public static Type GetType(string className)
 	{
 		return Assembly.GetExecutingAssembly().GetType(className);
+	}
+
+	#endregion
+
+	#region geometry and layout
+
+	/// <summary>
+	/// How far along dir (from origin) the sphere of that center and radius is reached within one
+	/// step: 0 when origin is already inside it, the distance when it is reached within the step,
+	/// -1 when it is not (too far, beside the line or behind).
+	/// </summary>
+	public static float LineToSphereTest(Vector3 origin, Vector3 dir, float step, Vector3 center, float radius)
+	{
+		Vector3 toCenter = center - origin;
+		float distanceSq = Vector3.Dot(toCenter, toCenter);
+		if (distanceSq <= radius * radius)
+		{
+			return 0f;
+		}
+		Vector3 d = dir.normalized;
+		float along = Vector3.Dot(toCenter, d);
+		float disc = along * along - (distanceSq - radius * radius);
+		if (disc < 0f)
+		{
+			return -1f;
+		}
+		float hit = along - Mathf.Sqrt(disc);
+		if (hit <= 0f || hit > step)
+		{
+			return -1f;
+		}
+		return hit;
+	}
+
+	/// <summary>
+	/// The signed angle in degrees from dirA to dirB seen around the axis (both are first flattened
+	/// onto the plane across the axis); positive turns the way of the axis by the left-hand rule.
+	/// </summary>
+	public static float AngleAroundAxis(Vector3 dirA, Vector3 dirB, Vector3 axis)
+	{
+		float axisSq = Vector3.Dot(axis, axis);
+		dirA = dirA - axis * (Vector3.Dot(dirA, axis) / axisSq);
+		dirB = dirB - axis * (Vector3.Dot(dirB, axis) / axisSq);
+		float angle = Vector3.Angle(dirA, dirB);
+		return Vector3.Dot(axis, Vector3.Cross(dirA, dirB)) < 0f ? -angle : angle;
+	}
+
+	/// <summary>
+	/// Slows the velocity down over dt seconds and gives the way moved meanwhile: the velocity keeps
+	/// the fraction damping of itself every 1/strength seconds, decaying smoothly in between.
+	/// </summary>
+	public static Vector3 Dampen(ref Vector3 velocity, float damping, float strength, float dt)
+	{
+		float rate = -Mathf.Log(damping) * strength;
+		float keep = Mathf.Exp(-rate * dt);
+		Vector3 moved = velocity * ((1f - keep) / rate);
+		velocity = velocity * keep;
+		return moved;
+	}
+
+	/// <summary>Fills positions with count points in a line from start, each gapX and gapY on from the one before.</summary>
+	public static void ArrangePosition(Vector3 start, int count, float gapX, float gapY, ref List<Vector3> positions)
+	{
+		positions.Clear();
+		for (int i = 0; i < count; i++)
+		{
+			positions.Add(new Vector3(start.x + i * gapX, start.y + i * gapY, start.z));
+		}
+	}
+
+	/// <summary>
+	/// Fills positions with count points in two columns from start: columns gapX apart, each row
+	/// gapY on from the one before (a negative gapY goes down).
+	/// </summary>
+	public static void ArrangePositionMode1(Vector3 start, int count, float gapX, float gapY, ref List<Vector3> positions)
+	{
+		positions.Clear();
+		for (int i = 0; i < count; i++)
+		{
+			positions.Add(new Vector3(start.x + (i % 2) * gapX, start.y + (i / 2) * gapY, start.z));
+		}
+	}
+
+	/// <summary>
+	/// Fills positions with count points in rows of at most perLine, each row centred on start's x,
+	/// the first at start's y and each further row gapY below; points in a row are gapX apart.
+	/// </summary>
+	public static void ArrangePositionMode2(Vector3 start, int count, float gapX, float gapY, ref List<Vector3> positions, int perLine)
+	{
+		positions.Clear();
+		if (perLine < 1)
+		{
+			perLine = 1;
+		}
+		for (int i = 0; i < count; i++)
+		{
+			int row = i / perLine;
+			int inRow = Math.Min(perLine, count - row * perLine);
+			float x = start.x + ((i % perLine) - (inRow - 1) * 0.5f) * gapX;
+			positions.Add(new Vector3(x, start.y - row * gapY, start.z));
+		}
 	}
 
 	#endregion

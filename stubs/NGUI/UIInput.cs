@@ -1,9 +1,9 @@
 // Stand-in for NGUI's UIInput: a text field with its value (kept in a serialized field, shown on its
-// label, or the default text while empty), onChange, onValidate, onSubmit, selection and savedAs
-// (the value kept in PlayerPrefs). There is no keyboard: a host types by selecting the input
-// (isSelected = true), handing the text to Insert(text), which validates each character as typing does,
-// and submitting with Submit() (or Return pressed through Input while selected). UIInputOnGUI is the
-// helper that feeds the field from the engine's GUI events in NGUI.
+// label, or the default text while empty), onChange, onValidate (applied to each character of a new
+// value, as NGUI does), onSubmit, selection and savedAs (the value kept in PlayerPrefs). There is no
+// keyboard: a host types by setting value and calling Submit() (Return fed through Input while the
+// field is selected submits too). UIInputOnGUI is the helper that feeds the field from the engine's GUI
+// events in NGUI.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -56,7 +56,7 @@ public class UIInput : MonoBehaviour
 		{
 			if (mDoInit)
 				Init();
-			value = value ?? "";
+			value = Validate(value);
 			if (mValue == value)
 				return;
 			mValue = value;
@@ -121,21 +121,21 @@ public class UIInput : MonoBehaviour
 			Submit();
 	}
 
-	/// <summary>Typed text: each character passes onValidate (a 0 drops it) before it is added.</summary>
-	public void Insert(string text)
+	/// <summary>Each character passes onValidate, which may change it or drop it (by returning 0).</summary>
+	string Validate(string val)
 	{
-		if (mDoInit)
-			Init();
-		string s = mValue;
-		foreach (char typed in text ?? "")
+		if (string.IsNullOrEmpty(val))
+			return "";
+		if (onValidate == null)
+			return val;
+		System.Text.StringBuilder sb = new System.Text.StringBuilder(val.Length);
+		foreach (char ch in val)
 		{
-			char c = typed;
-			if (onValidate != null)
-				c = onValidate(s, s.Length, c);
+			char c = onValidate(sb.ToString(), sb.Length, ch);
 			if (c != 0)
-				s += c;
+				sb.Append(c);
 		}
-		value = s;
+		return sb.ToString();
 	}
 
 	public void Submit()

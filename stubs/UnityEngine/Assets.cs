@@ -246,7 +246,31 @@ namespace UnityEngine
 				{
 					f.SetValue(c, Child(c, f.Name, ft, depth));
 				}
+				else if (IsGamePanel(ft) && depth < 3)
+				{
+					object panel = f.GetValue(c) ?? Activator.CreateInstance(ft, true);
+					FillPanel(panel, c, depth + 1);
+					f.SetValue(c, panel);
+				}
 			}
+		}
+
+		// A [Serializable] class of the game's own (e.g. a dialog's Panel of buttons and labels) is
+		// serialized inline: its view fields get children of the component's object, named after them.
+		static void FillPanel(object panel, Component owner, int depth)
+		{
+			foreach (FieldInfo f in Cloner.SerializedFields(panel.GetType()))
+			{
+				Type ft = f.FieldType;
+				if (IsViewType(ft) && f.GetValue(panel) == null)
+					f.SetValue(panel, Child(owner, f.Name, ft, depth));
+			}
+		}
+
+		static bool IsGamePanel(Type t)
+		{
+			return t.IsClass && t.Assembly != typeof(Object).Assembly && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+				&& t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 		}
 
 		static bool IsViewType(Type t)

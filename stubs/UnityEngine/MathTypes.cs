@@ -575,6 +575,16 @@ namespace UnityEngine
 			return (float)Math.Pow(f, p);
 		}
 
+		public static float Log(float f)
+		{
+			return (float)Math.Log(f);
+		}
+
+		public static float Exp(float power)
+		{
+			return (float)Math.Exp(power);
+		}
+
 		public static float Round(float f)
 		{
 			return (float)Math.Round(f, MidpointRounding.ToEven);

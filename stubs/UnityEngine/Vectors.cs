@@ -376,6 +376,16 @@ namespace UnityEngine
 			return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
 		}
 
+		public static implicit operator Vector4(Vector2 v)
+		{
+			return new Vector4(v.x, v.y, 0f, 0f);
+		}
+
+		public static implicit operator Vector2(Vector4 v)
+		{
+			return new Vector2(v.x, v.y);
+		}
+
 		public static bool operator ==(Vector4 a, Vector4 b)
 		{
 			return a.x == b.x && a.y == b.y && a.z == b.z && a.w == b.w;

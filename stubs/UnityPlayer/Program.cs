@@ -21,11 +21,12 @@ namespace UnityPlayer
 {
 	public static class Program
 	{
-		// The boot scene: each object by name, built from the view map like a prefab.
+		// The boot scene: each object's name (also its path in the view map, which gives its root
+		// component), then the other components the scene gave it.
 		static readonly string[][] BootScene =
 		{
-			new[] { "GameEngine", "Boot/GameEngine" },
-			new[] { "UIManager", "Boot/UIManager" },
+			new[] { "GameEngine", "RequestManager" },
+			new[] { "UIManager" },
 		};
 
 		public static int Main(string[] args)
@@ -68,8 +69,10 @@ namespace UnityPlayer
 		{
 			foreach (string[] entry in BootScene)
 			{
-				GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(entry[1], typeof(GameObject)));
+				GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(entry[0], typeof(GameObject)));
 				go.name = entry[0];
+				for (int i = 1; i < entry.Length; i++)
+					go.AddComponent(System.Type.GetType(entry[i] + ", Game", true));
 			}
 		}
 

@@ -52,11 +52,13 @@ namespace DB
 		public const string ALLIANCE_FORTRESS_TABLE = "alliance_fortress";
 
 		/// <summary>
-		/// Member titles as AllianceMemberData.title holds them; 4 and up may manage the alliance.
+		/// Member titles as AllianceMemberData.title holds them, 1 (lowest rank) to 4 (general);
+		/// 4 and up may manage the alliance. The acting leader while the leader is away holds 6.
 		/// </summary>
 		public static class AllianceMemberTitle
 		{
 			public const int general = 4;
+			public const int tempHighLord = 6;
 		}
 	}
 }

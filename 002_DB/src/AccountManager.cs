@@ -1,0 +1,77 @@
+using System;
+using Funplus;
+
+/// <summary>
+/// The player's account on the SDK: installs the SDK and opens the account session at sign-in, and
+/// hands on the account's help-desk and user-center calls.
+/// </summary>
+public class AccountManager
+{
+	private const string GAME_ID = "city";
+
+	private static AccountManager _instance;
+
+	public static AccountManager Instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = new AccountManager();
+			}
+			return _instance;
+		}
+	}
+
+	private FunplusSDKAgent _sdkAgent = new FunplusSDKAgent();
+	private FunplusAccountAgent _accountAgent = new FunplusAccountAgent();
+
+	/// <summary>
+	/// The SDK's id of the signed-in account.
+	/// </summary>
+	public string AccountId
+	{
+		get { return _accountAgent.FunplusID; }
+	}
+
+	public string IxnelixID
+	{
+		get { return _accountAgent.FunplusID; }
+	}
+
+	public string SessionKey
+	{
+		get { return _accountAgent.SessionKey; }
+	}
+
+	/// <summary>
+	/// Installs the SDK, then opens the account session; onFinish hears whether the player is signed in.
+	/// </summary>
+	public void Login(Action<bool> onFinish)
+	{
+		_accountAgent.OnInitCompleteCallBack = onFinish;
+		_sdkAgent.OnInstallSuccessHandler = () => FunplusAccount.Instance.SetDelegate(_accountAgent).OpenSession();
+		FunplusSdk.Instance.SetDelegate(_sdkAgent).Install(GAME_ID);
+	}
+
+	public void LogoutNow()
+	{
+		FunplusAccount.Instance.Logout();
+	}
+
+	public void ShowFASQs()
+	{
+		FunplusHelpshift.Instance.ShowFAQs();
+	}
+
+	/// <summary>
+	/// A guest (express) account is offered the user center, where it binds to a lasting one.
+	/// </summary>
+	public void ShowBindPop()
+	{
+		if (_accountAgent.AccountType == FunplusAccountType.FPAccountTypeExpress)
+		{
+			FunplusAccount.Instance.ShowUserCenter();
+		}
+	}
+}

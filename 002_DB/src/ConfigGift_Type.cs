@@ -1,0 +1,34 @@
+using System.Collections;
+using System.Collections.Generic;
+
+public class ConfigGift_Type
+{
+	private Dictionary<string, Gift_TypeInfo> datas;
+	private Dictionary<int, Gift_TypeInfo> dicByUniqueId;
+	private ConfigParse parse = new ConfigParse();
+
+	public void BuildDB(object res)
+	{
+		parse.Parse<Gift_TypeInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
+	}
+
+	public Gift_TypeInfo GetData(int internalId)
+	{
+		Gift_TypeInfo data = null;
+		if (dicByUniqueId != null)
+		{
+			dicByUniqueId.TryGetValue((int)internalId, out data);
+		}
+		return data;
+	}
+
+	public Gift_TypeInfo GetData(string id)
+	{
+		Gift_TypeInfo data = null;
+		if (datas != null && id != null)
+		{
+			datas.TryGetValue(id, out data);
+		}
+		return data;
+	}
+}

@@ -1,0 +1,24 @@
+using System.Collections;
+using System.Collections.Generic;
+
+public class ConfigIAPPackage
+{
+	private Dictionary<string, IAPPackageInfo> datas;
+	private Dictionary<int, IAPPackageInfo> dicByUniqueId;
+	private ConfigParse parse = new ConfigParse();
+
+	public void BuildDB(object res)
+	{
+		parse.Parse<IAPPackageInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
+	}
+
+	public IAPPackageInfo Get(int internalId)
+	{
+		IAPPackageInfo data = null;
+		if (dicByUniqueId != null)
+		{
+			dicByUniqueId.TryGetValue((int)internalId, out data);
+		}
+		return data;
+	}
+}

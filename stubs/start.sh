@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# Starts the game's server stand-in (stubs/GameServer) on 127.0.0.1 and the player (stubs/UnityPlayer)
+# against it; the player then reads its commands from standard input. PORT picks the port.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+PORT=${PORT:-18080}
+dotnet build stubs/GameServer -nologo -v q >&2
+dotnet build stubs/UnityPlayer -nologo -v q >&2
+dotnet run --no-build --project stubs/GameServer -- "$PORT" --root "$PWD" > /tmp/gameserver-$PORT.log 2>&1 &
+SERVER=$!
+trap 'kill $SERVER 2>/dev/null || true' EXIT
+dotnet run --no-build --project stubs/UnityPlayer -- --server "http://127.0.0.1:$PORT/api/"
