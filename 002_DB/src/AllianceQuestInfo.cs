@@ -10,10 +10,4 @@ public class AllianceQuestInfo
 
 	[Config(Name = "id")]
 	public string ID;
-
-	[Config(Name = "loc_name_id")]
-	public string Name_LOC_ID;
-
-	[Config(Name = "duration")]
-	public int Duration;
 }

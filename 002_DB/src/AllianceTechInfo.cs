@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// One level of an alliance research: its tier, the experience donations give toward it and its benefits.
+/// One level of an alliance research: its tier (TierIndex, and TierId the tier row's internal id), the resource that donations to it take, the experience that fills it and its benefits.
 /// </summary>
 public class AllianceTechInfo
 {
@@ -17,8 +17,11 @@ public class AllianceTechInfo
 	[Config(Name = "tier_index")]
 	public int TierIndex;
 
-	[Config(Name = "type")]
-	public int Type;
+	[Config(Name = "research_type")]
+	public string ResearchType;
+
+	[Config(Name = "index")]
+	public int Index;
 
 	[Config(Name = "level")]
 	public int Level;
@@ -51,7 +54,7 @@ public class AllianceTechInfo
 	public int Exp5;
 
 	[Config(Name = "init_resources")]
-	public Hashtable InitResources;
+	public string InitResources;
 
 	[Config(Name = "Benefits", CustomParse = true, CustomType = typeof(Benefits))]
 	public Benefits Benefits;

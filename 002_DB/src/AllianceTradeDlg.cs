@@ -1,4 +1,5 @@
 using UnityEngine;
+using DB;
 using System.Collections;
 using System.Collections.Generic;
 using UI;

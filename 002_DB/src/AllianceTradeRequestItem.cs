@@ -1,4 +1,5 @@
 using UnityEngine;
+using UI;
 
 /// <summary>
 /// One row in the trade request list. The player's own request shows cancel and a countdown, while

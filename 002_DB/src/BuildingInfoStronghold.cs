@@ -1,4 +1,6 @@
 using UnityEngine;
+using DB;
+using UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -17,17 +17,7 @@ public class ConfigActivityMain
 		ActivityMainInfo data = null;
 		if (dicByUniqueId != null)
 		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
-		}
-		return data;
-	}
-
-	public ActivityMainInfo GetData(string id)
-	{
-		ActivityMainInfo data = null;
-		if (datas != null && id != null)
-		{
-			datas.TryGetValue(id, out data);
+			dicByUniqueId.TryGetValue(internalId, out data);
 		}
 		return data;
 	}

@@ -17,17 +17,7 @@ public class ConfigActivityMainSub
 		ActivityMainSubInfo data = null;
 		if (dicByUniqueId != null)
 		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
-		}
-		return data;
-	}
-
-	public ActivityMainSubInfo GetData(string id)
-	{
-		ActivityMainSubInfo data = null;
-		if (datas != null && id != null)
-		{
-			datas.TryGetValue(id, out data);
+			dicByUniqueId.TryGetValue(internalId, out data);
 		}
 		return data;
 	}

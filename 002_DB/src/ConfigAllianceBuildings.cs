@@ -17,7 +17,7 @@ public class ConfigAllianceBuildings
 		AllianceBuildingStaticInfo data = null;
 		if (dicByUniqueId != null)
 		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
+			dicByUniqueId.TryGetValue(internalId, out data);
 		}
 		return data;
 	}

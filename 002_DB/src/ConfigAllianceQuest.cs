@@ -12,26 +12,6 @@ public class ConfigAllianceQuest
 		parse.Parse<AllianceQuestInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
 	}
 
-	public AllianceQuestInfo GetData(int internalId)
-	{
-		AllianceQuestInfo data = null;
-		if (dicByUniqueId != null)
-		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
-		}
-		return data;
-	}
-
-	public AllianceQuestInfo GetData(string id)
-	{
-		AllianceQuestInfo data = null;
-		if (datas != null && id != null)
-		{
-			datas.TryGetValue(id, out data);
-		}
-		return data;
-	}
-
 	/// <summary>
 	/// Adds a made-up quest under this internal id for trying the quest list without a server;
 	/// an id already present is kept.

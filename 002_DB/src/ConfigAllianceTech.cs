@@ -5,6 +5,7 @@ public class ConfigAllianceTech
 {
 	private Dictionary<string, AllianceTechInfo> datas;
 	private Dictionary<int, AllianceTechInfo> dicByUniqueId;
+	private Dictionary<int, AllianceTechTier> tiers;
 	private ConfigParse parse = new ConfigParse();
 
 	public void BuildDB(object res)
@@ -20,7 +21,7 @@ public class ConfigAllianceTech
 	}
 
 	/// <summary>
-	/// Highest tier in the table.
+	/// Highest tier index in the table.
 	/// </summary>
 	public int maxTier
 	{
@@ -29,19 +30,32 @@ public class ConfigAllianceTech
 			int max = 0;
 			foreach (AllianceTechInfo info in dicByUniqueId.Values)
 			{
-				max = System.Math.Max(max, info.TierId);
+				max = System.Math.Max(max, info.TierIndex);
 			}
 			return max;
 		}
 	}
 
 	/// <summary>
-	/// The tier of this research level, or 0 when the id is unknown.
+	/// Builds the tiers from their own file (alliance_research_tier).
 	/// </summary>
-	public int GetAllianceTechTier(int internalId)
+	public void BuildTierDB(object res)
 	{
-		AllianceTechInfo info = GetItem(internalId);
-		return info == null ? 0 : info.TierId;
+		Dictionary<string, AllianceTechTier> byId;
+		parse.Parse<AllianceTechTier, string>(res as Hashtable, "ID", out byId, out tiers);
+	}
+
+	/// <summary>
+	/// A tier's donation amounts and rewards by its internal id; null for an unknown one.
+	/// </summary>
+	public AllianceTechTier GetAllianceTechTier(int tierId)
+	{
+		AllianceTechTier tier = null;
+		if (tiers != null)
+		{
+			tiers.TryGetValue(tierId, out tier);
+		}
+		return tier;
 	}
 
 	/// <summary>
@@ -56,7 +70,7 @@ public class ConfigAllianceTech
 		}
 		foreach (AllianceTechInfo other in dicByUniqueId.Values)
 		{
-			if (other.Type == info.Type && other.Level == info.Level + 1)
+			if (other.ResearchType == info.ResearchType && other.Level == info.Level + 1)
 			{
 				return other;
 			}
@@ -70,31 +84,31 @@ public class ConfigAllianceTech
 	}
 
 	/// <summary>
-	/// The first level of each research in a tier, in tier order.
+	/// The first level of each research in a tier (by tier index), in the tier's order.
 	/// </summary>
 	public List<AllianceTechInfo> GetTechTypeByTier(int tier)
 	{
 		List<AllianceTechInfo> list = new List<AllianceTechInfo>();
 		foreach (AllianceTechInfo info in dicByUniqueId.Values)
 		{
-			if (info.TierId == tier && info.Level == 1)
+			if (info.TierIndex == tier && info.Level == 1)
 			{
 				list.Add(info);
 			}
 		}
-		list.Sort((x, y) => x.TierIndex.CompareTo(y.TierIndex));
+		list.Sort((x, y) => x.Index.CompareTo(y.Index));
 		return list;
 	}
 
 	/// <summary>
 	/// A research's first level.
 	/// </summary>
-	public AllianceTechInfo GetMinTechInfoByType(int type)
+	public AllianceTechInfo GetMinTechInfoByType(string type)
 	{
 		AllianceTechInfo min = null;
 		foreach (AllianceTechInfo info in dicByUniqueId.Values)
 		{
-			if (info.Type == type && (min == null || info.Level < min.Level))
+			if (info.ResearchType == type && (min == null || info.Level < min.Level))
 			{
 				min = info;
 			}

@@ -17,17 +17,7 @@ public class ConfigDragonSkillGroup
 		ConfigDragonSkillGroupInfo data = null;
 		if (dicByUniqueId != null)
 		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
-		}
-		return data;
-	}
-
-	public ConfigDragonSkillGroupInfo GetDragonSkillGroupInfo(string id)
-	{
-		ConfigDragonSkillGroupInfo data = null;
-		if (datas != null && id != null)
-		{
-			datas.TryGetValue(id, out data);
+			dicByUniqueId.TryGetValue(internalId, out data);
 		}
 		return data;
 	}

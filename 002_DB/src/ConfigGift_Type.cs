@@ -17,17 +17,7 @@ public class ConfigGift_Type
 		Gift_TypeInfo data = null;
 		if (dicByUniqueId != null)
 		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
-		}
-		return data;
-	}
-
-	public Gift_TypeInfo GetData(string id)
-	{
-		Gift_TypeInfo data = null;
-		if (datas != null && id != null)
-		{
-			datas.TryGetValue(id, out data);
+			dicByUniqueId.TryGetValue(internalId, out data);
 		}
 		return data;
 	}

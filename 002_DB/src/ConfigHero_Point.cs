@@ -57,7 +57,7 @@ public class ConfigHero_Point
 	/// <summary>
 	/// Highest level whose required experience this total reaches; 1 below every row.
 	/// </summary>
-	public int LevelForXP(long experience)
+	public int LevelForXP(int experience)
 	{
 		int result = 1;
 		foreach (HeroPointData data in byLevel.Values)

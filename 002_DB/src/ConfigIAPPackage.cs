@@ -12,12 +12,12 @@ public class ConfigIAPPackage
 		parse.Parse<IAPPackageInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
 	}
 
-	public IAPPackageInfo Get(int internalId)
+	public IAPPackageInfo Get(string id)
 	{
 		IAPPackageInfo data = null;
-		if (dicByUniqueId != null)
+		if (datas != null && id != null)
 		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
+			datas.TryGetValue(id, out data);
 		}
 		return data;
 	}

@@ -12,12 +12,12 @@ public class ConfigIAPPackageGroup
 		parse.Parse<IAPPackageGroupInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
 	}
 
-	public IAPPackageGroupInfo Get(int internalId)
+	public IAPPackageGroupInfo Get(string id)
 	{
 		IAPPackageGroupInfo data = null;
-		if (dicByUniqueId != null)
+		if (datas != null && id != null)
 		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
+			datas.TryGetValue(id, out data);
 		}
 		return data;
 	}

@@ -207,6 +207,9 @@ public class ConfigManager
 			case ConfigConst.str_config_file_allianceTech:
 				DB_AllianceTech.BuildDB(data);
 				break;
+			case ConfigConst.str_config_file_allianceTechTier:
+				DB_AllianceTech.BuildTierDB(data);
+				break;
 			case ConfigConst.str_config_alliance_building:
 				DB_AllianceBuildings.BuildDB(data);
 				break;

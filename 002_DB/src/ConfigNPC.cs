@@ -17,17 +17,7 @@ public class ConfigNPC
 		NPC_Info data = null;
 		if (dicByUniqueId != null)
 		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
-		}
-		return data;
-	}
-
-	public NPC_Info GetData(string id)
-	{
-		NPC_Info data = null;
-		if (datas != null && id != null)
-		{
-			datas.TryGetValue(id, out data);
+			dicByUniqueId.TryGetValue(internalId, out data);
 		}
 		return data;
 	}

@@ -133,6 +133,10 @@ public class ConfigParse
 
 	private void SetField(object row, FieldInfo field, ConfigAttribute attribute, object cell)
 	{
+		if ((attribute.CustomParse || attribute.IsArrayList) && cell is string && ((string)cell).Trim().Length == 0)
+		{
+			cell = null;
+		}
 		if (attribute.CustomParse && attribute.CustomType != null)
 		{
 			// The reader exists even for an empty cell, so callers never meet a null.

@@ -20,7 +20,7 @@ public class ConfigShop
 		ShopStaticInfo data = null;
 		if (dicByUniqueId != null)
 		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
+			dicByUniqueId.TryGetValue(internalId, out data);
 		}
 		return data;
 	}
@@ -33,6 +33,18 @@ public class ConfigShop
 			datas.TryGetValue(id, out data);
 		}
 		return data;
+	}
+
+	/// <summary>
+	/// Every shop row; none before the table is built.
+	/// </summary>
+	public ICollection<ShopStaticInfo> GetAllShopData()
+	{
+		if (dicByUniqueId == null)
+		{
+			return new ShopStaticInfo[0];
+		}
+		return dicByUniqueId.Values;
 	}
 
 	/// <summary>

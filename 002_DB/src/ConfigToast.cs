@@ -12,16 +12,6 @@ public class ConfigToast
 		parse.Parse<ToastData, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
 	}
 
-	public ToastData GetData(int internalId)
-	{
-		ToastData data = null;
-		if (dicByUniqueId != null)
-		{
-			dicByUniqueId.TryGetValue((int)internalId, out data);
-		}
-		return data;
-	}
-
 	public ToastData GetData(string id)
 	{
 		ToastData data = null;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UI;
 
 /// <summary>
 /// One tendency skill icon, marked active when its id matches the dragon's current tendency skill.

@@ -128,6 +128,12 @@ public class Events
 			onHeroStateChanged(args);
 	}
 
+	public void Publish_onResearchStateChanged(ResearchStateChangedEventArgs args)
+	{
+		if (onResearchStateChanged != null)
+			onResearchStateChanged(args);
+	}
+
 	public void Publish_onUseAddResourceItem(CityManager.ResourceTypes type, int count)
 	{
 		if (onUseAddResourceItem != null)

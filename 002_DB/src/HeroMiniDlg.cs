@@ -61,7 +61,7 @@ public class HeroMiniDlg : MonoBehaviour
 
 	private void Refresh()
 	{
-		HeroData h = PlayerData.inst.heroData;
+		DB.HeroData h = PlayerData.inst.heroData;
 		if (h != null)
 		{
 			level.text = h.level.ToString();
@@ -118,7 +118,7 @@ public class HeroMiniDlg : MonoBehaviour
 		// loaded yet.
 		try
 		{
-			HeroData h = PlayerData.inst.heroData;
+			DB.HeroData h = PlayerData.inst.heroData;
 			// Falls back to 100 when the spirit_max config entry is missing.
 			int maxSpirit = 100;
 			GameConfigInfo cutRate = ConfigManager.inst.DB_GameConfig.GetData("spirit_max");

@@ -15,7 +15,7 @@ public class HeroPointData
 	public int Level;
 
 	[Config(Name = "exp")]
-	public long ExperienceRequired;
+	public int ExperienceRequired;
 
 	[Config(Name = "power")]
 	public int Power;

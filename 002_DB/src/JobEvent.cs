@@ -30,4 +30,7 @@ public enum JobEvent
 	JOB_PVP_DEMOLISHING_FORTRESS = 57,
 	JOB_PVP_DEFENDING_FORTRESS = 58,
 	JOB_PVP_STAY = 59,
+
+	/// <summary>A boost's run; Utils.BoostType2JobEvent names each BoostType's event "JOB_BOOST_" and the type in capitals.</summary>
+	JOB_BOOST_GATHERSPEED = 60,
 }

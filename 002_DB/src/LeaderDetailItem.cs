@@ -1,4 +1,5 @@
 using System.Collections;
+using UI;
 using DB;
 using UnityEngine;
 using Hashtable = System.Collections.Hashtable;

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// A slot of the wandering merchant: the item and count sold, the currency and price.
+/// A slot of the wandering merchant: the item and count sold, the currency, the price before and after its discount and the discount's level.
 /// </summary>
 public class NpcStoreInfo
 {
@@ -20,8 +20,14 @@ public class NpcStoreInfo
 	[Config(Name = "cost_type")]
 	public string costType;
 
-	[Config(Name = "cost")]
-	public int cost;
+	[Config(Name = "cost_init")]
+	public int costInitValue;
+
+	[Config(Name = "cost_current")]
+	public int costCurrentValue;
+
+	[Config(Name = "discount_level")]
+	public int descountLevel;
 
 	[Config(Name = "image")]
 	public string image;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UI;
 using System.Collections;
 using I2.Loc;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using DB;
+using UI;
 using UnityEngine;
 
 /*

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class PopupManager
 {
-	public const string POPUP_ROOT = "Prefab/UI/Popups/";
+	private const string POPUP_ROOT = "Prefab/UI/Popups/";
 
 	private static PopupManager _instance;
 

@@ -22,7 +22,7 @@ public class PrefabManager : MonoBehaviour
 	{
 		public GameObject prefab;
 
-		public Stack<GameObject> free = new Stack<GameObject>();
+		internal Stack<GameObject> free = new Stack<GameObject>();
 	}
 
 	private class SpawnRequest

@@ -37,7 +37,7 @@ public class RenameCity : MonoBehaviour
         mCityNameInput.value = CityManager.inst.GetName();
         Utils.ExecuteInSecs(0.1f, () => { _ignoreInput = false;});;
         mEnterNameLabel.text = Utils.XLAT("ENTER_CITY_NAME_DESC");
-        _itemsAvailable = ItemBag.Instance.GetItemCount(CHANGE_NAME_SHOPITEM_ID);
+        _itemsAvailable = ItemBag.Instance.GetItemCountByShopID(CHANGE_NAME_SHOPITEM_ID);
         int getAndUsePrice = ItemBag.Instance.GetShopItemPrice(CHANGE_NAME_SHOPITEM_ID);
         mPropsOwnedValue.text = "OWN: " + "[aaaaaa]" + _itemsAvailable.ToString(); 
 

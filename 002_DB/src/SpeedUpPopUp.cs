@@ -1,4 +1,5 @@
 using UnityEngine;
+using DB;
 using UI;
 using System.Collections.Generic;
 using System;

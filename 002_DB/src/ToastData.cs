@@ -2,7 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// A toast message by id ("toast_alliance_join"…).
+/// A toast message by id ("toast_alliance_join"…): its icon and the localization keys of its title
+/// and text; the text may hold {key} placeholders.
 /// </summary>
 public class ToastData
 {
@@ -11,15 +12,12 @@ public class ToastData
 	[Config(Name = "id")]
 	public string ID;
 
-	[Config(Name = "type")]
-	public string Type;
-
-	[Config(Name = "loc_id")]
-	public string Content_LOC_ID;
-
 	[Config(Name = "icon")]
-	public string Icon;
+	public string icon;
 
-	[Config(Name = "duration")]
-	public float Duration;
+	[Config(Name = "title")]
+	public string title;
+
+	[Config(Name = "content")]
+	public string content;
 }

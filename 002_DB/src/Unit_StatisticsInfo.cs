@@ -78,16 +78,16 @@ public class Unit_StatisticsInfo
 	public int Silver;
 
 	[Config(Name = "heal_food")]
-	public double Heal_Food_Benifit;
+	public int Heal_Food_Benifit;
 
 	[Config(Name = "heal_wood")]
-	public double Heal_Wood_Benifit;
+	public int Heal_Wood_Benifit;
 
 	[Config(Name = "heal_ore")]
-	public double Heal_Ore_Benifit;
+	public int Heal_Ore_Benifit;
 
 	[Config(Name = "heal_silver")]
-	public double Heal_Silver_Benifit;
+	public int Heal_Silver_Benifit;
 
 	[Config(Name = "attack_level")]
 	public int Attack_Level;

@@ -338,6 +338,33 @@ public static class Utils
 		return ServerTime2DateTime(time).ToString("yyyy/MM/dd", Invariant);
 	}
 
+	/// <summary>
+	/// How long ago a server timestamp was, on the server's clock, in its two largest units:
+	/// "45sec ago", "3min 20sec ago", "2h 5min ago", "4d 1h ago" ("ago" is the id_ago term).
+	/// </summary>
+	public static string FormatTimeAgo(long time)
+	{
+		long seconds = NetServerTime.inst.ServerTimestamp - time;
+		if (seconds < 0)
+		{
+			seconds = 0;
+		}
+		string ago = XLAT("id_ago");
+		if (seconds < 60)
+		{
+			return string.Format("{0}sec {1}", seconds, ago);
+		}
+		if (seconds < 3600)
+		{
+			return string.Format("{0}min {1}sec {2}", seconds / 60, seconds % 60, ago);
+		}
+		if (seconds < 86400)
+		{
+			return string.Format("{0}h {1}min {2}", seconds / 3600, seconds % 3600 / 60, ago);
+		}
+		return string.Format("{0}d {1}h {2}", seconds / 86400, seconds % 86400 / 3600, ago);
+	}
+
 	#endregion
 
 	#region text and colour
@@ -384,6 +411,79 @@ public static class Utils
 	public static void SetClipboardText(string text)
 	{
 		GUIUtility.systemCopyBuffer = text;
+	}
+
+	/// <summary>
+	/// A benefit's value as its format shows it, signed: "+12.5%" (a fraction shown in percent),
+	/// "+30s", "+1,200", and for a yes/no benefit "+1" or "+0".
+	/// </summary>
+	public static string GetBenefitValueString(PropertyDefinition.FormatType format, double value)
+	{
+		string sign = value < 0 ? "-" : "+";
+		double size = Math.Abs(value);
+		switch (format)
+		{
+			case PropertyDefinition.FormatType.Percent:
+				return sign + (size * 100).ToString("#,0.##", Invariant) + "%";
+			case PropertyDefinition.FormatType.Seconds:
+				return sign + size.ToString("#,0.##", Invariant) + "s";
+			case PropertyDefinition.FormatType.Boolean:
+				return sign + (value != 0 ? "1" : "0");
+			default:
+				return sign + ((long)Math.Round(size)).ToString("#,0", Invariant);
+		}
+	}
+
+	/// <summary>The job kind of a boost's run: JobEvent "JOB_BOOST_" and the type in capitals; JOB_UNKNOWN when there is none.</summary>
+	public static JobEvent BoostType2JobEvent(BoostType type)
+	{
+		JobEvent jobEvent;
+		if (Enum.TryParse("JOB_BOOST_" + type.ToString().ToUpperInvariant(), out jobEvent))
+		{
+			return jobEvent;
+		}
+		return JobEvent.JOB_UNKNOWN;
+	}
+
+	/// <summary>Shows a gold price on the label, with thousands separators.</summary>
+	public static void SetPriceToLabel(UILabel label, int price)
+	{
+		label.text = ConvertNumberToNormalString(price);
+	}
+
+	/// <summary>
+	/// The sprite of a bookmark's type: "icon_bookmark_alliance", "icon_bookmark_enemy",
+	/// "icon_bookmark_landmark"; the plain "icon_bookmark" for any other type.
+	/// </summary>
+	public static string GetIconSpriteName(int bookmarkType)
+	{
+		switch ((DB.Bookmark.Type)bookmarkType)
+		{
+			case DB.Bookmark.Type.TYPE_ALLIANCE:
+				return "icon_bookmark_alliance";
+			case DB.Bookmark.Type.TYPE_ENEMY:
+				return "icon_bookmark_enemy";
+			case DB.Bookmark.Type.TYPE_LANDMARK:
+				return "icon_bookmark_landmark";
+			default:
+				return "icon_bookmark";
+		}
+	}
+
+	#endregion
+
+	#region tips
+
+	/// <summary>Tells the player that the gold is not enough (the toast_gold_not_enough toast).</summary>
+	public static void ShowNotEnoughGoldTip()
+	{
+		UI.UIManager.inst.toast.Show(XLAT("toast_gold_not_enough"));
+	}
+
+	/// <summary>Tells the player that a feature is not there yet (the toast_coming_soon toast).</summary>
+	public static void PopUpCommingSoon()
+	{
+		UI.UIManager.inst.toast.Show(XLAT("toast_coming_soon"));
 	}
 
 	#endregion
@@ -589,6 +689,26 @@ public static class Utils
 			float x = start.x + ((i % perLine) - (inRow - 1) * 0.5f) * gapX;
 			positions.Add(new Vector3(x, start.y - row * gapY, start.z));
 		}
+	}
+
+	/// <summary>The length of a scroll view's visible area along its movement (width, or height for a vertical one).</summary>
+	public static float GetScrollViewSize(UIScrollView scroll)
+	{
+		Vector4 clip = scroll.panel.finalClipRegion;
+		return scroll.movement == UIScrollView.Movement.Vertical ? clip.w : clip.z;
+	}
+
+	/// <summary>
+	/// How much of a horizontal scroll view's content lies outside its visible area: x beyond the
+	/// left edge, y beyond the right edge (0 when none).
+	/// </summary>
+	public static Vector2 GetScrollViewCurrentContentSize(UIScrollView scroll)
+	{
+		Vector4 clip = scroll.panel.finalClipRegion;
+		Bounds content = scroll.bounds;
+		float left = clip.x - clip.z * 0.5f;
+		float right = clip.x + clip.z * 0.5f;
+		return new Vector2(Mathf.Max(0f, left - content.min.x), Mathf.Max(0f, content.max.x - right));
 	}
 
 	#endregion

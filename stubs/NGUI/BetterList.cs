@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class BetterList<T>
 {
-	public T[] buffer;
+	T[] buffer;
 	public int size;
 
 	public delegate int CompareFunc(T left, T right);

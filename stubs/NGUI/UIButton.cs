@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIButton (OnClick executes onClick with UIButton.current set, while isEnabled;
-// pressing swaps the target sprite as NGUI does), UIEventTrigger (OnClick executes its onClick) and
+// pressing swaps its sprite as NGUI does), UIEventTrigger (OnClick executes its onClick) and
 // UIToggle (value, groups in which one toggle is on, onChange). Touches reach them as NGUI's messages,
 // through UICamera (see UICamera.Tap) or the object's SendMessage("OnClick").
 using System.Collections.Generic;
@@ -10,17 +10,15 @@ public class UIButton : MonoBehaviour
 	enum State
 	{
 		Normal,
-		Hover,
 		Pressed,
 		Disabled
 	}
 
 	public static UIButton current;
 
-	public GameObject tweenTarget;
+	/// <summary>The sprite shown while a pointer hovers; kept, as a touch screen has no hover.</summary>
 	public string hoverSprite;
 	public string pressedSprite;
-	public string disabledSprite;
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	[SerializeField]
@@ -35,9 +33,7 @@ public class UIButton : MonoBehaviour
 	void Init()
 	{
 		mInitDone = true;
-		if (tweenTarget == null)
-			tweenTarget = gameObject;
-		mSprite = tweenTarget.GetComponent<UISprite>();
+		mSprite = GetComponent<UISprite>();
 		if (mSprite != null && string.IsNullOrEmpty(mNormalSprite))
 			mNormalSprite = mSprite.spriteName;
 	}
@@ -114,21 +110,11 @@ public class UIButton : MonoBehaviour
 		if (!mInitDone)
 			Init();
 		mState = state;
-		switch (state)
-		{
-			case State.Hover:
-				SetSprite(hoverSprite);
-				break;
-			case State.Pressed:
-				SetSprite(pressedSprite);
-				break;
-			case State.Disabled:
-				SetSprite(disabledSprite);
-				break;
-			default:
-				SetSprite(mNormalSprite);
-				break;
-		}
+		// Without a pointer over the screen there is no hover; a disabled button keeps its sprite.
+		if (state == State.Pressed)
+			SetSprite(pressedSprite);
+		else if (state == State.Normal)
+			SetSprite(mNormalSprite);
 	}
 
 	void SetSprite(string sp)
@@ -166,7 +152,8 @@ public class UIToggle : MonoBehaviour
 
 	/// <summary>Toggles of one group (not 0) are exclusive: turning one on turns the others off.</summary>
 	public int group;
-	public bool startsActive;
+	[SerializeField]
+	bool startsActive;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField]

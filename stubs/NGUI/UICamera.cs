@@ -24,14 +24,14 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 delta;
-		public Vector2 totalDelta;
+		internal Vector2 delta;
+		internal Vector2 totalDelta;
 		public GameObject current;
-		public GameObject pressed;
-		public GameObject dragged;
-		public float clickTime;
+		internal GameObject pressed;
+		internal GameObject dragged;
 		public ClickNotification clickNotification = ClickNotification.Always;
-		public bool dragStarted;
+		internal float clickTime;
+		internal bool dragStarted;
 	}
 
 	public delegate void VoidDelegate(GameObject go);
@@ -112,7 +112,7 @@ public class UICamera : MonoBehaviour
 		return mouse[button];
 	}
 
-	public static void Notify(GameObject go, string funcName, object obj)
+	internal static void Notify(GameObject go, string funcName, object obj)
 	{
 		if (go != null && go.activeInHierarchy)
 			go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);

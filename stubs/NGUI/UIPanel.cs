@@ -34,7 +34,6 @@ public class UIPanel : UIRect
 	public UIDrawCall.Clipping clipping
 	{
 		get { return mClipping; }
-		set { mClipping = value; }
 	}
 
 	/// <summary>Centre x, y and size z, w of the clipped area, in the panel's space before its offset.</summary>
@@ -56,7 +55,6 @@ public class UIPanel : UIRect
 	public Vector2 clipSoftness
 	{
 		get { return mClipSoftness; }
-		set { mClipSoftness = value; }
 	}
 
 	public Vector2 clipOffset
@@ -190,8 +188,7 @@ public class UIRoot : MonoBehaviour
 	public enum Scaling
 	{
 		Flexible,
-		Constrained,
-		ConstrainedOnMobiles
+		Constrained
 	}
 
 	public Scaling scalingStyle = Scaling.Flexible;

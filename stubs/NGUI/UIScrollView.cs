@@ -22,7 +22,6 @@ public class UIScrollView : MonoBehaviour
 	public Movement movement = Movement.Horizontal;
 	public Vector2 customMovement = new Vector2(1f, 0f);
 	public bool disableDragIfFits;
-	public UIWidget.Pivot contentPivot = UIWidget.Pivot.TopLeft;
 
 	public OnDragNotification onDragStarted;
 	public OnDragNotification onDragFinished;
@@ -143,11 +142,10 @@ public class UIScrollView : MonoBehaviour
 		p.clipOffset = new Vector2(clip.x - cr.x, clip.y - cr.y);
 	}
 
-	/// <summary>Scrolls back to the content's start, as the content pivot names it.</summary>
+	/// <summary>Scrolls back to the content's start: its top-left corner.</summary>
 	public void ResetPosition()
 	{
-		Vector2 pv = NGUIMath.GetPivotOffset(contentPivot);
-		SetDragAmount(pv.x, 1f - pv.y, false);
+		SetDragAmount(0f, 0f, false);
 	}
 
 	/// <summary>Brings the scroll bars in line with the content; the game's screens have none to update.</summary>
@@ -328,7 +326,6 @@ public class UIWrapContent : MonoBehaviour
 	public delegate void OnInitializeItem(GameObject go, int wrapIndex, int realIndex);
 
 	public int itemSize = 100;
-	public bool cullContent = true;
 	public int minIndex;
 	public int maxIndex;
 	public OnInitializeItem onInitializeItem;
@@ -420,11 +417,9 @@ public class UIWrapContent : MonoBehaviour
 			{
 				UpdateItem(t, i);
 			}
-			if (cullContent)
-			{
-				float p = mHorizontal ? t.localPosition.x : t.localPosition.y;
-				t.gameObject.SetActive(p > min && p < max);
-			}
+			// Rows out of sight are switched off.
+			float p = mHorizontal ? t.localPosition.x : t.localPosition.y;
+			t.gameObject.SetActive(p > min && p < max);
 		}
 	}
 
@@ -442,7 +437,8 @@ public class UIWrapContent : MonoBehaviour
 public class SpringPosition : MonoBehaviour
 {
 	public Vector3 target = Vector3.zero;
-	public float strength = 10f;
+	[SerializeField]
+	float strength = 10f;
 
 	void Update()
 	{

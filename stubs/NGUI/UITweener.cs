@@ -1,6 +1,6 @@
-// Stand-in for NGUI's tweens: UITweener steps its factor each Update by the frame's time over its
-// duration (after its delay), samples its value through its easing method, and at the end of a one-shot
-// run disables itself and executes onFinished with UITweener.current set. TweenAlpha, TweenPosition,
+// Stand-in for NGUI's tweens: UITweener steps its factor each Update by the frame's real time over its
+// duration (after its delay), forward or in reverse, and at the end of its run disables itself and
+// executes onFinished. TweenAlpha, TweenPosition,
 // TweenScale and TweenRotation tween a widget's or panel's alpha and the transform. Also
 // UISpriteAnimation, which steps through an atlas's frames; atlases are blank placeholders with no
 // frames, so a looping animation plays on and a one-shot one ends on its first update.
@@ -9,26 +9,8 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method
-	{
-		Linear,
-		EaseIn,
-		EaseOut,
-		EaseInOut
-	}
+	static UITweener current;
 
-	public enum Style
-	{
-		Once,
-		Loop,
-		PingPong
-	}
-
-	public static UITweener current;
-
-	public Method method = Method.Linear;
-	public Style style = Style.Once;
-	public bool ignoreTimeScale = true;
 	public float delay;
 	public float duration = 1f;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
@@ -65,8 +47,9 @@ public abstract class UITweener : MonoBehaviour
 
 	void Update()
 	{
-		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		float time = ignoreTimeScale ? Time.realtimeSinceStartup : Time.time;
+		// As NGUI's default, tweens run on real time, not scaled by Time.timeScale.
+		float delta = Time.unscaledDeltaTime;
+		float time = Time.realtimeSinceStartup;
 		if (!mStarted)
 		{
 			mStarted = true;
@@ -75,43 +58,24 @@ public abstract class UITweener : MonoBehaviour
 		if (time < mStartTime)
 			return;
 		mFactor += amountPerDelta * delta;
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f)
-				mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f)
-			{
-				mFactor = 1f - (mFactor - Mathf.Floor(mFactor));
-				mAmountPerDelta = -mAmountPerDelta;
-			}
-			else if (mFactor < 0f)
-			{
-				mFactor = -mFactor;
-				mFactor -= Mathf.Floor(mFactor);
-				mAmountPerDelta = -mAmountPerDelta;
-			}
-		}
-		if (style == Style.Once && (duration == 0f || mFactor > 1f || mFactor < 0f))
+		if (duration == 0f || mFactor > 1f || mFactor < 0f)
 		{
 			mFactor = Mathf.Clamp01(mFactor);
-			Sample(mFactor, true);
+			OnUpdate(mFactor);
 			enabled = false;
 			if (current == null)
 			{
 				current = this;
 				try
 				{
-					// As in NGUI: the callbacks run on the list as it was; the ones not marked oneShot
-					// stay on, even if a callback cleared the list meanwhile.
+					// As in NGUI: the callbacks run on the list as it was, and stay on after it, even if
+					// a callback cleared the list meanwhile; ones a callback added run next time.
 					List<EventDelegate> finished = onFinished;
 					onFinished = new List<EventDelegate>();
 					EventDelegate.Execute(finished);
 					foreach (EventDelegate ed in finished)
 					{
-						if (ed != null && !ed.oneShot)
+						if (ed != null)
 							EventDelegate.Add(onFinished, ed);
 					}
 				}
@@ -123,23 +87,12 @@ public abstract class UITweener : MonoBehaviour
 		}
 		else
 		{
-			Sample(mFactor, false);
+			OnUpdate(mFactor);
 		}
 	}
 
-	void Sample(float factor, bool isFinished)
-	{
-		float val = Mathf.Clamp01(factor);
-		if (method == Method.EaseIn)
-			val = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - val));
-		else if (method == Method.EaseOut)
-			val = Mathf.Sin(0.5f * Mathf.PI * val);
-		else if (method == Method.EaseInOut)
-			val = val - Mathf.Sin(val * 2f * Mathf.PI) / (2f * Mathf.PI);
-		OnUpdate(val, isFinished);
-	}
-
-	protected abstract void OnUpdate(float factor, bool isFinished);
+	/// <summary>Sets the tweened value at the factor (0 to 1), linearly, NGUI's default method.</summary>
+	protected abstract void OnUpdate(float factor);
 
 	public void Play(bool forward)
 	{
@@ -175,7 +128,6 @@ public abstract class UITweener : MonoBehaviour
 		comp.duration = duration;
 		comp.mFactor = 0f;
 		comp.mAmountPerDelta = Mathf.Abs(comp.amountPerDelta);
-		comp.style = Style.Once;
 		comp.enabled = true;
 		return comp;
 	}
@@ -185,7 +137,7 @@ public abstract class UITweener : MonoBehaviour
 	{
 		if (duration <= 0f)
 		{
-			comp.Sample(1f, true);
+			comp.OnUpdate(1f);
 			comp.enabled = false;
 		}
 		return comp;
@@ -224,7 +176,7 @@ public class TweenAlpha : UITweener
 		}
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished)
+	protected override void OnUpdate(float factor)
 	{
 		value = Mathf.Lerp(from, to, factor);
 	}
@@ -243,7 +195,8 @@ public class TweenPosition : UITweener
 {
 	public Vector3 from;
 	public Vector3 to;
-	public bool worldSpace;
+	[SerializeField]
+	bool worldSpace;
 
 	Vector3 value
 	{
@@ -257,7 +210,7 @@ public class TweenPosition : UITweener
 		}
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished)
+	protected override void OnUpdate(float factor)
 	{
 		value = from * (1f - factor) + to * factor;
 	}
@@ -286,7 +239,7 @@ public class TweenScale : UITweener
 
 	UITable mTable;
 
-	protected override void OnUpdate(float factor, bool isFinished)
+	protected override void OnUpdate(float factor)
 	{
 		transform.localScale = from * (1f - factor) + to * factor;
 		if (updateTable)
@@ -318,7 +271,7 @@ public class TweenRotation : UITweener
 	public Vector3 from;
 	public Vector3 to;
 
-	protected override void OnUpdate(float factor, bool isFinished)
+	protected override void OnUpdate(float factor)
 	{
 		transform.localRotation = Quaternion.Euler(new Vector3(
 			Mathf.Lerp(from.x, to.x, factor),

@@ -71,11 +71,7 @@ public abstract class UIRect : MonoBehaviour
 	/// <summary>
 	/// The left, bottom, right and top sides of this rectangle in the local space of relativeTo.
 	/// </summary>
-	internal virtual Vector4 GetSides(Transform relativeTo)
-	{
-		Vector3 p = relativeTo == null ? transform.position : relativeTo.InverseTransformPoint(transform.position);
-		return new Vector4(p.x, p.y, p.x, p.y);
-	}
+	internal abstract Vector4 GetSides(Transform relativeTo);
 
 	internal static Vector4 SidesOf(Vector3[] worldCorners, Transform relativeTo)
 	{
@@ -154,12 +150,6 @@ public class UIWidget : UIRect
 	{
 		get { return mDepth; }
 		set { mDepth = value; }
-	}
-
-	public Pivot pivot
-	{
-		get { return mPivot; }
-		set { mPivot = value; }
 	}
 
 	internal void SetSize(int w, int h)

@@ -251,6 +251,12 @@ namespace UnityEngine
 		{
 			get { return Environment.OSVersion.ToString(); }
 		}
+
+		/// <summary>The machine's memory in megabytes, as the runtime sees it.</summary>
+		public static int systemMemorySize
+		{
+			get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }
+		}
 	}
 
 	public static class PlayerPrefs

@@ -66,6 +66,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PopupManagerPopupAnswersAndCloses()
+		{
+			UIManager ui = NewUI();
+			SpeedupConfimPopup popup = PopupManager.Instance.Open<SpeedupConfimPopup>("BuildingInfo/SpeedupConfimPopup");
+			Assert.Same(ui.uiRoot.transform, popup.transform.parent);
+			bool yes = false;
+			popup.InitUI(() => yes = true);
+
+			Assert.True(UICamera.Tap(popup.yesBtn.gameObject));
+			PlayerLoop.Frame();
+
+			Assert.True(yes);
+			Assert.True(popup == null);
+		}
+
+		[Fact]
 		public void BlockerTakesTheBackKeyUntilItsButtonHidesIt()
 		{
 			UIManager ui = NewUI();

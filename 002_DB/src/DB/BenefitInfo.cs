@@ -36,11 +36,11 @@ namespace DB
 		public Part equipment { get { return GetPart(SOURCE_EQUIPMENT); } }
 		public Part alliance { get { return GetPart(SOURCE_ALLIANCE); } }
 
-		public double total
+		public float total
 		{
 			get
 			{
-				double sum = 0;
+				float sum = 0;
 				foreach (Part part in _parts.Values)
 					sum += part.value;
 				return sum;

@@ -21,9 +21,9 @@ namespace DB
 
 		public static readonly string[] RESOURCE_KEYS = { "food", "wood", "ore", "silver" };
 
-		double[] _amounts = new double[RESOURCE_KEYS.Length];
+		long[] _amounts = new long[RESOURCE_KEYS.Length];
 
-		public double GetCurrentResource(ResourceType type)
+		public long GetCurrentResource(ResourceType type)
 		{
 			return _amounts[(int)type];
 		}

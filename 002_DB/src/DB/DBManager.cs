@@ -115,6 +115,7 @@ namespace DB{
                 DB_AllianceFortress = new AllianceFortressDB();
                 DB_ZoneBorder = new ZoneBorderDB();
                 DB_MonthCard = new MonthCardDB();
+                _inited = true;
             }
         }
 

@@ -63,15 +63,16 @@ namespace DB
 			if (rallyId == 0)
 				return false;
 			RallyData data;
+			// A rally that decodes as done removes itself from this table (RallyData.Decode).
 			if (_datas.TryGetValue(rallyId, out data))
 			{
-				if (!data.Decode(orgData, updateTime))
+				if (!data.Decode(orgData, updateTime) || !_datas.ContainsKey(rallyId))
 					return false;
 				Publish_OnRallyDataChanged(rallyId);
 				return true;
 			}
 			data = new RallyData();
-			if (!data.Decode(orgData, updateTime))
+			if (!data.Decode(orgData, updateTime) || data.state == RallyData.RallyState.done)
 				return false;
 			_datas.Add(rallyId, data);
 			rallys.Add(rallyId);

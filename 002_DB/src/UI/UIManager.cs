@@ -6,23 +6,23 @@ namespace UI
 {
 	/// <summary>
 	/// Runs the views of the 2D UI under uiRoot, in three layers from bottom to top: the dialog
-	/// stack (full-screen dialogs; only the top one is shown), the popup stack (popups over the
-	/// dialogs, each one's panels above the last) and the system blockers (one per name, over
-	/// everything). Views are loaded by path under the layer's folder (DIALOG_ROOT, POPUP_ROOT,
-	/// BLOCKER_ROOT) and destroyed when they close.
+	/// stack (full-screen dialogs; a new one hides the one beneath unless asked not to), the popup
+	/// stack (popups over the dialogs, each one's panels above the last) and the system blockers
+	/// (one per name, over everything). Views are loaded by path under the layer's folder
+	/// (DIALOG_ROOT, POPUP_ROOT, BLOCKER_ROOT) and destroyed when they close.
 	/// </summary>
 	public class UIManager : MonoBehaviour
 	{
-		public const string DIALOG_ROOT = "Prefab/UI/Dialogs/";
+		private const string DIALOG_ROOT = "Prefab/UI/Dialogs/";
 
-		public const string POPUP_ROOT = "Prefab/UI/Popups/";
+		private const string POPUP_ROOT = "Prefab/UI/Popups/";
 
-		public const string BLOCKER_ROOT = "Prefab/UI/SystemBlockers/";
+		private const string BLOCKER_ROOT = "Prefab/UI/SystemBlockers/";
 
 		/// <summary>
 		/// Panel depth above which the first popup's panels are placed.
 		/// </summary>
-		public const int POPUP_BASE_DEPTH = 100;
+		private const int POPUP_BASE_DEPTH = 100;
 
 		private const string NET_ERROR_BLOCKER = "NetErrorBlocker";
 
@@ -47,7 +47,16 @@ namespace UI
 		/// </summary>
 		public Toast toast;
 
-		public PriorityPopupQueue priorityPopupQueue = new PriorityPopupQueue();
+		/// <summary>
+		/// The loading screen, up from the start until the game hides it.
+		/// </summary>
+		public SplashScreen splashScreen;
+
+		public PriorityPopupQueue priorityPopupQueue
+		{
+			get;
+			private set;
+		} = new PriorityPopupQueue();
 
 		/// <summary>
 		/// Raised with true when the last popup on the stack has closed.
@@ -131,20 +140,16 @@ namespace UI
 		}
 
 		/// <summary>
-		/// Closes every dialog on the stack, top first, so the UI returns to the bare scene.
+		/// Closes the top dialog with the parameter and shows the one beneath, as BackToPreDlg does.
 		/// </summary>
 		public void CloseDlg(UIControler.UIParameter param = null)
 		{
-			CloseAllPopup(null);
-			while (m_DialogStack.Count > 0)
-			{
-				PopDialog(param);
-			}
+			BackToPreDlg(param, null);
 		}
 
 		/// <summary>
-		/// Closes the top dialog with closeParam and shows the one beneath with showParam. With a
-		/// single dialog this is CloseDlg.
+		/// Closes the popups and the top dialog (with closeParam), and shows the dialog beneath
+		/// (with showParam) if there is one.
 		/// </summary>
 		public void BackToPreDlg(UIControler.UIParameter closeParam = null, UIControler.UIParameter showParam = null)
 		{
