@@ -1,7 +1,9 @@
 /// <summary>
 /// One button of the circle around a city building, or of a building's collection prompt: its icon,
 /// its label's localization key, what a tap does, whether it can be tapped, and an optional
-/// attachment view seeded with its data. needEffect marks the button a hint points at.
+/// attachment view seeded with its data. isActive off leaves it out of the circle; needEffect marks
+/// the button a hint points at; a button with a refreshTime above 0 gives its place to refreshPara
+/// once that many seconds have passed.
 /// </summary>
 public class CityCircleBtnPara
 {
@@ -13,7 +15,10 @@ public class CityCircleBtnPara
 	public string subLocKey;
 	public UnityEngine.GameObject attachment;
 	public CityTouchCircleBtnAttachment.AttachmentData attachmentData;
+	public bool isActive = true;
 	public bool needEffect;
+	public float refreshTime;
+	public CityCircleBtnPara refreshPara;
 
 	public CityCircleBtnPara(AtlasType atlasType, string spriteName, string locKey, EventDelegate ed, bool enable, string subLocKey = null, UnityEngine.GameObject attachment = null, CityTouchCircleBtnAttachment.AttachmentData attachmentData = null)
 	{

@@ -41,6 +41,21 @@ public class CityMapPrefabs : MonoBehaviour
 
 	public System.Action onCityMapClicked;
 
+	/// <summary>
+	/// The rural block with that id, or null.
+	/// </summary>
+	public RuralBlock GetRuralBlock(int blockId)
+	{
+		foreach (RuralBlock block in GetComponentsInChildren<RuralBlock>(true))
+		{
+			if (block.blockId == blockId)
+			{
+				return block;
+			}
+		}
+		return null;
+	}
+
 	void OnClick()
 	{
 		if (onCityMapClicked != null)

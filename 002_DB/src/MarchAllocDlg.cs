@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using March.MarchSystem;
+using static March.MarchSystem;
 using DB;
 using UI;
 

@@ -91,7 +91,7 @@ public class PlayerWithMarchInfoComponent : ComponentRenderBase {
 
     void OnSecondHandler(int timeStamp)
     {
-        if (m_Entity.m_Type == WatchEntity.Type.March)
+        if (m_Entity.m_Type == WatchType.March)
         {
             int currentLevel = WatchtowerUtilities.GetWatchtowerLevel();
             if (currentLevel >= 3)
@@ -181,7 +181,7 @@ public class PlayerWithMarchInfoComponent : ComponentRenderBase {
     public void SetData(WatchEntity entity)
     {
         m_Entity = entity;
-        if (m_Entity.m_Type == WatchEntity.Type.March)
+        if (m_Entity.m_Type == WatchType.March)
         {
             marchData = DBManager.inst.DB_March.Get(entity.m_Id);
         }
@@ -199,7 +199,7 @@ public class PlayerWithMarchInfoComponent : ComponentRenderBase {
     {
         if (towerLevel >= 3)
         {
-            if (m_Entity.m_Type == WatchEntity.Type.March)
+            if (m_Entity.m_Type == WatchType.March)
             {
                 // The checks run in order, so trade, reinforce and scout win over isNormalAttack.
                 if(marchData.type == DB.MarchData.MarchType.trade)
@@ -247,7 +247,7 @@ public class PlayerWithMarchInfoComponent : ComponentRenderBase {
         }
         else
         {
-            if (m_Entity.m_Type == WatchEntity.Type.March)
+            if (m_Entity.m_Type == WatchType.March)
             {
                 if (marchData.type == DB.MarchData.MarchType.trade)
                 {

@@ -88,6 +88,14 @@ public class TechLevel : IComparable<TechLevel>
 		}
 	}
 
+	public bool IsInProgress
+	{
+		get
+		{
+			return State == ResearchState.InProgress;
+		}
+	}
+
 	/// <summary>
 	/// The level's benefits as research effects, made once.
 	/// </summary>

@@ -445,6 +445,13 @@ public static class Utils
 		return JobEvent.JOB_UNKNOWN;
 	}
 
+	/// <summary>True while a boost of that type runs: its job (BoostType2JobEvent) is there and not over.</summary>
+	public static bool CheckBoostIsStart(BoostType type)
+	{
+		JobHandle job = JobManager.Instance.GetSingleJobByClass(BoostType2JobEvent(type));
+		return job != null && !job.IsFinished();
+	}
+
 	/// <summary>Shows a gold price on the label, with thousands separators.</summary>
 	public static void SetPriceToLabel(UILabel label, int price)
 	{

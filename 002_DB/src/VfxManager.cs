@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using D = D;
 
 /// <summary>
 /// Tracks live effects by guid and sweeps dead ones once a second after Startup.

@@ -165,7 +165,7 @@ public class WatchtowerAlarm : MonoBehaviour
 	/// </summary>
 	private void ChangeColor(WatchEntity entity)
 	{
-		if (entity.m_Type == WatchEntity.Type.March) {
+		if (entity.m_Type == WatchType.March) {
 			DB.MarchData dbData = DB.DBManager.inst.DB_March.Get (entity.m_Id);
 			if (dbData != null) {
 				if (dbData.type == DB.MarchData.MarchType.trade) {
@@ -204,7 +204,7 @@ public class WatchtowerAlarm : MonoBehaviour
 	/// </summary>
 	private Color ConfigColor(WatchEntity entity)
 	{
-		if (entity.m_Type == WatchEntity.Type.March) {
+		if (entity.m_Type == WatchType.March) {
 			DB.MarchData dbData = DB.DBManager.inst.DB_March.Get (entity.m_Id);
 			if (dbData != null) {
 				if (dbData.type == DB.MarchData.MarchType.trade) {
@@ -259,7 +259,7 @@ public class WatchtowerAlarm : MonoBehaviour
 		}
 
 		UpdateTimer (m_Entity);
-		if (m_Entity.m_Type == WatchEntity.Type.March) {
+		if (m_Entity.m_Type == WatchType.March) {
 			DB.MarchData dbData = DB.DBManager.inst.DB_March.Get (m_Entity.m_Id);
 			int watchLevel = WatchtowerUtilities.GetWatchtowerLevel();
 			if (dbData != null && watchLevel >= 0) {

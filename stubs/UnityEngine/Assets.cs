@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: assets. Prefabs are not shipped; the loader builds a blank view from
-// the view map (002_DB/data/views.txt, "path Type" a line) and text assets from files under
+// the view map (002_DB/data/views.txt, "path Type" a line, "path#child Type" for an inner object) and text assets from files under
 // Application.dataPath; art is a blank placeholder object.
 using System;
 using System.Collections.Generic;
@@ -213,9 +213,45 @@ namespace UnityEngine
 					FillFields(c, 0);
 				}
 			}
+			// "path#child/grandchild Type" lines give the view's inner objects their components (a
+			// child that a field already made is reused; "." is the root; "GameObject" adds none).
+			foreach (KeyValuePair<string, string> part in Views)
+			{
+				if (part.Key.StartsWith(path + "#", StringComparison.Ordinal))
+					BuildPart(root, part.Key.Substring(path.Length + 1), part.Value);
+			}
 			if (typeof(Component).IsAssignableFrom(asked))
 				return root.GetComponent(asked);
 			return root;
+		}
+
+		static void BuildPart(GameObject root, string childPath, string typeName)
+		{
+			Transform node = root.transform;
+			if (childPath != ".")
+			{
+				foreach (string name in childPath.Split('/'))
+				{
+					Transform next = node.Find(name);
+					if (next == null)
+					{
+						GameObject go = new GameObject(name, true);
+						go.transform.SetParent(node, false);
+						next = go.transform;
+					}
+					node = next;
+				}
+			}
+			if (typeName == "GameObject")
+				return;
+			Type t = FindType(typeName);
+			if (t == null)
+			{
+				Debug.LogError("views.txt: no component type " + typeName + " for " + childPath);
+				return;
+			}
+			if (node.gameObject.GetComponent(t) == null)
+				FillFields(node.gameObject.AddComponent(t), 1);
 		}
 
 		internal static Type FindType(string name)

@@ -67,6 +67,18 @@ namespace UnityEngine
 		{
 			return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.forward);
 		}
+
+		// Viewport points run from (0, 0) at the bottom left to (1, 1) at the top right of the screen.
+		public Vector3 WorldToViewportPoint(Vector3 position)
+		{
+			Vector3 screen = WorldToScreenPoint(position);
+			return new Vector3(Screen.width == 0 ? 0f : screen.x / Screen.width, Screen.height == 0 ? 0f : screen.y / Screen.height, screen.z);
+		}
+
+		public Vector3 ViewportToWorldPoint(Vector3 position)
+		{
+			return ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
+		}
 	}
 
 	public class Renderer : Component
@@ -373,6 +385,12 @@ namespace UnityEngine
 		}
 
 		public void Stop()
+		{
+			running = false;
+		}
+
+		/// <summary>Advances the system by t seconds and leaves it paused, as Unity does; Play resumes it.</summary>
+		public void Simulate(float t)
 		{
 			running = false;
 		}

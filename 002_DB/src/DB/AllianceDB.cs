@@ -18,11 +18,6 @@ namespace DB
 
 		Dictionary<long, AllianceData> _datas = new Dictionary<long, AllianceData>();
 
-		public Dictionary<long, AllianceData> Datas
-		{
-			get { return _datas; }
-		}
-
 		void Publish_OnDataChanged(long allianceId)
 		{
 			if (onDataChanged != null)

@@ -16,11 +16,6 @@ namespace DB
 
 		Dictionary<long, AllianceFortressData> _datas = new Dictionary<long, AllianceFortressData>();
 
-		public Dictionary<long, AllianceFortressData> Datas
-		{
-			get { return _datas; }
-		}
-
 		void Publish_OnDataChanged(AllianceFortressData data)
 		{
 			if (onDataChanged != null)

@@ -19,13 +19,6 @@ namespace DB
 			get { return _datas.Values; }
 		}
 
-		public AllianceGiftData Get(long giftId)
-		{
-			AllianceGiftData data;
-			_datas.TryGetValue(giftId, out data);
-			return data;
-		}
-
 		bool Update(object orgData, long updateTime)
 		{
 			long giftId = AllianceGiftData.GetGiftId(orgData);

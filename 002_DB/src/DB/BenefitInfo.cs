@@ -69,10 +69,5 @@ namespace DB
 			part.value = value;
 			return true;
 		}
-
-		public IEnumerable<string> sources
-		{
-			get { return _parts.Keys; }
-		}
 	}
 }

@@ -17,11 +17,6 @@ namespace DB
 
 		Dictionary<string, BenefitInfo> _datas = new Dictionary<string, BenefitInfo>();
 
-		public Dictionary<string, BenefitInfo> Datas
-		{
-			get { return _datas; }
-		}
-
 		void Publish_OnDataChanged(string id)
 		{
 			if (onDataChanged != null)

@@ -20,11 +20,6 @@ namespace DB
 
 		Dictionary<long, CityData> _datas = new Dictionary<long, CityData>();
 
-		public Dictionary<long, CityData> Datas
-		{
-			get { return _datas; }
-		}
-
 		void Publish_OnDataChanged(long cityId)
 		{
 			if (onDataChanged != null)

@@ -18,11 +18,6 @@ namespace DB
 
 		Dictionary<long, HeroData> _datas = new Dictionary<long, HeroData>();
 
-		public Dictionary<long, HeroData> Datas
-		{
-			get { return _datas; }
-		}
-
 		void Publish_OnDataChanged(long uid)
 		{
 			if (onDataChanged != null)

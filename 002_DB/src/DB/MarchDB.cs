@@ -28,11 +28,6 @@ namespace DB
 
 		Dictionary<long, MarchData> _datas = new Dictionary<long, MarchData>();
 
-		public Dictionary<long, MarchData> Datas
-		{
-			get { return _datas; }
-		}
-
 		public void Init()
 		{
 			_datas.Clear();

@@ -34,11 +34,6 @@ namespace DB
 			get { return _questId; }
 		}
 
-		public int InternalID
-		{
-			get { return _internalId; }
-		}
-
 		public int Status
 		{
 			get { return _status; }

@@ -18,11 +18,6 @@ namespace DB
 
 		Dictionary<long, UserData> _datas = new Dictionary<long, UserData>();
 
-		public Dictionary<long, UserData> Datas
-		{
-			get { return _datas; }
-		}
-
 		void Publish_OnDataChanged(long uid)
 		{
 			if (onDataChanged != null)

@@ -1,0 +1,7 @@
+/// <summary>
+/// A link to any active object, by its name.
+/// </summary>
+public class LPFocusGeneric
+{
+	public string targetName;
+}

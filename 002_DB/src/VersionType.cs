@@ -1,0 +1,7 @@
+/// <summary>
+/// What a version in the version list belongs to.
+/// </summary>
+public enum VersionType
+{
+	Bundle,
+}
