@@ -38,6 +38,18 @@ public class ConfigParse
 	}
 
 	/// <summary>
+	/// All rows by internal id.
+	/// </summary>
+	public void Parse<T>(Hashtable table, out Dictionary<int, T> byInternalId) where T : new()
+	{
+		byInternalId = new Dictionary<int, T>();
+		foreach (KeyValuePair<long, T> row in ReadRows<T>(table))
+		{
+			byInternalId.Add((int)row.Key, row.Value);
+		}
+	}
+
+	/// <summary>
 	/// Rows by the value of the field keyField and by internal id; a repeated key keeps the first
 	/// row.
 	/// </summary>

@@ -1,0 +1,6 @@
+/// <summary>
+/// The local player's statistics, held by PlayerData from its creation.
+/// </summary>
+public class Stats
+{
+}
