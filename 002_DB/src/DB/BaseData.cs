@@ -84,20 +84,21 @@ namespace DB
         }
 
         /// <summary>
-        /// Rejects a time older than the row's stored _updateTime; DatabaseTools gets null for the
-        /// data. WorldMapDB.Remove uses this overload.
+        /// Passes null for the data, so the result rests on updateTime and on how DatabaseTools
+        /// treats a null record. WorldMapDB.Remove uses this overload.
         /// </summary>
         public bool CheckUpdateTime(long updateTime)
         {
-            return updateTime >= _updateTime && DatabaseTools.CheckUpdateTime(null, updateTime);
+            return DatabaseTools.CheckUpdateTime(null, updateTime);
         }
 
         /// <summary>
-        /// Stores updateTime as the row's time when CheckUpdateTime accepts it.
+        /// Accepts a time that CheckUpdateTime accepts and that is not older than the row's stored
+        /// one, and stores it as the row's time.
         /// </summary>
         public bool CheckAndResetUpdateTime(long updateTime)
         {
-            if (!CheckUpdateTime(updateTime))
+            if (updateTime < _updateTime || !CheckUpdateTime(updateTime))
                 return false;
             _updateTime = updateTime;
             return true;
