@@ -67,7 +67,7 @@ public class MarchBaseState : IMarchBaseState, IState
 
 	private bool _ready = false;		
 
-	private MarchViewControler.Data _stateData = null;
+	private MarchViewControler.Data _stateData;
 
 	public MarchViewControler.Data StateData
 	{
@@ -135,7 +135,7 @@ public class MarchBaseState : IMarchBaseState, IState
 		// Interpolates only while server time is strictly between start and end. Example: start
 		// 100, end 200, now 150 gives lerp 0.5, halfway. At or before startTime nothing moves.
 		if (NetServerTime.inst.UpdateTime < _stateData.endTime && NetServerTime.inst.UpdateTime > _stateData.startTime) { //Moving
-						float lerp = (float)(NetServerTime.inst.UpdateTime - _stateData.startTime) / (_stateData.endTime - _stateData.startTime);
+						float lerp = (float)((NetServerTime.inst.UpdateTime - _stateData.startTime) / (_stateData.endTime - _stateData.startTime));
 						this.Controler.gameObject.transform.position = Vector3.Lerp (_stateData.startPosition, _stateData.moveTargetPosition, lerp);
 						return;
 		} else if (NetServerTime.inst.UpdateTime >= _stateData.endTime || _stateData.endTime <= _stateData.startTime) { //Change to next state

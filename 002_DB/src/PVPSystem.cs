@@ -8,11 +8,25 @@ using UI;
 public class PVPSystem : MonoBehaviour
 {
 	public const string mapPath = "Prefab/Kingdom/PVPMap";
+	public const string pathPlayerPath = "Prefab/Kingdom/MARCH_PATH_PLAYER";
+	public const string pathEnemyPath = "Prefab/Kingdom/MARCH_PATH_ENEMY";
+	public const string pathAllyPath = "Prefab/Kingdom/MARCH_PATH_ALLY";
 
 	[Tooltip("The highlight shown on the selected tile")]
 	public GameObject TileHight;
 
+	[Tooltip("The route line of the player's and the alliance's own marches")]
+	public GameObject PathPlayer;
+
+	[Tooltip("The route line of marches aimed at the player or the alliance")]
+	public GameObject PathEnemy;
+
+	[Tooltip("The route line of every other march")]
+	public GameObject PathAlly;
+
 	private PVPMap _map;
+
+	private Troops.TroopViewPool _troopViewManager;
 
 	//static instance
 	private static PVPSystem _singleton = null;
@@ -41,16 +55,53 @@ public class PVPSystem : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Hands out the march troop views; made with the map on the first Init.
+	/// </summary>
+	public Troops.TroopViewPool troopViewManager
+	{
+		get
+		{
+			return _troopViewManager;
+		}
+	}
+
 	public void Init()
 	{
 		if (null == _map)
 		{
+			_troopViewManager = new Troops.TroopViewPool();
+			_troopViewManager.CreateTroopViews();
+			PathPlayer = AssetManager.Instance.HandyLoad(pathPlayerPath, null) as GameObject;
+			PathEnemy = AssetManager.Instance.HandyLoad(pathEnemyPath, null) as GameObject;
+			PathAlly = AssetManager.Instance.HandyLoad(pathAllyPath, null) as GameObject;
 			PVPMap.RegisterRouteMapping();
 			GameObject go = UnityEngine.Object.Instantiate(AssetManager.Instance.HandyLoad(mapPath, null)) as GameObject;
 			_map = go.GetComponent<PVPMap>();
 			_map.InitData();
 			_map.InitCamera();
 		}
+	}
+
+	/// <summary>
+	/// True once Init has loaded the map.
+	/// </summary>
+	public bool IsReady
+	{
+		get
+		{
+			return _map != null;
+		}
+	}
+
+	/// <summary>
+	/// Plays the event on the view of the tile at the location, or of the tile it belongs to.
+	/// </summary>
+	public void TriggerEvent(PVPEventType eventType, Coordinate location)
+	{
+		TileData tile = PVPMapData.Instance.GetReferenceAt(location);
+		if (tile != null)
+			tile.TriggerEvent(eventType);
 	}
 
 	public void Show()

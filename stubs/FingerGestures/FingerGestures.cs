@@ -10,26 +10,26 @@ public class FingerGestures
 	/// <summary>One finger on the screen, by its touch's fingerId.</summary>
 	public class Finger
 	{
-		public Finger(int index, bool isTouch)
+		internal Finger(int index, bool isTouch)
 		{
 			Index = index;
 			IsTouch = isTouch;
 		}
 
-		public int Index { get; private set; }
+		internal int Index { get; private set; }
 
 		/// <summary>True for a finger fed by a touch (every finger here: the host feeds touches).</summary>
 		public bool IsTouch { get; private set; }
 
-		public bool IsDown { get; internal set; }
+		internal bool IsDown { get; set; }
 
-		public bool WasDown { get; internal set; }
+		internal bool WasDown { get; set; }
 
-		public Vector2 Position { get; internal set; }
+		internal Vector2 Position { get; set; }
 
-		public Vector2 PreviousPosition { get; internal set; }
+		internal Vector2 PreviousPosition { get; set; }
 
-		public Vector2 StartPosition { get; internal set; }
+		internal Vector2 StartPosition { get; set; }
 	}
 
 	internal const int MaxFingers = 5;

@@ -100,6 +100,11 @@ namespace UnityEngine
 			properties[name] = value;
 		}
 
+		public void SetColor(string name, Color value)
+		{
+			properties[name] = value;
+		}
+
 		public void SetTextureOffset(string name, Vector2 value)
 		{
 			properties[name + "_ST.offset"] = value;

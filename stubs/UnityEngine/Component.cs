@@ -82,6 +82,15 @@ namespace UnityEngine
 			return owner.GetComponentsInChildren<T>(includeInactive);
 		}
 
+		/// <summary>
+		/// Clears the list and fills it with the components found.
+		/// </summary>
+		public void GetComponentsInChildren<T>(bool includeInactive, System.Collections.Generic.List<T> result)
+		{
+			result.Clear();
+			result.AddRange(owner.GetComponentsInChildren<T>(includeInactive));
+		}
+
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
 			return owner.GetComponentsInChildren(type, includeInactive);

@@ -111,6 +111,12 @@ namespace UnityEngine
 		public int sortingOrder { get; set; }
 
 		public string sortingLayerName { get; set; } = "Default";
+
+		public int sortingLayerID
+		{
+			get { return SortingLayer.NameToID(sortingLayerName); }
+			set { sortingLayerName = SortingLayer.IDToName(value); }
+		}
 	}
 
 	public class MeshRenderer : Renderer
@@ -156,6 +162,22 @@ namespace UnityEngine
 
 	public class Collider2D : Behaviour
 	{
+		/// <summary>
+		/// The world box the collider covers, flat in z.
+		/// </summary>
+		public virtual Bounds bounds
+		{
+			get { return new Bounds(transform.position, Vector3.zero); }
+		}
+
+		/// <summary>
+		/// Whether the world point lies in the collider's box (edges included), in x and y.
+		/// </summary>
+		public bool OverlapPoint(Vector2 point)
+		{
+			Bounds box = bounds;
+			return point.x >= box.min.x && point.x <= box.max.x && point.y >= box.min.y && point.y <= box.max.y;
+		}
 	}
 
 	public class BoxCollider2D : Collider2D
@@ -163,6 +185,21 @@ namespace UnityEngine
 		public Vector2 size { get; set; } = Vector2.one;
 
 		public Vector2 offset { get; set; }
+
+		/// <summary>
+		/// The offset and size scaled by the object's world scale, around its world position; the
+		/// object is taken as not rotated.
+		/// </summary>
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 scale = transform.lossyScale;
+				Vector3 center = transform.position + new Vector3(offset.x * scale.x, offset.y * scale.y, 0f);
+				Vector3 boxSize = new Vector3(Math.Abs(size.x * scale.x), Math.Abs(size.y * scale.y), 0f);
+				return new Bounds(center, boxSize);
+			}
+		}
 	}
 
 	public struct RaycastHit

@@ -349,6 +349,29 @@ namespace UnityEngine
 			get { return new Vector2(x, y); }
 		}
 
+		/// <summary>
+		/// Setting it moves the corner and keeps the other corner where it is.
+		/// </summary>
+		public Vector2 min
+		{
+			get { return new Vector2(xMin, yMin); }
+			set
+			{
+				xMin = value.x;
+				yMin = value.y;
+			}
+		}
+
+		public Vector2 max
+		{
+			get { return new Vector2(xMax, yMax); }
+			set
+			{
+				xMax = value.x;
+				yMax = value.y;
+			}
+		}
+
 		public Vector2 size
 		{
 			get { return new Vector2(width, height); }
@@ -367,6 +390,30 @@ namespace UnityEngine
 		public bool Overlaps(Rect other)
 		{
 			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
+		}
+
+		/// <summary>
+		/// With allowInverse a negative width or height counts: the edges are taken in either order.
+		/// </summary>
+		public bool Contains(Vector3 point, bool allowInverse)
+		{
+			if (!allowInverse)
+				return Contains(point);
+			bool inX = width < 0f ? (point.x <= xMin && point.x > xMax) : (point.x >= xMin && point.x < xMax);
+			bool inY = height < 0f ? (point.y <= yMin && point.y > yMax) : (point.y >= yMin && point.y < yMax);
+			return inX && inY;
+		}
+
+		public bool Overlaps(Rect other, bool allowInverse)
+		{
+			if (!allowInverse)
+				return Overlaps(other);
+			return OrderMinMax(this).Overlaps(OrderMinMax(other));
+		}
+
+		private static Rect OrderMinMax(Rect rect)
+		{
+			return MinMaxRect(Math.Min(rect.xMin, rect.xMax), Math.Min(rect.yMin, rect.yMax), Math.Max(rect.xMin, rect.xMax), Math.Max(rect.yMin, rect.yMax));
 		}
 
 		public static bool operator ==(Rect a, Rect b)

@@ -16,6 +16,7 @@ namespace DB
 			public const string INTERNAL_ID = "internal_id";
 			public const string STATUS = "status";
 			public const string RECOMMEND = "recommend";
+			public const string REWARDS = "rewards";
 		}
 
 		public const int STATUS_ACTIVE = 0;
@@ -26,6 +27,7 @@ namespace DB
 		int _internalId;
 		int _status;
 		int _recommend;
+		Hashtable _rewardValues;
 		QuestRewardAgent _agent;
 		BasePresent _present;
 
@@ -42,6 +44,15 @@ namespace DB
 		public bool IsRecommend
 		{
 			get { return _recommend == 1; }
+		}
+
+		/// <summary>
+		/// The row's "rewards": each reward's key (a resource or reward name, or an item's internal
+		/// id) and its amount.
+		/// </summary>
+		public Hashtable RewardValues
+		{
+			get { return _rewardValues; }
 		}
 
 		/// <summary>
@@ -85,6 +96,7 @@ namespace DB
 			ret |= DatabaseTools.UpdateData(data, Params.INTERNAL_ID, ref _internalId);
 			ret |= DatabaseTools.UpdateData(data, Params.STATUS, ref _status);
 			ret |= DatabaseTools.UpdateData(data, Params.RECOMMEND, ref _recommend);
+			ret |= DatabaseTools.UpdateData(data, Params.REWARDS, ref _rewardValues);
 			return ret;
 		}
 
