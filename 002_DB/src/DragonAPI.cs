@@ -12,8 +12,6 @@ public class DragonAPI
 	HubPort _collectDragon;
 	HubPort _claimLevelup;
 
-	public DragonController parent;
-
 	public DragonAPI()
 	{
 	}

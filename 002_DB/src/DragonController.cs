@@ -14,7 +14,6 @@ public class DragonController
 	public DragonController(DragonAPI api)
 	{
 		_api = api;
-		_api.parent = this;
 	}
 
 	public void Init()

@@ -1,0 +1,6 @@
+/// <summary>
+/// The local mail store; ClientMailStorage keeps it in SQLite.
+/// </summary>
+public interface IMailStorage
+{
+}
