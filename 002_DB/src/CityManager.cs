@@ -80,8 +80,8 @@ public class CityManager
 	/// <summary>The stronghold; null until the city has one.</summary>
 	public BuildingItem mStronghold;
 
-	private List<long> m_CityIds = new List<long>();
-	private long m_CityId;
+	private List<int> m_CityIds = new List<int>();
+	private int m_CityId;
 	private HashSet<long> m_Cancelling = new HashSet<long>();
 	private double m_UpKeep;
 
@@ -126,8 +126,8 @@ public class CityManager
 		}
 		for (int i = 0; i < ids.Count; i++)
 		{
-			long id;
-			if (ids[i] != null && long.TryParse(ids[i].ToString(), out id))
+			int id;
+			if (ids[i] != null && int.TryParse(ids[i].ToString(), out id))
 			{
 				m_CityIds.Add(id);
 			}
@@ -194,7 +194,7 @@ public class CityManager
 
 	#region city
 
-	public long GetCityID()
+	public int GetCityID()
 	{
 		return m_CityId;
 	}
