@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Server;
 using System.Collections;
 
 /// <summary>

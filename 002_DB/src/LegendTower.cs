@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Server;
 
 /// <summary>
 /// Tower rows compare by required hero power, so sorting orders them weakest first.

@@ -44,3 +44,7 @@ namespace NewHomeCity.DB
 namespace Snapshot
 {
 }
+
+namespace Server
+{
+}
