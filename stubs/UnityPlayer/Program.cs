@@ -72,7 +72,13 @@ namespace UnityPlayer
 				GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(entry[0], typeof(GameObject)));
 				go.name = entry[0];
 				for (int i = 1; i < entry.Length; i++)
-					go.AddComponent(System.Type.GetType(entry[i] + ", Game", true));
+				{
+					System.Type type = System.Type.GetType(entry[i] + ", Game");
+					if (type == null)
+						UnityEngine.Debug.LogError("boot scene: no component type " + entry[i] + " in the build");
+					else
+						go.AddComponent(type);
+				}
 			}
 		}
 
@@ -184,7 +190,7 @@ namespace UnityPlayer
 		static void Show(Transform t, string parent)
 		{
 			GameObject go = t.gameObject;
-			if (!go.activeSelf)
+			if (!go.activeSelf || (go.hideFlags & HideFlags.HideInHierarchy) != 0)
 				return;
 			string path = parent.Length == 0 ? go.name : parent + "/" + go.name;
 			StringBuilder line = new StringBuilder(path);
