@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using SimpleJSON;
+using DB;
 
 /// <summary>
 /// Per-hero state: level derived from experience, name, portrait, troop and unit state. Most

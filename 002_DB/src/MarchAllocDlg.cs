@@ -178,7 +178,7 @@ public class MarchAllocDlg : Dialog
             // If a rally cannot be started, the warning popup sends the player back and the city
             // change handler is never attached.
             LocalMarchCheckType type = GameEngine.Instance.marchSystem.CanRally(data.targetLocation);
-            if (type != LocalMarchCheckType.success)
+            if (type != LocalMarchCheckType.successed)
             {
                 UIManager.inst.OpenPopup("SingleButtonPopup", new SingleButtonPopup.Parameter()
                 {

@@ -11,7 +11,11 @@ public class NetErrorBlocker : SystemBlocker
 	{
 		YES_LEFT = 0x2,
 		NO_RIGHT = 0x4,
-		OK_CENTER = 0x8
+		OK_CENTER = 0x8,
+		/// <summary>
+		/// A choice of two: the left and right buttons together, without the centre one.
+		/// </summary>
+		OK_Alternative = YES_LEFT | NO_RIGHT
 	}
 
 	public class Parameter : SystemBlockerParameter

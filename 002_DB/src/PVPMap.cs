@@ -405,7 +405,7 @@ public class PVPMap : MonoBehaviour
         return viewport;
     }
 
-    public void GotoLocation(Coordinate location, bool smoothTranslation)
+    public void GotoLocation(Coordinate location, bool smoothTranslation = true)
     {
         if (m_TileCamera != null)
         {

@@ -277,6 +277,12 @@ namespace UnityEngine
 			currentState = stateName;
 		}
 
+		/// <summary>Blends into a state; with nothing drawn, the state is taken at once.</summary>
+		public void CrossFade(string stateName, float transitionDuration)
+		{
+			currentState = stateName;
+		}
+
 		public void SetTrigger(string name)
 		{
 			parameters[name] = true;

@@ -239,6 +239,12 @@ namespace UnityEngine
 			localRotation = localRotation * Quaternion.Euler(eulers);
 		}
 
+		/// <summary>Turns by angle degrees about axis, in local space (Space.Self).</summary>
+		public void Rotate(Vector3 axis, float angle)
+		{
+			localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
+		}
+
 		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 dir = worldPosition - position;

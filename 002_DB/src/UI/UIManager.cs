@@ -38,6 +38,11 @@ namespace UI
 
 		public Camera ui3DCamera;
 
+		/// <summary>
+		/// The camera over the city, from the UIManager object in the scene.
+		/// </summary>
+		public CityCamera cityCamera;
+
 		public UIAtlas atlasBasicGui;
 
 		public UIAtlas atlasGUI_2;

@@ -1,0 +1,8 @@
+/// <summary>
+/// One row of the hero's equipment config table (looked up by its string id, e.g.
+/// "EQUIP_BOOTS_SCOUT_White"). InvalidID is the equipment id of an empty slot, which has no row.
+/// </summary>
+public class Hero_EquipmentData
+{
+	public const int InvalidID = 0;
+}

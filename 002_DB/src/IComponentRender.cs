@@ -1,0 +1,6 @@
+/// <summary>
+/// A component that shows an IComponentData (see ComponentRenderBase).
+/// </summary>
+public interface IComponentRender
+{
+}

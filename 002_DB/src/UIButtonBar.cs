@@ -1,0 +1,47 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A row of tab buttons of which one is selected. A click on a button selects it; each change of
+/// the selection, by click or by SelectedIndex, is reported through OnSelectedHandler.
+/// </summary>
+public class UIButtonBar : MonoBehaviour
+{
+	public UIButton[] buttons;
+
+	public Action<int> OnSelectedHandler;
+
+	private int _selectedIndex = -1;
+
+	public int SelectedIndex
+	{
+		get
+		{
+			return _selectedIndex;
+		}
+		set
+		{
+			_selectedIndex = value;
+			if (OnSelectedHandler != null)
+			{
+				OnSelectedHandler(value);
+			}
+		}
+	}
+
+	private void Awake()
+	{
+		if (buttons == null)
+		{
+			return;
+		}
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			int index = i;
+			EventDelegate.Add(buttons[i].onClick, delegate
+			{
+				SelectedIndex = index;
+			});
+		}
+	}
+}
