@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DB;
 using I2.Loc;
+using UI;
 
 namespace March
 {
