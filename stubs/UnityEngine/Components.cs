@@ -7,46 +7,13 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		static readonly List<Camera> cameras = new List<Camera>();
-
-		public Camera()
-		{
-			cameras.Add(this);
-		}
-
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in cameras)
-				{
-					if (c && c.isActiveAndEnabled && c.CompareTag("MainCamera"))
-						return c;
-				}
-				return null;
-			}
-		}
-
-		public bool orthographic { get; set; } = true;
-
 		public float orthographicSize { get; set; } = 1f;
-
-		public float fieldOfView { get; set; } = 60f;
-
-		public float nearClipPlane { get; set; } = 0.3f;
-
-		public float farClipPlane { get; set; } = 1000f;
 
 		public float depth { get; set; }
 
 		public int cullingMask { get; set; } = -1;
 
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-
-		public float aspect
-		{
-			get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; }
-		}
 
 		// Orthographic projection: a screen point maps onto the camera's view plane, centred on it.
 		public Vector3 ScreenToWorldPoint(Vector3 position)
@@ -137,8 +104,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh mesh { get; set; }
-
-		public Mesh sharedMesh { get; set; }
 	}
 
 	public class TextMesh : Component
@@ -291,11 +256,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value)
 		{
 			parameters[name] = value;
-		}
-
-		public bool GetBool(string name)
-		{
-			return parameters.TryGetValue(name, out object v) && v is bool b && b;
 		}
 
 		public void SetInteger(string name, int value)
@@ -453,8 +413,6 @@ namespace UnityEngine
 
 		public bool loop { get; set; }
 
-		public bool mute { get; set; }
-
 		public bool isPlaying
 		{
 			get { return running; }
@@ -468,10 +426,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			running = false;
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-		{
 		}
 	}
 }

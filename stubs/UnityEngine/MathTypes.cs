@@ -90,11 +90,6 @@ namespace UnityEngine
 			return m == 0f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
 
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return Lerp(a, b, t);
-		}
-
 		public Vector3 eulerAngles
 		{
 			get
@@ -207,17 +202,6 @@ namespace UnityEngine
 		public static Color grey
 		{
 			get { return gray; }
-		}
-
-		public static Color clear
-		{
-			get { return new Color(0f, 0f, 0f, 0f); }
-		}
-
-		public static Color Lerp(Color a, Color b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
 
 		public static Color operator *(Color a, float f)
@@ -718,11 +702,6 @@ namespace UnityEngine
 				currentVelocity = deltaTime > 0f ? (output - originalTo) / deltaTime : 0f;
 			}
 			return output;
-		}
-
-		public static float InverseLerp(float a, float b, float value)
-		{
-			return a == b ? 0f : Clamp01((value - a) / (b - a));
 		}
 
 		public static float Repeat(float t, float length)
