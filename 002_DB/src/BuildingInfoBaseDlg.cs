@@ -1,5 +1,6 @@
 using UnityEngine;
 using DB;
+using UI;
 using System.Collections;
 using System.Collections.Generic;
 using System;

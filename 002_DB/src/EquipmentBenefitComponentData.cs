@@ -1,4 +1,3 @@
-using Benefits = Mail.Benefits;
 
 /// <summary>
 /// Wraps one benefit pair for FeedData.
