@@ -144,7 +144,7 @@ public class ActivityFallenKnightDlg : UI.Dialog
 		if(PlayerData.inst.allianceData != null 
 			&& PlayerData.inst.allianceData.members != null 
 			&& PlayerData.inst.allianceData.members.Get(PlayerData.inst.uid) != null 
-			&& PlayerData.inst.allianceData.members.Get(PlayerData.inst.uid).title >= (int)MemberTitle.officer)
+			&& PlayerData.inst.allianceData.members.Get(PlayerData.inst.uid).title >= (int)AllianceManager.MemberTitle.officer)
 		{
 			AbleToStartR4.SetActive(true);
 			AbleToStartR123.SetActive(false);

@@ -6,7 +6,9 @@ using DB;
 /// The player's alliance as the game hears of it: the alliance pushes (each raises its onPush
 /// event with the payload, after the push's data reached the DB), joining and leaving (the
 /// player's user row changing its alliance id), invitations and applications (their table
-/// changing) and help requests (the help pushes and a help given).
+/// changing) and help requests (the help pushes and a help given). The player's alliance actions
+/// (join, apply, disband, kick, ask for help) go to the server through MessageHub; their results
+/// reach the DB with the replies and pushes.
 /// </summary>
 public class AllianceManager
 {
@@ -154,6 +156,108 @@ public class AllianceManager
 	private void OnInviteApplyRemoved()
 	{
 		Raise(onInviteChanged);
+	}
+
+	/// <summary>
+	/// Member titles as AllianceMemberData.title holds them: 1 to 4 the ranks, 4 the officers; 5 the
+	/// acting leader while the leader is away; 6 the leader, who wears the rank 5 crown
+	/// (AllianceUtilities.GetCrownIconPath).
+	/// </summary>
+	public enum MemberTitle
+	{
+		officer = 4,
+		temp_leader = 5,
+		leader = 6
+	}
+
+	/// <summary>
+	/// Joins an open alliance at once; the user row's new alliance id then raises onJoin.
+	/// </summary>
+	public void JoinAlliance(long allianceId, Action<bool, object> callback)
+	{
+		Hashtable postData = new Hashtable();
+		postData["alliance_id"] = allianceId;
+		Send(PortType.ALLIANCE_JOIN_ALLIANCE, postData, callback);
+	}
+
+	/// <summary>
+	/// Applies to an alliance that takes members by application.
+	/// </summary>
+	public void Apply(long allianceId, Action<bool, object> callback)
+	{
+		Hashtable postData = new Hashtable();
+		postData["alliance_id"] = allianceId;
+		Send(PortType.ALLIANCE_APPLY_ALLIANCE, postData, callback);
+	}
+
+	/// <summary>
+	/// Adds a message to the player's application to that alliance.
+	/// </summary>
+	public void ApplyComment(long allianceId, string comment, Action<bool, object> callback)
+	{
+		Hashtable postData = new Hashtable();
+		postData["alliance_id"] = allianceId;
+		postData["content"] = comment;
+		Send(PortType.ALLIANCE_APPLY_COMMENT, postData, callback);
+	}
+
+	/// <summary>
+	/// Takes back the player's application to that alliance.
+	/// </summary>
+	public void RevokeApplication(long allianceId, Action<bool, object> callback)
+	{
+		Hashtable postData = new Hashtable();
+		postData["alliance_id"] = allianceId;
+		Send(PortType.ALLIANCE_REVOKE_APPLY_BY_USER, postData, callback);
+	}
+
+	/// <summary>
+	/// Removes a member from the player's alliance.
+	/// </summary>
+	public void Kick(long uid)
+	{
+		Hashtable postData = new Hashtable();
+		postData["alliance_id"] = PlayerData.inst.allianceId;
+		postData["kicked_uid"] = uid;
+		Send(PortType.ALLIANCE_KICK_USER_FROM_ALLIANCE, postData, null);
+	}
+
+	/// <summary>
+	/// Disbands the alliance (its leader's action); the player's user row losing its alliance id
+	/// then raises onLeave.
+	/// </summary>
+	public void DisbanAlliance(long allianceId, Action<bool, object> callback)
+	{
+		Hashtable postData = new Hashtable();
+		postData["alliance_id"] = allianceId;
+		Send(PortType.ALLIANCE_DISBAN_ALLIANCE, postData, callback);
+	}
+
+	/// <summary>
+	/// Asks the alliance to help with one of the player's jobs; the help count changes when it
+	/// succeeds.
+	/// </summary>
+	public void AskHelp(long jobId, Action<bool, object> callback)
+	{
+		Hashtable postData = new Hashtable();
+		postData["alliance_id"] = PlayerData.inst.allianceId;
+		postData["job_id"] = jobId;
+		Send(PortType.ALLIANCE_ASK_FOR_HELP, postData, (ret, data) =>
+		{
+			if (ret)
+			{
+				Raise(onHelpChanged);
+			}
+			if (callback != null)
+			{
+				callback(ret, data);
+			}
+		});
+	}
+
+	private void Send(string action, Hashtable postData, Action<bool, object> callback)
+	{
+		MessageHub.inst.GetPortByAction(action).SendRequest(postData, callback, true);
 	}
 
 	/// <summary>

@@ -40,6 +40,25 @@ public class AllianceShopInfo
 		}
 	}
 
+	public int ItemId
+	{
+		get
+		{
+			return Item_InternalId;
+		}
+	}
+
+	/// <summary>
+	/// The store row has no text of its own: it shows the description of the item it sells.
+	/// </summary>
+	public string Description
+	{
+		get
+		{
+			return ConfigManager.inst.DB_Items.GetItem(Item_InternalId).LocDescription;
+		}
+	}
+
 	public string ImageIconPath
 	{
 		get

@@ -160,7 +160,7 @@ public class BarracksMoreInfoPopup : Popup
 
         public void OnClose()
         {
-            this.Close();
+            UIManager.inst.ClosePopup(ID);
         }
 
         public void CloseHandler()

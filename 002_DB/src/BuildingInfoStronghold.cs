@@ -69,9 +69,9 @@ public class BuildingInfoStronghold : UI.Dialog
         // Rows built by an earlier Show are destroyed first, so reopening never stacks duplicates.
         CitadelSystem.inst.FocusConstructionBuilding(BuildingController.mSelectedBuildingController.gameObject, mBuildingIcon, zoomFocusDis);
 
-        foreach (GameObject item in items)
+        foreach (GameObject oldItem in items)
         {
-            GameObject.Destroy(item);
+            GameObject.Destroy(oldItem);
         }
         items.Clear();
 

@@ -1042,7 +1042,7 @@ public class CitadelSystem : MonoBehaviour
 		foreach (var building in this.gobBuildings) {
 			BuildingController bc = building.GetComponent<BuildingController> ();
 			if (bc.IsID (buildingId)) {
-				bc.UpgradeFinished ();
+				bc.UpgradeFinished (true);
 				break;
 			}
 		}

@@ -4,6 +4,8 @@ using UI;
 
     public class CommonBlocker : UI.SystemBlocker
     {
+		public const string PATH = "CommonBlocker";
+
 		#region parameter
 
 		/// <summary>
@@ -58,6 +60,17 @@ using UI;
 			public const int DEFUALT_CONFIRMATION = 6;
 			public const int DEFUALT_CONFIRMATION_ICON = 14;
 			public const int DEFUALT_CHOICE = 86;
+
+			/// <summary>
+			/// Named displayType sets.
+			/// </summary>
+			public struct DISPLAY_TYPE
+			{
+				/// <summary>
+				/// A confirmation with its own title, description, button event and button text: 15.
+				/// </summary>
+				public const int TITLE_SYSTEM_ERROR_AND_CONFIRM = PanelChangeType.title | PanelChangeType.confirmationDescription | PanelChangeType.confirmationButton | PanelChangeType.confirmationButtonText;
+			}
 
 			private CommonBlockerType _type;
 

@@ -73,6 +73,7 @@ public class ConfigManager
 	public ConfigBoosts DB_Boosts;
 	public ConfigAudio DB_Audio;
 	public ConfigQuestLinkHud DB_QuestLinkHud;
+	public ConfigQuest DB_Quest;
 	public ConfigPlayerProfile DB_PlayerProfile;
 	public ConfigNotifications DB_Notifications;
 	public ConfigItemCompose DB_ItemCompose;
@@ -137,6 +138,7 @@ public class ConfigManager
 		DB_Boosts = new ConfigBoosts();
 		DB_Audio = new ConfigAudio();
 		DB_QuestLinkHud = new ConfigQuestLinkHud();
+		DB_Quest = new ConfigQuest();
 		DB_PlayerProfile = new ConfigPlayerProfile();
 		DB_Notifications = new ConfigNotifications();
 		DB_ItemCompose = new ConfigItemCompose();
@@ -311,6 +313,9 @@ public class ConfigManager
 				break;
 			case "quest_link_hud":
 				DB_QuestLinkHud.BuildDB(data);
+				break;
+			case ConfigConst.str_config_file_Quest:
+				DB_Quest.BuildDB(data);
 				break;
 			case "player_profile":
 				DB_PlayerProfile.BuildDB(data);

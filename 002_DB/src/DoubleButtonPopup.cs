@@ -15,8 +15,32 @@ public class DoubleButtonPopup : Popup
 		leftButtonEvent = 0x4,
 		leftButtonText = 0x8,
 		rightButtonEvent = 0x10,
-		rightButtonText = 0x20
+		rightButtonText = 0x20,
+		// The callers' other names for the same flags.
+		TITLE = title,
+		Title = title,
+		DES = description,
+		DESCRIPTION = description,
+		DescText = description,
+		Description = description,
+		LeftBtn = leftButtonText,
+		LeftAction = leftButtonEvent,
+		RightBtn = rightButtonText,
+		RightAction = rightButtonEvent,
+		LEFT = leftButtonEvent | leftButtonText,
+		LeftButton = LEFT,
+		RIGHT = rightButtonEvent | rightButtonText,
+		RightButton = RIGHT,
+		ALL = title | description | LEFT | RIGHT,
+		legacy = ALL,
+		/// <summary>
+		/// Asked for by the exit-game popup; no Parameter field goes with it and OnShow reads it
+		/// for nothing.
+		/// </summary>
+		COLOR = 0x40
 	}
+
+	public const string PATH = "DoubleButtonPopup";
 
 	public class Parameter : PopupParameter
 	{

@@ -91,7 +91,7 @@ public class EquipmentForgeBottom : MonoBehaviour
             double freeTimeSecs = 0;
             timerHUDUIItem.mJobID = handle.GetJobID();
             timerHUDUIItem.mFreeTimeSecs = freeTimeSecs;
-            timerHUDUIItem.SetDetails(Utils.XLAT("time_bar_forging"), string.Empty, TimerType.TIMER_FORGE, leftTime, duration);
+            timerHUDUIItem.SetDetails(Utils.XLAT("time_bar_forging"), string.Empty, TimerType.TIMER_FORGE, leftTime, duration, 1, null, null);
             timerHUDUIItem.speedUpBt.onClick.Clear();
             timerHUDUIItem.speedUpBt.onClick.Add(new EventDelegate(OnTimerSpeedUpBtnPressed));
 

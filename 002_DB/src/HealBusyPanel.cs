@@ -39,7 +39,7 @@ public class HealBusyPanel : MonoBehaviour
 		// whenever this panel is shown.
 		timerHUDUIItem.mJobID = job.GetJobID();
 		timerHUDUIItem.mFreeTimeSecs = baseTime;
-		timerHUDUIItem.SetDetails(Utils.XLAT("time_bar_healing"), string.Empty, TimerType.TIMER_HEAL, timeLeft, totalTime);
+		timerHUDUIItem.SetDetails(Utils.XLAT("time_bar_healing"), string.Empty, TimerType.TIMER_HEAL, timeLeft, totalTime, 1, null, null);
         timerHUDUIItem.gameObject.SetActive(true);
         // This subscribes on every call. Nothing shown unsubscribes, so calling Init repeatedly
         // adds more handlers.

@@ -549,6 +549,24 @@ public class ItemBag
 		BuyAndUseShopItem(shop == null ? null : shop.ID, null, callback, 1);
 	}
 
+	/// <summary>Buys count of the shop row's item for gold into the bag; an unknown row answers the callback with false.</summary>
+	public void BuyShopItem(int shopInternalId, int count, Action<bool, object> callback)
+	{
+		ShopStaticInfo shop = ConfigManager.inst.DB_Shop.GetShopDataByInternalId(shopInternalId);
+		if (shop == null)
+		{
+			if (callback != null)
+			{
+				callback(false, null);
+			}
+			return;
+		}
+		Hashtable postData = PostData(null);
+		postData[Params.SHOP_ID] = shop.internalId;
+		postData[Params.AMOUNT] = count;
+		MessageHub.inst.GetPortByAction(PortType.ITEM_BUY_SHOP_ITEM).SendRequest(postData, callback, true);
+	}
+
 	/// <summary>Sells count of the item back to the blacksmith.</summary>
 	public void SellItem(int itemInternalId, int count, Action<bool, object> callback)
 	{

@@ -806,7 +806,7 @@ public class MarchAllocDlg : Dialog
             panel.noEmbassyWarning.gameObject.SetActive(false);
             panel.BT_reinforce.isEnabled = true;
             panel.reinforceCount.text = string.Format("{0}/{1}", Utils.ConvertNumberToNormalString(reinforce), Utils.ConvertNumberToNormalString((int)embassyInfo.Benefit_Value_1));
-            panel.reinforceProgress.value = (float)reinforce / embassyInfo.Benefit_Value_1;
+            panel.reinforceProgress.value = (float)(reinforce / embassyInfo.Benefit_Value_1);
         }
         else
         {

@@ -488,7 +488,7 @@ public class MarchViewControler : MonoBehaviour
     {
         DB.TroopsInfo info = new DB.TroopsInfo();
         info.totalCount = inMarchData.troopsInfo.totalCount;
-        info.troops = new Dictionary<string, Unit>();
+        info.troops = new Dictionary<string, PVE.Unit>();
         var iter = inMarchData.troopsInfo.troops.GetEnumerator();
         while (iter.MoveNext())
         {

@@ -48,3 +48,7 @@ namespace Snapshot
 namespace Server
 {
 }
+
+namespace C2
+{
+}

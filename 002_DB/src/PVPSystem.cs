@@ -104,6 +104,22 @@ public class PVPSystem : MonoBehaviour
 			tile.TriggerEvent(eventType);
 	}
 
+	/// <summary>
+	/// Opens the march dialog that sends troops into the fortress on the tile selected on the map.
+	/// </summary>
+	public void ReinforceCurTile()
+	{
+		TileData tile = _map != null ? _map.SelectedTile : null;
+		if (tile == null)
+		{
+			return;
+		}
+		MarchAllocDlg.Parameter param = new MarchAllocDlg.Parameter();
+		param.marchType = MarchAllocDlg.MarchType.fortressReinforce;
+		param.location = tile.Location;
+		UIManager.inst.OpenDlg("MarchAllocDlg_Dragon", param, true, true, true);
+	}
+
 	public void Show()
 	{
 		this.gameObject.SetActive(true);

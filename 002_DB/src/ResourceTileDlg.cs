@@ -202,7 +202,7 @@ public class ResourceTileDlg : Dialog
             // Negative once the end time has passed and before the march state updates.
             panel.getherTime.text = Utils.FormatTime(_data.marchData.endTime - NetServerTime.inst.ServerTimestamp);
 
-            panel.marchDetail.Open(new MarchDetailPopUp.Parameter()
+            panel.marchDetail.OnOpen(new MarchDetailPopUp.Parameter()
             {
                 marchId = _data.marchData.marchId
             });
@@ -243,7 +243,7 @@ public class ResourceTileDlg : Dialog
         }
         Tile_StatisticsInfo data = ConfigManager.inst.DB_Tile_Statistics.GetData(configKey);
         if (data != null)
-            baseGatherRate = data.Gathering_Rate;
+            baseGatherRate = (float)data.Gathering_Rate;
 
         return baseGatherRate;
     }

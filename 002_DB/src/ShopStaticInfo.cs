@@ -19,6 +19,9 @@ public class ShopStaticInfo
 	[Config(Name = "price")]
 	public int Price;
 
+	[Config(Name = "priority")]
+	public int Priority;
+
 	[Config(Name = "discount_in_limit_time")]
 	public int Discount_In_Limit_Time;
 

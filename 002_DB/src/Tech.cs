@@ -17,6 +17,18 @@ public class Tech
 	[Config(Name = "icon")]
 	public string Icon;
 
+	/// <summary>
+	/// The research tree (1 to 4) the line is shown in.
+	/// </summary>
+	[Config(Name = "tree")]
+	public int tree;
+
+	/// <summary>
+	/// The line's sprite name in the research atlas.
+	/// </summary>
+	[Config(Name = "image")]
+	public string Image;
+
 	public int InternalID
 	{
 		get

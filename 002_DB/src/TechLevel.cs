@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DB;
 
 /// <summary>
 /// One level of a research line as the player has it: its config row and its state. Levels sort
@@ -17,6 +18,8 @@ public class TechLevel : IComparable<TechLevel>
 	private TechLevelData _data;
 	private List<Effect> _effects;
 	private List<int> _requiredBuildings;
+	private List<int> _requiredTechs;
+	private List<KeyValuePair<CityResourceInfo.ResourceType, int>> _costs;
 
 	public ResearchState State;
 
@@ -137,6 +140,133 @@ public class TechLevel : IComparable<TechLevel>
 				}
 			}
 			return _requiredBuildings;
+		}
+	}
+
+	/// <summary>
+	/// The internal ids of the tech levels the level requires, made once: the requirement ids that
+	/// are research levels.
+	/// </summary>
+	public List<int> RequiredTechs
+	{
+		get
+		{
+			if (_requiredTechs == null)
+			{
+				_requiredTechs = new List<int>();
+				if (_data.Requirements != null)
+				{
+					foreach (KeyValuePair<string, int> pair in _data.Requirements.requires)
+					{
+						int internalID = int.Parse(pair.Key);
+						if (ResearchManager.inst.TechLevels.ContainsKey(internalID))
+						{
+							_requiredTechs.Add(internalID);
+						}
+					}
+				}
+			}
+			return _requiredTechs;
+		}
+	}
+
+	/// <summary>
+	/// The resources the level costs, food, wood, ore and silver, zero costs included; made once.
+	/// </summary>
+	public List<KeyValuePair<CityResourceInfo.ResourceType, int>> Costs
+	{
+		get
+		{
+			if (_costs == null)
+			{
+				_costs = new List<KeyValuePair<CityResourceInfo.ResourceType, int>>();
+				_costs.Add(new KeyValuePair<CityResourceInfo.ResourceType, int>(CityResourceInfo.ResourceType.FOOD, _data.Food));
+				_costs.Add(new KeyValuePair<CityResourceInfo.ResourceType, int>(CityResourceInfo.ResourceType.WOOD, _data.Wood));
+				_costs.Add(new KeyValuePair<CityResourceInfo.ResourceType, int>(CityResourceInfo.ResourceType.ORE, _data.Ore));
+				_costs.Add(new KeyValuePair<CityResourceInfo.ResourceType, int>(CityResourceInfo.ResourceType.SILVER, _data.Silver));
+			}
+			return _costs;
+		}
+	}
+
+	/// <summary>
+	/// The research time in seconds, before research-speed benefits.
+	/// </summary>
+	public int Time
+	{
+		get
+		{
+			return _data.Research_Time;
+		}
+	}
+
+	/// <summary>
+	/// The line's localized description, under "&lt;line id&gt;_description"; empty when the line is
+	/// not in the config.
+	/// </summary>
+	public string Desc
+	{
+		get
+		{
+			Tech tech = Tech;
+			return tech == null ? string.Empty : I2.Loc.ScriptLocalization.Get(tech.ID + "_" + ResearchConst.DESCRIPTION_SUBFIX);
+		}
+	}
+
+	/// <summary>
+	/// True when the city's highest building of each required type is at the required level.
+	/// </summary>
+	public bool PlayerHasReqBuildingLevel
+	{
+		get
+		{
+			foreach (int internalID in RequiredBuildings)
+			{
+				BuildingInfo info = ConfigManager.inst.DB_Building.GetData(internalID);
+				if (info == null || CityManager.inst.GetHighestBuildingLevelFor(info.Building_Type) < info.Building_Lvl)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+	}
+
+	/// <summary>
+	/// True when each required tech level has been researched.
+	/// </summary>
+	public bool PlayerHasReqTechLevels
+	{
+		get
+		{
+			foreach (int internalID in RequiredTechs)
+			{
+				TechLevel required = ResearchManager.inst.TechLevels[internalID];
+				if (ResearchManager.inst.Rank(required.Tech) < required.Level)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+	}
+
+	/// <summary>
+	/// True when the city holds each resource the level costs.
+	/// </summary>
+	public bool PlayerHasReqCosts
+	{
+		get
+		{
+			CityData city = DBManager.inst.DB_City.GetByUid(PlayerData.inst.uid);
+			foreach (KeyValuePair<CityResourceInfo.ResourceType, int> cost in Costs)
+			{
+				if (city.resources.GetCurrentResource(cost.Key) < cost.Value)
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 	}
 

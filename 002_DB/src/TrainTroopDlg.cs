@@ -717,7 +717,7 @@ public class TrainTroopDlg : Dialog
     {
         if (barracksMoreInfoPopup != null && barracksMoreInfoPopup.gameObject.activeSelf)
         {
-            barracksMoreInfoPopup.Close();
+            barracksMoreInfoPopup.OnClose();
         }
     }
 

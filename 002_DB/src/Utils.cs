@@ -479,6 +479,32 @@ public static class Utils
 
 	#endregion
 
+	#region map
+
+	/// <summary>
+	/// Asks the server again for the map block that holds the location, as the map does when the
+	/// block comes into view, so that its tiles show their current state.
+	/// </summary>
+	public static void RefreshBlock(Coordinate location)
+	{
+		if (location.K <= 0)
+		{
+			return;
+		}
+		ArrayList block = new ArrayList();
+		block.Add(location.K);
+		block.Add(BlockData.CalculateBlockID(location.X, location.Y));
+		ArrayList enter = new ArrayList();
+		enter.Add(block);
+		Hashtable request = new Hashtable();
+		request["leave"] = new ArrayList();
+		request["enter"] = enter;
+		request["city_id"] = PlayerData.inst.cityId;
+		MessageHub.inst.GetPortByAction(PortType.MAP_ENTER_KINGDOMBLOCK).SendLoader(request, null, true, true);
+	}
+
+	#endregion
+
 	#region tips
 
 	/// <summary>Tells the player that the gold is not enough (the toast_gold_not_enough toast).</summary>
@@ -487,10 +513,67 @@ public static class Utils
 		UI.UIManager.inst.toast.Show(XLAT("toast_gold_not_enough"));
 	}
 
+	/// <summary>Opens the gold store (IAPStoreDialog).</summary>
+	public static void ShowIAPStore()
+	{
+		UI.UIManager.inst.OpenDlg("IAP/IAPStoreDialog", null, true, true, true);
+	}
+
 	/// <summary>Tells the player that a feature is not there yet (the toast_coming_soon toast).</summary>
 	public static void PopUpCommingSoon()
 	{
 		UI.UIManager.inst.toast.Show(XLAT("toast_coming_soon"));
+	}
+
+	/// <summary>Offers the first package that the player can buy (IAPBuyConfirmPopup); nothing when none can be bought.</summary>
+	public static void ShowRecommendedIAPPackagePopup()
+	{
+		IAPStorePackage package = IAPStorePackagePayload.Instance.GetFirstAvailablePackage();
+		if (package != null)
+		{
+			UI.UIManager.inst.OpenPopup("IAPBuyConfirmPopup", new IAPBuyConfirmPopup.Parameter() { package = package });
+		}
+	}
+
+	/// <summary>Whether the player took the daily sign-in reward on the server's current day.</summary>
+	public static bool IsSignedIn()
+	{
+		DB.UserData userData = PlayerData.inst.userData;
+		return userData != null && userData.signInTime > 0 && NetServerTime.inst.IsToday(userData.signInTime);
+	}
+
+	#endregion
+
+	#region alliance
+
+	/// <summary>Whether the player is the alliance leader, who wears the rank 5 crown; false outside an alliance.</summary>
+	public static bool IsR5Member()
+	{
+		DB.AllianceData allianceData = PlayerData.inst.allianceData;
+		if (allianceData == null || allianceData.members == null)
+		{
+			return false;
+		}
+		DB.AllianceMemberData member = allianceData.members.Get(PlayerData.inst.uid);
+		return member != null && member.title == (int)AllianceManager.MemberTitle.leader;
+	}
+
+	#endregion
+
+	#region dragon and quests
+
+	/// <summary>The text of the dragon's tendency: its row of the tendency table's localization; empty for a tendency without a row.</summary>
+	public static string GetDragonTendencyDesc(DB.DragonData dragonData)
+	{
+		ConfigDragonTendencyBoostInfo info = ConfigManager.inst.DB_ConfigDragonTendencyBoost.GetData(dragonData.tendency);
+		return info == null ? string.Empty : XLAT(info.localization);
+	}
+
+	/// <summary>What the quest screens show of a quest: the empire quest's own present, or one made for a timer quest.</summary>
+	public static BasePresent GetBasePresentByQuestID(long questId)
+	{
+		DB.QuestData2 quest = DB.DBManager.inst.DB_Quest.Get(questId);
+		return quest != null ? quest.Present : BasePresent.Create(0, questId);
 	}
 
 	#endregion

@@ -19,7 +19,7 @@ public class WatchTowerDetailPopup : Popup
 
 
     protected Parameter param = null;
-    protected WatchEntity entity = null;
+    protected WatchEntity entity;
 
     public UITable contentTable;
     public GameObject container;

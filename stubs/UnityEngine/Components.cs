@@ -35,6 +35,11 @@ namespace UnityEngine
 			return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.forward);
 		}
 
+		public Ray ViewportPointToRay(Vector3 position)
+		{
+			return ScreenPointToRay(new Vector3(position.x * Screen.width, position.y * Screen.height, 0f));
+		}
+
 		// Viewport points run from (0, 0) at the bottom left to (1, 1) at the top right of the screen.
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{
@@ -369,6 +374,8 @@ namespace UnityEngine
 
 		public float startSpeed { get; set; } = 5f;
 
+		public float startSize { get; set; } = 1f;
+
 		public float startLifetime { get; set; } = 5f;
 
 		public bool enableEmission { get; set; } = true;
@@ -400,6 +407,19 @@ namespace UnityEngine
 
 		public void Clear()
 		{
+		}
+
+		/// <summary>Clears this system and, with withChildren, every system under it.</summary>
+		public void Clear(bool withChildren)
+		{
+			Clear();
+			if (!withChildren)
+				return;
+			foreach (ParticleSystem child in GetComponentsInChildren<ParticleSystem>(true))
+			{
+				if (child != this)
+					child.Clear();
+			}
 		}
 	}
 

@@ -228,6 +228,15 @@ namespace UnityEngine
 			return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
 		}
 
+		/// <summary>
+		/// Clears the list and fills it with the components found.
+		/// </summary>
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
+		{
+			result.Clear();
+			result.AddRange(GetComponentsInChildren<T>(includeInactive));
+		}
+
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
 			List<Component> found = new List<Component>();

@@ -512,6 +512,12 @@ namespace UnityEngine
 			distance = -Vector3.Dot(normal, inPoint);
 		}
 
+		public Plane(Vector3 inNormal, float d)
+		{
+			normal = inNormal.normalized;
+			distance = d;
+		}
+
 		public bool Raycast(Ray ray, out float enter)
 		{
 			float vdot = Vector3.Dot(ray.direction, normal);
@@ -523,6 +529,12 @@ namespace UnityEngine
 			}
 			enter = ndot / vdot;
 			return enter > 0f;
+		}
+
+		// Signed: positive on the side the normal points to.
+		public float GetDistanceToPoint(Vector3 inPt)
+		{
+			return Vector3.Dot(normal, inPt) + distance;
 		}
 	}
 

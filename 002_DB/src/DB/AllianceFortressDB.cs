@@ -1,83 +1,37 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace DB
 {
 	/// <summary>
-	/// Alliance fortresses keyed by fortress id. The events carry the row itself.
+	/// Alliance fortresses keyed by fortress id. The events carry the row itself: onDataUpdate
+	/// follows a change of a known fortress, onDataRemoved a removal.
 	/// </summary>
-	public class AllianceFortressDB
+	public class AllianceFortressDB : KeyedDB<long, AllianceFortressData>
 	{
-		public event Action<AllianceFortressData> onDataChanged;
-		public event Action<AllianceFortressData> onDataCreate;
 		public event Action<AllianceFortressData> onDataUpdate;
 		public event Action<AllianceFortressData> onDataRemoved;
 
-		Dictionary<long, AllianceFortressData> _datas = new Dictionary<long, AllianceFortressData>();
-
-		void Publish_OnDataChanged(AllianceFortressData data)
+		protected override long KeyOf(object orgData)
 		{
-			if (onDataChanged != null)
-				onDataChanged(data);
+			return AllianceFortressData.GetFortressId(orgData);
 		}
 
-		void Publish_OnDataCreate(AllianceFortressData data)
+		protected override bool Decode(AllianceFortressData data, object orgData, long updateTime)
 		{
-			if (onDataCreate != null)
-				onDataCreate(data);
-			Publish_OnDataChanged(data);
+			return data.Decode(orgData, updateTime);
 		}
 
-		void Publish_OnDataUpdate(AllianceFortressData data)
+		protected override void OnSet(long fortressId, AllianceFortressData data, bool created)
 		{
-			if (onDataUpdate != null)
+			if (!created && onDataUpdate != null)
 				onDataUpdate(data);
-			Publish_OnDataChanged(data);
 		}
 
-		void Publish_OnDataRemoved(AllianceFortressData data)
+		protected override void OnRemoved(long fortressId, AllianceFortressData data)
 		{
 			if (onDataRemoved != null)
 				onDataRemoved(data);
-			Publish_OnDataChanged(data);
-		}
-
-		bool Update(object orgData, long updateTime)
-		{
-			long fortressId = AllianceFortressData.GetFortressId(orgData);
-			if (fortressId == 0)
-				return false;
-			AllianceFortressData data;
-			if (_datas.TryGetValue(fortressId, out data))
-			{
-				if (!data.Decode(orgData, updateTime))
-					return false;
-				Publish_OnDataUpdate(data);
-				return true;
-			}
-			data = new AllianceFortressData();
-			if (!data.Decode(orgData, updateTime))
-				return false;
-			_datas.Add(fortressId, data);
-			Publish_OnDataCreate(data);
-			return true;
-		}
-
-		public void UpdateDatas(object orgDatas, long updateTime)
-		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-				Update(list[i], updateTime);
-		}
-
-		public AllianceFortressData Get(long fortressId)
-		{
-			AllianceFortressData data;
-			_datas.TryGetValue(fortressId, out data);
-			return data;
 		}
 
 		public AllianceFortressData GetDataByCoordinate(Coordinate location)
@@ -121,29 +75,7 @@ namespace DB
 			if (data == null)
 				return;
 			_datas.Remove(data.fortressId);
-			Publish_OnDataRemoved(data);
-		}
-
-		bool Remove(long fortressId, long updateTime)
-		{
-			AllianceFortressData data;
-			if (!_datas.TryGetValue(fortressId, out data) || !data.CheckUpdateTime(updateTime))
-				return false;
-			_datas.Remove(fortressId);
-			Publish_OnDataRemoved(data);
-			return true;
-		}
-
-		/// <summary>
-		/// Each entry is a row holding "fortress_id".
-		/// </summary>
-		public void RemoveDatas(object orgDatas, long updateTime)
-		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-				Remove(AllianceFortressData.GetFortressId(list[i]), updateTime);
+			OnRemoved(data.fortressId, data);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace DB
@@ -8,62 +7,39 @@ namespace DB
 	/// The alliance's gifts keyed by gift id. onDataChanged carries the row that was added, changed
 	/// or removed.
 	/// </summary>
-	public class AllianceGiftDB
+	public class AllianceGiftDB : KeyedDB<long, AllianceGiftData>
 	{
 		public event Action<AllianceGiftData> onDataChanged;
-
-		Dictionary<long, AllianceGiftData> _datas = new Dictionary<long, AllianceGiftData>();
 
 		public Dictionary<long, AllianceGiftData>.ValueCollection Values
 		{
 			get { return _datas.Values; }
 		}
 
-		bool Update(object orgData, long updateTime)
+		protected override long KeyOf(object orgData)
 		{
-			long giftId = AllianceGiftData.GetGiftId(orgData);
-			if (giftId == 0)
-				return false;
-			AllianceGiftData data;
-			bool known = _datas.TryGetValue(giftId, out data);
-			if (!known)
-				data = new AllianceGiftData();
-			if (!data.Decode(orgData, updateTime))
-				return false;
-			if (!known)
-				_datas.Add(giftId, data);
+			return AllianceGiftData.GetGiftId(orgData);
+		}
+
+		protected override bool Decode(AllianceGiftData data, object orgData, long updateTime)
+		{
+			return data.Decode(orgData, updateTime);
+		}
+
+		void Publish_OnDataChanged(AllianceGiftData data)
+		{
 			if (onDataChanged != null)
 				onDataChanged(data);
-			return true;
 		}
 
-		public void UpdateDatas(object orgDatas, long updateTime)
+		protected override void OnSet(long giftId, AllianceGiftData data, bool created)
 		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-				Update(list[i], updateTime);
+			Publish_OnDataChanged(data);
 		}
 
-		/// <summary>
-		/// Each entry is a row holding "gift_id".
-		/// </summary>
-		public void RemoveDatas(object orgDatas, long updateTime)
+		protected override void OnRemoved(long giftId, AllianceGiftData data)
 		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-			{
-				long giftId = AllianceGiftData.GetGiftId(list[i]);
-				AllianceGiftData data;
-				if (!_datas.TryGetValue(giftId, out data) || !data.CheckUpdateTime(updateTime))
-					continue;
-				_datas.Remove(giftId);
-				if (onDataChanged != null)
-					onDataChanged(data);
-			}
+			Publish_OnDataChanged(data);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace DB
@@ -8,45 +7,47 @@ namespace DB
 	/// Invitations and applications keyed by (uid, alliance id). onDataChanged carries both ids;
 	/// onDataRemoved follows a removal.
 	/// </summary>
-	public class AllianceInvitedApplyDB
+	public class AllianceInvitedApplyDB : KeyedDB<KeyValuePair<long, long>, AllianceInvitedApplyData>
 	{
 		public event Action<long, long> onDataChanged;
 		public event Action onDataRemoved;
 
-		Dictionary<KeyValuePair<long, long>, AllianceInvitedApplyData> _datas = new Dictionary<KeyValuePair<long, long>, AllianceInvitedApplyData>();
-
-		static KeyValuePair<long, long> KeyOf(object orgData)
+		/// <summary>
+		/// A row holds "uid" and "alliance_id".
+		/// </summary>
+		protected override KeyValuePair<long, long> KeyOf(object orgData)
 		{
 			return new KeyValuePair<long, long>(
 				AllianceInvitedApplyData.GetLong(orgData, AllianceInvitedApplyData.Params.UID),
 				AllianceInvitedApplyData.GetLong(orgData, AllianceInvitedApplyData.Params.ALLIANCE_ID));
 		}
 
-		bool Update(object orgData, long updateTime)
+		protected override bool IsKey(KeyValuePair<long, long> key)
 		{
-			KeyValuePair<long, long> key = KeyOf(orgData);
-			if (key.Key == 0 || key.Value == 0)
-				return false;
-			AllianceInvitedApplyData data;
-			bool known = _datas.TryGetValue(key, out data);
-			if (!known)
-				data = new AllianceInvitedApplyData();
-			if (!data.Decode(orgData, updateTime))
-				return false;
-			if (!known)
-				_datas.Add(key, data);
-			if (onDataChanged != null)
-				onDataChanged(key.Key, key.Value);
-			return true;
+			return key.Key != 0 && key.Value != 0;
 		}
 
-		public void UpdateDatas(object orgDatas, long updateTime)
+		protected override bool Decode(AllianceInvitedApplyData data, object orgData, long updateTime)
 		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-				Update(list[i], updateTime);
+			return data.Decode(orgData, updateTime);
+		}
+
+		void Publish_OnDataChanged(KeyValuePair<long, long> key)
+		{
+			if (onDataChanged != null)
+				onDataChanged(key.Key, key.Value);
+		}
+
+		protected override void OnSet(KeyValuePair<long, long> key, AllianceInvitedApplyData data, bool created)
+		{
+			Publish_OnDataChanged(key);
+		}
+
+		protected override void OnRemoved(KeyValuePair<long, long> key, AllianceInvitedApplyData data)
+		{
+			Publish_OnDataChanged(key);
+			if (onDataRemoved != null)
+				onDataRemoved();
 		}
 
 		public List<AllianceInvitedApplyData> GetDataByUid(long uid)
@@ -82,28 +83,6 @@ namespace DB
 					return true;
 			}
 			return false;
-		}
-
-		/// <summary>
-		/// Each entry is a row holding "uid" and "alliance_id".
-		/// </summary>
-		public void RemoveDatas(object orgDatas, long updateTime)
-		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-			{
-				KeyValuePair<long, long> key = KeyOf(list[i]);
-				AllianceInvitedApplyData data;
-				if (!_datas.TryGetValue(key, out data) || !data.CheckUpdateTime(updateTime))
-					continue;
-				_datas.Remove(key);
-				if (onDataChanged != null)
-					onDataChanged(key.Key, key.Value);
-				if (onDataRemoved != null)
-					onDataRemoved();
-			}
 		}
 	}
 }

@@ -1,109 +1,40 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace DB
 {
 	/// <summary>
-	/// Cities keyed by city id. onDataChanged follows every create, update and remove;
-	/// onCityTroopChanged also fires when a row carries the city's troops; onDataRemoved follows a
-	/// removal.
+	/// Cities keyed by city id. onCityTroopChanged also fires when a row carries the city's troops;
+	/// onDataRemoved follows a removal.
 	/// </summary>
-	public class CityDB
+	public class CityDB : KeyedEventsDB<CityData>
 	{
-		public event Action<long> onDataChanged;
-		public event Action<long> onDataCreate;
-		public event Action<long> onDataUpdate;
-		public event Action<long> onDataRemove;
 		public event Action onDataRemoved;
 		public event Action<long> onCityTroopChanged;
 
-		Dictionary<long, CityData> _datas = new Dictionary<long, CityData>();
-
-		void Publish_OnDataChanged(long cityId)
+		protected override long KeyOf(object orgData)
 		{
-			if (onDataChanged != null)
-				onDataChanged(cityId);
+			return CityData.GetCityId(orgData);
 		}
 
-		void Publish_OnDataCreate(long cityId)
+		protected override bool Decode(CityData data, object orgData, long updateTime)
 		{
-			if (onDataCreate != null)
-				onDataCreate(cityId);
-			Publish_OnDataChanged(cityId);
+			return data.Decode(orgData, updateTime);
 		}
 
-		void Publish_OnDataUpdate(long cityId)
+		protected override bool UpdateRow(object orgData, long updateTime)
 		{
-			if (onDataUpdate != null)
-				onDataUpdate(cityId);
-			Publish_OnDataChanged(cityId);
-		}
-
-		void Publish_OnDataRemove(long cityId)
-		{
-			if (onDataRemove != null)
-				onDataRemove(cityId);
-			Publish_OnDataChanged(cityId);
-		}
-
-		void Publish_OnDataRemoved()
-		{
-			if (onDataRemoved != null)
-				onDataRemoved();
-		}
-
-		void Publish_OnCityTroopChanged(long cityId)
-		{
-			if (onCityTroopChanged != null)
-				onCityTroopChanged(cityId);
-		}
-
-		bool Update(object orgData, long updateTime)
-		{
-			long cityId = CityData.GetCityId(orgData);
-			if (cityId == 0)
+			if (!base.UpdateRow(orgData, updateTime))
 				return false;
-			CityData data;
-			bool known = _datas.TryGetValue(cityId, out data);
-			if (!known)
-				data = new CityData();
-			if (!data.Decode(orgData, updateTime))
-				return false;
-			if (known)
-			{
-				Publish_OnDataUpdate(cityId);
-			}
-			else
-			{
-				_datas.Add(cityId, data);
-				Publish_OnDataCreate(cityId);
-			}
-			if (((Hashtable)orgData).ContainsKey(CityData.Params.TROOPS))
-				Publish_OnCityTroopChanged(cityId);
+			if (((Hashtable)orgData).ContainsKey(CityData.Params.TROOPS) && onCityTroopChanged != null)
+				onCityTroopChanged(KeyOf(orgData));
 			return true;
 		}
 
-		/// <summary>
-		/// Takes one row or a list of rows.
-		/// </summary>
-		public void UpdateDatas(object orgDatas, long updateTime)
+		protected override void OnRemoved(long cityId, CityData data)
 		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-			{
-				Update(orgDatas, updateTime);
-				return;
-			}
-			for (int i = 0; i < list.Count; i++)
-				Update(list[i], updateTime);
-		}
-
-		public CityData Get(long cityId)
-		{
-			CityData data;
-			_datas.TryGetValue(cityId, out data);
-			return data;
+			if (onDataRemoved != null)
+				onDataRemoved();
 		}
 
 		/// <summary>
@@ -117,32 +48,6 @@ namespace DB
 					return data;
 			}
 			return null;
-		}
-
-		bool Remove(long cityId, long updateTime)
-		{
-			CityData data;
-			if (!_datas.TryGetValue(cityId, out data) || !data.CheckUpdateTime(updateTime))
-				return false;
-			Publish_OnDataRemove(cityId);
-			_datas.Remove(cityId);
-			Publish_OnDataRemoved();
-			return true;
-		}
-
-		/// <summary>
-		/// Each entry is a row holding "city_id".
-		/// </summary>
-		public void RemoveDatas(object orgDatas, long updateTime)
-		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-			{
-				Remove(CityData.GetCityId(orgDatas), updateTime);
-				return;
-			}
-			for (int i = 0; i < list.Count; i++)
-				Remove(CityData.GetCityId(list[i]), updateTime);
 		}
 	}
 }

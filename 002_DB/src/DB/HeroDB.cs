@@ -1,123 +1,18 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-
 namespace DB
 {
 	/// <summary>
-	/// Lords (heroes) keyed by their player uid. Created, updated and remove each raise their own event first and then
-	/// onDataChanged; onDataRemoved follows once the row is gone.
+	/// Lords (heroes) keyed by their player uid.
 	/// </summary>
-	public class HeroDB
+	public class HeroDB : KeyedEventsDB<HeroData>
 	{
-		public event Action<long> onDataChanged;
-		public event Action<long> onDataCreate;
-		public event Action<long> onDataUpdate;
-		public event Action<long> onDataRemove;
-		public event Action<long> onDataRemoved;
-
-		Dictionary<long, HeroData> _datas = new Dictionary<long, HeroData>();
-
-		void Publish_OnDataChanged(long uid)
+		protected override long KeyOf(object orgData)
 		{
-			if (onDataChanged != null)
-				onDataChanged(uid);
+			return HeroData.GetUid(orgData);
 		}
 
-		void Publish_OnDataCreate(long uid)
+		protected override bool Decode(HeroData data, object orgData, long updateTime)
 		{
-			if (onDataCreate != null)
-				onDataCreate(uid);
-			Publish_OnDataChanged(uid);
-		}
-
-		void Publish_OnDataUpdate(long uid)
-		{
-			if (onDataUpdate != null)
-				onDataUpdate(uid);
-			Publish_OnDataChanged(uid);
-		}
-
-		void Publish_OnDataRemove(long uid)
-		{
-			if (onDataRemove != null)
-				onDataRemove(uid);
-			Publish_OnDataChanged(uid);
-		}
-
-		void Publish_OnDataRemoved(long uid)
-		{
-			if (onDataRemoved != null)
-				onDataRemoved(uid);
-		}
-
-		bool Update(object orgData, long updateTime)
-		{
-			long uid = HeroData.GetUid(orgData);
-			if (uid == 0)
-				return false;
-			HeroData data;
-			if (_datas.TryGetValue(uid, out data))
-			{
-				if (!data.Decode(orgData, updateTime))
-					return false;
-				Publish_OnDataUpdate(uid);
-				return true;
-			}
-			data = new HeroData();
-			if (!data.Decode(orgData, updateTime))
-				return false;
-			_datas.Add(uid, data);
-			Publish_OnDataCreate(uid);
-			return true;
-		}
-
-		/// <summary>
-		/// Takes one row or a list of rows.
-		/// </summary>
-		public void UpdateDatas(object orgDatas, long updateTime)
-		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-			{
-				Update(orgDatas, updateTime);
-				return;
-			}
-			for (int i = 0; i < list.Count; i++)
-				Update(list[i], updateTime);
-		}
-
-		public HeroData Get(long uid)
-		{
-			HeroData data;
-			_datas.TryGetValue(uid, out data);
-			return data;
-		}
-
-		bool Remove(long uid, long updateTime)
-		{
-			HeroData data;
-			if (!_datas.TryGetValue(uid, out data) || !data.CheckUpdateTime(updateTime))
-				return false;
-			Publish_OnDataRemove(uid);
-			_datas.Remove(uid);
-			Publish_OnDataRemoved(uid);
-			return true;
-		}
-
-		/// <summary>
-		/// Each entry is a row holding "uid".
-		/// </summary>
-		public void RemoveDatas(object orgDatas, long updateTime)
-		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-			{
-				Remove(HeroData.GetUid(orgDatas), updateTime);
-				return;
-			}
-			for (int i = 0; i < list.Count; i++)
-				Remove(HeroData.GetUid(list[i]), updateTime);
+			return data.Decode(orgData, updateTime);
 		}
 	}
 }

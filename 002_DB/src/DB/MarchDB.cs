@@ -10,12 +10,8 @@ namespace DB
 	/// remove each raise their own event and then onDataChanged; the owner and target lists raise
 	/// their own events as well.
 	/// </summary>
-	public class MarchDB
+	public class MarchDB : KeyedEventsDB<MarchData>
 	{
-		public event Action<long> onDataChanged;
-		public event Action<long> onDataCreate;
-		public event Action<long> onDataUpdate;
-		public event Action<long> onDataRemove;
 		public event Action onDataRemoved;
 		public event Action<long> onOwnerDataRemove;
 		public event Action<long> onTargetDataCreate;
@@ -26,8 +22,6 @@ namespace DB
 		public List<long> marchTarget = new List<long>();
 		public List<long> othersMarch = new List<long>();
 
-		Dictionary<long, MarchData> _datas = new Dictionary<long, MarchData>();
-
 		public void Init()
 		{
 			_datas.Clear();
@@ -36,61 +30,10 @@ namespace DB
 			othersMarch.Clear();
 		}
 
-		void Publish_OnDataChanged(long marchId)
+		static void Publish(Action<long> handlers, long marchId)
 		{
-			if (onDataChanged != null)
-				onDataChanged(marchId);
-		}
-
-		void Publish_OnDataCreate(long marchId)
-		{
-			if (onDataCreate != null)
-				onDataCreate(marchId);
-			Publish_OnDataChanged(marchId);
-		}
-
-		void Publish_OnDataUpdate(long marchId)
-		{
-			if (onDataUpdate != null)
-				onDataUpdate(marchId);
-			Publish_OnDataChanged(marchId);
-		}
-
-		void Publish_OnDataRemove(long marchId)
-		{
-			if (onDataRemove != null)
-				onDataRemove(marchId);
-			Publish_OnDataChanged(marchId);
-		}
-
-		void Publish_OnDataRemoved()
-		{
-			if (onDataRemoved != null)
-				onDataRemoved();
-		}
-
-		void Publish_OnTargetDataCreate(long marchId)
-		{
-			if (onTargetDataCreate != null)
-				onTargetDataCreate(marchId);
-		}
-
-		void Publish_OnTargetDataChanged(long marchId)
-		{
-			if (onTargetDataChanged != null)
-				onTargetDataChanged(marchId);
-		}
-
-		void Publish_OnTargetDataRemove(long marchId)
-		{
-			if (onTargetDataRemove != null)
-				onTargetDataRemove(marchId);
-		}
-
-		void Publish_OnOwnerDataRemove(long marchId)
-		{
-			if (onOwnerDataRemove != null)
-				onOwnerDataRemove(marchId);
+			if (handlers != null)
+				handlers(marchId);
 		}
 
 		List<long> ListOf(MarchData data)
@@ -102,92 +45,49 @@ namespace DB
 			return othersMarch;
 		}
 
-		bool Update(object orgData, long updateTime)
+		protected override long KeyOf(object orgData)
 		{
-			long marchId = MarchData.GetMarchId(orgData);
-			if (marchId == 0)
-				return false;
-			MarchData data;
-			if (_datas.TryGetValue(marchId, out data))
-			{
-				List<long> before = ListOf(data);
-				if (!data.Decode(orgData, updateTime))
-					return false;
-				List<long> after = ListOf(data);
-				if (before != after)
-				{
-					before.Remove(marchId);
-					after.Add(marchId);
-				}
-				Publish_OnDataUpdate(marchId);
-				if (after == marchTarget)
-					Publish_OnTargetDataChanged(marchId);
-				return true;
-			}
-			data = new MarchData();
-			if (!data.Decode(orgData, updateTime))
-				return false;
-			_datas.Add(marchId, data);
+			return MarchData.GetMarchId(orgData);
+		}
+
+		protected override bool Decode(MarchData data, object orgData, long updateTime)
+		{
+			return data.Decode(orgData, updateTime);
+		}
+
+		/// <summary>
+		/// A march whose owner or target changed moves to its new list.
+		/// </summary>
+		protected override void OnSet(long marchId, MarchData data, bool created)
+		{
 			List<long> list = ListOf(data);
-			list.Add(marchId);
-			Publish_OnDataCreate(marchId);
+			if (!list.Contains(marchId))
+			{
+				marchOwner.Remove(marchId);
+				marchTarget.Remove(marchId);
+				othersMarch.Remove(marchId);
+				list.Add(marchId);
+			}
+			base.OnSet(marchId, data, created);
 			if (list == marchTarget)
-				Publish_OnTargetDataCreate(marchId);
-			return true;
+				Publish(created ? onTargetDataCreate : onTargetDataChanged, marchId);
 		}
 
-		/// <summary>
-		/// Takes one row or a list of rows.
-		/// </summary>
-		public void UpdateDatas(object orgDatas, long updateTime)
+		protected override void OnRemoving(long marchId, MarchData data)
 		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-			{
-				Update(orgDatas, updateTime);
-				return;
-			}
-			for (int i = 0; i < list.Count; i++)
-				Update(list[i], updateTime);
-		}
-
-		public MarchData Get(long marchId)
-		{
-			MarchData data;
-			_datas.TryGetValue(marchId, out data);
-			return data;
-		}
-
-		bool Remove(long marchId, long updateTime)
-		{
-			MarchData data;
-			if (!_datas.TryGetValue(marchId, out data) || !data.CheckUpdateTime(updateTime))
-				return false;
 			List<long> list = ListOf(data);
-			Publish_OnDataRemove(marchId);
+			base.OnRemoving(marchId, data);
 			if (list == marchOwner)
-				Publish_OnOwnerDataRemove(marchId);
+				Publish(onOwnerDataRemove, marchId);
 			else if (list == marchTarget)
-				Publish_OnTargetDataRemove(marchId);
+				Publish(onTargetDataRemove, marchId);
 			list.Remove(marchId);
-			_datas.Remove(marchId);
-			Publish_OnDataRemoved();
-			return true;
 		}
 
-		/// <summary>
-		/// Each entry is a row holding "march_id".
-		/// </summary>
-		public void RemoveDatas(object orgDatas, long updateTime)
+		protected override void OnRemoved(long marchId, MarchData data)
 		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-			{
-				Remove(MarchData.GetMarchId(orgDatas), updateTime);
-				return;
-			}
-			for (int i = 0; i < list.Count; i++)
-				Remove(MarchData.GetMarchId(list[i]), updateTime);
+			if (onDataRemoved != null)
+				onDataRemoved();
 		}
 
 		public List<long> GetOwnerListByType(MarchData.MarchType type)

@@ -170,6 +170,34 @@ namespace DB
 		}
 
 		/// <summary>
+		/// An attack on its way to the target.
+		/// </summary>
+		public bool IsAttack
+		{
+			get { return isNormalAttack && IsExpedition; }
+		}
+
+		/// <summary>
+		/// Setting up a camp or holding one.
+		/// </summary>
+		public bool IsEncamp
+		{
+			get { return (state & (MarchState.encamping | MarchState.camp)) != 0; }
+		}
+
+		/// <summary>
+		/// The owner's name from the user table; empty while the owner is not loaded.
+		/// </summary>
+		public string ownerUserName
+		{
+			get
+			{
+				UserData owner = DBManager.inst.DB_User.Get(ownerUid);
+				return owner != null ? owner.userName : string.Empty;
+			}
+		}
+
+		/// <summary>
 		/// Heading home the march leaves the target for its owner's city.
 		/// </summary>
 		public Coordinate endLocation
@@ -286,6 +314,36 @@ namespace DB
 			foreach (PVE.Unit unit in troopsInfo.troops.Values)
 				load += unit.GatherCapacity();
 			return load;
+		}
+
+		/// <summary>
+		/// Seconds a scout takes between two tiles.
+		/// </summary>
+		public static int CalcScoutTime(Coordinate from, Coordinate to)
+		{
+			return CalcTravelTime(from, to, "scout_speed");
+		}
+
+		/// <summary>
+		/// Seconds a resource trade (sent to an ally) takes between two tiles.
+		/// </summary>
+		public static int CalcTradeTime(Coordinate from, Coordinate to)
+		{
+			return CalcTravelTime(from, to, "trade_speed");
+		}
+
+		/// <summary>
+		/// The straight tile distance, cut to whole tiles, over the speed that the game setting
+		/// names (tiles a second) raised by the march speed benefits; 0 without a speed.
+		/// </summary>
+		static int CalcTravelTime(Coordinate from, Coordinate to, string speedKey)
+		{
+			int deltX = to.X - from.X;
+			int deltY = to.Y - from.Y;
+			int distance = (int)Mathf.Sqrt(deltX * deltX + deltY * deltY);
+			GameConfigInfo setting = ConfigManager.inst.DB_GameConfig.GetData(speedKey);
+			float speed = setting == null ? 0 : ConfigManager.inst.DB_BenefitCalc.GetFinalData((float)setting.Value, ConfigBenefitCalc.UNIT_SPEED_CALC_KEY);
+			return speed > 0 ? (int)(distance / speed) : 0;
 		}
 
 		public bool Decode(object orgData, long updateTime)

@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 
 namespace DB
 {
@@ -8,16 +6,14 @@ namespace DB
 	/// Month cards keyed by uid. Get never returns null: a player without a row has an expired card.
 	/// onDataUpdated follows every change or removal.
 	/// </summary>
-	public class MonthCardDB
+	public class MonthCardDB : KeyedDB<long, MonthCardData>
 	{
 		public event Action<long> onDataUpdated;
 
-		Dictionary<long, MonthCardData> _datas = new Dictionary<long, MonthCardData>();
-
-		public MonthCardData Get(long uid)
+		public override MonthCardData Get(long uid)
 		{
-			MonthCardData data;
-			if (!_datas.TryGetValue(uid, out data))
+			MonthCardData data = base.Get(uid);
+			if (data == null)
 			{
 				data = new MonthCardData();
 				data.uid = uid;
@@ -25,54 +21,30 @@ namespace DB
 			return data;
 		}
 
-		bool Update(object orgData, long updateTime)
+		protected override long KeyOf(object orgData)
 		{
-			long uid = MonthCardData.GetUid(orgData);
-			if (uid == 0)
-				return false;
-			MonthCardData data;
-			bool known = _datas.TryGetValue(uid, out data);
-			if (!known)
-				data = new MonthCardData();
-			if (!data.Decode(orgData, updateTime))
-				return false;
-			if (!known)
-				_datas.Add(uid, data);
+			return MonthCardData.GetUid(orgData);
+		}
+
+		protected override bool Decode(MonthCardData data, object orgData, long updateTime)
+		{
+			return data.Decode(orgData, updateTime);
+		}
+
+		void Publish_OnDataUpdated(long uid)
+		{
 			if (onDataUpdated != null)
 				onDataUpdated(uid);
-			return true;
 		}
 
-		public void UpdateDatas(object orgDatas, long updateTime)
+		protected override void OnSet(long uid, MonthCardData data, bool created)
 		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-			{
-				Update(orgDatas, updateTime);
-				return;
-			}
-			for (int i = 0; i < list.Count; i++)
-				Update(list[i], updateTime);
+			Publish_OnDataUpdated(uid);
 		}
 
-		/// <summary>
-		/// Each entry is a row holding "uid".
-		/// </summary>
-		public void RemoveDatas(object orgDatas, long updateTime)
+		protected override void OnRemoved(long uid, MonthCardData data)
 		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-			{
-				long uid = MonthCardData.GetUid(list[i]);
-				MonthCardData data;
-				if (!_datas.TryGetValue(uid, out data) || !data.CheckUpdateTime(updateTime))
-					continue;
-				_datas.Remove(uid);
-				if (onDataUpdated != null)
-					onDataUpdated(uid);
-			}
+			Publish_OnDataUpdated(uid);
 		}
 	}
 }

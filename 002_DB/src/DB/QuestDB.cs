@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace DB
@@ -8,12 +7,10 @@ namespace DB
 	/// The player's empire quests keyed by quest id. Claimed quests stay in the table but leave
 	/// the lists.
 	/// </summary>
-	public class QuestDB
+	public class QuestDB : KeyedDB<long, QuestData2>
 	{
 		public event Action<long> onDataChanged;
 		public event Action<long> onDataRemoved;
-
-		Dictionary<long, QuestData2> _datas = new Dictionary<long, QuestData2>();
 
 		public Dictionary<long, QuestData2> Datas
 		{
@@ -54,58 +51,26 @@ namespace DB
 			}
 		}
 
-		public QuestData2 Get(long questId)
+		protected override long KeyOf(object orgData)
 		{
-			QuestData2 quest;
-			_datas.TryGetValue(questId, out quest);
-			return quest;
+			return QuestData2.GetQuestId(orgData);
 		}
 
-		bool Update(object orgData, long updateTime)
+		protected override bool Decode(QuestData2 quest, object orgData, long updateTime)
 		{
-			long questId = QuestData2.GetQuestId(orgData);
-			if (questId == 0)
-				return false;
-			QuestData2 quest;
-			bool known = _datas.TryGetValue(questId, out quest);
-			if (!known)
-				quest = new QuestData2();
-			if (!quest.Decode(orgData, updateTime))
-				return false;
-			if (!known)
-				_datas.Add(questId, quest);
+			return quest.Decode(orgData, updateTime);
+		}
+
+		protected override void OnSet(long questId, QuestData2 quest, bool created)
+		{
 			if (onDataChanged != null)
 				onDataChanged(questId);
-			return true;
 		}
 
-		public void UpdateDatas(object orgDatas, long updateTime)
+		protected override void OnRemoved(long questId, QuestData2 quest)
 		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-				Update(list[i], updateTime);
-		}
-
-		/// <summary>
-		/// Each entry is a row holding "quest_id".
-		/// </summary>
-		public void RemoveDatas(object orgDatas, long updateTime)
-		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-			{
-				long questId = QuestData2.GetQuestId(list[i]);
-				QuestData2 quest;
-				if (!_datas.TryGetValue(questId, out quest) || !quest.CheckUpdateTime(updateTime))
-					continue;
-				_datas.Remove(questId);
-				if (onDataRemoved != null)
-					onDataRemoved(questId);
-			}
+			if (onDataRemoved != null)
+				onDataRemoved(questId);
 		}
 	}
 }

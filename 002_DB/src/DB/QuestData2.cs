@@ -68,6 +68,14 @@ namespace DB
 			}
 		}
 
+		/// <summary>
+		/// The quest's row of the quest table, by its internal id; null when the table lacks it.
+		/// </summary>
+		public QuestInfo Info
+		{
+			get { return ConfigManager.inst.DB_Quest.GetData(_internalId); }
+		}
+
 		public BasePresent Present
 		{
 			get

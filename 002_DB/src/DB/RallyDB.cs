@@ -8,7 +8,7 @@ namespace DB
 	/// Rallies keyed by rally id. rallys lists every rally, targetList those aimed at the current
 	/// player, which raise the target events as well.
 	/// </summary>
-	public class RallyDB
+	public class RallyDB : KeyedDB<long, RallyData>
 	{
 		public event Action<long> onRallyDataChanged;
 		public event Action<long> onRallyDataCreated;
@@ -19,8 +19,6 @@ namespace DB
 
 		public List<long> rallys = new List<long>();
 		public List<long> targetList = new List<long>();
-
-		Dictionary<long, RallyData> _datas = new Dictionary<long, RallyData>();
 
 		public void Init()
 		{
@@ -48,7 +46,7 @@ namespace DB
 				onRallyTargetDataCreated(rallyId);
 		}
 
-		static long GetRallyId(object orgData)
+		protected override long KeyOf(object orgData)
 		{
 			Hashtable data;
 			long id = 0;
@@ -57,45 +55,28 @@ namespace DB
 			return id;
 		}
 
-		bool Update(object orgData, long updateTime)
+		/// <summary>
+		/// A known rally that decodes as done removes itself from this table (RallyData.Decode); a
+		/// new one that is done is not kept.
+		/// </summary>
+		protected override bool Decode(RallyData data, object orgData, long updateTime)
 		{
-			long rallyId = GetRallyId(orgData);
-			if (rallyId == 0)
+			if (!data.Decode(orgData, updateTime))
 				return false;
-			RallyData data;
-			// A rally that decodes as done removes itself from this table (RallyData.Decode).
-			if (_datas.TryGetValue(rallyId, out data))
+			return _datas.ContainsKey(data.rallyId) || data.state != RallyData.RallyState.done;
+		}
+
+		protected override void OnSet(long rallyId, RallyData data, bool created)
+		{
+			if (!created)
 			{
-				if (!data.Decode(orgData, updateTime) || !_datas.ContainsKey(rallyId))
-					return false;
 				Publish_OnRallyDataChanged(rallyId);
-				return true;
+				return;
 			}
-			data = new RallyData();
-			if (!data.Decode(orgData, updateTime) || data.state == RallyData.RallyState.done)
-				return false;
-			_datas.Add(rallyId, data);
 			rallys.Add(rallyId);
 			if (data.targetUid == PlayerData.inst.uid)
 				targetList.Add(rallyId);
 			Publish_OnRallyDataCreated(rallyId);
-			return true;
-		}
-
-		public void UpdateDatas(object orgDatas, long updateTime)
-		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-				Update(list[i], updateTime);
-		}
-
-		public RallyData Get(long rallyId)
-		{
-			RallyData data;
-			_datas.TryGetValue(rallyId, out data);
-			return data;
 		}
 
 		/// <summary>
@@ -114,28 +95,20 @@ namespace DB
 
 		public bool Remove(long rallyId, long updateTime)
 		{
-			RallyData data;
-			if (!_datas.TryGetValue(rallyId, out data) || !data.CheckUpdateTime(updateTime))
-				return false;
+			return RemoveRow(rallyId, updateTime);
+		}
+
+		protected override void OnRemoving(long rallyId, RallyData data)
+		{
 			if (targetList.Remove(rallyId) && onRallyTargetDataRemove != null)
 				onRallyTargetDataRemove(rallyId);
 			rallys.Remove(rallyId);
-			_datas.Remove(rallyId);
-			if (onRallyDataRemoved != null)
-				onRallyDataRemoved();
-			return true;
 		}
 
-		/// <summary>
-		/// Each entry is a row holding "rally_id".
-		/// </summary>
-		public void RemoveDatas(object orgDatas, long updateTime)
+		protected override void OnRemoved(long rallyId, RallyData data)
 		{
-			ArrayList list = orgDatas as ArrayList;
-			if (list == null)
-				return;
-			for (int i = 0; i < list.Count; i++)
-				Remove(GetRallyId(list[i]), updateTime);
+			if (onRallyDataRemoved != null)
+				onRallyDataRemoved();
 		}
 	}
 }

@@ -24,6 +24,7 @@ namespace DB
 			public const string VIP_JOB_ID = "vip_job_id";
 			public const string TROOPS_KILLED = "troops_killed";
 			public const string TIMER_CHEST_TIME = "timer_chest_time";
+			public const string SIGN_IN_TIME = "sign_in_time";
 			public const string TUTORIAL_STEP = "tutorial_step";
 			public const string SETTING = "setting";
 			public const string GOLD = "gold";
@@ -59,6 +60,10 @@ namespace DB
 		public long troopsKilled;
 		public bool online;
 		public int timeChestUpdateTime;
+		/// <summary>
+		/// When the player last took the daily sign-in reward (server seconds; 0 never).
+		/// </summary>
+		public long signInTime;
 		public string toturialStep = string.Empty;
 		public Currency currency = new Currency();
 
@@ -114,6 +119,7 @@ namespace DB
 			ret |= DatabaseTools.UpdateData(data, Params.VIP_JOB_ID, ref vipJobId);
 			ret |= DatabaseTools.UpdateData(data, Params.TROOPS_KILLED, ref troopsKilled);
 			ret |= DatabaseTools.UpdateData(data, Params.TIMER_CHEST_TIME, ref timeChestUpdateTime);
+			ret |= DatabaseTools.UpdateData(data, Params.SIGN_IN_TIME, ref signInTime);
 			ret |= DatabaseTools.UpdateData(data, Params.TUTORIAL_STEP, ref toturialStep);
 			ret |= DatabaseTools.UpdateData(data, Params.SETTING, ref _setting);
 			ret |= DatabaseTools.UpdateData(data, Params.GOLD, ref currency.gold);

@@ -12,6 +12,14 @@ namespace UI
     public class PriorityPopupQueue
     {
         /// <summary>
+        /// Named priorities; base_ui is the lowest, below the numbered ones callers also pass.
+        /// </summary>
+        public enum PriorityPopupType
+        {
+            base_ui = 0
+        }
+
+        /// <summary>
         /// A popup with its priority; the queue keeps these from highest priority to lowest.
         /// </summary>
         private class Record
@@ -23,7 +31,7 @@ namespace UI
         // Sorted by prority
         private List<Record> m_Queue = new List<Record>();
 
-        public void OpenPopup(string popupType, Popup.PopupParameter param, int priority)
+        public void OpenPopup(string popupType, Popup.PopupParameter param = null, int priority = (int)PriorityPopupType.base_ui)
         {
             int index = 0;
             for (; index < m_Queue.Count; ++index)

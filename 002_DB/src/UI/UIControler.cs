@@ -80,33 +80,44 @@ namespace UI
 			OnFinalize(orgParam);
 		}
 
+		/// <summary>
+		/// Each step is entered before its hooks run, so a hook already sees the view in it.
+		/// </summary>
+		protected UIControlerState _state = new UIControlerState();
+
 		internal void RunCreate(UIParameter orgParam)
 		{
+			_state.Enter(this, UIControlerState.Step.Created);
 			_Create(orgParam);
 		}
 
 		internal void RunOpen(UIParameter orgParam)
 		{
+			_state.Enter(this, UIControlerState.Step.Opened);
 			_Open(orgParam);
 		}
 
 		internal void RunShow(UIParameter orgParam)
 		{
+			_state.Enter(this, UIControlerState.Step.Shown);
 			_Show(orgParam);
 		}
 
 		internal void RunHide(UIParameter orgParam)
 		{
+			_state.Enter(this, UIControlerState.Step.Hidden);
 			_Hide(orgParam);
 		}
 
 		internal void RunClose(UIParameter orgParam)
 		{
+			_state.Enter(this, UIControlerState.Step.Closed);
 			_Close(orgParam);
 		}
 
 		internal void RunFinalize(UIParameter orgParam)
 		{
+			_state.Enter(this, UIControlerState.Step.Finalized);
 			_Finalize(orgParam);
 		}
 	}

@@ -19,6 +19,12 @@ namespace UI
 
 		private const string BLOCKER_ROOT = "Prefab/UI/SystemBlockers/";
 
+		private const string HUD_ROOT = "Prefab/UI/Huds/";
+
+		private const string PUBLIC_HUD = "PublicHUD";
+
+		private const string CONFIRMATION_BOX = "ChooseConfirmationBox";
+
 		/// <summary>
 		/// Panel depth above which the first popup's panels are placed.
 		/// </summary>
@@ -57,6 +63,30 @@ namespace UI
 		/// </summary>
 		public SplashScreen splashScreen;
 
+		/// <summary>
+		/// The kingdom map's camera, from the UIManager object in the scene.
+		/// </summary>
+		public TileCamera tileCamera;
+
+		/// <summary>
+		/// The running jobs' timers over the kingdom map; Init fills it once the player's data is in.
+		/// </summary>
+		public TimerHUD timerHUD;
+
+		/// <summary>
+		/// The cloud that covers a switch between the city and the kingdom map.
+		/// </summary>
+		public CloudScreen cloud;
+
+		/// <summary>
+		/// The HUD over the city and the maps, loaded by InitPublicHud; null until it has loaded.
+		/// </summary>
+		public PublicHUD publicHUD
+		{
+			get;
+			private set;
+		}
+
 		public PriorityPopupQueue priorityPopupQueue
 		{
 			get;
@@ -73,6 +103,12 @@ namespace UI
 		/// </summary>
 		public event Action<bool> onAllSystemBlockerClosed;
 
+		/// <summary>
+		/// Raised with true when the public HUD comes back, false when it goes; not on a show or hide
+		/// that changes nothing.
+		/// </summary>
+		public event Action<bool> onPublicHudStateChange;
+
 		private List<Dialog> m_DialogStack = new List<Dialog>();
 
 		private List<Popup> m_PopupStack = new List<Popup>();
@@ -85,6 +121,14 @@ namespace UI
 		private Dictionary<string, SystemBlocker> m_Blockers = new Dictionary<string, SystemBlocker>();
 
 		private int m_NextPopupID = 1;
+
+		/// <summary>
+		/// Set while HideTimerHud holds the timer HUD down; m_TimerHudShown is what ShowTimerHud
+		/// gives back.
+		/// </summary>
+		private bool m_TimerHudHidden;
+
+		private bool m_TimerHudShown;
 
 		public int dialogStackCount
 		{
@@ -112,8 +156,8 @@ namespace UI
 		/// Loads the dialog at DIALOG_ROOT + path, puts it on top of the dialog stack and runs its
 		/// create, open and show with the parameter. The dialog beneath is hidden when hidePreDlg is
 		/// set; the popups close first when closeAllPopup is set; useTransition goes to the
-		/// dialog's UseTransition when it fades (a global Dialog). Returns null, with an error
-		/// logged, when the path loads no dialog.
+		/// dialog's UseTransition when it fades (a global Dialog). The first dialog on the stack
+		/// hides the public HUD. Returns null, with an error logged, when the path loads no dialog.
 		/// </summary>
 		public Dialog OpenDlg(string path, UIControler.UIParameter param = null, bool hidePreDlg = true, bool closeAllPopup = true, bool useTransition = true)
 		{
@@ -130,6 +174,10 @@ namespace UI
 			if (pre != null && hidePreDlg)
 			{
 				pre.RunHide(null);
+			}
+			if (pre == null)
+			{
+				HidePublicHud();
 			}
 			dlg.dialogType = dlg.name;
 			global::Dialog fading = dlg as global::Dialog;
@@ -154,7 +202,7 @@ namespace UI
 
 		/// <summary>
 		/// Closes the popups and the top dialog (with closeParam), and shows the dialog beneath
-		/// (with showParam) if there is one.
+		/// (with showParam) if there is one, else the public HUD.
 		/// </summary>
 		public void BackToPreDlg(UIControler.UIParameter closeParam = null, UIControler.UIParameter showParam = null)
 		{
@@ -168,6 +216,10 @@ namespace UI
 			if (pre != null)
 			{
 				pre.RunShow(showParam);
+			}
+			else
+			{
+				ShowPublicHud();
 			}
 		}
 
@@ -297,6 +349,217 @@ namespace UI
 			popup.RunClose(param);
 			popup.RunFinalize(param);
 			Destroy(popup.gameObject);
+		}
+
+		#endregion
+
+		#region HUDs
+
+		/// <summary>
+		/// Loads the public HUD under the UI root on a later frame, runs its create, open and show,
+		/// and hands it to onLoaded; nothing is called when the view is not found.
+		/// </summary>
+		public void InitPublicHud(Action<PublicHUD> onLoaded)
+		{
+			string path = HUD_ROOT + PUBLIC_HUD;
+			AssetManager.Instance.LoadAsync(path, (asset, found) =>
+			{
+				GameObject prefab = asset as GameObject;
+				if (!found || prefab == null || prefab.GetComponent<PublicHUD>() == null)
+				{
+					Debug.LogError("UIManager: no PublicHUD at " + path);
+					return;
+				}
+				GameObject go = NGUITools.AddChild(uiRoot.gameObject, prefab);
+				go.name = PUBLIC_HUD;
+				AssetManager.Instance.UnLoadAsset(path);
+				publicHUD = go.GetComponent<PublicHUD>();
+				publicHUD.RunCreate(null);
+				publicHUD.RunOpen(null);
+				publicHUD.RunShow(null);
+				onLoaded(publicHUD);
+			}, typeof(GameObject));
+		}
+
+		/// <summary>
+		/// Starts the HUD parts that follow the player's data, once the public HUD is up: the timer
+		/// HUD takes the running jobs and follows new ones.
+		/// </summary>
+		public void Init()
+		{
+			timerHUD.InitTimerHud();
+		}
+
+		public void ShowPublicHud()
+		{
+			if (publicHUD == null)
+			{
+				return;
+			}
+			bool wasShown = publicHUD.IsShow;
+			publicHUD.RunShow(null);
+			if (!wasShown && onPublicHudStateChange != null)
+			{
+				onPublicHudStateChange(true);
+			}
+		}
+
+		public void HidePublicHud()
+		{
+			if (publicHUD == null)
+			{
+				return;
+			}
+			bool wasShown = publicHUD.IsShow;
+			publicHUD.RunHide(null);
+			if (wasShown && onPublicHudStateChange != null)
+			{
+				onPublicHudStateChange(false);
+			}
+		}
+
+		/// <summary>
+		/// Takes the timer HUD down until ShowTimerHud, which puts it back as it was (the game mode
+		/// decides whether it shows at all); a second hide keeps the first one's state.
+		/// </summary>
+		public void HideTimerHud()
+		{
+			if (!m_TimerHudHidden)
+			{
+				m_TimerHudHidden = true;
+				m_TimerHudShown = timerHUD.Display;
+			}
+			timerHUD.Display = false;
+		}
+
+		public void ShowTimerHud()
+		{
+			if (m_TimerHudHidden)
+			{
+				m_TimerHudHidden = false;
+				timerHUD.Display = m_TimerHudShown;
+			}
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Queues the standard toast of this Toast table identifier.
+		/// </summary>
+		public void ShowBasicToast(string identifier)
+		{
+			ToastManager.Instance.AddBasicToast(identifier);
+		}
+
+		/// <summary>
+		/// Asks for a choice in the confirmation box: confirm answers the confirm button, cancel the
+		/// cancel button (either may be null); buttons picks which show.
+		/// </summary>
+		public void ShowConfirmationBox(string title, string content, string confirmLabel, string cancelLabel, ChooseConfirmationBox.ButtonState buttons, Action confirm, Action cancel)
+		{
+			ChooseConfirmationBox.Parameter param = new ChooseConfirmationBox.Parameter();
+			param.title = title;
+			param.content = content;
+			param.confirmLabel = confirmLabel;
+			param.cancelLabel = cancelLabel;
+			param.buttonState = buttons;
+			param.onConfirm = confirm;
+			param.onCancel = cancel;
+			OpenPopup(CONFIRMATION_BOX, param);
+		}
+
+		#region Touch circles
+
+		/// <summary>
+		/// Opens the circle of buttons around the city building; the selection has filled its list.
+		/// </summary>
+		public void OpenCityTouchCircle(Transform target)
+		{
+			CityTouchCircle.Instance.Open(target);
+		}
+
+		public void CloseCityTouchCircle()
+		{
+			CityTouchCircle.Instance.CloseSelf();
+		}
+
+		/// <summary>
+		/// Opens the kingdom circle under the scene object; the map has filled its tile and buttons.
+		/// </summary>
+		public void OpenKingdomTouchCircle(Transform parent)
+		{
+			KingdomTouchCircle.Instance.Open(parent);
+		}
+
+		/// <summary>
+		/// Opens the kingdom circle on a march: under the given object, else under the march's own
+		/// view on the map; nothing opens for a march that is unknown or has no view. The player's
+		/// own marches get the speed-up, recall and detail buttons.
+		/// </summary>
+		public void OpenKingdomArmyCircle(long marchId, Transform parent = null)
+		{
+			DB.MarchData marchData = DB.DBManager.inst.DB_March.Get(marchId);
+			if (marchData == null)
+			{
+				return;
+			}
+			if (parent == null)
+			{
+				global::March.March march;
+				if (!GameEngine.Instance.marchSystem.marches.TryGetValue(marchId, out march) || march.troopsView == null)
+				{
+					return;
+				}
+				parent = march.troopsView._circleBtnParent;
+			}
+			CloseKingdomTouchCircle();
+			KingdomCirclePara para = KingdomTouchCircle.Instance.Para;
+			para.mode = CircleMode.Troop;
+			para.marchData = marchData;
+			if (marchData.ownerUid == PlayerData.inst.uid)
+			{
+				Dictionary<string, CityCircleBtnPara> paraTable = KingdomCircleBtnCollection.Instance.CircleBtnPair;
+				para.tList.Add(paraTable["troopSpeedup"]);
+				para.tList.Add(paraTable["troopRecall"]);
+				para.tList.Add(paraTable["troopInfo"]);
+			}
+			KingdomTouchCircle.Instance.Open(parent);
+		}
+
+		/// <summary>
+		/// Closes the kingdom circle if it is open.
+		/// </summary>
+		public void CloseKingdomTouchCircle()
+		{
+			if (KingdomTouchCircle.IsAvailable && KingdomTouchCircle.Instance.gameObject.activeSelf)
+			{
+				KingdomTouchCircle.Instance.Close();
+			}
+		}
+
+		/// <summary>
+		/// Gives touches and the mouse back to the 2D UI (its UICamera handles them again).
+		/// </summary>
+		public void EnableUI2DTouchAndMouse()
+		{
+			SetUI2DTouchAndMouse(true);
+		}
+
+		/// <summary>
+		/// Takes touches and the mouse away from the 2D UI, so that they reach the map alone.
+		/// </summary>
+		public void DisableUI2DTouchAndMouse()
+		{
+			SetUI2DTouchAndMouse(false);
+		}
+
+		private void SetUI2DTouchAndMouse(bool on)
+		{
+			UICamera uiCamera = ui2DCamera != null ? ui2DCamera.GetComponent<UICamera>() : null;
+			if (uiCamera != null)
+			{
+				uiCamera.enabled = on;
+			}
 		}
 
 		#endregion
@@ -434,12 +697,23 @@ namespace UI
 		}
 
 		/// <summary>
-		/// Takes down every view and forgets the listeners, for a restart.
+		/// Takes down every view and forgets the listeners, for a restart; the timer HUD lets go of
+		/// the jobs.
 		/// </summary>
 		public void Dispose()
 		{
 			onAllPopupClosed = null;
 			onAllSystemBlockerClosed = null;
+			onPublicHudStateChange = null;
+			timerHUD.Dispose();
+			if (publicHUD != null)
+			{
+				publicHUD.Dispose();
+				publicHUD.RunClose(null);
+				publicHUD.RunFinalize(null);
+				Destroy(publicHUD.gameObject);
+				publicHUD = null;
+			}
 			CloseAllPopup(null);
 			while (m_DialogStack.Count > 0)
 			{
