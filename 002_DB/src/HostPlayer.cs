@@ -70,6 +70,20 @@ public class HostPlayer : PlayerInfo
 		}
 	} 
 	
+	/// <summary>
+	/// The "user" part of the player's first load: who the host player is.
+	/// </summary>
 	public void Init(object res)
-	{}
+	{
+		System.Collections.Hashtable data = res as System.Collections.Hashtable;
+		if (data == null)
+		{
+			return;
+		}
+		SetUid(long.Parse(data["uid"].ToString()));
+		if (data["name"] != null)
+		{
+			userName = data["name"].ToString();
+		}
+	}
 }

@@ -54,6 +54,7 @@ public class LoginState : LoadBaseState
 			return;
 		}
 		NetApi.inst.Token = account["token"].ToString();
+		PlayerData.inst.hostPlayer.SetUid(long.Parse(account["uid"].ToString()));
 		Finish();
 	}
 

@@ -1,6 +1,7 @@
 /// <summary>
 /// Loads the player's state from the server; the answer's data goes into DBManager on its way to
-/// this step, so the tables are filled when it finishes.
+/// this step, so the tables are filled when its payload (who the player is, the city ids) goes to
+/// PlayerData.InitData.
 /// </summary>
 public class PlayerDataState : LoadBaseState
 {
@@ -40,6 +41,7 @@ public class PlayerDataState : LoadBaseState
 			NetWorkDetector.Instance.RetryTip(Retry);
 			return;
 		}
+		PlayerData.inst.InitData(payload as System.Collections.Hashtable);
 		Finish();
 	}
 

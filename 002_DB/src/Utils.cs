@@ -542,6 +542,13 @@ public static class Utils
 		return userData != null && userData.signInTime > 0 && NetServerTime.inst.IsToday(userData.signInTime);
 	}
 
+	/// <summary>How many days of the sign-in week the player has taken; 0 before the first.</summary>
+	public static int GetSignInDays()
+	{
+		DB.UserData userData = PlayerData.inst.userData;
+		return userData == null ? 0 : userData.signInDays;
+	}
+
 	#endregion
 
 	#region alliance

@@ -7,8 +7,8 @@
 //   GET      /assets/bundle/VER/FORM/FILE       stubs/GameServer/data/bundle/FILE
 //   POST     /api/  {"class","method","params"} a command (GET ?class=&method=&params[k]=v too)
 // A command is answered {"ret":true,"timestamp":ms,"payload":params}; sign-in and the first load
-// also carry the seed player (data/player.json) as "data":{"set":...}, sign-in its account as the
-// payload. Answers are gzipped when the client accepts gzip.
+// also carry the seed player (data/player.json) as "data":{"set":...}, sign-in its account and the
+// first load its "load" part (who the player is, the city ids) as the payload. Answers are gzipped when the client accepts gzip.
 // Usage: GameServer PORT [--root REPO]
 using System;
 using System.Collections.Generic;
@@ -180,8 +180,7 @@ namespace GameServer
 			{
 				JsonObject seed = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "stubs", "GameServer", "data", "player.json"))).AsObject();
 				answer["data"] = new JsonObject { ["set"] = seed["set"].DeepClone() };
-				if (SignIn.Contains(action))
-					answer["payload"] = seed["account"].DeepClone();
+				answer["payload"] = seed[SignIn.Contains(action) ? "account" : "load"].DeepClone();
 			}
 			return answer;
 		}

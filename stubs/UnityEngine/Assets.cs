@@ -128,6 +128,8 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static Dictionary<string, string> views;
+		// The "path#child" lines, in file order; a child may have several.
+		static readonly List<KeyValuePair<string, string>> parts = new List<KeyValuePair<string, string>>();
 		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml" };
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
@@ -147,8 +149,13 @@ namespace UnityEngine
 							if (line.Length == 0 || line.StartsWith("#"))
 								continue;
 							int space = line.LastIndexOf(' ');
-							if (space > 0)
-								views[line.Substring(0, space).Trim()] = line.Substring(space + 1).Trim();
+							if (space <= 0)
+								continue;
+							string key = line.Substring(0, space).Trim(), value = line.Substring(space + 1).Trim();
+							if (key.Contains("#"))
+								parts.Add(new KeyValuePair<string, string>(key, value));
+							else
+								views[key] = value;
 						}
 					}
 				}
@@ -220,7 +227,7 @@ namespace UnityEngine
 			}
 			// "path#child/grandchild Type" lines give the view's inner objects their components (a
 			// child that a field already made is reused; "." is the root; "GameObject" adds none).
-			foreach (KeyValuePair<string, string> part in Views)
+			foreach (KeyValuePair<string, string> part in parts)
 			{
 				if (part.Key.StartsWith(path + "#", StringComparison.Ordinal))
 					BuildPart(root, part.Key.Substring(path.Length + 1), part.Value);
@@ -232,6 +239,25 @@ namespace UnityEngine
 
 		static void BuildPart(GameObject root, string childPath, string typeName)
 		{
+			// "path#child/field[] N": the array field of that child's component holds N elements, as
+			// the scene filled it (a field's array has one element otherwise).
+			if (childPath.EndsWith("[]"))
+			{
+				int slash = childPath.LastIndexOf('/');
+				string field = childPath.Substring(slash + 1, childPath.Length - slash - 3);
+				Transform owner = slash < 0 ? root.transform : root.transform.Find(childPath.Substring(0, slash));
+				foreach (Component c in owner.GetComponents<Component>())
+				{
+					FieldInfo f = c.GetType().GetField(field);
+					if (f == null || !f.FieldType.IsArray)
+						continue;
+					Array arr = Array.CreateInstance(f.FieldType.GetElementType(), int.Parse(typeName));
+					for (int i = 0; i < arr.Length; i++)
+						arr.SetValue(Child(c, field + i, f.FieldType.GetElementType(), 1), i);
+					f.SetValue(c, arr);
+				}
+				return;
+			}
 			Transform node = root.transform;
 			if (childPath != ".")
 			{
@@ -249,6 +275,24 @@ namespace UnityEngine
 			}
 			if (typeName == "GameObject")
 				return;
+			// "path#child list:Method": a call to Method of the view's root component, as the scene
+			// put it in that child's event list (e.g. a button's onClick).
+			int colon = typeName.IndexOf(':');
+			if (colon > 0)
+			{
+				string method = typeName.Substring(colon + 1);
+				Component target = Array.Find(root.GetComponents<Component>(), c => c.GetType().GetMethod(method) != null);
+				foreach (Component c in node.GetComponents<Component>())
+				{
+					FieldInfo list = c.GetType().GetField(typeName.Substring(0, colon));
+					if (list != null && target != null)
+					{
+						System.Collections.IList calls = (System.Collections.IList)list.GetValue(c);
+						calls.Add(Activator.CreateInstance(list.FieldType.GetGenericArguments()[0], target, method));
+					}
+				}
+				return;
+			}
 			Type t = FindType(typeName);
 			if (t == null)
 			{
@@ -286,6 +330,11 @@ namespace UnityEngine
 				else if (IsViewType(ft) && f.GetValue(c) == null)
 				{
 					f.SetValue(c, Child(c, f.Name, ft, depth));
+				}
+				else if (ft == typeof(TextAsset) && f.GetValue(c) == null)
+				{
+					// A text asset that the scene gave the field: the file TextAsset/<field> under the data folder.
+					f.SetValue(c, Load<TextAsset>("TextAsset/" + f.Name));
 				}
 				else if (IsGamePanel(ft) && depth < 3)
 				{

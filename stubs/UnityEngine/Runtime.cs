@@ -50,6 +50,9 @@ namespace UnityEngine
 		static void Write(LogType type, string message, string stackTrace)
 		{
 			Console.WriteLine((type == LogType.Log ? "" : type + ": ") + message);
+			// The console shows where an exception came from, as Unity's does.
+			if (type == LogType.Exception)
+				Console.WriteLine(stackTrace);
 			Application.RaiseLog(message, stackTrace, type);
 		}
 

@@ -39,7 +39,9 @@ namespace UnityEngine
 				Uri uri = new Uri(address);
 				if (uri.IsFile)
 				{
-					body = await File.ReadAllBytesAsync(uri.LocalPath).ConfigureAwait(false);
+					// Unity reads "file:////path" (a root path after "file:///") as that path, not as a share.
+					string local = address.StartsWith("file:///") ? "/" + address.Substring(8).TrimStart('/') : uri.LocalPath;
+					body = await File.ReadAllBytesAsync(local).ConfigureAwait(false);
 					headers = new Dictionary<string, string>();
 					return;
 				}

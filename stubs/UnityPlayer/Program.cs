@@ -27,6 +27,11 @@ namespace UnityPlayer
 		{
 			new[] { "GameEngine", "RequestManager" },
 			new[] { "UIManager" },
+			new[] { "BundleManager" },
+			new[] { "AudioManager" },
+			new[] { "TutorialManager" },
+			new[] { "LinkerHub" },
+			new[] { "BuilderFactory" },
 		};
 
 		public static int Main(string[] args)
@@ -36,6 +41,8 @@ namespace UnityPlayer
 				if (args[i] == "--server")
 					PlayerPrefs.SetString("ServerURL", args[i + 1]);
 			}
+			// The player loads the game's scripts before the boot scene, as Unity loads its script assembly.
+			System.Reflection.Assembly.Load("Game");
 			Application.quitHandler = () => quitting = true;
 			Application.levelLoader = name => reload = true;
 			LoadBootScene();

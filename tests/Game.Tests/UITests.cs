@@ -97,6 +97,46 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DoubleButtonPopupTakesTheExitPromptsFlags()
+		{
+			UIManager ui = NewUI();
+			bool left = false;
+			Popup popup = ui.OpenPopup(DoubleButtonPopup.PATH, new DoubleButtonPopup.Parameter
+			{
+				setType = DoubleButtonPopup.SetType.DES | DoubleButtonPopup.SetType.LEFT | DoubleButtonPopup.SetType.RIGHT | DoubleButtonPopup.SetType.TITLE | DoubleButtonPopup.SetType.COLOR,
+				title = "Exit",
+				description = "Leave the game?",
+				leftButtonText = "Stay",
+				rightButtonText = "Leave",
+				leftButtonClickEvent = () => left = true,
+			});
+			Assert.Equal("Exit", Child<UILabel>(popup, "LB_title").text);
+			Assert.Equal("Leave the game?", Child<UILabel>(popup, "LB_description").text);
+			Assert.Equal("Stay", Child<UILabel>(popup, "LB_leftButtonText").text);
+			Assert.Equal("Leave", Child<UILabel>(popup, "LB_rightButtonText").text);
+
+			popup.gameObject.SendMessage("OnButtonClick");
+
+			Assert.True(left);
+			Assert.Equal(0, ui.popupStackCount);
+		}
+
+		[Fact]
+		public void SingleButtonPopupShowsItsTextAndClosesOnItsButton()
+		{
+			UIManager ui = NewUI();
+			new GameObject("AudioManager").AddComponent<AudioSource>().gameObject.AddComponent<AudioManager>();
+			bool pressed = false;
+			Popup popup = ui.OpenPopup("SingleButtonPopup", new SingleButtonPopup.Parameter { description = "Done", buttonClickEvent = () => pressed = true });
+			Assert.Equal("Done", Child<UILabel>(popup, "LB_description").text);
+
+			popup.gameObject.SendMessage("OnButtonClick");
+
+			Assert.True(pressed);
+			Assert.Equal(0, ui.popupStackCount);
+		}
+
+		[Fact]
 		public void ToastShowsItsTextAndClosesOnItsButton()
 		{
 			UIManager ui = NewUI();

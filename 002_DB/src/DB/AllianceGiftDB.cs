@@ -26,20 +26,10 @@ namespace DB
 			return data.Decode(orgData, updateTime);
 		}
 
-		void Publish_OnDataChanged(AllianceGiftData data)
+		protected override void OnChanged(long giftId, AllianceGiftData data)
 		{
 			if (onDataChanged != null)
 				onDataChanged(data);
-		}
-
-		protected override void OnSet(long giftId, AllianceGiftData data, bool created)
-		{
-			Publish_OnDataChanged(data);
-		}
-
-		protected override void OnRemoved(long giftId, AllianceGiftData data)
-		{
-			Publish_OnDataChanged(data);
 		}
 	}
 }

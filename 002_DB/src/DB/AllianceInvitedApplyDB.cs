@@ -32,20 +32,15 @@ namespace DB
 			return data.Decode(orgData, updateTime);
 		}
 
-		void Publish_OnDataChanged(KeyValuePair<long, long> key)
+		protected override void OnChanged(KeyValuePair<long, long> key, AllianceInvitedApplyData data)
 		{
 			if (onDataChanged != null)
 				onDataChanged(key.Key, key.Value);
 		}
 
-		protected override void OnSet(KeyValuePair<long, long> key, AllianceInvitedApplyData data, bool created)
-		{
-			Publish_OnDataChanged(key);
-		}
-
 		protected override void OnRemoved(KeyValuePair<long, long> key, AllianceInvitedApplyData data)
 		{
-			Publish_OnDataChanged(key);
+			base.OnRemoved(key, data);
 			if (onDataRemoved != null)
 				onDataRemoved();
 		}

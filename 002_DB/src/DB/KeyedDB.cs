@@ -6,9 +6,9 @@ namespace DB
 	/// <summary>
 	/// A table of rows keyed by TKey, filled from the server's "set" and "del" payloads. A set row
 	/// without its key is ignored; a known row decodes the payload over itself, an unknown one is
-	/// decoded into a new row that is kept only if Decode takes it. A removal older than what the
-	/// row accepts is ignored. A table tells its listeners from OnSet (after the row is kept),
-	/// OnRemoving (the row still in the table) and OnRemoved (the row gone).
+	/// decoded into a new row that is kept only if Decode takes it. A removal at a time that the
+	/// row's CheckUpdateTime refuses is ignored. A table tells its listeners from OnSet (after the row is kept),
+	/// OnRemoving (the row still in the table) and OnRemoved (the row gone), or OnChanged for both.
 	/// </summary>
 	public abstract class KeyedDB<TKey, TData> where TData : BaseData, new()
 	{
@@ -29,8 +29,12 @@ namespace DB
 			return !EqualityComparer<TKey>.Default.Equals(key, default(TKey));
 		}
 
+		/// <summary>
+		/// By default a kept row and a removed one are both told through OnChanged.
+		/// </summary>
 		protected virtual void OnSet(TKey key, TData data, bool created)
 		{
+			OnChanged(key, data);
 		}
 
 		protected virtual void OnRemoving(TKey key, TData data)
@@ -38,6 +42,11 @@ namespace DB
 		}
 
 		protected virtual void OnRemoved(TKey key, TData data)
+		{
+			OnChanged(key, data);
+		}
+
+		protected virtual void OnChanged(TKey key, TData data)
 		{
 		}
 

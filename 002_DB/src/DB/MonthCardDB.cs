@@ -31,20 +31,10 @@ namespace DB
 			return data.Decode(orgData, updateTime);
 		}
 
-		void Publish_OnDataUpdated(long uid)
+		protected override void OnChanged(long uid, MonthCardData data)
 		{
 			if (onDataUpdated != null)
 				onDataUpdated(uid);
-		}
-
-		protected override void OnSet(long uid, MonthCardData data, bool created)
-		{
-			Publish_OnDataUpdated(uid);
-		}
-
-		protected override void OnRemoved(long uid, MonthCardData data)
-		{
-			Publish_OnDataUpdated(uid);
 		}
 	}
 }

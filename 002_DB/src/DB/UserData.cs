@@ -25,6 +25,7 @@ namespace DB
 			public const string TROOPS_KILLED = "troops_killed";
 			public const string TIMER_CHEST_TIME = "timer_chest_time";
 			public const string SIGN_IN_TIME = "sign_in_time";
+			public const string SIGN_IN_DAYS = "sign_in_days";
 			public const string TUTORIAL_STEP = "tutorial_step";
 			public const string SETTING = "setting";
 			public const string GOLD = "gold";
@@ -64,6 +65,7 @@ namespace DB
 		/// When the player last took the daily sign-in reward (server seconds; 0 never).
 		/// </summary>
 		public long signInTime;
+		public int signInDays;
 		public string toturialStep = string.Empty;
 		public Currency currency = new Currency();
 
@@ -120,6 +122,7 @@ namespace DB
 			ret |= DatabaseTools.UpdateData(data, Params.TROOPS_KILLED, ref troopsKilled);
 			ret |= DatabaseTools.UpdateData(data, Params.TIMER_CHEST_TIME, ref timeChestUpdateTime);
 			ret |= DatabaseTools.UpdateData(data, Params.SIGN_IN_TIME, ref signInTime);
+			ret |= DatabaseTools.UpdateData(data, Params.SIGN_IN_DAYS, ref signInDays);
 			ret |= DatabaseTools.UpdateData(data, Params.TUTORIAL_STEP, ref toturialStep);
 			ret |= DatabaseTools.UpdateData(data, Params.SETTING, ref _setting);
 			ret |= DatabaseTools.UpdateData(data, Params.GOLD, ref currency.gold);

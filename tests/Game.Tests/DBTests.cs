@@ -3,6 +3,7 @@ using DB;
 using Xunit;
 
 // DB tables: the server's "set" and "del" payloads through DBManager.
+[Collection("PlayerLoop")]
 public class DBTests
 {
 	static DBManager NewDB()
