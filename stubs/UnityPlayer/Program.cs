@@ -72,7 +72,7 @@ namespace UnityPlayer
 		static readonly Stopwatch clock = Stopwatch.StartNew();
 		static double nextFrame;
 
-		static void LoadBootScene()
+		public static void LoadBootScene()
 		{
 			foreach (string[] entry in BootScene)
 			{
