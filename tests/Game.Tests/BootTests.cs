@@ -40,6 +40,7 @@ namespace Game.Tests
 			{
 				// The game's own teardown, as a restart runs it, so that other tests start clean.
 				GameEngine.Instance.RestartGame();
+				PlayerLoop.Frame();
 				PlayerLoop.Quit();
 			}
 		}
