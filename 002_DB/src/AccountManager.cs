@@ -26,12 +26,23 @@ public class AccountManager
 	private FunplusSDKAgent _sdkAgent = new FunplusSDKAgent();
 	private FunplusAccountAgent _accountAgent = new FunplusAccountAgent();
 
+	private string _changedAccountId;
+
 	/// <summary>
-	/// The SDK's id of the signed-in account.
+	/// The SDK's id of the signed-in account, or the one that ChangeAccount chose.
 	/// </summary>
 	public string AccountId
 	{
-		get { return _accountAgent.FunplusID; }
+		get { return string.IsNullOrEmpty(_changedAccountId) ? _accountAgent.FunplusID : _changedAccountId; }
+	}
+
+	/// <summary>
+	/// AccountId answers this id from now on, so the next sign-in to the server (the debug menu
+	/// restarts the game after) is as this account; an empty id goes back to the SDK's account.
+	/// </summary>
+	public void ChangeAccount(string accountId)
+	{
+		_changedAccountId = accountId;
 	}
 
 	public string IxnelixID

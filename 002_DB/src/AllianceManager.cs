@@ -7,8 +7,8 @@ using DB;
 /// event with the payload, after the push's data reached the DB), joining and leaving (the
 /// player's user row changing its alliance id), invitations and applications (their table
 /// changing) and help requests (the help pushes and a help given). The player's alliance actions
-/// (join, apply, disband, kick, ask for help) go to the server through MessageHub; their results
-/// reach the DB with the replies and pushes.
+/// (create, join, apply, answer an invitation, set up, disband, kick, ask for help) go to the
+/// server through MessageHub; their results reach the DB with the replies and pushes.
 /// </summary>
 public class AllianceManager
 {
@@ -209,6 +209,59 @@ public class AllianceManager
 		Hashtable postData = new Hashtable();
 		postData["alliance_id"] = allianceId;
 		Send(PortType.ALLIANCE_REVOKE_APPLY_BY_USER, postData, callback);
+	}
+
+	/// <summary>
+	/// Founds a new alliance led by the player; the user row's new alliance id then raises onJoin.
+	/// </summary>
+	public void CreateAlliance(string name, string acronym, string publicMessage, string language, int symbolCode, bool isPrivate, string powerLimit, Action<bool, object> callback)
+	{
+		Hashtable postData = new Hashtable();
+		postData[AllianceData.Params.NAME] = name;
+		postData[AllianceData.Params.ACRONYM] = acronym;
+		postData[AllianceData.Params.PUBLIC_MESSAGE] = publicMessage;
+		postData[AllianceData.Params.LANGUAGE] = language;
+		postData[AllianceData.Params.SYMBOL_CODE] = symbolCode;
+		postData[AllianceData.Params.IS_PRIVATE] = isPrivate ? 1 : 0;
+		postData[AllianceData.Params.POWER_LIMIT] = powerLimit;
+		Send(PortType.ALLIANCE_CREATE_ALLAINCE, postData, callback);
+	}
+
+	/// <summary>
+	/// Sets the language, public message and privacy of the player's alliance.
+	/// </summary>
+	public void SetupAllianceInfo(string language, string publicMessage, bool isPrivate, Action<bool, object> callback)
+	{
+		Hashtable postData = new Hashtable();
+		postData["alliance_id"] = PlayerData.inst.allianceId;
+		postData[AllianceData.Params.LANGUAGE] = language;
+		postData[AllianceData.Params.PUBLIC_MESSAGE] = publicMessage;
+		postData[AllianceData.Params.IS_PRIVATE] = isPrivate ? 1 : 0;
+		Send(PortType.ALLIANCE_SETUP_ALLIANCE_INFO, postData, callback);
+	}
+
+	/// <summary>
+	/// Accepts that alliance's invitation; the user row's new alliance id then raises onJoin.
+	/// </summary>
+	public void AcceptInvitation(long allianceId, Action<bool, object> callback)
+	{
+		AnswerInvitation(allianceId, "accept", callback);
+	}
+
+	/// <summary>
+	/// Turns down that alliance's invitation.
+	/// </summary>
+	public void DenyInvitation(long allianceId, Action<bool, object> callback)
+	{
+		AnswerInvitation(allianceId, "deny", callback);
+	}
+
+	private void AnswerInvitation(long allianceId, string operate, Action<bool, object> callback)
+	{
+		Hashtable postData = new Hashtable();
+		postData["alliance_id"] = allianceId;
+		postData["operate"] = operate;
+		Send(PortType.ALLIANCE_DENY_OR_ACCEPT_INVITE_BY_USER, postData, callback);
 	}
 
 	/// <summary>

@@ -25,6 +25,7 @@ public class AllianceWar_MainDlg_Stay_Slot : AllianceWar_MainDlg_Slot
 	{
 		public AllianceWar_MainDlg_RallyList memberList;
 		public UILabel stayTime;
+		public AllianceWar_TargetSlot targetSlot;
 	}
 
 	[SerializeField]

@@ -38,6 +38,7 @@ public class ConfigManager
 	public ConfigDragonSkillGroup DB_ConifgDragonSkillGroup;
 	public ConfigDragonTendencyBoost DB_ConfigDragonTendencyBoost;
 	public ConfigHero_Point DB_Hero_Point;
+	public ConfigHero_Equipment DB_Hero_Equipment;
 	public ConfigAllianceTech DB_AllianceTech;
 	public ConfigAllianceBuildings DB_AllianceBuildings;
 	public ConfigAllianceShop DB_AllianceShop;
@@ -103,6 +104,7 @@ public class ConfigManager
 		DB_ConifgDragonSkillGroup = new ConfigDragonSkillGroup();
 		DB_ConfigDragonTendencyBoost = new ConfigDragonTendencyBoost();
 		DB_Hero_Point = new ConfigHero_Point();
+		DB_Hero_Equipment = new ConfigHero_Equipment();
 		DB_AllianceTech = new ConfigAllianceTech();
 		DB_AllianceBuildings = new ConfigAllianceBuildings();
 		DB_AllianceShop = new ConfigAllianceShop();
@@ -205,6 +207,9 @@ public class ConfigManager
 				break;
 			case ConfigConst.str_config_file_Hero_Points:
 				DB_Hero_Point.BuildDB(data);
+				break;
+			case ConfigConst.str_config_file_Hero_Equipment:
+				DB_Hero_Equipment.BuildDB(data);
 				break;
 			case ConfigConst.str_config_file_allianceTech:
 				DB_AllianceTech.BuildDB(data);

@@ -13,6 +13,16 @@ public class ConfigVIP_Level
 	}
 
 	/// <summary>
+	/// Every level, lowest first.
+	/// </summary>
+	public List<VIP_Level_Info> GetLevels()
+	{
+		List<VIP_Level_Info> levels = new List<VIP_Level_Info>(dicByUniqueId.Values);
+		levels.Sort((a, b) => a.Level.CompareTo(b.Level));
+		return levels;
+	}
+
+	/// <summary>
 	/// The highest level these points reach; the lowest level below every row.
 	/// </summary>
 	public VIP_Level_Info VIPInfoForPoints(int points)

@@ -37,7 +37,13 @@ public class DoubleButtonPopup : Popup
 		/// Asked for by the exit-game popup; no Parameter field goes with it and OnShow reads it
 		/// for nothing.
 		/// </summary>
-		COLOR = 0x40
+		COLOR = 0x40,
+		/// <summary>
+		/// Asked for by the older hero screen's destroy question; no Parameter field goes with
+		/// them and OnShow reads neither.
+		/// </summary>
+		CloseButton = 0x80,
+		Icon = 0x100
 	}
 
 	public const string PATH = "DoubleButtonPopup";

@@ -13,7 +13,7 @@ public class DragonSkillDlg : Dialog
     public UILabel           dragonName;
     public UILabel           dragonDesc;
     public UITexture         renameIcon;
-    public SkillContainer[]  container;
+    public DragonSkillContainer[]  container;
     public DragonPowerItem   powerItem;
     public GameObject        dragonRoot;
     private DragonView       _dragonView;

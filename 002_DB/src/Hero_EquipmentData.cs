@@ -5,4 +5,9 @@
 public class Hero_EquipmentData
 {
 	public const int InvalidID = 0;
+
+	public int internalId;
+
+	[Config(Name = "id")]
+	public string ID;
 }

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DB;
+using PVE;
 
 /// <summary>
 /// Drives one scripted troop column: builds it, moves it from source toward target, then optionally
@@ -25,7 +26,7 @@ public class OpeningTroopController : MonoBehaviour {
 
     public bool needInit = false;
     public bool hasDragon = false;
-    public DragonData.Tendency dragonType = DragonData.Tendency.DEFENCE;
+    public DragonData.Tendency dragonType = DragonData.Tendency.normal;
 
     public bool hasCavalry = true;
     public bool hasRanged = true;
@@ -143,10 +144,10 @@ public class OpeningTroopController : MonoBehaviour {
         // positions.
         md = new MarchViewControler.Data();
 
-        TroopsInfo troopsInfo;
+        DB.TroopsInfo troopsInfo;
 
 
-        troopsInfo = new TroopsInfo();
+        troopsInfo = new DB.TroopsInfo();
 
 
         troopsInfo.troops = new Dictionary<string, Unit>();
@@ -184,7 +185,7 @@ public class OpeningTroopController : MonoBehaviour {
         if (hasDragon)
         {
             MarchData marchData = new MarchData();
-            DragonInfo dragonInfo = new DragonInfo();
+            MarchData.DragonInfo dragonInfo = new MarchData.DragonInfo();
             dragonInfo.level = 30;
             dragonInfo.tendency = dragonType;
             marchData.dragon = dragonInfo;

@@ -64,7 +64,7 @@ public class RequestManager : MonoBehaviour
 		SendNext();
 	}
 
-	public void SendLoader(string action, Hashtable postData, Action<bool, object> callback, bool autoRetry, bool useStack)
+	public void SendLoader(string action, Hashtable postData, Action<bool, object> callback = null, bool autoRetry = true, bool useStack = false)
 	{
 		LoaderBatch batch = LoaderManager.inst.PopBatch();
 		batch.Add(action, NetApi.inst.BuildApiUrl(), BuildPostData(action, postData), autoRetry, LoaderManager.TYPE_LOADER);

@@ -112,7 +112,7 @@ public class ResearchBaseDlg : UI.Dialog
 			timerHUDUIItem.gameObject.SetActive(true);
 			timerHUDUIItem.mJobID = jobHandleID;
 			timerHUDUIItem.mFreeTimeSecs = freeTime;
-			timerHUDUIItem.SetDetails("researching", string.Empty, TimerType.TIMER_RESEARCH, leftTime, totalTime, 1);
+			timerHUDUIItem.SetDetails("researching", string.Empty, TimerType.TIMER_RESEARCH, leftTime, totalTime, 1, null, null);
 
 			// Subscribed on every refresh and removed only once in OnHide. A data change while the
 			// dialog is shown therefore adds another handler.

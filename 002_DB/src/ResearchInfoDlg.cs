@@ -1,4 +1,5 @@
 using UnityEngine;
+using ConstructionBuildingStats = ConstructionResearchDetailStats;
 
 public class ResearchInfoDlg : UI.Dialog
 {

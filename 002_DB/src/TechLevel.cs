@@ -252,6 +252,17 @@ public class TechLevel : IComparable<TechLevel>
 	}
 
 	/// <summary>
+	/// True when the required buildings and tech levels are reached; the costs are not part of it.
+	/// </summary>
+	public bool PlayerHasPrereqs
+	{
+		get
+		{
+			return PlayerHasReqBuildingLevel && PlayerHasReqTechLevels;
+		}
+	}
+
+	/// <summary>
 	/// True when the city holds each resource the level costs.
 	/// </summary>
 	public bool PlayerHasReqCosts

@@ -414,6 +414,20 @@ public static class Utils
 	}
 
 	/// <summary>
+	/// The first benefit of a config row in one line, its name and its signed value (e.g. "Troop
+	/// Attack +5%"); empty when the row has none.
+	/// </summary>
+	public static string GetBenefitsOneDesc(Benefits benefits)
+	{
+		List<Benefits.BenefitValuePair> pairs = benefits.GetBenefitsPairs();
+		if (pairs.Count == 0 || pairs[0].propertyDefinition == null)
+		{
+			return string.Empty;
+		}
+		return pairs[0].propertyDefinition.ConvertToDisplayString(pairs[0].value, true);
+	}
+
+	/// <summary>
 	/// A benefit's value as its format shows it, signed: "+12.5%" (a fraction shown in percent),
 	/// "+30s", "+1,200", and for a yes/no benefit "+1" or "+0".
 	/// </summary>
@@ -513,6 +527,12 @@ public static class Utils
 		UI.UIManager.inst.toast.Show(XLAT("toast_gold_not_enough"));
 	}
 
+	/// <summary>The gold store is on once the payment service has listed its products (PaymentManager.IsReady).</summary>
+	public static bool IsIAPStoreEnabled
+	{
+		get { return PaymentManager.Instance.IsReady; }
+	}
+
 	/// <summary>Opens the gold store (IAPStoreDialog).</summary>
 	public static void ShowIAPStore()
 	{
@@ -563,6 +583,20 @@ public static class Utils
 		}
 		DB.AllianceMemberData member = allianceData.members.Get(PlayerData.inst.uid);
 		return member != null && member.title == (int)AllianceManager.MemberTitle.leader;
+	}
+
+	#endregion
+
+	#region city
+
+	/// <summary>
+	/// The most defense the city's walls hold: the walls building's first benefit at the city's
+	/// highest walls level; 0 without walls.
+	/// </summary>
+	public static double GetWallDefenceLimit()
+	{
+		BuildingInfo info = ConfigManager.inst.DB_Building.GetData("walls", CityManager.inst.GetHighestBuildingLevelFor("walls"));
+		return info != null ? info.Benefit_Value_1 : 0;
 	}
 
 	#endregion

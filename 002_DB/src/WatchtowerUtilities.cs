@@ -23,6 +23,12 @@ public static class WatchtowerUtilities
 	public static string REINFORCE_ICON_NAME = "icon_Watchtower_reinforcing";
 	public static string TRADE_ICON_NAME = "icon_Watchtower_trade";
 
+	// Watchtower levels that unlock what the march list shows: target and kind, then timing, then
+	// troop levels.
+	public const int Level_0 = 0;
+	public const int Level_3 = 3;
+	public const int Level_21 = 21;
+
 	public static List<WatchEntity> Entities = new List<WatchEntity>();
 	public static Dictionary<WatchEntity, bool> IgnorMap = new Dictionary<WatchEntity, bool>();
 	public static event System.Action<WatchEntity> onAdded;

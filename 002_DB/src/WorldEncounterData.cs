@@ -15,7 +15,7 @@ public class WorldEncounterData
 	public string type;
 
 	[Config(Name = "level")]
-	public int level;
+	public string level;
 
 	[Config(Name = "loc_name_id")]
 	public string Name;

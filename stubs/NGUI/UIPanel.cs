@@ -174,6 +174,9 @@ public class UIPanel : UIRect
 
 public class UIDrawCall : MonoBehaviour
 {
+	/// <summary>The engine's render queue it draws in.</summary>
+	public int renderQueue { get; set; }
+
 	public enum Clipping
 	{
 		None = 0,

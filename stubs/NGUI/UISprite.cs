@@ -1,6 +1,7 @@
 // Stand-in for NGUI's sprite widgets: UIBasicSprite (fill amount), UISprite (a named sprite of a
 // UIAtlas), UI2DSprite (an engine Sprite), UITexture (a texture) and UIAtlas. Nothing is drawn; each
 // keeps what it shows in serialized fields.
+using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UIBasicSprite : UIWidget
@@ -52,7 +53,9 @@ public class UITexture : UIBasicSprite
 	}
 }
 
-/// <summary>An atlas of named sprites; with nothing drawn, only its identity matters.</summary>
+/// <summary>An atlas of named sprites; with nothing drawn, it keeps only their names.</summary>
 public class UIAtlas : MonoBehaviour
 {
+	/// <summary>The names of the sprites it holds; a placeholder atlas holds none.</summary>
+	public List<string> spriteNames = new List<string>();
 }

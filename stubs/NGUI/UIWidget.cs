@@ -122,6 +122,10 @@ public class UIWidget : UIRect
 	[SerializeField]
 	protected int mDepth;
 
+	/// <summary>The panel's draw call that draws the widget; nothing is drawn here, so none is made.</summary>
+	[NonSerialized]
+	public UIDrawCall drawCall;
+
 	public Color color
 	{
 		get { return mColor; }

@@ -95,6 +95,12 @@ namespace UnityEngine
 
 		public Color color { get; set; } = Color.white;
 
+		// A property counts once something has set it; a blank placeholder material has none.
+		public bool HasProperty(string name)
+		{
+			return properties.ContainsKey(name);
+		}
+
 		public void SetVector(string name, Vector4 value)
 		{
 			properties[name] = value;
@@ -118,6 +124,9 @@ namespace UnityEngine
 		public Texture mainTexture { get; set; }
 
 		public Shader shader { get; set; }
+
+		/// <summary>The order in which it is drawn; 2000 is the engine's queue for opaque geometry.</summary>
+		public int renderQueue { get; set; } = 2000;
 	}
 
 	public class AnimationClip : Object
@@ -251,6 +260,10 @@ namespace UnityEngine
 					FieldInfo f = c.GetType().GetField(field);
 					if (f == null || !f.FieldType.IsArray)
 						continue;
+					// The one element that the field got at first gives way to the N.
+					Transform first = c.transform.Find(field);
+					if (first != null)
+						Object.DestroyImmediate(first.gameObject);
 					Array arr = Array.CreateInstance(f.FieldType.GetElementType(), int.Parse(typeName));
 					for (int i = 0; i < arr.Length; i++)
 						arr.SetValue(Child(c, field + i, f.FieldType.GetElementType(), 1), i);

@@ -59,6 +59,12 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 
+		/// <summary>World bounds of what it draws: nothing is drawn, so a point at the object's position.</summary>
+		public Bounds bounds
+		{
+			get { return new Bounds(transform.position, Vector3.zero); }
+		}
+
 		public Material sharedMaterial { get; set; }
 
 		public Material material
@@ -73,11 +79,18 @@ namespace UnityEngine
 						own.color = sharedMaterial.color;
 						own.mainTexture = sharedMaterial.mainTexture;
 						own.shader = sharedMaterial.shader;
+						own.renderQueue = sharedMaterial.renderQueue;
 					}
 				}
 				return own;
 			}
 			set { own = value; }
+		}
+
+		/// <summary>The renderer's own materials: one slot here, the one that material gives.</summary>
+		public Material[] materials
+		{
+			get { return new Material[] { material }; }
 		}
 
 		public int sortingOrder { get; set; }
@@ -97,6 +110,9 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer
 	{
+		public Transform rootBone { get; set; }
+
+		public Transform[] bones { get; set; } = new Transform[0];
 	}
 
 	public class SpriteRenderer : Renderer
@@ -230,7 +246,8 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		// Keyed by StringToHash, so a value set by name and one set by id are the same parameter.
+		readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
 
 		public float speed { get; set; } = 1f;
 
@@ -255,27 +272,47 @@ namespace UnityEngine
 
 		public void SetTrigger(string name)
 		{
-			parameters[name] = true;
+			parameters[StringToHash(name)] = true;
 		}
 
 		public void SetBool(string name, bool value)
 		{
-			parameters[name] = value;
+			parameters[StringToHash(name)] = value;
 		}
 
 		public void SetInteger(string name, int value)
 		{
-			parameters[name] = value;
+			parameters[StringToHash(name)] = value;
 		}
 
 		public void SetFloat(string name, float value)
 		{
-			parameters[name] = value;
+			parameters[StringToHash(name)] = value;
+		}
+
+		public void SetTrigger(int id)
+		{
+			parameters[id] = true;
+		}
+
+		public void SetBool(int id, bool value)
+		{
+			parameters[id] = value;
+		}
+
+		public void SetInteger(int id, int value)
+		{
+			parameters[id] = value;
+		}
+
+		public void SetFloat(int id, float value)
+		{
+			parameters[id] = value;
 		}
 
 		public float GetFloat(string name)
 		{
-			return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
+			return parameters.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f;
 		}
 
 		public static int StringToHash(string name)

@@ -441,6 +441,7 @@ namespace UnityEngine
 		Y,
 		Z,
 		Delete = 127,
+		KeypadEnter = 271,
 		UpArrow = 273,
 		DownArrow = 274,
 		RightArrow = 275,

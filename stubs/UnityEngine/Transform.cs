@@ -208,6 +208,25 @@ namespace UnityEngine
 			localPosition += translation;
 		}
 
+		/// <summary>World moves by translation as given; Self moves along the transform's own axes.</summary>
+		public void Translate(Vector3 translation, Space relativeTo)
+		{
+			if (relativeTo == Space.World)
+				position += translation;
+			else
+				position += rotation * translation;
+		}
+
+		/// <summary>Self turns about the transform's own axes; World about the world's.</summary>
+		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
+		{
+			Quaternion turn = Quaternion.Euler(xAngle, yAngle, zAngle);
+			if (relativeTo == Space.Self)
+				localRotation = localRotation * turn;
+			else
+				rotation = turn * rotation;
+		}
+
 		public void Rotate(Vector3 eulers)
 		{
 			localRotation = localRotation * Quaternion.Euler(eulers);

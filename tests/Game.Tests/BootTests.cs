@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -20,16 +21,17 @@ namespace Game.Tests
 
 		void InTheCity(Action check)
 		{
+			InTheCity(server, check);
+		}
+
+		/// <summary>Boots as the player does into the city, runs the check there, then restarts as the game does.</summary>
+		internal static void InTheCity(GameServerFixture server, Action check)
+		{
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "boot-tests-" + server.Port);
 			PlayerPrefs.SetString(NetApi.ServerUrlField, server.Url);
 			NetApi.inst.Dispose();
 			UnityPlayer.Program.LoadBootScene();
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!GameEngine.IsReady() && watch.Elapsed.TotalSeconds < 30)
-			{
-				PlayerLoop.Frame();
-				System.Threading.Thread.Sleep(5);
-			}
+			Until(() => GameEngine.IsReady());
 			PlayerLoop.Run(1f);
 			try
 			{
@@ -42,6 +44,17 @@ namespace Game.Tests
 				GameEngine.Instance.RestartGame();
 				PlayerLoop.Frame();
 				PlayerLoop.Quit();
+			}
+		}
+
+		/// <summary>Runs frames, a little real time apart, until the condition holds or 30 s pass.</summary>
+		internal static void Until(Func<bool> done)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!done() && watch.Elapsed.TotalSeconds < 30)
+			{
+				PlayerLoop.Frame();
+				System.Threading.Thread.Sleep(5);
 			}
 		}
 
@@ -74,6 +87,55 @@ namespace Game.Tests
 				Assert.Equal(5, ItemBag.Instance.GetItemCountByShopID("shopitem_speedup_1m"));
 				Assert.Equal(1, ItemBag.Instance.GetShopItemPrice("shopitem_speedup_1m"));
 				Assert.Equal(0, ItemBag.Instance.GetShopItemPrice("no_such_shop_row"));
+			});
+		}
+
+		[Fact]
+		public void ItemsButtonListsTheBagByPriorityAndATabKeepsItsCategory()
+		{
+			InTheCity(() =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mInventoryBtn.gameObject));
+				PlayerLoop.Frame();
+				ItemStoreDlg list = UI.UIManager.inst.uiRoot.GetComponentInChildren<ItemStore>().itemStoreDlg;
+				Func<string[]> counts = () => list.table.GetComponentsInChildren<ItemGroupRenderer>()
+					.SelectMany(g => g.itemRenderers).Where(r => r.gameObject.activeSelf).Select(r => r.labels[0].text).ToArray();
+				Assert.Equal(new[] { "3", "5", "1", "2" }, counts());
+
+				// The speed-up tab: its two items, in a row that hides its other places.
+				Assert.True(UICamera.Tap(list.buttonBar.buttons[3].gameObject));
+				Assert.Equal(new[] { "5", "1" }, counts());
+
+				// Using an item that the player holds several of asks how many.
+				Assert.True(UICamera.Tap(list.buttonBar.buttons[2].gameObject));
+				ItemGroupRenderer row = list.table.GetComponentInChildren<ItemGroupRenderer>();
+				row.itemRenderers[0].OnItemClickHandler();
+				Assert.True(row.detailContent.activeSelf);
+				row.OnUseItem();
+				Assert.NotNull(UI.UIManager.inst.uiRoot.GetComponentInChildren<ItemUseOrBuyPopup>());
+			});
+		}
+
+		[Fact]
+		public void VipButtonShowsTheLevelsOpenToThePlayersAndATappedLevelsBenefits()
+		{
+			InTheCity(() =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.VIPGameobject));
+				VIPDlg vip = UI.UIManager.inst.uiRoot.GetComponentInChildren<VIPDlg>();
+				Transform grid = vip.levelGrid.transform;
+				VIPLevelUIEntry[] levels = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).GetComponent<VIPLevelUIEntry>()).ToArray();
+				Func<string> benefit = () => vip.statGrid.GetComponentInChildren<VIPStatEntry>().statBonusAmount.text;
+				// The seed player's 0 points reach level 1 alone.
+				Assert.Equal(3, levels.Length);
+				Assert.False(levels[0].lockSprite.gameObject.activeSelf);
+				Assert.True(levels[2].lockSprite.gameObject.activeSelf);
+				Assert.Equal("+5%", benefit());
+
+				Assert.True(UICamera.Tap(levels[2].gameObject));
+				Assert.True(levels[2].highlightBackground.gameObject.activeSelf);
+				Assert.False(levels[0].highlightBackground.gameObject.activeSelf);
+				Assert.Equal("+15%", benefit());
 			});
 		}
 	}

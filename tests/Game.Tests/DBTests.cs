@@ -82,4 +82,20 @@ public class DBTests
 		Assert.Equal(0.75, benefit.total, 5);
 		Assert.Equal(0.25f, benefit.research.value);
 	}
+
+	[Fact]
+	public void AllianceLeaderIsTitleSixAndTheActingLeaderFive()
+	{
+		AllianceData alliance = new AllianceData();
+		alliance.Decode(Json("{'alliance_id':9,'creator_uid':7}"), 100);
+		foreach (string member in new[] { "{'uid':7,'title':6}", "{'uid':8,'title':5}", "{'uid':5,'title':4}" })
+			alliance.members.Update(Json(member), 100);
+
+		Assert.Equal(7, alliance.GetHighLord().uid);
+		Assert.Equal(8, alliance.GetTempHighLord().uid);
+		Assert.True(AllianceUtilities.CanTransfer(7, 6, 8, 5));
+		Assert.False(AllianceUtilities.CanTransfer(8, 5, 7, 6));
+		Assert.False(AllianceUtilities.CanKick(5, 4, 7, 6));
+		Assert.Equal("Texture/LeaderboardIcons/member_crown_r5", AllianceUtilities.GetCrownIconPath(alliance.GetHighLord().title));
+	}
 }

@@ -52,13 +52,13 @@ namespace DB
 		public const string ALLIANCE_FORTRESS_TABLE = "alliance_fortress";
 
 		/// <summary>
-		/// Member titles as AllianceMemberData.title holds them, 1 (lowest rank) to 4 (general);
-		/// 4 and up may manage the alliance. The acting leader while the leader is away holds 6.
+		/// Member titles as AllianceMemberData.title holds them, 1 (lowest rank) to 4 (general), 6 the
+		/// leader and 5 the acting leader while the leader is away; 4 and up may manage the alliance.
 		/// </summary>
 		public static class AllianceMemberTitle
 		{
 			public const int general = 4;
-			public const int tempHighLord = 6;
+			public const int tempHighLord = 5;
 		}
 	}
 }

@@ -50,6 +50,14 @@ namespace UI
 			get { return !isStatesInvalid && _owner != null && _owner.gameObject.activeInHierarchy; }
 		}
 
+		/// <summary>
+		/// The step as a PopupState number.
+		/// </summary>
+		public int currentState
+		{
+			get { return (int)(_step == Step.Shown ? PopupState.SHOWING : PopupState.HIDDEN); }
+		}
+
 		public void Enter(UIControler owner, Step step)
 		{
 			_owner = owner;
