@@ -33,6 +33,21 @@ public static class MarchConfig
 		/// artillery the first entry holds the rank width (x), rank spacing (y) and how far the line
 		/// stands back from the target (z).</summary>
 		public Vector3[] formation_action;
+
+		/// <summary>The values in the order of the fields above.</summary>
+		public MarchInfo(float move, float action, float lineWidth, float lineStep, float headStep, float tailStep,
+			int[] stepCount, Vector2[] formationMove, Vector3[] formationAction)
+		{
+			unitScale_move = move;
+			unitScale_action = action;
+			formationLineWidth = lineWidth;
+			formationLineStep = lineStep;
+			formationHeadStep = headStep;
+			formationTailStep = tailStep;
+			unitStepCount = stepCount;
+			formation_move = formationMove;
+			formation_action = formationAction;
+		}
 	}
 
 	static readonly Vector3[] MELEE_CORNERS = new Vector3[]
@@ -43,96 +58,40 @@ public static class MarchConfig
 		new Vector3(-1f, 0f, 0f)
 	};
 
-	public static readonly MarchInfo baseInfo = new MarchInfo
-	{
-		unitScale_move = 1f,
-		unitScale_action = 1f,
-		formationLineWidth = 0.3f,
-		formationLineStep = 0.25f,
-		formationHeadStep = 0.1f,
-		formationTailStep = 0.1f,
-		unitStepCount = new int[] { 0 },
-		formation_move = new Vector2[] { new Vector2(1, 1), new Vector2(1, 1) },
-		formation_action = MELEE_CORNERS
-	};
+	public static readonly MarchInfo baseInfo = new MarchInfo(1f, 1f, 0.3f, 0.25f, 0.1f, 0.1f,
+		new int[] { 0 },
+		new Vector2[] { new Vector2(1, 1), new Vector2(1, 1) },
+		MELEE_CORNERS);
 
-	public static readonly MarchInfo infantryInfo = new MarchInfo
-	{
-		unitScale_move = 1f,
-		unitScale_action = 1.1f,
-		formationLineWidth = 0.3f,
-		formationLineStep = 0.25f,
-		formationHeadStep = 0.1f,
-		formationTailStep = 0.1f,
-		unitStepCount = new int[] { 100, 1000, 10000 },
-		formation_move = new Vector2[] { new Vector2(1, 2), new Vector2(2, 3), new Vector2(3, 3), new Vector2(4, 4) },
-		formation_action = MELEE_CORNERS
-	};
+	public static readonly MarchInfo infantryInfo = new MarchInfo(1f, 1.1f, 0.3f, 0.25f, 0.1f, 0.1f,
+		new int[] { 100, 1000, 10000 },
+		new Vector2[] { new Vector2(1, 2), new Vector2(2, 3), new Vector2(3, 3), new Vector2(4, 4) },
+		MELEE_CORNERS);
 
-	public static readonly MarchInfo rangeInfo = new MarchInfo
-	{
-		unitScale_move = 1f,
-		unitScale_action = 1.1f,
-		formationLineWidth = 0.3f,
-		formationLineStep = 0.25f,
-		formationHeadStep = 0.1f,
-		formationTailStep = 0.1f,
-		unitStepCount = new int[] { 100, 1000, 10000 },
-		formation_move = new Vector2[] { new Vector2(1, 2), new Vector2(2, 3), new Vector2(3, 3), new Vector2(4, 4) },
-		formation_action = new Vector3[] { new Vector3(1.2f, 0.5f, 1.5f) }
-	};
+	public static readonly MarchInfo rangeInfo = new MarchInfo(1f, 1.1f, 0.3f, 0.25f, 0.1f, 0.1f,
+		new int[] { 100, 1000, 10000 },
+		new Vector2[] { new Vector2(1, 2), new Vector2(2, 3), new Vector2(3, 3), new Vector2(4, 4) },
+		new Vector3[] { new Vector3(1.2f, 0.5f, 1.5f) });
 
-	public static readonly MarchInfo cavalryInfo = new MarchInfo
-	{
-		unitScale_move = 1.2f,
-		unitScale_action = 1.3f,
-		formationLineWidth = 0.35f,
-		formationLineStep = 0.35f,
-		formationHeadStep = 0.15f,
-		formationTailStep = 0.15f,
-		unitStepCount = new int[] { 100, 1000, 10000 },
-		formation_move = new Vector2[] { new Vector2(1, 2), new Vector2(2, 2), new Vector2(2, 3), new Vector2(3, 4) },
-		formation_action = MELEE_CORNERS
-	};
+	public static readonly MarchInfo cavalryInfo = new MarchInfo(1.2f, 1.3f, 0.35f, 0.35f, 0.15f, 0.15f,
+		new int[] { 100, 1000, 10000 },
+		new Vector2[] { new Vector2(1, 2), new Vector2(2, 2), new Vector2(2, 3), new Vector2(3, 4) },
+		MELEE_CORNERS);
 
-	public static readonly MarchInfo artyFarInfo = new MarchInfo
-	{
-		unitScale_move = 1.4f,
-		unitScale_action = 1.4f,
-		formationLineWidth = 0.4f,
-		formationLineStep = 0.45f,
-		formationHeadStep = 0.2f,
-		formationTailStep = 0.2f,
-		unitStepCount = new int[] { 100, 1000 },
-		formation_move = new Vector2[] { new Vector2(1, 1), new Vector2(1, 2), new Vector2(2, 2) },
-		formation_action = new Vector3[] { new Vector3(1.4f, 0.8f, 2.5f) }
-	};
+	public static readonly MarchInfo artyFarInfo = new MarchInfo(1.4f, 1.4f, 0.4f, 0.45f, 0.2f, 0.2f,
+		new int[] { 100, 1000 },
+		new Vector2[] { new Vector2(1, 1), new Vector2(1, 2), new Vector2(2, 2) },
+		new Vector3[] { new Vector3(1.4f, 0.8f, 2.5f) });
 
-	public static readonly MarchInfo darkKnightInfo = new MarchInfo
-	{
-		unitScale_move = 1.5f,
-		unitScale_action = 1.6f,
-		formationLineWidth = 0.3f,
-		formationLineStep = 0.5f,
-		formationHeadStep = 0.2f,
-		formationTailStep = 0.2f,
-		unitStepCount = new int[0],
-		formation_move = new Vector2[] { new Vector2(1, 1) },
-		formation_action = MELEE_CORNERS
-	};
+	public static readonly MarchInfo darkKnightInfo = new MarchInfo(1.5f, 1.6f, 0.3f, 0.5f, 0.2f, 0.2f,
+		new int[0],
+		new Vector2[] { new Vector2(1, 1) },
+		MELEE_CORNERS);
 
-	public static readonly MarchInfo dragonInfo = new MarchInfo
-	{
-		unitScale_move = 1.5f,
-		unitScale_action = 1.5f,
-		formationLineWidth = 0.3f,
-		formationLineStep = 0.6f,
-		formationHeadStep = 0.2f,
-		formationTailStep = 0.2f,
-		unitStepCount = new int[0],
-		formation_move = new Vector2[] { new Vector2(1, 1) },
-		formation_action = new Vector3[0]
-	};
+	public static readonly MarchInfo dragonInfo = new MarchInfo(1.5f, 1.5f, 0.3f, 0.6f, 0.2f, 0.2f,
+		new int[0],
+		new Vector2[] { new Vector2(1, 1) },
+		new Vector3[0]);
 
 	/// <summary>Seconds from the start of an attack to a unit's first missile.</summary>
 	public static readonly Dictionary<MarchViewControler.TroopViewType, float> MissileDelayTimeMap = new Dictionary<MarchViewControler.TroopViewType, float>

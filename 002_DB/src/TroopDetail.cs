@@ -43,59 +43,40 @@ public class TroopDetail
 		}
 	}
 
-	public long CalculateTroop()
+	long Sum(System.Func<UnitCount, long> count)
 	{
 		long number = 0;
 		if (troops != null)
 		{
 			foreach (UnitCount c in troops.Values)
-				number += c.start;
+				number += count(c);
 		}
 		return number;
+	}
+
+	public long CalculateTroop()
+	{
+		return Sum(c => c.start);
 	}
 
 	public long CalculateTroopSurvived()
 	{
-		long number = 0;
-		if (troops != null)
-		{
-			foreach (UnitCount c in troops.Values)
-				number += c.survived;
-		}
-		return number;
+		return Sum(c => c.survived);
 	}
 
 	public long CalculateTroopWounded()
 	{
-		long number = 0;
-		if (troops != null)
-		{
-			foreach (UnitCount c in troops.Values)
-				number += c.wounded;
-		}
-		return number;
+		return Sum(c => c.wounded);
 	}
 
 	public long CalculateTroopLost()
 	{
-		long number = 0;
-		if (troops != null)
-		{
-			foreach (UnitCount c in troops.Values)
-				number += c.dead;
-		}
-		return number;
+		return Sum(c => c.dead);
 	}
 
 	public long CalculateTroopKill()
 	{
-		long number = 0;
-		if (troops != null)
-		{
-			foreach (UnitCount c in troops.Values)
-				number += c.kill;
-		}
-		return number;
+		return Sum(c => c.kill);
 	}
 
 	/// <summary>

@@ -34,95 +34,47 @@ public class WarReportContent
 		return winner_uid == mine.uid;
 	}
 
-	/// <summary>
-	/// Adds one entry per troop detail, keyed by name; two details with the same name make
-	/// Dictionary.Add throw.
-	/// </summary>
+	// The troop sums are the same as a fallen knight report's: they are counted there.
+	static readonly FallenKnightReportContent troops = new FallenKnightReportContent();
+
 	public void SummarizeAllTroopDetail(List<TroopDetail> tds, ref Dictionary<string, Dictionary<string, List<SoldierInfo.Data>>> alltroopdetail)
 	{
-		if (null == tds)
-			return;
-
-		foreach (TroopDetail td in tds)
-		{
-			Dictionary<string, List<SoldierInfo.Data>> troopdetail = new Dictionary<string, List<SoldierInfo.Data>>();
-			td.SummarizeTroopDetail(ref troopdetail);
-			alltroopdetail.Add(td.name, troopdetail);
-		}
+		troops.SummarizeAllTroopDetail(tds, ref alltroopdetail);
 	}
 
 	public long CalculateAllTroop(List<TroopDetail> tds)
 	{
-		long number = 0;
-		foreach (TroopDetail td in tds)
-		{
-			number += td.CalculateTroop();
-		}
-		return number;
+		return troops.CalculateAllTroop(tds);
 	}
 
 	public long CalculateAllTroopSurvive(List<TroopDetail> tds)
 	{
-		long number = 0;
-		foreach (TroopDetail td in tds)
-		{
-			number += td.CalculateTroopSurvived();
-		}
-		return number;
+		return troops.CalculateAllTroopSurvive(tds);
 	}
 
 	public long CalculateAllTroopWound(List<TroopDetail> tds)
 	{
-		long number = 0;
-		foreach (TroopDetail td in tds)
-		{
-			number += td.CalculateTroopWounded();
-		}
-		return number;
+		return troops.CalculateAllTroopWound(tds);
 	}
 
-	/// <summary>
-	/// Counts lost plus wounded.
-	/// </summary>
 	public long CalculateAllTroopNotGood(List<TroopDetail> tds)
 	{
-		long number = 0;
-		foreach (TroopDetail td in tds)
-		{
-			number += td.CalculateTroopLost();
-			number += td.CalculateTroopWounded();
-		}
-		return number;
+		return troops.CalculateAllTroopNotGood(tds);
 	}
 
 	public long CalculateAllTroopLost(List<TroopDetail> tds)
 	{
-		long number = 0;
-		foreach (TroopDetail td in tds)
-		{
-			number += td.CalculateTroopLost();
-		}
-		return number;
+		return troops.CalculateAllTroopLost(tds);
 	}
 
 	public long CalculateAllTroopKill(List<TroopDetail> tds)
 	{
-		long number = 0;
-		foreach (TroopDetail td in tds)
-		{
-			number += td.CalculateTroopKill();
-		}
-		return number;
+		return troops.CalculateAllTroopKill(tds);
 	}
 
 	public long CalculateAllPowerLost(List<TroopDetail> tds)
 	{
-		long number = 0;
-		foreach (TroopDetail td in tds)
-		{
-			number += td.CalculatePowerLost();
-		}
-		return number;
+		return troops.CalculateAllPowerLost(tds);
 	}
 
 	/// <summary>
