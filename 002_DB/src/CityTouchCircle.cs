@@ -48,6 +48,9 @@ public class CityTouchCircle : MonoBehaviour
 	void Awake()
 	{
 		_instance = this;
+		// The button table binds its calls to the HUD and the city of the time: a new circle (after a
+		// restart) binds them anew.
+		CityCircleBtnCollection.Instance.Create();
 	}
 
 	public void Open(Transform target)

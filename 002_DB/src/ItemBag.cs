@@ -169,13 +169,13 @@ public class ItemBag
 	/// <summary>The owned equipment blueprints (items that the scroll table names).</summary>
 	public List<ConsumableItemData> GetConsumableScrollItems()
 	{
-		return GetOwnedItems(data => ConfigManager.inst.DB_EquipmentScroll.GetDataByItemID(data.internalId) != null);
+		return GetOwnedItems(data => Names(ConfigManager.inst.DB_EquipmentScroll.GetDataByItemID, data.internalId));
 	}
 
 	/// <summary>The owned blueprint fragments (items that the scroll chip table names).</summary>
 	public List<ConsumableItemData> GetConsumableScrollChipItems()
 	{
-		return GetOwnedItems(data => ConfigManager.inst.DB_EquipmentScrollChip.GetDataByItemID(data.internalId) != null);
+		return GetOwnedItems(data => Names(ConfigManager.inst.DB_EquipmentScrollChip.GetDataByItemID, data.internalId));
 	}
 
 	/// <summary>The owned forge materials: items of the equipment category that are neither blueprints nor fragments.</summary>
@@ -185,9 +185,22 @@ public class ItemBag
 		{
 			ItemStaticInfo info = ConfigManager.inst.DB_Items.GetItem(data.internalId);
 			return info != null && info.Category == ItemType.equipment.ToString()
-				&& ConfigManager.inst.DB_EquipmentScroll.GetDataByItemID(data.internalId) == null
-				&& ConfigManager.inst.DB_EquipmentScrollChip.GetDataByItemID(data.internalId) == null;
+				&& !Names(ConfigManager.inst.DB_EquipmentScroll.GetDataByItemID, data.internalId)
+				&& !Names(ConfigManager.inst.DB_EquipmentScrollChip.GetDataByItemID, data.internalId);
 		});
+	}
+
+	/// <summary>Whether an equipment table names the item: their look-ups by item id throw for an item they do not name.</summary>
+	private static bool Names<T>(Func<int, T> lookup, int itemId) where T : class
+	{
+		try
+		{
+			return lookup(itemId) != null;
+		}
+		catch (KeyNotFoundException)
+		{
+			return false;
+		}
 	}
 
 	private List<ConsumableItemData> GetOwnedItems(Predicate<ConsumableItemData> match)

@@ -2,8 +2,9 @@ using UnityEngine;
 using UI;
 
 /// <summary>
-/// The kingdom map mode. The map is loaded on the first Init; Show and Hide switch it, its camera
-/// and the public HUD's kingdom part on and off, as CitadelSystem does for the city.
+/// The kingdom map mode. The map is loaded on the first Init, looking at the player's city; Show and
+/// Hide switch it, its camera and the public HUD's kingdom part on and off, as CitadelSystem does for
+/// the city, and the HUD's city button goes back to the city.
 /// </summary>
 public class PVPSystem : MonoBehaviour
 {
@@ -80,7 +81,24 @@ public class PVPSystem : MonoBehaviour
 			_map = go.GetComponent<PVPMap>();
 			_map.InitData();
 			_map.InitCamera();
+			// The map first opens on the player's city, unless a jump is already pending.
+			if (PVPMap.PendingGotoRequest.K <= 0)
+			{
+				PVPMap.PendingGotoRequest = PlayerData.inst.playerCityData.cityLocation;
+			}
+			UIManager.inst.publicHUD.onCityViewBtnPressed += OnLoadCity;
 		}
+	}
+
+	/// <summary>
+	/// The HUD's city button: the city loads behind the cloud cover, as the kingdom map does.
+	/// </summary>
+	private void OnLoadCity()
+	{
+		UIManager.inst.cloud.CoverCloud(delegate
+		{
+			GameEngine.Instance.CurrentGameMode = GameEngine.GameMode.CityMode;
+		});
 	}
 
 	/// <summary>

@@ -112,7 +112,7 @@ public class PlayerProfileDlg : Dialog
     private void UpdateSlider()
     {
         //  Hero exp
-        var heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.cityId);
+        var heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
 
         if (heroData != null)
         {

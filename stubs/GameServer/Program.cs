@@ -8,7 +8,9 @@
 //   POST     /api/  {"class","method","params"} a command (GET ?class=&method=&params[k]=v too)
 // A command is answered {"ret":true,"timestamp":ms,"payload":params}; sign-in and the first load
 // also carry the seed player (data/player.json) as "data":{"set":...}, sign-in its account and the
-// first load its "load" part (who the player is, the city ids) as the payload. Answers are gzipped when the client accepts gzip.
+// first load its "load" part (who the player is, the city ids) as the payload; the mail list (Mail:getList)
+// answers the seed player's mailbox, its "mail" part, whatever category is asked. Answers are gzipped
+// when the client accepts gzip.
 // Usage: GameServer PORT [--root REPO]
 using System;
 using System.Collections.Generic;
@@ -26,6 +28,8 @@ namespace GameServer
 		/// <summary>The commands answered with the seed player's state.</summary>
 		static readonly HashSet<string> SignIn = new HashSet<string> { "Player:login" };
 		static readonly HashSet<string> FirstLoad = new HashSet<string> { "Player:loadUserData" };
+		/// <summary>The commands answered with a part of the seed file as their payload.</summary>
+		static readonly Dictionary<string, string> SeedPayload = new Dictionary<string, string> { { "Mail:getList", "mail" } };
 
 		static string root;
 		static string self;
@@ -181,6 +185,11 @@ namespace GameServer
 				JsonObject seed = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "stubs", "GameServer", "data", "player.json"))).AsObject();
 				answer["data"] = new JsonObject { ["set"] = seed["set"].DeepClone() };
 				answer["payload"] = seed[SignIn.Contains(action) ? "account" : "load"].DeepClone();
+			}
+			else if (SeedPayload.ContainsKey(action))
+			{
+				JsonObject seed = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "stubs", "GameServer", "data", "player.json"))).AsObject();
+				answer["payload"] = seed[SeedPayload[action]].DeepClone();
 			}
 			return answer;
 		}

@@ -131,6 +131,9 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
+		// The clip's animation events (Unity's AnimationClip.events), as the view map gives them.
+		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
+
 		public float length { get; set; }
 	}
 
@@ -210,7 +213,9 @@ namespace UnityEngine
 					if (File.Exists(file))
 						return new TextAsset(File.ReadAllBytes(file));
 				}
-				if (type != typeof(Object))
+				// A path under TextAsset/ names a text asset: with no file there nothing loads, as Unity
+				// answers for a missing asset.
+				if (type != typeof(Object) || path.StartsWith("TextAsset/", StringComparison.Ordinal))
 					return null;
 			}
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
@@ -271,6 +276,29 @@ namespace UnityEngine
 				}
 				return;
 			}
+			// "path#child/field =other/path": the field refers to the object at other/path in the view
+			// (its component of the field's type), as the scene shared one object between two fields.
+			if (typeName.StartsWith("="))
+			{
+				int slash = childPath.LastIndexOf('/');
+				string field = childPath.Substring(slash + 1);
+				Transform owner = slash < 0 ? root.transform : root.transform.Find(childPath.Substring(0, slash));
+				GameObject other = root.transform.Find(typeName.Substring(1)).gameObject;
+				foreach (Component c in owner.GetComponents<Component>())
+				{
+					FieldInfo f = c.GetType().GetField(field);
+					if (f == null || !IsViewType(f.FieldType))
+						continue;
+					Transform own = owner.Find(field);
+					if (own != null && own != other.transform)
+						Object.DestroyImmediate(own.gameObject);
+					Component shared = f.FieldType == typeof(GameObject) ? null : other.GetComponent(f.FieldType);
+					if (f.FieldType != typeof(GameObject) && shared == null)
+						FillFields(shared = other.AddComponent(f.FieldType), 1);
+					f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)other : shared);
+				}
+				return;
+			}
 			Transform node = root.transform;
 			if (childPath != ".")
 			{
@@ -288,13 +316,70 @@ namespace UnityEngine
 			}
 			if (typeName == "GameObject")
 				return;
-			// "path#child list:Method": a call to Method of the view's root component, as the scene
-			// put it in that child's event list (e.g. a button's onClick).
+			// "path#child inactive": the object was saved inactive in the scene.
+			if (typeName == "inactive")
+			{
+				node.gameObject.SetActive(false);
+				return;
+			}
+			// "path#child @x,y,z": the object's local position in the scene.
+			if (typeName.StartsWith("@"))
+			{
+				float[] xyz = Array.ConvertAll(typeName.Substring(1).Split(','), v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture));
+				node.localPosition = new Vector3(xyz[0], xyz[1], xyz[2]);
+				return;
+			}
+			// "path#child State>Event": that child's Animator has the state State, playing a clip of no
+			// length (it ends at once) that sends the animation event Event to the child's object.
+			int arrow = typeName.IndexOf('>');
+			if (arrow > 0)
+			{
+				Animator animator = node.GetComponent<Animator>() ?? node.gameObject.AddComponent<Animator>();
+				if (animator.controller == null)
+					animator.controller = new RuntimeAnimatorController();
+				string state = typeName.Substring(0, arrow);
+				AnimationClip clip = animator.controller.Find(state);
+				if (clip == null)
+				{
+					clip = new AnimationClip { name = state };
+					animator.controller.clips.Add(clip);
+				}
+				clip.events.Add(new AnimationEvent { functionName = typeName.Substring(arrow + 1) });
+				return;
+			}
+			// "path#child Field=value": that child's components' field holds the value the scene gave it
+			// (a bool, a number, an enum's name or a text); "Field=" leaves an object field empty, as the scene did.
+			int equals = typeName.IndexOf('=');
+			if (equals > 0)
+			{
+				string text = typeName.Substring(equals + 1);
+				foreach (Component c in node.GetComponents<Component>())
+				{
+					FieldInfo f = c.GetType().GetField(typeName.Substring(0, equals));
+					if (f == null)
+						continue;
+					if (text.Length == 0)
+					{
+						Transform made = node.Find(f.Name);
+						if (made != null)
+							Object.DestroyImmediate(made.gameObject);
+						f.SetValue(c, null);
+					}
+					else
+						f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, text) : Convert.ChangeType(text, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+				}
+				return;
+			}
+			// "path#child list:Method": a call to Method of the nearest component that has it, from
+			// that child up to the view's root, as the scene put it in that child's event list (e.g.
+			// a button's onClick calling its dialog, or the panel it sits in).
 			int colon = typeName.IndexOf(':');
 			if (colon > 0)
 			{
 				string method = typeName.Substring(colon + 1);
-				Component target = Array.Find(root.GetComponents<Component>(), c => c.GetType().GetMethod(method) != null);
+				Component target = null;
+				for (Transform up = node; target == null && up != null; up = up.parent)
+					target = Array.Find(up.GetComponents<Component>(), c => c.GetType().GetMethod(method) != null);
 				foreach (Component c in node.GetComponents<Component>())
 				{
 					FieldInfo list = c.GetType().GetField(typeName.Substring(0, colon));

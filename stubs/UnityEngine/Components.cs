@@ -254,25 +254,91 @@ namespace UnityEngine
 		/// <summary>The state last asked for by Play.</summary>
 		public string currentState { get; private set; }
 
+		// The controller's states as the view map gives them (none: nothing plays); the clip of the
+		// current state, its time, and whether it has been evaluated since it was entered.
+		[SerializeField]
+		internal RuntimeAnimatorController controller;
+		AnimationClip clip;
+		float clipTime;
+		bool clipStarted;
+		static readonly List<Animator> animating = new List<Animator>();
+
 		public void Play(string stateName)
 		{
-			currentState = stateName;
+			Enter(stateName);
 		}
 
 		public void Play(string stateName, int layer, float normalizedTime = 0f)
 		{
-			currentState = stateName;
+			Enter(stateName);
 		}
 
 		/// <summary>Blends into a state; with nothing drawn, the state is taken at once.</summary>
 		public void CrossFade(string stateName, float transitionDuration)
 		{
+			Enter(stateName);
+		}
+
+		void Enter(string stateName)
+		{
 			currentState = stateName;
+			clip = controller == null ? null : controller.Find(stateName);
+			clipTime = 0f;
+			clipStarted = false;
+			if (clip != null && !animating.Contains(this))
+				animating.Add(this);
+		}
+
+		/// <summary>
+		/// The animators' step of the player loop (after Update, before LateUpdate): a set trigger
+		/// takes the transition to the state of its name; the current state's clip advances and its
+		/// events whose time it passes are sent to the animator's object, a clip of no length ending
+		/// at once. An inactive animator does not advance.
+		/// </summary>
+		internal static void UpdateAll(float deltaTime)
+		{
+			foreach (Animator a in animating.ToArray())
+			{
+				if (a.destroyed)
+				{
+					animating.Remove(a);
+					continue;
+				}
+				if (!a.isActiveAndEnabled)
+					continue;
+				foreach (AnimationClip c in a.controller.clips)
+				{
+					int id = StringToHash(c.name);
+					if (a.parameters.TryGetValue(id, out object set) && set is bool on && on)
+					{
+						a.parameters[id] = false;
+						a.Enter(c.name);
+						break;
+					}
+				}
+				AnimationClip playing = a.clip;
+				if (playing == null || (a.clipStarted && a.clipTime >= playing.length))
+					continue;
+				float from = a.clipTime;
+				bool first = !a.clipStarted;
+				a.clipStarted = true;
+				a.clipTime = Math.Min(from + deltaTime * a.speed, playing.length);
+				foreach (AnimationEvent e in playing.events.ToArray())
+				{
+					if ((first ? e.time >= from : e.time > from) && e.time <= a.clipTime && a.clip == playing)
+					{
+						if (!Messages.Send(a.gameObject, e.functionName, null))
+							Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + playing.name + "' has no receiver!");
+					}
+				}
+			}
 		}
 
 		public void SetTrigger(string name)
 		{
 			parameters[StringToHash(name)] = true;
+			if (controller != null && !animating.Contains(this))
+				animating.Add(this);
 		}
 
 		public void SetBool(string name, bool value)
@@ -293,6 +359,8 @@ namespace UnityEngine
 		public void SetTrigger(int id)
 		{
 			parameters[id] = true;
+			if (controller != null && !animating.Contains(this))
+				animating.Add(this);
 		}
 
 		public void SetBool(int id, bool value)

@@ -113,10 +113,11 @@ namespace UnityEngine
 				return null;
 			if (name.Contains("/"))
 			{
+				// "/A/B" starts at a root named A; "A/B" at any object named A, as in Unity.
 				string path = name.TrimStart('/');
 				int slash = path.IndexOf('/');
 				string first = path.Substring(0, slash);
-				foreach (GameObject root in roots.ToArray())
+				foreach (GameObject root in name.StartsWith("/") ? roots.ToArray() : SceneObjects().ToArray())
 				{
 					if (root.name == first && root.activeInHierarchy)
 					{

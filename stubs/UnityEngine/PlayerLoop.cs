@@ -63,6 +63,7 @@ namespace UnityEngine
 			CallAll("Update");
 			RunTimers();
 			StepRoutines(false);
+			Animator.UpdateAll(Time.deltaTime);
 			CallAll("LateUpdate");
 			StepRoutines(true);
 			RunDestroyQueue(false);

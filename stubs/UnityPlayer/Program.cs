@@ -32,6 +32,7 @@ namespace UnityPlayer
 			new[] { "TutorialManager" },
 			new[] { "LinkerHub" },
 			new[] { "BuilderFactory" },
+			new[] { "ToastManager" },
 		};
 
 		public static int Main(string[] args)

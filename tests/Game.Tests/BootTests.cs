@@ -27,6 +27,7 @@ namespace Game.Tests
 		/// <summary>Boots as the player does into the city, runs the check there, then restarts as the game does.</summary>
 		internal static void InTheCity(GameServerFixture server, Action check)
 		{
+			Application.dataPath = Repo.Data("");
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "boot-tests-" + server.Port);
 			PlayerPrefs.SetString(NetApi.ServerUrlField, server.Url);
 			NetApi.inst.Dispose();

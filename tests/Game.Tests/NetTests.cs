@@ -132,7 +132,7 @@ namespace Game.Tests
 		public void LoaderRunsInTheBackgroundAndAnswersItsCallback()
 		{
 			object answer = null;
-			MessageHub.inst.GetPortByAction("Mail:getList").SendLoader(Utils.Hash("page", 2), (ok, payload) => answer = ok ? payload : "failed");
+			MessageHub.inst.GetPortByAction("Alliance:loadAllianceList").SendLoader(Utils.Hash("page", 2), (ok, payload) => answer = ok ? payload : "failed");
 
 			FramesUntil(() => answer != null);
 

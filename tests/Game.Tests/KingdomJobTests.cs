@@ -1,0 +1,98 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The kingdom map from the city: its HUD button switches behind the cloud (the cloud's animation
+	// events end the cover and the exit) to the map at the player's city, whose coordinates the HUD
+	// shows; the city button goes back; the coordinate search and the bookmarks move the map.
+	[Collection("PlayerLoop")]
+	public class KingdomJobTests : IClassFixture<GameServerFixture>
+	{
+		readonly GameServerFixture server;
+
+		public KingdomJobTests(GameServerFixture server)
+		{
+			this.server = server;
+		}
+
+		static PublicHUD Hud
+		{
+			get { return UI.UIManager.inst.publicHUD; }
+		}
+
+		static string[] Shown()
+		{
+			return new[] { Hud.CurrentX.text, Hud.CurrentY.text };
+		}
+
+		void InTheKingdom(Action check)
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(Hud.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				PlayerLoop.Run(0.5f);
+				check();
+			});
+		}
+
+		[Fact]
+		public void KingdomButtonOpensTheMapAtTheCityAndTheCityButtonGoesBack()
+		{
+			InTheKingdom(() =>
+			{
+				Assert.Equal(new[] { "120", "240" }, Shown());
+				// The city's block has been asked of the server.
+				Assert.False(PVPMapData.Instance.NeedRequestEnterKingdom(PlayerData.inst.playerCityData.cityLocation));
+				Assert.True(Hud.partKingdom.activeSelf);
+				Assert.False(Hud.partCity.activeSelf);
+
+				Assert.True(UICamera.Tap(Hud.CityBtn.gameObject));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode && !UI.UIManager.inst.cloud.HadCloud);
+				Assert.True(Hud.partCity.activeSelf);
+				Assert.False(PVPSystem.inst.Map.gameObject.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void CoordinateSearchStartsAtTheCityAndGoesToTheTypedTile()
+		{
+			InTheKingdom(() =>
+			{
+				Assert.True(UICamera.Tap(Hud.partKingdom.transform.Find("SearchBtn").gameObject));
+				PopupSearchCoordinates search = UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>();
+				Assert.Equal("240", search.inputY.value);
+				search.inputX.value = "300";
+				search.inputY.value = "no";
+				Assert.True(UICamera.Tap(search.transform.Find("goBtn").gameObject));
+				PlayerLoop.Run(0.5f);
+				// A field that is not a number keeps the last place's value.
+				Assert.Equal(new[] { "300", "240" }, Shown());
+			});
+		}
+
+		[Fact]
+		public void BookmarkListShowsTheSavedPlaceAndGoesThere()
+		{
+			InTheKingdom(() =>
+			{
+				Assert.True(UICamera.Tap(Hud.partKingdom.transform.Find("BookmarkBtn").gameObject));
+				PlayerLoop.Frame();
+				BookmarkPopup popup = UnityEngine.Object.FindObjectOfType<BookmarkPopup>();
+				Assert.Equal("Iron Hills", popup.m_Grid.GetComponentInChildren<BookmarkItemRenderer>().m_TileName.text);
+				// The alliance tab has none of the landmark, the landmark tab has it.
+				Assert.True(UICamera.Tap(popup.m_Categories[1].gameObject));
+				Assert.True(popup.m_Tip.activeSelf);
+				Assert.True(UICamera.Tap(popup.m_Categories[3].gameObject));
+				Assert.False(popup.m_Tip.activeSelf);
+				BookmarkItemRenderer row = popup.m_Grid.GetComponentInChildren<BookmarkItemRenderer>();
+
+				row.OnGotoClick();
+				PlayerLoop.Run(0.5f);
+				Assert.Equal(new[] { "130", "250" }, Shown());
+			});
+		}
+	}
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The lord's jobs from the city: the profile from the HUD's hero portrait, research from the
+	// university's circle of buttons, the forge from the forge's, the talent panel from the HUD.
+	[Collection("PlayerLoop")]
+	public class LordJobTests : IClassFixture<GameServerFixture>
+	{
+		readonly GameServerFixture server;
+
+		public LordJobTests(GameServerFixture server)
+		{
+			this.server = server;
+		}
+
+		// A tap on the building, then on its circle's button.
+		static void TapCircleButton(BuildingController building, string button)
+		{
+			Assert.True(UICamera.Tap(building.gameObject));
+			Assert.True(UICamera.Tap(CityTouchCircle.Instance.transform.Find(button).gameObject));
+			PlayerLoop.Frame();
+		}
+
+		static string Label(Component root, string path)
+		{
+			return root.transform.Find(path).GetComponent<UILabel>().text;
+		}
+
+		[Fact]
+		public void HeroPortraitOpensTheProfileWithTheSeedPlayersNamePowerAndLevelProgress()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				PublicHUD hud = UI.UIManager.inst.publicHUD;
+				Assert.Equal("2", hud.heroMiniDlg.level.text);
+				Assert.True(UICamera.Tap(hud.heroMiniDlg.gameObject));
+				PlayerLoop.Frame();
+				PlayerProfileDlg profile = UnityEngine.Object.FindObjectOfType<PlayerProfileDlg>();
+				Assert.Equal("Aldric", profile.info.nameValue.text);
+				Assert.Equal("1250", profile.info.powerValue.text);
+				// Level 2 runs from 100 to 300 xp: the seed's 150 is 50 of 200.
+				Assert.Equal("50/200", profile.expSlider.contextLable.text);
+			});
+		}
+
+		[Fact]
+		public void UniversityListsATreesResearchesAndStartsOneWithAResearchRequest()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				TapCircleButton(CitadelSystem.inst.GetUniversity(), "id_research");
+				UnityEngine.Object.FindObjectOfType<ResearchBaseDlg>().OnResearchSlotClick(1);
+				PlayerLoop.Frame();
+				ResearchTreeDlg tree = UnityEngine.Object.FindObjectOfType<ResearchTreeDlg>();
+				Assert.Equal(new[] { "0/2", "0/1" }, tree.grid.GetChildList().Select(t => Label(t, "rank")).ToArray());
+
+				Assert.True(UICamera.Tap(tree.grid.transform.Find("research_construction_speed").gameObject));
+				PlayerLoop.Frame();
+				ResearchDetailDlg detail = UnityEngine.Object.FindObjectOfType<ResearchDetailDlg>();
+				Hashtable sent = null;
+				MessageHub.inst.GetPortByAction("Research:startResearch").AddEvent(payload => sent = payload as Hashtable);
+				Assert.True(UICamera.Tap(detail.transform.Find("mBuildingInfoDlg/mBuildBtn").gameObject));
+				BootTests.Until(() => sent != null);
+				// The stand-in echoes the request: level 1 of the line, paid with resources.
+				Assert.Equal(8101, Convert.ToInt32(sent["research_id"]));
+				Assert.Equal(20001, Convert.ToInt32(sent["city_id"]));
+				Assert.False(Convert.ToBoolean(sent["instant"]));
+				PlayerLoop.Frame();
+				Assert.False(detail.gameObject.activeInHierarchy);
+			});
+		}
+
+		[Fact]
+		public void ForgeListsOwnedBlueprintsFirstAndATypesBlueprintsOnItsTab()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				TapCircleButton(CitadelSystem.inst.GetForge(), "id_blacksmith");
+				EquipmentForgeDlg forge = UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>();
+				// The seed player owns no blueprint.
+				Assert.True(forge.empty.activeSelf);
+
+				Assert.True(UICamera.Tap(forge.tabBar.buttons[1].gameObject));
+				Assert.False(forge.empty.activeSelf);
+				Assert.Equal("0", forge.content.current.amount.text);
+				Assert.Equal("00:10:00", forge.content.info.bottom.timeCost.text);
+			});
+		}
+
+		[Fact]
+		public void TalentButtonOpensTheTalentPanelAndItsCloseHidesIt()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				TalentMiniDlg talents = UI.UIManager.inst.publicHUD.talentMiniDlg;
+				Assert.False(talents.panel.activeSelf);
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.transform.Find("mTalentBtn").gameObject));
+				Assert.True(talents.panel.activeSelf);
+				talents.OnClosePressed();
+				Assert.False(talents.panel.activeSelf);
+			});
+		}
+	}
+}
