@@ -56,12 +56,17 @@ public class AccountManager
 	}
 
 	/// <summary>
-	/// Installs the SDK, then opens the account session; onFinish hears whether the player is signed in.
+	/// Installs the SDK, then starts its payment service (the gold store's products) and opens the account
+	/// session; onFinish hears whether the player is signed in.
 	/// </summary>
 	public void Login(Action<bool> onFinish)
 	{
 		_accountAgent.OnInitCompleteCallBack = onFinish;
-		_sdkAgent.OnInstallSuccessHandler = () => FunplusAccount.Instance.SetDelegate(_accountAgent).OpenSession();
+		_sdkAgent.OnInstallSuccessHandler = () =>
+		{
+			PaymentManager.Instance.Initialize();
+			FunplusAccount.Instance.SetDelegate(_accountAgent).OpenSession();
+		};
 		FunplusSdk.Instance.SetDelegate(_sdkAgent).Install(GAME_ID);
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for the maker's SDK payment service (Funplus.FunplusPayment), not rebuilt: payment answers
 // unpaid. The store has no products on sale, so StartHelper lists none; Buy never charges and reports
-// the purchase as failed (cancelled) to the delegate on the next frame. Only a test may set
+// the purchase as failed (cancelled) to the delegate on the next frame, logging the store's refusal. Only a test may set
 // TestPurchasesPay, and then Buy reports success instead; nothing in the game or the player sets it.
 using System.Collections.Generic;
 
@@ -73,7 +73,10 @@ namespace Funplus
 				}
 				else
 				{
-					paymentDelegate.OnPurchaseError(new FunplusError(PurchaseCancelled, "The purchase of " + productId + " was cancelled: payment is not available."));
+					// The store's own refusal, which the platform showed the player over the game.
+					FunplusError error = new FunplusError(PurchaseCancelled, "The purchase of " + productId + " was cancelled: payment is not available.");
+					UnityEngine.Debug.LogWarning("[Payment] " + error.GetErrorLocalizedMsg());
+					paymentDelegate.OnPurchaseError(error);
 				}
 			});
 		}

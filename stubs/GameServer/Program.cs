@@ -9,8 +9,8 @@
 // A command is answered {"ret":true,"timestamp":ms,"payload":params}; sign-in and the first load
 // also carry the seed player (data/player.json) as "data":{"set":...}, sign-in its account and the
 // first load its "load" part (who the player is, the city ids) as the payload; the mail list (Mail:getList)
-// answers the seed player's mailbox, its "mail" part, whatever category is asked. Answers are gzipped
-// when the client accepts gzip.
+// answers the seed player's mailbox, its "mail" part, whatever category is asked; the wishing well's
+// state (Wishing:loadData) its "wish_well" part. Answers are gzipped when the client accepts gzip.
 // Usage: GameServer PORT [--root REPO]
 using System;
 using System.Collections.Generic;
@@ -29,7 +29,7 @@ namespace GameServer
 		static readonly HashSet<string> SignIn = new HashSet<string> { "Player:login" };
 		static readonly HashSet<string> FirstLoad = new HashSet<string> { "Player:loadUserData" };
 		/// <summary>The commands answered with a part of the seed file as their payload.</summary>
-		static readonly Dictionary<string, string> SeedPayload = new Dictionary<string, string> { { "Mail:getList", "mail" } };
+		static readonly Dictionary<string, string> SeedPayload = new Dictionary<string, string> { { "Mail:getList", "mail" }, { "Wishing:loadData", "wish_well" } };
 
 		static string root;
 		static string self;

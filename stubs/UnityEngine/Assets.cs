@@ -286,7 +286,7 @@ namespace UnityEngine
 				GameObject other = root.transform.Find(typeName.Substring(1)).gameObject;
 				foreach (Component c in owner.GetComponents<Component>())
 				{
-					FieldInfo f = c.GetType().GetField(field);
+					FieldInfo f = c.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 					if (f == null || !IsViewType(f.FieldType))
 						continue;
 					Transform own = owner.Find(field);
@@ -355,7 +355,7 @@ namespace UnityEngine
 				string text = typeName.Substring(equals + 1);
 				foreach (Component c in node.GetComponents<Component>())
 				{
-					FieldInfo f = c.GetType().GetField(typeName.Substring(0, equals));
+					FieldInfo f = c.GetType().GetField(typeName.Substring(0, equals), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 					if (f == null)
 						continue;
 					if (text.Length == 0)

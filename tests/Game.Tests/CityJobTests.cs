@@ -20,7 +20,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Taps the building of that id, then the circle's button of that label.</summary>
-		static void TapCircle(long buildingId, string button)
+		internal static void TapCircle(long buildingId, string button)
 		{
 			BuildingController bc = CitadelSystem.inst.GetBuildControllerFromBuildingItem(CityManager.inst.GetBuildingFromID(buildingId));
 			Assert.True(UICamera.Tap(bc.gameObject));
@@ -30,7 +30,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Runs the action and returns the parameters of the command it sends, as the server echoes them.</summary>
-		static Hashtable Sent(string action, Action send)
+		internal static Hashtable Sent(string action, Action send)
 		{
 			Hashtable sent = null;
 			Action<object> heard = payload => sent = payload as Hashtable;
