@@ -9,4 +9,6 @@ dotnet build stubs/UnityPlayer -nologo -v q >&2
 dotnet run --no-build --project stubs/GameServer -- "$PORT" --root "$PWD" > /tmp/gameserver-$PORT.log 2>&1 &
 SERVER=$!
 trap 'kill $SERVER 2>/dev/null || true' EXIT
+# The player starts once the server listens.
+for i in $(seq 100); do grep -q "listening" /tmp/gameserver-$PORT.log 2>/dev/null && break; sleep 0.2; done
 dotnet run --no-build --project stubs/UnityPlayer -- --server "http://127.0.0.1:$PORT/api/"
