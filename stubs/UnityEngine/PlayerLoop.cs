@@ -105,7 +105,8 @@ namespace UnityEngine
 				if (!b.destroyed)
 					Messages.Call(b, "OnApplicationQuit");
 			}
-			foreach (GameObject go in GameObject.SceneObjects().Where(g => g.transform.parent == null).ToArray())
+			// The newest first: what the boot objects made goes before them.
+			foreach (GameObject go in GameObject.SceneObjects().Where(g => g.transform.parent == null).Reverse().ToArray())
 				DestroyNow(go);
 			GameObject.ForgetAll();
 			live.Clear();
