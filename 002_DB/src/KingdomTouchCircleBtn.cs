@@ -17,6 +17,8 @@ public class KingdomTouchCircleBtn : MonoBehaviour
 	public void Init(CityCircleBtnPara para)
 	{
 		m_Para = para;
+		// Named after its label's key, as the city's circle names its buttons.
+		gameObject.name = para.locKey;
 		icon.spriteName = para.spriteName;
 		label.text = Utils.XLAT(para.locKey);
 		m_OnClick.Clear();

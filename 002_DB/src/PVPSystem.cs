@@ -12,6 +12,7 @@ public class PVPSystem : MonoBehaviour
 	public const string pathPlayerPath = "Prefab/Kingdom/MARCH_PATH_PLAYER";
 	public const string pathEnemyPath = "Prefab/Kingdom/MARCH_PATH_ENEMY";
 	public const string pathAllyPath = "Prefab/Kingdom/MARCH_PATH_ALLY";
+	public const string tileHighlightPath = "Prefab/Kingdom/TILE_HIGHLIGHT";
 
 	[Tooltip("The highlight shown on the selected tile")]
 	public GameObject TileHight;
@@ -76,6 +77,7 @@ public class PVPSystem : MonoBehaviour
 			PathPlayer = AssetManager.Instance.HandyLoad(pathPlayerPath, null) as GameObject;
 			PathEnemy = AssetManager.Instance.HandyLoad(pathEnemyPath, null) as GameObject;
 			PathAlly = AssetManager.Instance.HandyLoad(pathAllyPath, null) as GameObject;
+			TileHight = AssetManager.Instance.HandyLoad(tileHighlightPath, null) as GameObject;
 			PVPMap.RegisterRouteMapping();
 			GameObject go = UnityEngine.Object.Instantiate(AssetManager.Instance.HandyLoad(mapPath, null)) as GameObject;
 			_map = go.GetComponent<PVPMap>();

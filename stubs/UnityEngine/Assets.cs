@@ -452,6 +452,18 @@ namespace UnityEngine
 				Type ft = f.FieldType;
 				if (IsViewType(ft) && f.GetValue(panel) == null)
 					f.SetValue(panel, Child(owner, f.Name, ft, depth));
+				else if (ft.IsArray && IsViewType(ft.GetElementType()))
+				{
+					// An array the panel sized itself keeps its length; each empty element gets a child
+					// named after the field and its index (one element when there is no array).
+					Array arr = f.GetValue(panel) as Array ?? Array.CreateInstance(ft.GetElementType(), 1);
+					for (int i = 0; i < arr.Length; i++)
+					{
+						if (arr.GetValue(i) == null)
+							arr.SetValue(Child(owner, f.Name + i, ft.GetElementType(), depth), i);
+					}
+					f.SetValue(panel, arr);
+				}
 			}
 		}
 
