@@ -42,6 +42,7 @@ public class ItemBag
 		dragonexp,
 		dragonlight,
 		dragondark,
+		dragonskillreset,
 		megaphone,
 		wish_well_gem,
 		chest,

@@ -48,5 +48,24 @@ namespace Game.Tests
 					.Select(row => row.Find("Level").GetComponent<UILabel>().text + " " + row.Find("Value_0").GetComponent<UILabel>().text).ToArray());
 			});
 		}
+
+		[Fact]
+		public void DragonsRenameBuysTheRenameItemWithTheTypedNameOnceTheNameIsLongEnough()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(11, "id_dragon_info");
+				Tap(Open<DragonPropertyDlg>(), "renameIcon");
+				DragonRenamePopup popup = Open<DragonRenamePopup>();
+				Assert.Equal("100", popup.mGetAndUseBtnValue.text);
+				popup.mCityNameInput.value = "ab";
+				Assert.Equal("2/15", popup.mCharsRemainingValue.text);
+				Assert.False(popup.mGetAndUseBtn.isEnabled);
+				popup.mCityNameInput.value = "Smaug";
+				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(popup.mGetAndUseBtn.gameObject)));
+				Assert.Equal("Smaug", sent["name"].ToString());
+				Assert.Equal(4801, Convert.ToInt32(sent["shop_id"]));
+			});
+		}
 	}
 }
