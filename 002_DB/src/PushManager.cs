@@ -133,7 +133,8 @@ public class PushManager
 	}
 
 	/// <summary>
-	/// A body that is not {"cmd", "payload"} JSON is logged and dropped.
+	/// A body that is not {"cmd", "payload"} JSON is logged and dropped; its "timestamp" and "data"
+	/// go to MessageHub as a request's answer's do.
 	/// </summary>
 	private void OnPushMessage(Msg msg)
 	{
@@ -146,6 +147,8 @@ public class PushManager
 		MessageInfo info = MessageHub.inst.PopMsgInfo();
 		info.Action = data["cmd"].ToString();
 		info.Payload = data["payload"];
+		info.TimeStamp = data["timestamp"] != null ? Convert.ToInt64(data["timestamp"]) : 0;
+		info.Data = data["data"];
 		MessageHub.inst.OnMessage(info);
 	}
 

@@ -6,19 +6,26 @@
 //   GET      /assets/config/VER/FILE            002_DB/data/config/FILE
 //   GET      /assets/bundle/VER/FORM/FILE       stubs/GameServer/data/bundle/FILE
 //   POST     /api/  {"class","method","params"} a command (GET ?class=&method=&params[k]=v too)
+//   POST     /push  {"cmd","payload"[,"data"]}  a push to the client, through its push connection
+//   GET      /push/poll?after=N                 the push connection's side: the pushes after the Nth
 // A command is answered {"ret":true,"timestamp":ms,"payload":params}; sign-in and the first load
-// also carry the seed player (data/player.json) as "data":{"set":...}, sign-in its account and the
-// first load its "load" part (who the player is, the city ids) as the payload; the mail list (Mail:getList)
-// answers the seed player's mailbox, its "mail" part, whatever category is asked; the wishing well's
-// state (Wishing:loadData) its "wish_well" part. Answers are gzipped when the client accepts gzip.
-// Usage: GameServer PORT [--root REPO]
+// also carry the seed player as "data":{"set":...}, sign-in its account and the first load its "load"
+// part (who the player is, the city ids) as the payload. A query that lists what the server holds is
+// answered from the seed's "answers": "Class:method" (or the nearer "Class:method?param=value") maps
+// to the keys that replace the echo's ("payload", "data"). A seed is data/NAME.json deep-merged with
+// each data/NAME/*.json in name order (objects by key, arrays appended); a string "now", "now+N" or
+// "now-N" in it is the server's unix time in seconds plus N. Answers are gzipped when the client
+// accepts gzip. The log names each command with its parameters, and each push.
+// Usage: GameServer PORT [--root REPO] [--seed NAME|FILE]
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Text;
+using System.Linq;
 using System.Text.Json.Nodes;
+using System.Threading;
 using System.Web;
 
 namespace GameServer
@@ -28,21 +35,29 @@ namespace GameServer
 		/// <summary>The commands answered with the seed player's state.</summary>
 		static readonly HashSet<string> SignIn = new HashSet<string> { "Player:login" };
 		static readonly HashSet<string> FirstLoad = new HashSet<string> { "Player:loadUserData" };
-		/// <summary>The commands answered with a part of the seed file as their payload.</summary>
-		static readonly Dictionary<string, string> SeedPayload = new Dictionary<string, string> { { "Mail:getList", "mail" }, { "Wishing:loadData", "wish_well" } };
-
 		static string root;
 		static string self;
+		static string seed = "player";
+		/// <summary>Every push posted so far; a poll gets those after the count it has seen.</summary>
+		static readonly List<string> pushes = new List<string>();
 
 		public static int Main(string[] args)
 		{
 			int port;
 			if (args.Length < 1 || !int.TryParse(args[0], out port))
 			{
-				Console.Error.WriteLine("usage: GameServer PORT [--root REPO]");
+				Console.Error.WriteLine("usage: GameServer PORT [--root REPO] [--seed NAME|FILE]");
 				return 2;
 			}
-			root = args.Length > 2 && args[1] == "--root" ? Path.GetFullPath(args[2]) : FindRoot();
+			for (int i = 1; i + 1 < args.Length; i++)
+			{
+				if (args[i] == "--root")
+					root = Path.GetFullPath(args[i + 1]);
+				else if (args[i] == "--seed")
+					seed = args[i + 1];
+			}
+			if (root == null)
+				root = FindRoot();
 			if (root == null)
 			{
 				Console.Error.WriteLine("GameServer: no repo (a folder with 002_DB/data) above the current folder; pass --root");
@@ -76,11 +91,11 @@ namespace GameServer
 		static void Serve(HttpListenerContext context)
 		{
 			HttpListenerRequest request = context.Request;
+			string path = request.Url.AbsolutePath;
 			int status = 200;
 			byte[] body;
 			try
 			{
-				string path = request.Url.AbsolutePath;
 				while (path.Contains("//"))
 					path = path.Replace("//", "/");
 				string[] parts = path.Trim('/').Split('/');
@@ -91,6 +106,14 @@ namespace GameServer
 				else if (parts[0] == "api")
 				{
 					body = Utf8(Command(ReadCommand(request)).ToJsonString());
+				}
+				else if (path.TrimEnd('/') == "/push" && request.HttpMethod == "POST")
+				{
+					body = Utf8(Push(request));
+				}
+				else if (path.TrimEnd('/') == "/push/poll")
+				{
+					body = Utf8(Poll(request.QueryString["after"]).ToJsonString());
 				}
 				else if (parts.Length == 4 && parts[0] == "assets" && parts[1] == "config")
 				{
@@ -115,7 +138,8 @@ namespace GameServer
 				status = 400;
 				body = Utf8(e.Message);
 			}
-			Console.WriteLine(request.HttpMethod + " " + request.Url.PathAndQuery + " " + status);
+			if (!path.StartsWith("/push/poll"))
+				Console.WriteLine(request.HttpMethod + " " + request.Url.PathAndQuery + " " + status);
 			HttpListenerResponse response = context.Response;
 			response.StatusCode = status;
 			string accept = request.Headers["Accept-Encoding"];
@@ -174,6 +198,7 @@ namespace GameServer
 		{
 			string action = (string)command["class"] + ":" + (string)command["method"];
 			JsonNode parameters = command["params"];
+			Console.WriteLine("API " + action + " " + (parameters != null ? parameters.ToJsonString() : "{}"));
 			JsonObject answer = new JsonObject
 			{
 				["ret"] = true,
@@ -182,16 +207,149 @@ namespace GameServer
 			};
 			if (SignIn.Contains(action) || FirstLoad.Contains(action))
 			{
-				JsonObject seed = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "stubs", "GameServer", "data", "player.json"))).AsObject();
-				answer["data"] = new JsonObject { ["set"] = seed["set"].DeepClone() };
-				answer["payload"] = seed[SignIn.Contains(action) ? "account" : "load"].DeepClone();
+				JsonObject player = LoadSeed();
+				answer["data"] = new JsonObject { ["set"] = player["set"].DeepClone() };
+				answer["payload"] = player[SignIn.Contains(action) ? "account" : "load"].DeepClone();
 			}
-			else if (SeedPayload.ContainsKey(action))
+			else
 			{
-				JsonObject seed = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "stubs", "GameServer", "data", "player.json"))).AsObject();
-				answer["payload"] = seed[SeedPayload[action]].DeepClone();
+				JsonObject fragment = Answer(LoadSeed()["answers"] as JsonObject, action, parameters as JsonObject);
+				if (fragment != null)
+				{
+					foreach (KeyValuePair<string, JsonNode> part in fragment)
+						answer[part.Key] = part.Value != null ? part.Value.DeepClone() : null;
+				}
 			}
 			return answer;
+		}
+
+		/// <summary>The seed's answer to the action: the one whose "?param=value" the parameters match, else the plain one.</summary>
+		static JsonObject Answer(JsonObject answers, string action, JsonObject parameters)
+		{
+			if (answers == null)
+				return null;
+			foreach (KeyValuePair<string, JsonNode> entry in answers)
+			{
+				int query = entry.Key.IndexOf('?');
+				if (query < 0 || entry.Key.Substring(0, query) != action || parameters == null)
+					continue;
+				bool match = entry.Key.Substring(query + 1).Split('&').All(condition =>
+				{
+					string[] pair = condition.Split(new[] { '=' }, 2);
+					JsonNode value = parameters[pair[0]];
+					return value != null && pair.Length == 2 && Plain(value) == pair[1];
+				});
+				if (match)
+					return entry.Value as JsonObject;
+			}
+			return answers[action] as JsonObject;
+		}
+
+		static string Plain(JsonNode value)
+		{
+			return value is JsonValue && value.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)value : value.ToJsonString();
+		}
+
+		/// <summary>The seed: its file deep-merged with each file of its folder in name order, its times made absolute.</summary>
+		static JsonObject LoadSeed()
+		{
+			string data = Path.Combine(root, "stubs", "GameServer", "data");
+			string file = File.Exists(seed) ? seed : Path.Combine(data, seed + ".json");
+			JsonObject merged = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+			string folder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(file)), Path.GetFileNameWithoutExtension(file));
+			if (Directory.Exists(folder))
+			{
+				foreach (string part in Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+					Merge(merged, JsonNode.Parse(File.ReadAllText(part)).AsObject());
+			}
+			Times(merged, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+			return merged;
+		}
+
+		static void Merge(JsonObject into, JsonObject from)
+		{
+			foreach (KeyValuePair<string, JsonNode> entry in from.ToList())
+			{
+				JsonNode value = entry.Value != null ? entry.Value.DeepClone() : null;
+				if (into[entry.Key] is JsonObject target && value is JsonObject source)
+					Merge(target, source);
+				else if (into[entry.Key] is JsonArray list && value is JsonArray more)
+				{
+					foreach (JsonNode item in more.ToList())
+					{
+						more.Remove(item);
+						list.Add(item);
+					}
+				}
+				else
+					into[entry.Key] = value;
+			}
+		}
+
+		/// <summary>Replaces each "now", "now+N" or "now-N" string below the node with that many seconds from now.</summary>
+		static void Times(JsonNode node, long now)
+		{
+			List<KeyValuePair<object, JsonNode>> children = node is JsonObject obj
+				? obj.Select(e => new KeyValuePair<object, JsonNode>(e.Key, e.Value)).ToList()
+				: node is JsonArray array ? array.Select((e, i) => new KeyValuePair<object, JsonNode>(i, e)).ToList() : new List<KeyValuePair<object, JsonNode>>();
+			foreach (KeyValuePair<object, JsonNode> child in children)
+			{
+				long? time = child.Value is JsonValue value && value.GetValueKind() == System.Text.Json.JsonValueKind.String ? Time((string)value, now) : null;
+				if (time == null)
+				{
+					if (child.Value != null)
+						Times(child.Value, now);
+				}
+				else if (child.Key is string key)
+					node[key] = time.Value;
+				else
+					node[(int)child.Key] = time.Value;
+			}
+		}
+
+		static long? Time(string text, long now)
+		{
+			long offset;
+			if (text == "now")
+				return now;
+			if (text.Length > 4 && text.StartsWith("now") && (text[3] == '+' || text[3] == '-') && long.TryParse(text.Substring(3), out offset))
+				return now + offset;
+			return null;
+		}
+
+		/// <summary>Keeps a posted push for the push connection; its cmd must be there.</summary>
+		static string Push(HttpListenerRequest request)
+		{
+			string body;
+			using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8))
+				body = reader.ReadToEnd();
+			JsonObject push = JsonNode.Parse(body).AsObject();
+			if (push["cmd"] == null)
+				throw new ArgumentException("a push needs a cmd");
+			if (push["timestamp"] == null)
+				push["timestamp"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			Console.WriteLine("PUSH " + push.ToJsonString());
+			lock (pushes)
+			{
+				pushes.Add(push.ToJsonString());
+				Monitor.PulseAll(pushes);
+				return "{\"count\":" + pushes.Count + "}";
+			}
+		}
+
+		/// <summary>The pushes after the first N, waiting up to 20 s for one; none for a negative N, only the count.</summary>
+		static JsonObject Poll(string after)
+		{
+			int seen = int.Parse(after ?? "-1");
+			lock (pushes)
+			{
+				if (seen >= 0 && pushes.Count <= seen)
+					Monitor.Wait(pushes, TimeSpan.FromSeconds(20));
+				JsonArray list = new JsonArray();
+				for (int i = Math.Max(seen, 0); seen >= 0 && i < pushes.Count; i++)
+					list.Add(pushes[i]);
+				return new JsonObject { ["count"] = pushes.Count, ["pushes"] = list };
+			}
 		}
 
 		static byte[] ReadFile(string folder, string name)

@@ -2,7 +2,8 @@
 // stand-in has no chat peer: one service per address from the manifest. It keeps who is connected
 // and each channel's history, delivers a group message to every connected member of that channel and
 // a personal one to every connection of that user, and signs out an older connection of a user who
-// connects again.
+// connects again. What is posted to the server stand-in at that address reaches every connected
+// user (ServerPushes).
 using System.Collections.Generic;
 using Rtm.Connection;
 
@@ -14,6 +15,7 @@ namespace Rtm
 
 		readonly List<RtmClient> clients = new List<RtmClient>();
 		readonly Dictionary<long, List<Msg>> history = new Dictionary<long, List<Msg>>();
+		ServerPushes pushes;
 
 		internal static RtmService At(string endpoint)
 		{
@@ -22,6 +24,10 @@ namespace Rtm
 			{
 				service = new RtmService();
 				services[endpoint] = service;
+			}
+			if (service.pushes == null)
+			{
+				service.pushes = ServerPushes.Start(endpoint, service);
 			}
 			return service;
 		}
@@ -53,6 +59,14 @@ namespace Rtm
 				{
 					client.Push(msg);
 				}
+			}
+		}
+
+		internal void SendToEveryone(Msg msg)
+		{
+			foreach (RtmClient client in clients)
+			{
+				client.Push(msg);
 			}
 		}
 

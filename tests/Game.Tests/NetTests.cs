@@ -14,14 +14,19 @@ namespace Game.Tests
 	{
 		readonly Process process;
 
-		public GameServerFixture()
+		public GameServerFixture() : this("player")
+		{
+		}
+
+		/// <summary>The server stand-in with that seed (stubs/GameServer/data/SEED.json).</summary>
+		protected GameServerFixture(string seed)
 		{
 			string output = Path.Combine(AppContext.BaseDirectory, "gameserver");
 			Process build = Run("build \"" + Path.Combine(Repo.Root(), "stubs", "GameServer") + "\" --artifacts-path \"" + output + "\" -nologo -v q -nodeReuse:false -p:UseSharedCompilation=false", false);
 			build.WaitForExit();
 			Assert.Equal(0, build.ExitCode);
 			Port = FreePort();
-			process = Run("\"" + Path.Combine(output, "bin", "GameServer", "debug", "GameServer.dll") + "\" " + Port + " --root \"" + Repo.Root() + "\"", true);
+			process = Run("\"" + Path.Combine(output, "bin", "GameServer", "debug", "GameServer.dll") + "\" " + Port + " --root \"" + Repo.Root() + "\" --seed " + seed, true);
 			Assert.StartsWith("GameServer listening", process.StandardOutput.ReadLine());
 			System.Threading.Tasks.Task.Run(() => process.StandardOutput.ReadToEnd());
 		}

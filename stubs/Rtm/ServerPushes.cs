@@ -1,0 +1,74 @@
+// Stand-in for the server's side of the push connection: what a user posts to the server stand-in
+// (POST /push) reaches the players connected to the service at that address. A background thread
+// long-polls the server (GET /push/poll); the hidden "RtmServerPushes" object hands each push to every
+// connected user of the service in the Update of the next frame, as the network delivered it.
+using System;
+using System.Collections.Concurrent;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using System.Threading;
+using Rtm.Connection;
+using UnityEngine;
+
+namespace Rtm
+{
+	internal class ServerPushes : MonoBehaviour
+	{
+		readonly ConcurrentQueue<string> arrived = new ConcurrentQueue<string>();
+		RtmService service;
+		volatile bool stopped;
+
+		/// <summary>Starts polling the server at the endpoint (host:port) for the service.</summary>
+		internal static ServerPushes Start(string endpoint, RtmService service)
+		{
+			GameObject go = new GameObject("RtmServerPushes");
+			go.hideFlags = HideFlags.HideAndDontSave;
+			UnityEngine.Object.DontDestroyOnLoad(go);
+			ServerPushes pushes = go.AddComponent<ServerPushes>();
+			pushes.service = service;
+			Thread poller = new Thread(() => pushes.Poll("http://" + endpoint + "/push/poll?after="));
+			poller.IsBackground = true;
+			poller.Start();
+			return pushes;
+		}
+
+		void Poll(string url)
+		{
+			using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
+			{
+				int seen = -1;
+				while (!stopped)
+				{
+					try
+					{
+						JsonObject answer = JsonNode.Parse(http.GetStringAsync(url + seen).Result).AsObject();
+						foreach (JsonNode push in answer["pushes"].AsArray())
+							arrived.Enqueue((string)push);
+						seen = (int)answer["count"];
+					}
+					catch (Exception e)
+					{
+						Console.Error.WriteLine("[RTM] poll: " + e.Message);
+						// No server at that address (yet): try again a little later.
+						Thread.Sleep(1000);
+					}
+				}
+			}
+		}
+
+		void Update()
+		{
+			string body;
+			while (arrived.TryDequeue(out body))
+			{
+				Debug.Log("[RTM] push from the server: " + body);
+				service.SendToEveryone(new Msg(body));
+			}
+		}
+
+		void OnDestroy()
+		{
+			stopped = true;
+		}
+	}
+}
