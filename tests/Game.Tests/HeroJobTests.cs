@@ -26,7 +26,7 @@ namespace Game.Tests
 
 		static void Tap(Component root, string path)
 		{
-			Assert.True(UICamera.Tap(root.transform.Find(path).gameObject));
+			Assert.True(UICamera.Tap(path == "" ? root.gameObject : root.transform.Find(path).gameObject));
 			PlayerLoop.Frame();
 		}
 
@@ -65,6 +65,74 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(popup.mGetAndUseBtn.gameObject)));
 				Assert.Equal("Smaug", sent["name"].ToString());
 				Assert.Equal(4801, Convert.ToInt32(sent["shop_id"]));
+			});
+		}
+
+		[Fact]
+		public void DragonsLearnedSkillUpgradesToItsNextLevelAndAllSkillsResetWithTheResetItem()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(11, "id_dragon_skills");
+				DragonSkillDlg dlg = Open<DragonSkillDlg>();
+				// The seed dragon holds level 2 of Swift Wings in its one attack slot.
+				Assert.Equal("2", dlg.container[0].skills[0].skillLev.text);
+				Assert.Equal("Dragon Lv. 2", dlg.container[0].skills[1].requireLabel.text);
+				Tap(dlg.container[0].skills[0], "");
+				DragonSkillUpgradePopup popup = Open<DragonSkillUpgradePopup>();
+				Assert.Equal("3", popup.levelLabel.text);
+				Assert.Equal("50/40", popup.item1.contentLabel.text);
+				Hashtable sent = CityJobTests.Sent("dragon:upgradeSkill", () => Assert.True(UICamera.Tap(popup.upgradeBtn.gameObject)));
+				Assert.Equal(7703, Convert.ToInt32(sent["skill_id"]));
+				popup.OnCloseButtonClick();
+
+				Tap(dlg, "resetButton");
+				UseOrBuyAndUseItemPopup reset = Open<UseOrBuyAndUseItemPopup>();
+				Assert.Equal("500", reset.priceLabel.text);
+				sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(reset.transform.Find("confirmBtn").gameObject)));
+				Assert.Equal(4802, Convert.ToInt32(sent["shop_id"]));
+			});
+		}
+
+		[Fact]
+		public void DragonsDefenseTabAssignsTheLearnedDarkSkillToTheDefenseColumn()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(11, "id_dragon_skills");
+				Tap(Open<DragonSkillDlg>(), "assignButton");
+				DragonSkillConfigDialog dialog = Open<DragonSkillConfigDialog>();
+				Assert.True(UICamera.Tap(dialog.m_Toggles[1].gameObject));
+				Assert.Equal(0, dialog.m_LightPanel.m_Grid.transform.childCount);
+				Tap(dialog.m_DarkPanel.m_Grid, "m_ItemPrefab(Clone)");
+				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<DragonSkillDetailPopup>() != null);
+				DragonSkillDetailPopup detail = Open<DragonSkillDetailPopup>();
+				Assert.Equal("Healing Breath", detail.m_SkillName.text);
+				Hashtable sent = CityJobTests.Sent("dragon:updateSkillColumn", () => Assert.True(UICamera.Tap(detail.m_Distribute.gameObject)));
+				Assert.Equal(new[] { "7711" }, ((ArrayList)((Hashtable)sent["skill_column"])["defend"]).Cast<object>().Select(id => id.ToString()).ToArray());
+			});
+		}
+
+		[Fact]
+		public void LordsWeaponInTheBagIsEquippedAndTheWornHelmRemoved()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.heroMiniDlg.gameObject));
+				PlayerProfileDlg profile = Open<PlayerProfileDlg>();
+				Tap(profile, "equipment/weapon");
+				PlayerEquipmentDialog weapon = Open<PlayerEquipmentDialog>();
+				Assert.Equal("Iron Sword", weapon.transform.Find("m_ItemName").GetComponent<UILabel>().text);
+				Hashtable sent = CityJobTests.Sent("Hero:equip", () => Tap(weapon, "m_RightNormal/m_EquipButton"));
+				Assert.Equal(501, Convert.ToInt32(sent["item_id"]));
+				weapon.OnCloseClicked();
+
+				Tap(Open<PlayerProfileDlg>(), "equipment/helm");
+				PlayerEquipmentDialog helm = Open<PlayerEquipmentDialog>();
+				Assert.Equal("Iron Helm", helm.transform.Find("m_ItemName").GetComponent<UILabel>().text);
+				Assert.False(helm.transform.Find("m_RightNormal/m_EquipButton").gameObject.activeSelf);
+				sent = CityJobTests.Sent("Hero:unequip", () => Tap(helm, "m_RightNormal/m_UnequipButton"));
+				Assert.Equal(502, Convert.ToInt32(sent["item_id"]));
 			});
 		}
 	}

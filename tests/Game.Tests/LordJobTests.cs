@@ -76,19 +76,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ForgeListsOwnedBlueprintsFirstAndATypesBlueprintsOnItsTab()
+		public void ForgeListsTheOwnedBlueprintAndForgesItWithAForgeRequest()
 		{
 			BootTests.InTheCity(server, () =>
 			{
 				TapCircleButton(CitadelSystem.inst.GetForge(), "id_blacksmith");
 				EquipmentForgeDlg forge = UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>();
-				// The seed player owns no blueprint.
-				Assert.True(forge.empty.activeSelf);
-
-				Assert.True(UICamera.Tap(forge.tabBar.buttons[1].gameObject));
+				// The seed player owns the boots' blueprint (and the helm and sword, whose forging is hidden).
 				Assert.False(forge.empty.activeSelf);
-				Assert.Equal("0", forge.content.current.amount.text);
+				Assert.Equal("Leather Boots Blueprint", forge.content.info.scrollEquipment.nameLabel.text);
 				Assert.Equal("00:10:00", forge.content.info.bottom.timeCost.text);
+				Hashtable sent = CityJobTests.Sent("Blacksmith:forge", () => Assert.True(UICamera.Tap(forge.content.info.bottom.normalBtn.gameObject)));
+				Assert.Equal(9102, Convert.ToInt32(sent["scroll_id"]));
+				Assert.False(Convert.ToBoolean(sent["instant"]));
 			});
 		}
 

@@ -82,13 +82,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ProfileHelmSlotOpensTheEquipmentDialogEmptyForTheSeedHero()
+		public void ProfileChestSlotOpensTheEquipmentDialogEmptyForTheSeedHero()
 		{
 			BootTests.InTheCity(server, () =>
 			{
 				PlayerProfileDlg profile = Profile();
-				PlayerEquipmentDialog dlg = Tapped<PlayerEquipmentDialog>(profile.transform.Find("equipment/helm").gameObject);
-				Assert.Equal("Helm", dlg.transform.Find("m_ItemTypeName").GetComponent<UILabel>().text);
+				PlayerEquipmentDialog dlg = Tapped<PlayerEquipmentDialog>(profile.transform.Find("equipment/chest").gameObject);
+				Assert.Equal("Chest", dlg.transform.Find("m_ItemTypeName").GetComponent<UILabel>().text);
 				Assert.Equal(0, dlg.transform.Find("m_ItemGrid").childCount);
 				Assert.True(dlg.transform.Find("m_LeftEmpty").gameObject.activeSelf);
 				Assert.False(dlg.transform.Find("m_RightNormal").gameObject.activeSelf);
