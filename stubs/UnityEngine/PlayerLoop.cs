@@ -134,8 +134,36 @@ namespace UnityEngine
 				return;
 			if (c is MonoBehaviour mb)
 				live.Add(mb);
-			if (c.gameObject.activeInHierarchy)
+			if (sceneLoading != null)
+				sceneLoading.Add(c);
+			else if (c.gameObject.activeInHierarchy)
 				Wake(c);
+		}
+
+		// The components of the scene being loaded, woken once all its objects exist.
+		static List<Component> sceneLoading;
+
+		/// <summary>
+		/// Loads a scene as Unity does: every object that build makes exists before any of their Awake
+		/// (and OnEnable) runs; then they wake in the order they were made.
+		/// </summary>
+		public static void LoadScene(Action build)
+		{
+			sceneLoading = new List<Component>();
+			List<Component> made = sceneLoading;
+			try
+			{
+				build();
+			}
+			finally
+			{
+				sceneLoading = null;
+			}
+			foreach (Component c in made)
+			{
+				if (c.gameObject.activeInHierarchy)
+					Wake(c);
+			}
 		}
 
 		static void Wake(Component c)

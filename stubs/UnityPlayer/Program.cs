@@ -75,6 +75,11 @@ namespace UnityPlayer
 
 		public static void LoadBootScene()
 		{
+			PlayerLoop.LoadScene(BuildBootScene);
+		}
+
+		static void BuildBootScene()
+		{
 			foreach (string[] entry in BootScene)
 			{
 				GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(entry[0], typeof(GameObject)));
