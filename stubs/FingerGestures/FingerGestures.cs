@@ -30,6 +30,9 @@ public class FingerGestures
 		internal Vector2 PreviousPosition { get; set; }
 
 		internal Vector2 StartPosition { get; set; }
+
+		// Whether the global filter let gestures use the finger when it touched down.
+		internal bool Accepted { get; set; }
 	}
 
 	internal const int MaxFingers = 5;
@@ -65,10 +68,10 @@ public class FingerGestures
 		}
 	}
 
-	/// <summary>Whether the global filter lets gestures use this finger, judged where it touched down.</summary>
+	/// <summary>Whether the global filter lets gestures use this finger, judged when and where it touched down.</summary>
 	internal static bool Accepts(Finger finger)
 	{
-		return GlobalTouchFilter == null || GlobalTouchFilter(finger.Index, finger.StartPosition);
+		return finger.Accepted;
 	}
 
 	/// <summary>Reads the frame's touches once per frame: a touch that ended or was cancelled lifts its finger.</summary>
@@ -99,6 +102,7 @@ public class FingerGestures
 			{
 				finger.StartPosition = finger.Position;
 				finger.PreviousPosition = finger.Position;
+				finger.Accepted = GlobalTouchFilter == null || GlobalTouchFilter(finger.Index, finger.StartPosition);
 			}
 		}
 	}

@@ -9,6 +9,8 @@
 //    inactive, its collider is off, or the UICamera that draws its layer does not take events from it.
 //  - Input.Feed(touches) before a frame: the first UICamera's Update hit-tests each touch against the
 //    box colliders of the layers that the cameras take events from, and sends the same messages.
+//  - UICamera.Hold(finger, go): the touch of that finger that the host feeds next is on that object (no
+//    hit test) until it ends, so that a touch fed over frames presses, releases and clicks it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -52,6 +54,8 @@ public class UICamera : MonoBehaviour
 
 	static readonly List<UICamera> list = new List<UICamera>();
 	static readonly Dictionary<int, MouseOrTouch> touches = new Dictionary<int, MouseOrTouch>();
+	// The objects that the host's fingers were put down on (Hold), by finger.
+	static readonly Dictionary<int, GameObject> held = new Dictionary<int, GameObject>();
 	static readonly MouseOrTouch[] mouse = { new MouseOrTouch(), new MouseOrTouch(), new MouseOrTouch() };
 	static GameObject mSelected;
 
@@ -189,6 +193,37 @@ public class UICamera : MonoBehaviour
 	/// <summary>The host's tap: a touch pressed and released on the object (see the top of this file).</summary>
 	public static bool Tap(GameObject go)
 	{
+		if (!Aim(0, go))
+			return false;
+		hoveredObject = go;
+		ProcessTouch(true, false);
+		ProcessTouch(false, true);
+		currentTouch = null;
+		currentTouchID = -100;
+		return true;
+	}
+
+	/// <summary>
+	/// The host's finger put down on the object: nothing is drawn, so no hit test finds it; the touch of
+	/// that finger that the host then feeds to Input is on the object until it lifts. Gives the object's
+	/// screen position for that touch; false when a touch would not reach the object (as for Tap), or no
+	/// UICamera takes touches.
+	/// </summary>
+	public static bool Hold(int fingerId, GameObject go, out Vector2 screenPosition)
+	{
+		screenPosition = Vector2.zero;
+		if (list.Count == 0 || !Aim(fingerId, go))
+			return false;
+		screenPosition = currentTouch.pos;
+		held[fingerId] = go;
+		currentTouch = null;
+		currentTouchID = -100;
+		return true;
+	}
+
+	// Makes the finger's touch the current one, on the object and at its screen position, if a touch reaches it.
+	static bool Aim(int fingerId, GameObject go)
+	{
 		if (go == null || !go.activeInHierarchy)
 			return false;
 		Collider col = go.GetComponent<Collider>();
@@ -199,8 +234,8 @@ public class UICamera : MonoBehaviour
 			return false;
 		current = uc;
 		currentCamera = uc != null ? uc.cachedCamera : null;
-		currentTouchID = 0;
-		currentTouch = GetTouch(0);
+		currentTouchID = fingerId;
+		currentTouch = GetTouch(fingerId);
 		Vector2 pos = currentTouch.pos;
 		if (currentCamera != null)
 		{
@@ -211,12 +246,7 @@ public class UICamera : MonoBehaviour
 		currentTouch.pos = pos;
 		currentTouch.delta = Vector2.zero;
 		currentTouch.current = go;
-		hoveredObject = go;
 		lastTouchPosition = pos;
-		ProcessTouch(true, false);
-		ProcessTouch(false, true);
-		currentTouch = null;
-		currentTouchID = -100;
 		return true;
 	}
 
@@ -236,10 +266,17 @@ public class UICamera : MonoBehaviour
 			lastTouchPosition = touch.position;
 			current = this;
 			currentCamera = cachedCamera;
-			currentTouch.current = Raycast(touch.position) ? hoveredObject : null;
+			GameObject on;
+			if (held.TryGetValue(touch.fingerId, out on))
+				currentTouch.current = hoveredObject = on;
+			else
+				currentTouch.current = Raycast(touch.position) ? hoveredObject : null;
 			ProcessTouch(pressed, unpressed);
 			if (unpressed)
+			{
 				touches.Remove(touch.fingerId);
+				held.Remove(touch.fingerId);
+			}
 			currentTouch = null;
 			currentTouchID = -100;
 		}

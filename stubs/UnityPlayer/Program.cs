@@ -5,12 +5,16 @@
 //   frames N            run N frames
 //   wait S              run frames for S seconds of game time
 //   show                print the active UI (labels, sprites, inputs, toggles, sliders, buttons)
-//   tap PATH            a touch on that object (NGUI's OnPress/OnClick, as UICamera sends them)
+//   tap PATH            a touch on that object, down for a frame and lifted (NGUI's OnPress/OnClick)
 //   type PATH TEXT      set that UIInput's value and submit it
 //   send PATH METHOD [ARG]   Unity's SendMessage
+//   touch X Y           a touch at that screen position (pixels from the bottom left), down for a frame
+//   key NAME            a key pressed for a frame (KeyCode's name: escape is the phone's back key)
 //   quit
+// A path segment NAME[N] is the Nth (from 1) of the active objects of that name under one parent.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Text;
@@ -22,11 +26,12 @@ namespace UnityPlayer
 	public static class Program
 	{
 		// The boot scene: each object's name (also its path in the view map, which gives its root
-		// component), then the other components the scene gave it.
+		// component), then the other components the scene gave it; in the order in which they wake (the
+		// project's script execution order: GameEngine's Awake reads UIManager.inst, which UIManager's sets).
 		static readonly string[][] BootScene =
 		{
-			new[] { "GameEngine", "RequestManager" },
 			new[] { "UIManager" },
+			new[] { "GameEngine", "RequestManager" },
 			new[] { "BundleManager" },
 			new[] { "AudioManager" },
 			new[] { "TutorialManager" },
@@ -42,6 +47,9 @@ namespace UnityPlayer
 				if (args[i] == "--server")
 					PlayerPrefs.SetString("ServerURL", args[i + 1]);
 			}
+			// The player stands in for the phone's: the platform reads Android, where the game counts the
+			// back key (Escape).
+			Application.platform = RuntimePlatform.Android;
 			// The player loads the game's scripts before the boot scene, as Unity loads its script assembly.
 			System.Reflection.Assembly.Load("Game");
 			Application.quitHandler = () => quitting = true;
@@ -68,6 +76,8 @@ namespace UnityPlayer
 			return 0;
 		}
 
+		// What the host feeds Input in the coming frames, one entry a frame.
+		static readonly Queue<KeyValuePair<Touch[], KeyCode[]>> input = new Queue<KeyValuePair<Touch[], KeyCode[]>>();
 		static bool quitting;
 		static bool reload;
 		static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -104,6 +114,13 @@ namespace UnityPlayer
 				if (wait > 0)
 					Thread.Sleep(TimeSpan.FromSeconds(wait));
 				nextFrame = Math.Max(nextFrame, clock.Elapsed.TotalSeconds - PlayerLoop.Step) + PlayerLoop.Step;
+				if (input.Count > 0)
+				{
+					KeyValuePair<Touch[], KeyCode[]> fed = input.Dequeue();
+					Input.Feed(fed.Key, fed.Value);
+				}
+				else
+					Input.Feed(null, null);
 				PlayerLoop.Frame();
 				if (reload)
 				{
@@ -141,6 +158,23 @@ namespace UnityPlayer
 				case "send":
 					Send(command.Substring(5).Trim());
 					break;
+				case "touch":
+					string[] xy = command.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					if (xy.Length < 3)
+						Console.WriteLine("touch X Y");
+					else
+						Touch(new Vector2(float.Parse(xy[1], CultureInfo.InvariantCulture), float.Parse(xy[2], CultureInfo.InvariantCulture)));
+					break;
+				case "key":
+					KeyCode key;
+					if (parts.Length > 1 && Enum.TryParse(parts[1], true, out key))
+					{
+						input.Enqueue(new KeyValuePair<Touch[], KeyCode[]>(null, new[] { key }));
+						Frames(1);
+					}
+					else
+						Console.WriteLine("no such key");
+					break;
 				case "quit":
 					quitting = true;
 					break;
@@ -152,17 +186,71 @@ namespace UnityPlayer
 
 		static GameObject Find(string path)
 		{
-			GameObject go = GameObject.Find(path);
+			GameObject go = Locate(path);
 			if (go == null)
 				Console.WriteLine("no active object at " + path);
 			return go;
 		}
 
+		// The active object at the path, as GameObject.Find finds it, where a segment NAME[N] is the Nth
+		// (from 1) of the active objects of that name under one parent (list rows are clones of one template).
+		static GameObject Locate(string path)
+		{
+			if (path.IndexOf('[') < 0)
+				return GameObject.Find(path);
+			List<Transform> first = new List<Transform>();
+			foreach (GameObject root in PlayerLoop.Roots())
+			{
+				if (path.StartsWith("/"))
+					first.Add(root.transform);
+				else
+					first.AddRange(root.GetComponentsInChildren<Transform>(true));
+			}
+			return Descend(first, path.TrimStart('/').Split('/'), 0);
+		}
+
+		static GameObject Descend(IEnumerable<Transform> candidates, string[] names, int index)
+		{
+			string name = names[index];
+			int nth = 0;
+			int open = name.LastIndexOf('[');
+			if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out nth))
+				name = name.Substring(0, open);
+			int seen = 0;
+			foreach (Transform t in candidates)
+			{
+				if (t.name != name || !t.gameObject.activeInHierarchy || (nth > 0 && ++seen != nth))
+					continue;
+				if (index == names.Length - 1)
+					return t.gameObject;
+				List<Transform> children = new List<Transform>();
+				for (int i = 0; i < t.childCount; i++)
+					children.Add(t.GetChild(i));
+				GameObject found = Descend(children, names, index + 1);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
 		static void Tap(string path)
 		{
 			GameObject go = Find(path);
-			if (go != null && !UICamera.Tap(go))
+			Vector2 position;
+			if (go == null)
+				return;
+			if (UICamera.Hold(0, go, out position))
+				Touch(position);
+			else
 				Console.WriteLine("the touch did not reach " + path);
+		}
+
+		// Finger 0 touches down at the position for a frame, then lifts.
+		static void Touch(Vector2 position)
+		{
+			input.Enqueue(new KeyValuePair<Touch[], KeyCode[]>(new[] { new Touch { fingerId = 0, position = position, phase = TouchPhase.Began } }, null));
+			input.Enqueue(new KeyValuePair<Touch[], KeyCode[]>(new[] { new Touch { fingerId = 0, position = position, phase = TouchPhase.Ended } }, null));
+			Frames(2);
 		}
 
 		static void Type(string[] parts)
@@ -188,7 +276,7 @@ namespace UnityPlayer
 				if (methodIndex < 1)
 					continue;
 				string path = string.Join(" ", words, 0, methodIndex);
-				GameObject go = GameObject.Find(path);
+				GameObject go = Locate(path);
 				if (go == null)
 					continue;
 				if (argCount == 0)
