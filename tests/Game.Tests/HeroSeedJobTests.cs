@@ -13,6 +13,45 @@ namespace Game.Tests
 		}
 	}
 
+	/// <summary>The server stand-in with the hero seed: the dragon still an egg in the lair, the lord's last level not yet shown.</summary>
+	public class HeroSeedFixture : GameServerFixture
+	{
+		public HeroSeedFixture() : base("hero")
+		{
+		}
+	}
+
+	// The dragon's egg hatched from the lair's collect prompt and the new dragon named.
+	[Collection("PlayerLoop")]
+	public class HeroEggJobTests : IClassFixture<HeroSeedFixture>
+	{
+		readonly HeroSeedFixture server;
+
+		public HeroEggJobTests(HeroSeedFixture server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void LairsEggHatchesOnCollectAndTheNewDragonIsNamedOnceTheNameIsLongEnough()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.Null(PlayerData.inst.dragonData);
+				Transform prompt = CitadelSystem.inst.GetBuildControllerFromBuildingItem(CityManager.inst.GetBuildingFromID(11)).transform.Find("collectionroot/CollectionTrainUI(Clone)/button");
+				Hashtable sent = CityJobTests.Sent("city:collectTroop", () => Assert.True(UICamera.Tap(prompt.gameObject)));
+				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<DragonNamePopup>() != null);
+				DragonNamePopup popup = UnityEngine.Object.FindObjectOfType<DragonNamePopup>();
+				popup.mCityNameInput.value = "ab";
+				Assert.Equal("2/15", popup.mCharsRemainingValue.text);
+				Assert.False(popup.mOkBtn.isEnabled);
+				popup.mCityNameInput.value = "Smaug";
+				sent = CityJobTests.Sent("dragon:rename", () => Assert.True(UICamera.Tap(popup.mOkBtn.gameObject)));
+				Assert.Equal("Smaug", sent["name"].ToString());
+			});
+		}
+	}
+
 	// The hero area's jobs that need a job running: the running research's speed-up and cancel, the
 	// forge's collect.
 	[Collection("PlayerLoop")]
