@@ -135,5 +135,58 @@ namespace Game.Tests
 				Assert.Equal(502, Convert.ToInt32(sent["item_id"]));
 			});
 		}
+
+		static EquipmentTreasuryDlg Treasury()
+		{
+			CityJobTests.TapCircle(9, "id_armory");
+			return Open<EquipmentTreasuryDlg>();
+		}
+
+		[Fact]
+		public void TreasurysFragmentsCombineIntoTheirBlueprintAndSellForWood()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				ScrollChipContent chips = Treasury().scrollChipContent;
+				// Six fragments of the five that the boots' blueprint needs.
+				Assert.Equal("[FFFFFF]6[-]/5", chips.requireIcon.transform.Find("labels").GetComponent<UILabel>().text);
+				// The seed answers the combine with the blueprint made.
+				CityJobTests.Sent("Blacksmith:combineScroll", () => Tap(chips, "synthesizeBtn"));
+				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<ScrollChipSynthesizeSuccessfullyPopup>() != null);
+				ScrollChipSynthesizeSuccessfullyPopup combined = Open<ScrollChipSynthesizeSuccessfullyPopup>();
+				Assert.Equal("Leather Boots Blueprint", combined.scrollComponent.nameLabel.text);
+				combined.OnCloseBtnClick();
+
+				Tap(chips, "sellBtn");
+				SellScrollChipPopup sell = Open<SellScrollChipPopup>();
+				Assert.Equal("10", sell.woodLabel.text);
+				Hashtable sent = CityJobTests.Sent("Blacksmith:sellItem", () => Tap(sell, "sellBtn"));
+				Assert.Equal(9301, Convert.ToInt32(sent["item_id"]));
+				Assert.Equal(1, Convert.ToInt32(sent["amount"]));
+			});
+		}
+
+		[Fact]
+		public void TreasurySellsTheOwnedBlueprintAndDecomposesAPieceOfGear()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				EquipmentTreasuryDlg treasury = Treasury();
+				Assert.True(UICamera.Tap(treasury.tabBar.bar.buttons[1].gameObject));
+				Tap(treasury.scrollContent, "sellBtn");
+				SellScrollPopup sell = Open<SellScrollPopup>();
+				Assert.Equal("Leather Boots Blueprint", sell.itemNameLabel.text);
+				Assert.Equal("100", sell.woodLabel.text);
+				Hashtable sent = CityJobTests.Sent("Blacksmith:sellItem", () => Tap(sell, "sellBtn"));
+				Assert.Equal(9102, Convert.ToInt32(sent["item_id"]));
+
+				Assert.True(UICamera.Tap(treasury.tabBar.bar.buttons[2].gameObject));
+				Assert.Equal("Iron Sword", treasury.equipmentContent.info.equipComponent.equipmentScrollName.text);
+				Tap(treasury.equipmentContent, "btns/decomposeBtn");
+				EquipmentDecomposePopup decompose = Open<EquipmentDecomposePopup>();
+				sent = CityJobTests.Sent("Blacksmith:disassemble", () => Tap(decompose, "decomposeBtn"));
+				Assert.Equal(501, Convert.ToInt32(sent["item_id"]));
+			});
+		}
 	}
 }
