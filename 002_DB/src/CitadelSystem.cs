@@ -1607,7 +1607,8 @@ public class CitadelSystem : MonoBehaviour
 	public void Dispose ()
 	{
 		if (null != mCMP) {
-			UnityEngine.Object.Destroy (mCMP.gameObject);
+			// At once, so that the buildings let go of the DB tables before a restart disposes them.
+			UnityEngine.Object.DestroyImmediate (mCMP.gameObject);
 			mCMP = null;
 		}
 	}

@@ -55,7 +55,16 @@ public class RequestManager : MonoBehaviour
 		batch.Add(info);
 		batch.finishedEvent += (LoaderBatch b) =>
 		{
-			OnAnswer(b.GetResultInfo(action));
+			LoaderInfo result = b.GetResultInfo(action);
+			if (result.ResData == null)
+			{
+				// No answer: the network error box offers to send it again.
+				NetWorkDetector.Instance.RetryTip(() => SendRequest(action, postData, callback, blockScreen));
+			}
+			else
+			{
+				OnAnswer(result);
+			}
 			LoaderManager.inst.ReuqestDone();
 			_requesting = false;
 			SendNext();
@@ -94,8 +103,8 @@ public class RequestManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Turns the answer into a MessageInfo for MessageHub. Without an answer (the request failed or
-	/// timed out) only the callback hears of it, with false and no payload.
+	/// Turns the answer into a MessageInfo for MessageHub. A background load without an answer (it
+	/// failed or timed out) reaches only its callback, with false and no payload.
 	/// </summary>
 	private void OnAnswer(LoaderInfo info)
 	{

@@ -138,19 +138,5 @@ namespace Game.Tests
 
 			Assert.Equal("2", ((Hashtable)answer)["page"].ToString());
 		}
-
-		[Fact]
-		public void RequestToAServerThatIsNotThereAnswersFalseWithoutPayload()
-		{
-			Connect("http://127.0.0.1:" + GameServerFixture.FreePort() + "/api/");
-			bool? ret = null;
-			object answer = "none";
-
-			MessageHub.inst.GetPortByAction("City:upgradeObject").SendRequest(Utils.Hash("building_id", 7), (ok, payload) => { ret = ok; answer = payload; }, false);
-			FramesUntil(() => ret != null);
-
-			Assert.False(ret);
-			Assert.Null(answer);
-		}
 	}
 }
