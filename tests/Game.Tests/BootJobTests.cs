@@ -100,5 +100,27 @@ namespace Game.Tests
 				Assert.Equal(GameEngine.GameMode.CityMode, GameEngine.Instance.CurrentGameMode);
 			});
 		}
+
+		[Fact]
+		public void WorldButtonOpensTheMiniMapAtTheCitysKingdomAndItsKingdomButtonClosesIt()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				PublicHUD hud = UI.UIManager.inst.publicHUD;
+				Assert.True(UICamera.Tap(hud.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				Assert.True(UICamera.Tap(hud.WorldButton.gameObject));
+				PlayerLoop.Frame();
+				Assert.NotNull(MiniMapSystem.Instance);
+				Assert.True(hud.partMiniMap.activeSelf);
+				Assert.False(PVPSystem.inst.Map.gameObject.activeSelf);
+
+				Assert.True(UICamera.Tap(hud.KingdomButton.gameObject));
+				PlayerLoop.Frame();
+				Assert.Null(MiniMapSystem.Instance);
+				Assert.True(hud.partKingdom.activeSelf);
+				Assert.True(PVPSystem.inst.Map.gameObject.activeSelf);
+			});
+		}
 	}
 }
