@@ -1615,13 +1615,14 @@ public class CitadelSystem : MonoBehaviour
 	
 	private void BroadcastOpeningCinematic ()
 	{
-		// The beginner tutorial starts from its saved point unless the point is "finished" or the
-		// tutorial is skipped.
+		// The opening cinematic (once a device) and the beginner tutorial from its saved point,
+		// unless the point is "finished" or the tutorial is skipped.
 		if (NewTutorial.skipTutorial)
 			return;
 		NewTutorialRecord rec = NewTutorial.Instance.GetNewRecord ();
 		string str = NewTutorial.Instance.GetRecordPoint ("beginner");
 		if ("finished" != str) {
+			GameEngine.Instance.PlayOpeningCinematic ();
 			NewTutorial.Instance.InitTutorial ("beginner");
 			NewTutorial.Instance.LoadTutorialData (str);
 		}

@@ -6,7 +6,7 @@
 // Entry points for a host (nothing is drawn, so a touch has no picture to land on):
 //  - UICamera.Tap(go): a whole touch on that object, as a finger pressing and releasing on it:
 //    OnPress(true), OnPress(false), UICamera.onClick, OnClick. It is not delivered when the object is
-//    inactive, its collider is off, or the UICamera that draws its layer does not take events from it.
+//    inactive, its collider is off, or no UICamera that draws its layer takes events from it.
 //  - Input.Feed(touches) before a frame: the first UICamera's Update hit-tests each touch against the
 //    box colliders of the layers that the cameras take events from, and sends the same messages.
 using System.Collections.Generic;
@@ -174,13 +174,13 @@ public class UICamera : MonoBehaviour
 		return (p != null ? p.depth * 1000 : 0) + (w != null ? w.depth : 0);
 	}
 
-	/// <summary>The UICamera whose camera draws the layer, if any.</summary>
-	static UICamera FindForLayer(int layer)
+	/// <summary>The first UICamera whose camera draws the layer (and, with events, takes events from it), if any.</summary>
+	static UICamera FindForLayer(int layer, bool events)
 	{
 		foreach (UICamera uc in list)
 		{
 			Camera cam = uc.cachedCamera;
-			if (cam != null && (cam.cullingMask & (1 << layer)) != 0)
+			if (cam != null && (cam.cullingMask & (events ? (int)uc.eventReceiverMask : -1) & (1 << layer)) != 0)
 				return uc;
 		}
 		return null;
@@ -194,8 +194,8 @@ public class UICamera : MonoBehaviour
 		Collider col = go.GetComponent<Collider>();
 		if (col != null && !col.enabled)
 			return false;
-		UICamera uc = FindForLayer(go.layer);
-		if (uc != null && (uc.eventReceiverMask & (1 << go.layer)) == 0)
+		UICamera uc = FindForLayer(go.layer, true);
+		if (uc == null && FindForLayer(go.layer, false) != null)
 			return false;
 		current = uc;
 		currentCamera = uc != null ? uc.cachedCamera : null;

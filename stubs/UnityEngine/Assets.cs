@@ -353,6 +353,12 @@ namespace UnityEngine
 			if (equals > 0)
 			{
 				string text = typeName.Substring(equals + 1);
+				// "path#child layer=NAME": the object's layer.
+				if (typeName.StartsWith("layer=", StringComparison.Ordinal))
+				{
+					node.gameObject.layer = LayerMask.NameToLayer(text);
+					return;
+				}
 				foreach (Component c in node.GetComponents<Component>())
 				{
 					FieldInfo f = c.GetType().GetField(typeName.Substring(0, equals), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
