@@ -123,4 +123,61 @@ namespace Game.Tests
 			});
 		}
 	}
+
+	public class FreshSeedFixture : GameServerFixture
+	{
+		public FreshSeedFixture() : base("fresh")
+		{
+		}
+	}
+
+	// A new player: the opening cinematic, then the beginner tutorial's steps, each tap ending one and
+	// saving the tutorial's progress on the server.
+	[Collection("PlayerLoop")]
+	public class TutorialJobTests : IClassFixture<FreshSeedFixture>
+	{
+		readonly FreshSeedFixture server;
+
+		public TutorialJobTests(FreshSeedFixture server)
+		{
+			this.server = server;
+		}
+
+		static string Saved(Hashtable sent)
+		{
+			return System.Text.Encoding.Default.GetString(Convert.FromBase64String(sent["tutorial"].ToString()));
+		}
+
+		[Fact]
+		public void NewPlayerSeesTheOpeningCinematicThenTheTutorialsStepsWhichSaveTheirProgress()
+		{
+			PlayerPrefs.DeleteKey("openingcinematic");
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.Equal(1, PlayerPrefs.GetInt("openingcinematic"));
+				TutorialDialog dialog = UnityEngine.Object.FindObjectOfType<TutorialDialog>();
+				Func<string> said = () => dialog.npcGroup.GetComponentInChildren<TalkMode>().content.text;
+				Assert.True(TutorialManager.Instance.IsRunning);
+				Assert.Contains("Welcome, my lord!", said());
+				// The city takes no touch while the tutorial runs.
+				Assert.False(UICamera.Tap(UI.UIManager.inst.publicHUD.mAllianceBtn));
+
+				Hashtable sent = CityJobTests.Sent("Player:setTutorial", () =>
+				{
+					Assert.True(UICamera.Tap(dialog.npcGroup));
+					// A second tap while the step fades out is not taken.
+					Assert.False(UICamera.Tap(dialog.npcGroup));
+				});
+				Assert.Equal("{\"currentProcess\":{\"beginner\":\"Tutorial_stronghold.1\"}}", Saved(sent));
+				PlayerLoop.Run(0.5f);
+				Assert.Contains("The stronghold", said());
+
+				sent = CityJobTests.Sent("Player:setTutorial", () => Assert.True(UICamera.Tap(dialog.npcGroup)));
+				Assert.Equal("{\"currentProcess\":{\"beginner\":\"finished\"}}", Saved(sent));
+				PlayerLoop.Run(0.5f);
+				Assert.False(TutorialManager.Instance.IsRunning);
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mAllianceBtn));
+			});
+		}
+	}
 }
