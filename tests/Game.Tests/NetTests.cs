@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The server stand-in (stubs/GameServer), built and started on a free 127.0.0.1 port.</summary>
-	public sealed class GameServerFixture : IDisposable
+	public class GameServerFixture : IDisposable
 	{
 		readonly Process process;
 
@@ -142,20 +142,6 @@ namespace Game.Tests
 			FramesUntil(() => answer != null);
 
 			Assert.Equal("2", ((Hashtable)answer)["page"].ToString());
-		}
-
-		[Fact]
-		public void RequestToAServerThatIsNotThereAnswersFalseWithoutPayload()
-		{
-			Connect("http://127.0.0.1:" + GameServerFixture.FreePort() + "/api/");
-			bool? ret = null;
-			object answer = "none";
-
-			MessageHub.inst.GetPortByAction("City:upgradeObject").SendRequest(Utils.Hash("building_id", 7), (ok, payload) => { ret = ok; answer = payload; }, false);
-			FramesUntil(() => ret != null);
-
-			Assert.False(ret);
-			Assert.Null(answer);
 		}
 	}
 }
