@@ -379,7 +379,7 @@ namespace UnityEngine
 				string method = typeName.Substring(colon + 1);
 				Component target = null;
 				for (Transform up = node; target == null && up != null; up = up.parent)
-					target = Array.Find(up.GetComponents<Component>(), c => c.GetType().GetMethod(method) != null);
+					target = Array.Find(up.GetComponents<Component>(), c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(m => m.Name == method));
 				foreach (Component c in node.GetComponents<Component>())
 				{
 					FieldInfo list = c.GetType().GetField(typeName.Substring(0, colon));

@@ -1,0 +1,84 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// More of the city's jobs from the seed city: a unit's details and its dismissal, the wounded's
+	// dismissal, a building's demolition.
+	[Collection("PlayerLoop")]
+	public class CityJobTests2 : IClassFixture<GameServerFixture>
+	{
+		readonly GameServerFixture server;
+
+		public CityJobTests2(GameServerFixture server)
+		{
+			this.server = server;
+		}
+
+		static GameObject Child(Component parent, string name)
+		{
+			return parent.transform.Find(name).gameObject;
+		}
+
+		/// <summary>Taps the object, then waits for the view of that type that it opens.</summary>
+		internal static T TapFor<T>(GameObject button) where T : Component
+		{
+			Assert.True(UICamera.Tap(button));
+			BootTests.Until(() => UnityEngine.Object.FindObjectOfType<T>() != null);
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		[Fact]
+		public void TroopDetailsDismissTheTypedCountCappedAtTheTroopsOwned()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(6, "id_train");
+				TrainTroopDlg dlg = UnityEngine.Object.FindObjectOfType<TrainTroopDlg>();
+				BarracksMoreInfoPopup details = TapFor<BarracksMoreInfoPopup>(dlg.moreInfoBtn.gameObject);
+				Assert.Equal("10", details.quantityLabel.text);
+
+				details.dismissInputLabel.value = "900";
+				Assert.Equal("10", details.dismissInputLabel.value);
+				DismissTroopConfirmPopup confirm = TapFor<DismissTroopConfirmPopup>(Child(details, "dismissBtn"));
+				Hashtable sent = CityJobTests.Sent("City:dismissTroops", () => Assert.True(UICamera.Tap(Child(confirm, "m_OkayButton"))));
+				Assert.Equal("10", ((Hashtable)sent["troops"])["infantry_t2"].ToString());
+			});
+		}
+
+		[Fact]
+		public void HospitalDismissesTheSlidersShareOfAWoundedType()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(7, "id_heal");
+				HospitalHealDlg dlg = UnityEngine.Object.FindObjectOfType<HospitalHealDlg>();
+				HealUnitRender row = dlg.grid.GetComponentInChildren<HealUnitRender>();
+				DissmissHealTroopPopup popup = TapFor<DissmissHealTroopPopup>(row.disMissBtn.gameObject);
+				Assert.Equal("20", popup.countLabel.text);
+
+				popup.countSlider.value = 0.25f;
+				Hashtable sent = CityJobTests.Sent("City:dismissHospitalTroops", () => Assert.True(UICamera.Tap(Child(popup, "dismissBtn"))));
+				Assert.Equal("5", ((Hashtable)sent["troops"])["infantry_t1"].ToString());
+			});
+		}
+
+		[Fact]
+		public void HouseInfoDemolishesAfterBothConfirmations()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(5, "id_info");
+				BuildingInfoBaseDlg info = UnityEngine.Object.FindObjectOfType<BuildingInfoBaseDlg>();
+				DestroyConfirmPopup first = TapFor<DestroyConfirmPopup>(info.leftBtn.gameObject);
+				FinalDeconstructConfirmPopup last = TapFor<FinalDeconstructConfirmPopup>(Child(first, "destroyBtn"));
+				Assert.NotNull(last.mIcon.GetComponentInChildren<UI2DSprite>());
+
+				Hashtable sent = CityJobTests.Sent("City:deconstructObject", () => Assert.True(UICamera.Tap(last.yesBtn.gameObject)));
+				Assert.Equal("5", sent["building_id"].ToString());
+			});
+		}
+	}
+}
