@@ -429,6 +429,11 @@ namespace UnityEngine
 				{
 					f.SetValue(c, Child(c, f.Name, ft, depth));
 				}
+				else if (ft == typeof(AnimationCurve) && f.GetValue(c) == null)
+				{
+					// The scene serializes a curve field as a curve, never as nothing.
+					f.SetValue(c, new AnimationCurve());
+				}
 				else if (ft == typeof(TextAsset) && f.GetValue(c) == null)
 				{
 					// A text asset that the scene gave the field: the file TextAsset/<field> under the data folder.

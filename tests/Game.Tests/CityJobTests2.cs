@@ -6,7 +6,8 @@ using Xunit;
 namespace Game.Tests
 {
 	// More of the city's jobs from the seed city: a unit's details and its dismissal, the wounded's
-	// dismissal, a building's demolition.
+	// dismissal, a building's demolition, the city's stats, the
+	// parade ground's army.
 	[Collection("PlayerLoop")]
 	public class CityJobTests2 : IClassFixture<GameServerFixture>
 	{
@@ -78,6 +79,40 @@ namespace Game.Tests
 
 				Hashtable sent = CityJobTests.Sent("City:deconstructObject", () => Assert.True(UICamera.Tap(last.yesBtn.gameObject)));
 				Assert.Equal("5", sent["building_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void CityStatsListEachTabsBuildingsWithTheirIconAndRate()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(1, "id_boost_list");
+				CityStatsPopup stats = UnityEngine.Object.FindObjectOfType<CityStatsPopup>();
+				CityResouceBuildingItem row = stats.grid.GetComponentInChildren<CityResouceBuildingItem>();
+				Assert.Equal("100/h", row.speed.text);
+				Assert.Equal("ui_farm_l1(Clone)", row.buildingContainer.GetComponentInChildren<UI2DSprite>().name);
+
+				Assert.True(UICamera.Tap(stats.buttonBar.buttons[1].gameObject));
+				row = stats.grid.GetComponentInChildren<CityResouceBuildingItem>();
+				Assert.Equal("ui_lumber_mill_l1(Clone)", row.buildingContainer.GetComponentInChildren<UI2DSprite>().name);
+				Assert.Equal("100/h", stats.baseValueLabel.text);
+			});
+		}
+
+		[Fact]
+		public void ParadeGroundListsTheArmyAndEachClassShare()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				BuildingController ground = Array.Find(UnityEngine.Object.FindObjectsOfType<BuildingController>(), b => b.IsParadeGround);
+				ParadeGroundDlg dlg = TapFor<ParadeGroundDlg>(ground.gameObject);
+				ParadeGroundDlgDetailSlot[] rows = dlg.grid.GetComponentsInChildren<ParadeGroundDlgDetailSlot>();
+				string[] counts = Array.ConvertAll(rows, r => r.transform.Find("troopCount").GetComponent<UILabel>().text);
+				Array.Sort(counts);
+				Assert.Equal(new[] { "10/10", "50/50" }, counts);
+				Assert.Equal("100%", dlg.classProgress[0].percentText.text);
+				Assert.Equal("0%", dlg.classProgress[1].percentText.text);
 			});
 		}
 	}
