@@ -385,7 +385,7 @@ namespace UnityEngine
 				string method = typeName.Substring(colon + 1);
 				Component target = null;
 				for (Transform up = node; target == null && up != null; up = up.parent)
-					target = Array.Find(up.GetComponents<Component>(), c => c.GetType().GetMethod(method) != null);
+					target = Array.Find(up.GetComponents<Component>(), c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(m => m.Name == method));
 				foreach (Component c in node.GetComponents<Component>())
 				{
 					FieldInfo list = c.GetType().GetField(typeName.Substring(0, colon));
@@ -434,6 +434,11 @@ namespace UnityEngine
 				else if (IsViewType(ft) && f.GetValue(c) == null)
 				{
 					f.SetValue(c, Child(c, f.Name, ft, depth));
+				}
+				else if (ft == typeof(AnimationCurve) && f.GetValue(c) == null)
+				{
+					// The scene serializes a curve field as a curve, never as nothing.
+					f.SetValue(c, new AnimationCurve());
 				}
 				else if (ft == typeof(TextAsset) && f.GetValue(c) == null)
 				{
