@@ -603,6 +603,7 @@ public class GameEngine : MonoBehaviour
         NotificationManager.Instance.Initialize();
         ResearchManager.inst.Init();
         ItemBag.Instance.Initialize();
+        IAPStorePackagePayload.Instance.Initialize();
         _initialized = true;
 
         GameModeStarted(false);
