@@ -24,12 +24,9 @@ namespace Game.Tests
 			return Object.FindObjectOfType<T>();
 		}
 
-		static Hashtable Sent(string action, GameObject button)
+		internal static Hashtable Sent(string action, GameObject button)
 		{
-			Hashtable sent = null;
-			MessageHub.inst.GetPortByAction(action).AddEvent(payload => sent = payload as Hashtable);
-			Assert.True(UICamera.Tap(button));
-			BootTests.Until(() => sent != null);
+			Hashtable sent = CityJobTests.Sent(action, () => Assert.True(UICamera.Tap(button)));
 			Assert.NotNull(sent);
 			return sent;
 		}
@@ -87,6 +84,110 @@ namespace Game.Tests
 
 				Assert.NotNull(Tapped<SignPopup>(GameObject.Find("CityMap/mReceptionBuilding")));
 			});
+		}
+	}
+
+	public class ItemsSeedFixture : GameServerFixture
+	{
+		public ItemsSeedFixture() : base("alliance")
+		{
+		}
+	}
+
+	// Item jobs on the alliance seed: its house being built, its recommended quest done, its speed-up
+	// fragments and its timer chest.
+	[Collection("PlayerLoop")]
+	public class ItemSeedJobTests : IClassFixture<ItemsSeedFixture>
+	{
+		readonly ItemsSeedFixture server;
+
+		public ItemSeedJobTests(ItemsSeedFixture server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void SpeedUpPopupListsTheOwnedSpeedUpsAndUsesTheSelectedOnTheRunningJob()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(5, "march_speedup");
+				SpeedUpPopUp popup = Object.FindObjectOfType<SpeedUpPopUp>();
+				SpeedUpItem[] items = popup.group.GetComponentsInChildren<SpeedUpItem>();
+				Assert.Equal(new[] { "1-Minute Speed Up", "1-Hour Speed Up" }, items.Select(i => i.labels[0].text));
+				Assert.True(items[0].Selected);
+				// 5 one-minute items cover less than the time left: all 5 are offered.
+				Assert.Equal("5", popup.inputLabel.value);
+
+				Hashtable sent = ItemJobTests.Sent("Item:useConsumableItem", popup.useButton.gameObject);
+				Assert.Equal("79001", sent["job_id"].ToString());
+				Assert.Equal("10005", sent["item_id"].ToString());
+				Assert.Equal("5", sent["amount"].ToString());
+			});
+		}
+
+		[Fact]
+		public void ComposeButtonOfAFragmentOpensItsRecipeAndSendsTheCountPicked()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				ItemStore store = Tapped<ItemStore>(UI.UIManager.inst.publicHUD.mInventoryBtn.gameObject);
+				Assert.True(UICamera.Tap(store.itemStoreDlg.buttonBar.buttons[1].gameObject));
+				ItemGroupRenderer row = store.itemStoreDlg.table.GetComponentsInChildren<ItemGroupRenderer>().Single();
+				Assert.True(UICamera.Tap(row.itemRenderers[0].gameObject));
+				Assert.False(row.useBt.gameObject.activeSelf);
+				ItemComposePopup popup = Tapped<ItemComposePopup>(row.composeBt.gameObject);
+				Assert.Equal("1-Hour Speed Up", popup.tarItem.labels[0].text);
+				Assert.Equal("25/10", popup.notscrollroot.GetComponentInChildren<Icon>().labels[0].text);
+				// The picker starts at none, which cannot be combined; 25 fragments at 10 a speed-up make 2 at most.
+				Assert.Equal("0", popup.tarNum.text);
+				Assert.False(popup.useBtn.isEnabled);
+				popup.spb.input.value = "3";
+				Assert.Equal("2", popup.tarNum.text);
+				popup.spb.input.value = "1";
+				Assert.True(popup.useBtn.isEnabled);
+				Hashtable sent = ItemJobTests.Sent("Item:compose", popup.useBtn.gameObject);
+				Assert.Equal("1", sent["compose_id"].ToString());
+				Assert.Equal("1", sent["amount"].ToString());
+			});
+		}
+
+		[Fact]
+		public void QuestTipClaimsTheDoneRecommendedQuestAndThenHides()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				QuestTipDlg tip = UI.UIManager.inst.publicHUD.GetComponentInChildren<QuestTipDlg>();
+				Assert.Equal("Upgrade the Stronghold to level 3", tip.questName.text);
+				Assert.True(tip.finish.gameObject.activeSelf);
+
+				Hashtable sent = ItemJobTests.Sent("Quest:collectEmpireQuestReward", tip.gameObject);
+				Assert.Equal("1", sent["quest_id"].ToString());
+				PlayerLoop.Frame();
+				Assert.Null(DB.DBManager.inst.DB_Quest.RecommendQuest);
+				Assert.False(tip.gameObject.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void PostClaimsTheTimerChestAndShowsEachItemItHeld()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				GameObject post = GameObject.Find("CityMap/mPostBuilding");
+				CityJobTests.Sent("Gift:openTimerChest", () => Assert.True(UICamera.Tap(post)));
+				PlayerLoop.Frame();
+				TimerChestConfirmPopup popup = Object.FindObjectOfType<TimerChestConfirmPopup>();
+				Assert.Equal("5-Minute Speed Up", popup.LB_Name.text);
+				Assert.Equal("X 2", popup.LB_Count.text);
+			});
+		}
+
+		static T Tapped<T>(GameObject go) where T : Component
+		{
+			Assert.True(UICamera.Tap(go));
+			PlayerLoop.Frame();
+			return Object.FindObjectOfType<T>();
 		}
 	}
 }
