@@ -220,13 +220,12 @@ public class AllianceInvitesApplicantsDlg : UI.Dialog
         }
         mSentInvitesPage.mSearchResultList.Clear();
 
-        // This takes every record for the alliance that has the asking status, with no check on
-        // whether the record is an invite or an application.
+        // The alliance's invitations: its records with the inviting status.
         List<DB.AllianceInvitedApplyData> applyList = DB.DBManager.inst.DB_AllianceInviteApply.GetDataByAllianceId(PlayerData.inst.allianceId);
         int itemCount = 0;
         foreach (DB.AllianceInvitedApplyData apply in applyList)
         {
-            if (apply.status == DB.AllianceInvitedApplyData.Status.asking)
+            if (apply.status == DB.AllianceInvitedApplyData.Status.inviting)
             {
                 GameObject obj = Utils.DuplicateGOB(mSentInvitesPage.mSentInviteItemPrefab);
                 AllianceInvitesRevokePanel item = obj.GetComponent<AllianceInvitesRevokePanel>();

@@ -416,14 +416,15 @@ public class PublicHUD : UI.Hud
 
 	/// <summary>
 	/// The badge shows help requests plus alliance war count plus pending invites and applications;
-	/// help and war are only counted when the player has an alliance id above 0.
+	/// help and war are only counted when the player's alliance row is there (a join applies the
+	/// player's new alliance id before the alliance's row).
 	/// </summary>
 	private void UpdateAllianceBadgeCount()
 	{
 		int helpCount = 0;
 		int allianceWarCount = 0;
 		int inviteAndApplyCount = 0;
-		if (PlayerData.inst.allianceId > 0)
+		if (PlayerData.inst.allianceData != null)
 		{
 			helpCount = PlayerData.inst.allianceData.helps.GetValidHelpCount();
 			allianceWarCount = GameEngine.Instance.marchSystem.allianceWarCount;
