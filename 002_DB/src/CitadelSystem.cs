@@ -1607,7 +1607,7 @@ public class CitadelSystem : MonoBehaviour
 	public void Dispose ()
 	{
 		if (null != mCMP) {
-			UnityEngine.Object.Destroy (mCMP.gameObject);
+			UnityEngine.Object.DestroyImmediate (mCMP.gameObject);
 			mCMP = null;
 		}
 	}

@@ -398,6 +398,9 @@ public class ClientMailStorage : IMailStorage
                 result = new PlayerMessage();
                 break;
             case MailType.MAIL_TYPE_SYSTEM_NOTICE:
+            case MailType.MAIL_TYPE_SYSTEM_NOTICE_MULTI_LANG:
+            case MailType.MAIL_TYPE_SYSTEM_VERSION:
+            case MailType.MAIL_TYPE_SYSTEM_INTEGRAL_REWARD:
                 result = new SystemMessage();
                 break;
             case MailType.MAIL_TYPE_PVP_BATTLE_REPORT:

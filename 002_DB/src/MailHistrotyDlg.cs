@@ -235,6 +235,14 @@ public class MailHistrotyDlg : Dialog
   UpdateUI();
     }
 
+    /// <summary>
+    /// Deletes the thread's mail and goes back to the mailbox, which draws its list again.
+    /// </summary>
+    public void OnDeleteBtnPressed()
+    {
+        controller.DeleteMailList((int)mail.category, new List<AbstractMailEntry>() { mail }, notDeleteFully => UIManager.inst.BackToPreDlg(null, null));
+    }
+
     private void OnBackBtnClicked()
     {
         UIManager.inst.BackToPreDlg(null, null);

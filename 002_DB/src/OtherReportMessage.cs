@@ -30,6 +30,7 @@ public class OtherReportMessage : AbstractMailEntry
 
     public override void Display()
     {
+        UI.UIManager.inst.OpenPopup("Report/OtherReportPopup", new BaseReportPopup.Parameter() { mail = this });
         base.Display();
     }
 }

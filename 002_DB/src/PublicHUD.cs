@@ -206,7 +206,8 @@ public class PublicHUD : UI.Hud
 
 	/// <summary>
 	/// The Init calls run before the name and icon tables are loaded, and the alliance badge is
-	/// counted last, after InitPublic has subscribed to the data events.
+	/// counted last, after InitPublic has subscribed to the data events; the mail badge waits for
+	/// the server's unread count.
 	/// </summary>
 	private void Start()
 	{
@@ -218,6 +219,20 @@ public class PublicHUD : UI.Hud
 		IconManager.Instance.Initialize(GameEngine.Instance.iconLookupTable.text);
 
 		UpdateAllianceBadgeCount();
+		PlayerData.inst.mail.API.GetUnreadCount(OnUnreadMailCount);
+	}
+
+	/// <summary>
+	/// The server counts the unread mails of each category; the badge shows their sum.
+	/// </summary>
+	private void OnUnreadMailCount(Hashtable countByCategory)
+	{
+		int count = 0;
+		foreach (object value in countByCategory.Values)
+		{
+			count += Convert.ToInt32(value);
+		}
+		SetMailBadgeCount(count);
 	}
 
 	/// <summary>

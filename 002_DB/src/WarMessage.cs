@@ -1,4 +1,5 @@
 using System.Collections;
+using UI;
 
 /// <summary>
 /// A battle or scout report (PVP battle, PVP scout, PVE battle). The report lists show its
@@ -22,5 +23,18 @@ public class WarMessage : AbstractMailEntry
 			int.Parse(location[Coordinate.Params.LOCATION_X].ToString()),
 			int.Parse(location[Coordinate.Params.LOCATION_Y].ToString()));
 		return coordinate.ToString();
+	}
+
+	/// <summary>
+	/// A PVP battle opens the battle report, a PVE battle the monster report, each read from the
+	/// mail's record; a scout report opens none. The base marks the mail read.
+	/// </summary>
+	public override void Display()
+	{
+		if (type == MailType.MAIL_TYPE_PVP_BATTLE_REPORT)
+			UIManager.inst.OpenPopup("Report/AllianceMailPopup", new BaseReportPopup.Parameter() { mail = this, hashtable = data });
+		else if (type == MailType.MAIL_TYPE_PVE_BATTLE_REPORT)
+			UIManager.inst.OpenPopup("Report/MonsterReportPopup", new BaseReportPopup.Parameter() { mail = this, hashtable = data });
+		base.Display();
 	}
 }

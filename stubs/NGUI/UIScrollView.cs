@@ -1,6 +1,7 @@
 // Stand-in for NGUI's scrolling: UIScrollView (moves its content by moving the panel and its clip offset
 // the other way, keeps it within bounds, reports drags), UIDragScrollView (passes presses and drags on a
 // widget to its scroll view), UICenterOnChild (centres the child nearest the panel's centre),
+// UICenterOnClick (a tapped child is centred by the UICenterOnChild above it),
 // UIWrapContent (reuses a few children as rows of a long list) and SpringPosition (eases an object to a
 // target). Moves that NGUI animates with springs happen at once here; nothing is drawn.
 using System.Collections.Generic;
@@ -318,6 +319,16 @@ public class UICenterOnChild : MonoBehaviour
 			onCenter(mCenteredObject);
 		if (onFinished != null)
 			onFinished();
+	}
+}
+
+public class UICenterOnClick : MonoBehaviour
+{
+	void OnClick()
+	{
+		UICenterOnChild center = GetComponentInParent<UICenterOnChild>();
+		if (center != null && center.enabled)
+			center.CenterOn(transform);
 	}
 }
 

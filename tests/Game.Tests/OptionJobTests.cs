@@ -84,7 +84,7 @@ namespace Game.Tests
 				SettingDlg dlg = Settings();
 				NotificationSettingPopup popup = Tapped<NotificationSettingPopup>(dlg.tabSettingMenuContent.transform.Find("notificationBtn").gameObject);
 				NotificationSettingItem mail = popup.grid.GetComponentsInChildren<NotificationSettingItem>()[2];
-				Assert.Equal("notification_mail_title", mail.title.text);
+				Assert.Equal("Mail", mail.title.text);
 				try
 				{
 					Assert.True(UICamera.Tap(mail.toggle.gameObject));

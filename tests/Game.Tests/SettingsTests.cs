@@ -29,8 +29,8 @@ namespace Game.Tests
 
 			NotificationSettingItem[] rows = popup.grid.GetComponentsInChildren<NotificationSettingItem>(true).Where(r => r != popup.itemPrefab).ToArray();
 			Assert.Equal(new[] { 1, 2, 3, 4, 6, 7, 5 }, rows.Select(r => r.type));
-			Assert.Equal("notification_mail_title", rows[2].title.text);
-			Assert.Equal("notification_gve_desc", rows[5].desc.text);
+			Assert.Equal("Mail", rows[2].title.text);
+			Assert.Equal("When monsters attack", rows[5].desc.text);
 			Assert.Equal(new[] { true, true, false, true, true, true, true }, rows.Select(r => r.Selected));
 
 			// The player switches mail back on: the setting is saved (and sent; no server answers here).
