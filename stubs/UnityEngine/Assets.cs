@@ -277,7 +277,8 @@ namespace UnityEngine
 				return;
 			}
 			// "path#child/field =other/path": the field refers to the object at other/path in the view
-			// (its component of the field's type), as the scene shared one object between two fields.
+			// (its component of the field's type), as the scene shared one object between two fields;
+			// the field may be one of a [Serializable] panel of the child's component.
 			if (typeName.StartsWith("="))
 			{
 				int slash = childPath.LastIndexOf('/');
@@ -286,7 +287,17 @@ namespace UnityEngine
 				GameObject other = root.transform.Find(typeName.Substring(1)).gameObject;
 				foreach (Component c in owner.GetComponents<Component>())
 				{
-					FieldInfo f = c.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+					BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+					FieldInfo f = c.GetType().GetField(field, any);
+					object holder = c;
+					foreach (FieldInfo pf in Cloner.SerializedFields(c.GetType()))
+					{
+						if (f == null && IsGamePanel(pf.FieldType) && pf.GetValue(c) != null && pf.FieldType.GetField(field, any) != null)
+						{
+							holder = pf.GetValue(c);
+							f = pf.FieldType.GetField(field, any);
+						}
+					}
 					if (f == null || !IsViewType(f.FieldType))
 						continue;
 					Transform own = owner.Find(field);
@@ -295,7 +306,7 @@ namespace UnityEngine
 					Component shared = f.FieldType == typeof(GameObject) ? null : other.GetComponent(f.FieldType);
 					if (f.FieldType != typeof(GameObject) && shared == null)
 						FillFields(shared = other.AddComponent(f.FieldType), 1);
-					f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)other : shared);
+					f.SetValue(holder, f.FieldType == typeof(GameObject) ? (object)other : shared);
 				}
 				return;
 			}

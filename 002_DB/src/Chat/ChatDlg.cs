@@ -1,4 +1,5 @@
 using System.Text;
+using DB;
 using UI;
 
 namespace Chat
@@ -6,7 +7,10 @@ namespace Chat
 	/// <summary>
 	/// The chat screen: the messages of one channel, oldest first, one "name: text" a line, and an
 	/// input to send a line to it. Opened with a personal Parameter it shows the player's private
-	/// talk with that player; otherwise the kingdom channel. It follows new messages while shown.
+	/// talk with that player; otherwise the kingdom channel. Its tabs switch to the kingdom, the
+	/// alliance's channel or the next of the rooms the player is in; a room's settings and members
+	/// open over it, as do the room search (JoinRoomDlg), the new room's steps (CreateRoomStepDlg1)
+	/// and the contacts (ContactDlg). It follows new messages while shown.
 	/// </summary>
 	public class ChatDlg : Dialog
 	{
@@ -15,7 +19,9 @@ namespace Chat
 			public enum ChannelType
 			{
 				kingdom,
-				personal
+				personal,
+				alliance,
+				room
 			}
 
 			public ChannelType channelType;
@@ -27,8 +33,15 @@ namespace Chat
 		public UILabel messageList;
 		public UIInput input;
 
+		public JoinRoomDlg joinRoom;
+		public CreateRoomStepDlg1 createRoom;
+		public ChatRoomSetting roomSetting;
+		public ChatRoomMemberList roomMembers;
+		public ContactDlg contacts;
+
 		private Parameter.ChannelType _channelType;
 		private long _privateChannelId;
+		private long _roomChannelId;
 
 		public override void OnShow(UIControler.UIParameter orgParam)
 		{
@@ -43,9 +56,7 @@ namespace Chat
 			}
 			else
 			{
-				_channelType = Parameter.ChannelType.kingdom;
-				ChatChannel kingdom = chat.kingdomChannel;
-				channelName.text = kingdom != null ? kingdom.channelName : string.Empty;
+				OnKingdomClick();
 			}
 			chat.onMessageReceived += OnMessageReceived;
 			ShowMessages();
@@ -62,6 +73,79 @@ namespace Chat
 			ShowMessages();
 		}
 
+		public void OnKingdomClick()
+		{
+			ShowChannel(Parameter.ChannelType.kingdom, GameEngine.Instance.ChatManager.kingdomChannel);
+		}
+
+		/// <summary>
+		/// Without an alliance there is no channel: the list stays empty and nothing is sent.
+		/// </summary>
+		public void OnAllianceClick()
+		{
+			ShowChannel(Parameter.ChannelType.alliance, GameEngine.Instance.ChatManager.allianceChannel);
+		}
+
+		/// <summary>
+		/// Each tap steps to the next room the player is in, after the last back to the first.
+		/// </summary>
+		public void OnRoomClick()
+		{
+			ChatManager chat = GameEngine.Instance.ChatManager;
+			if (chat.roomChannels.Count == 0)
+			{
+				return;
+			}
+			int next = (chat.roomChannels.IndexOf(_roomChannelId) + 1) % chat.roomChannels.Count;
+			_roomChannelId = chat.roomChannels[next];
+			ShowChannel(Parameter.ChannelType.room, chat.GetChannel(_roomChannelId));
+		}
+
+		private void ShowChannel(Parameter.ChannelType type, ChatChannel channel)
+		{
+			_channelType = type;
+			channelName.text = channel != null ? channel.channelName : string.Empty;
+			ShowMessages();
+		}
+
+		public void OnJoinRoomClick()
+		{
+			joinRoom.Show();
+		}
+
+		public void OnCreateRoomClick()
+		{
+			createRoom.Show();
+		}
+
+		/// <summary>
+		/// The settings and the members are those of the room shown; elsewhere they do not open.
+		/// </summary>
+		public void OnRoomSettingClick()
+		{
+			ChatRoomData room = DBManager.inst.DB_room.GetRoomByChannelId(_roomChannelId);
+			if (_channelType == Parameter.ChannelType.room && room != null)
+			{
+				roomSetting.gameObject.SetActive(true);
+				roomSetting.Setup(room);
+			}
+		}
+
+		public void OnRoomMembersClick()
+		{
+			ChatRoomData room = DBManager.inst.DB_room.GetRoomByChannelId(_roomChannelId);
+			if (_channelType == Parameter.ChannelType.room && room != null)
+			{
+				roomMembers.gameObject.SetActive(true);
+				roomMembers.Setup(room.roomId);
+			}
+		}
+
+		public void OnContactsClick()
+		{
+			contacts.OpenDialog();
+		}
+
 		/// <summary>
 		/// An empty or blank input sends nothing, nor does any input while the chat has not got the
 		/// channel yet (before it connected).
@@ -69,7 +153,8 @@ namespace Chat
 		public void OnSendClick()
 		{
 			string text = input.value.Trim();
-			if (text.Length == 0 || Channel() == null)
+			ChatChannel channel = Channel();
+			if (text.Length == 0 || channel == null)
 			{
 				return;
 			}
@@ -80,7 +165,7 @@ namespace Chat
 			}
 			else
 			{
-				chat.SendGroupMessage(chat.kingdomChannelId, text);
+				chat.SendGroupMessage(channel.channelId, text);
 			}
 			input.value = string.Empty;
 			ShowMessages();
@@ -116,7 +201,17 @@ namespace Chat
 		private ChatChannel Channel()
 		{
 			ChatManager chat = GameEngine.Instance.ChatManager;
-			return _channelType == Parameter.ChannelType.personal ? chat.userChannel : chat.kingdomChannel;
+			switch (_channelType)
+			{
+				case Parameter.ChannelType.personal:
+					return chat.userChannel;
+				case Parameter.ChannelType.alliance:
+					return chat.allianceChannel;
+				case Parameter.ChannelType.room:
+					return chat.GetChannel(_roomChannelId);
+				default:
+					return chat.kingdomChannel;
+			}
 		}
 	}
 }

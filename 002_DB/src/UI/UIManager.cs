@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,6 +23,10 @@ namespace UI
 		private const string HUD_ROOT = "Prefab/UI/Huds/";
 
 		private const string PUBLIC_HUD = "PublicHUD";
+
+		private const string SYSTEM_MEGAPHONE = "SystemMegaphone";
+
+		private const string SYSTEM_ANNOUNCEMENT = "SystemAnnouncement";
 
 		private const string CONFIRMATION_BOX = "ChooseConfirmationBox";
 
@@ -383,11 +388,87 @@ namespace UI
 
 		/// <summary>
 		/// Starts the HUD parts that follow the player's data, once the public HUD is up: the timer
-		/// HUD takes the running jobs and follows new ones.
+		/// HUD takes the running jobs and follows new ones; the broadcast HUDs load and show the
+		/// megaphone and announcement pushes.
 		/// </summary>
 		public void Init()
 		{
 			timerHUD.InitTimerHud();
+			LoadHud<SystemMegaphone>(SYSTEM_MEGAPHONE, hud =>
+			{
+				systemMegaphone = hud;
+				hud.Init();
+				MessageHub.inst.GetPortByAction(PortType.PUSH_SYSTEM_MEGAHONE).AddEvent(OnMegaphonePush);
+			});
+			LoadHud<SystemAnnouncement>(SYSTEM_ANNOUNCEMENT, hud =>
+			{
+				systemAnnouncement = hud;
+				hud.Init();
+				MessageHub.inst.GetPortByAction(PortType.PUSH_SYSTEM_ANNOUCEMENT).AddEvent(OnAnnouncementPush);
+			});
+		}
+
+		/// <summary>
+		/// The players' megaphone messages, shown over every view.
+		/// </summary>
+		public SystemMegaphone systemMegaphone
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// The system's announcements, shown over every view.
+		/// </summary>
+		public SystemAnnouncement systemAnnouncement
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Loads a HUD under the UI root on a later frame, as InitPublicHud does, runs its create
+		/// and open, and hands it to onLoaded.
+		/// </summary>
+		private void LoadHud<T>(string name, Action<T> onLoaded) where T : Hud
+		{
+			string path = HUD_ROOT + name;
+			AssetManager.Instance.LoadAsync(path, (asset, found) =>
+			{
+				GameObject prefab = asset as GameObject;
+				if (!found || prefab == null || prefab.GetComponent<T>() == null)
+				{
+					Debug.LogError("UIManager: no " + name + " at " + path);
+					return;
+				}
+				GameObject go = NGUITools.AddChild(uiRoot.gameObject, prefab);
+				go.name = name;
+				AssetManager.Instance.UnLoadAsset(path);
+				T hud = go.GetComponent<T>();
+				hud.RunCreate(null);
+				hud.RunOpen(null);
+				onLoaded(hud);
+			}, typeof(GameObject));
+		}
+
+		/// <summary>
+		/// A megaphone push: {"user_name": the speaker, "message": the text}.
+		/// </summary>
+		private void OnMegaphonePush(object data)
+		{
+			Hashtable payload = data as Hashtable;
+			if (payload != null && systemMegaphone != null)
+				systemMegaphone.ShowMessage(payload["user_name"] as string, payload["message"] as string);
+		}
+
+		/// <summary>
+		/// An announcement push: {"message": the text}.
+		/// </summary>
+		private void OnAnnouncementPush(object data)
+		{
+			Hashtable payload = data as Hashtable;
+			if (payload != null && systemAnnouncement != null)
+				systemAnnouncement.ShowMessage(payload["message"] as string);
 		}
 
 		public void ShowPublicHud()
@@ -706,6 +787,8 @@ namespace UI
 			onAllSystemBlockerClosed = null;
 			onPublicHudStateChange = null;
 			timerHUD.Dispose();
+			MessageHub.inst.GetPortByAction(PortType.PUSH_SYSTEM_MEGAHONE).RemoveEvent(OnMegaphonePush);
+			MessageHub.inst.GetPortByAction(PortType.PUSH_SYSTEM_ANNOUCEMENT).RemoveEvent(OnAnnouncementPush);
 			if (publicHUD != null)
 			{
 				publicHUD.Dispose();
