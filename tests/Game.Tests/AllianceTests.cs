@@ -1,11 +1,12 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	// Alliances, for the seed player who is in none: from the city's alliance button, the dialog of
-	// invitations and applications with its two pages, and the name check of an alliance to found.
+	// Alliances, for the seed player who is in none: from the city's alliance button, the list of
+	// alliances, an alliance's card and members, applying, the invitations, founding one.
 	[Collection("PlayerLoop")]
 	public class AllianceTests : IClassFixture<GameServerFixture>
 	{
@@ -27,25 +28,110 @@ namespace Game.Tests
 			});
 		}
 
+		// The list's rows, once the join dialog has taken the server's reply.
+		static AllianceSearchItemRenderer[] Rows(AllianceJoinDlg join, int count)
+		{
+			BootTests.Until(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length == count);
+			return join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>();
+		}
+
+		static T Opened<T>() where T : UnityEngine.Object
+		{
+			BootTests.Until(() => UnityEngine.Object.FindObjectOfType<T>() != null);
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
 		[Fact]
-		public void InvitationsDialogOpensOnReceivedInvitesAndItsTabShowsSentApplications()
+		public void FindListsTheRecommendedAlliancesTheirCardAndMembersByRank()
 		{
 			InTheJoinDialog(join =>
 			{
+				AllianceSearchItemRenderer[] rows = Rows(join, 2);
+				Assert.Equal("[STB]Stone Bears", rows[0].m_AllianceName.text);
+				Assert.Equal("2/50", rows[1].m_AllianceMembers.text);
+				Assert.False(join.m_NoAllianceFound.activeSelf);
+
+				Assert.True(UICamera.Tap(rows[0].gameObject));
+				AllianceJoinAndApplyDialog card = Opened<AllianceJoinAndApplyDialog>();
+				Assert.Equal("Bertram", card.m_LeaderName.text);
+				// A public alliance: join at once, no application.
+				Assert.True(card.m_JoinButton.gameObject.activeSelf);
+				Assert.False(card.m_ApplyButton.gameObject.activeSelf);
+
+				card.OnAllianceMember();
+				AllianceOtherMemberDialog members = Opened<AllianceOtherMemberDialog>();
+				BootTests.Until(() => members.m_Table.GetComponentsInChildren<AllianceRankHeader>().Length == 5);
+				AllianceRankHeader[] headers = members.m_Table.GetComponentsInChildren<AllianceRankHeader>();
+				// The leader's rank first and expanded with a row per member; the officers' collapsed, one offline.
+				Assert.Equal("Bertram", headers[0].m_Expanded.m_Table.GetComponentInChildren<AllianceHighLordPanel>().m_LordName.text);
+				Assert.True(headers[1].m_Collapsed.gameObject.activeSelf);
+				Assert.Equal("0/1", headers[1].m_Collapsed.m_Count.text);
+				Assert.True(UICamera.Tap(headers[1].m_Collapsed.gameObject));
+				Assert.True(headers[1].m_Expanded.gameObject.activeSelf);
+				Assert.Equal("Edith", headers[1].m_Expanded.m_Table.GetComponentInChildren<AllianceHighLordPanel>().m_LordName.text);
+			});
+		}
+
+		[Fact]
+		public void ApplyingToAPrivateAllianceSendsTheApplicationAndItsMessage()
+		{
+			InTheJoinDialog(join =>
+			{
+				Rows(join, 2);
+				join.m_SearchInput.value = "Hawks";
+				join.OnSearchBtnPressed();
+				AllianceSearchItemRenderer row = Rows(join, 1)[0];
+				Assert.Equal("[SHK]Silver Hawks", row.m_AllianceName.text);
+				Assert.True(UICamera.Tap(row.gameObject));
+				AllianceJoinAndApplyDialog card = Opened<AllianceJoinAndApplyDialog>();
+				Assert.False(card.m_JoinButton.gameObject.activeSelf);
+
+				Hashtable sent = CityJobTests.Sent("Alliance:applyAlliance", () => Assert.True(UICamera.Tap(card.m_ApplyButton.gameObject)));
+				Assert.Equal("30003", sent["alliance_id"].ToString());
+				AllianceApplication application = Opened<AllianceApplication>();
+				application.m_MessageInput.value = "Power 1250, active daily";
+				PlayerLoop.Frame();
+				sent = CityJobTests.Sent("Alliance:applyComment", () => Assert.True(UICamera.Tap(application.m_SendButton.gameObject)));
+				Assert.Equal("Power 1250, active daily", sent["content"].ToString());
+			});
+		}
+
+		[Fact]
+		public void InvitationsDialogListsTheInvitationAndAcceptingItSendsTheAnswer()
+		{
+			InTheJoinDialog(join =>
+			{
+				Assert.Equal("1", join.m_BadgeCount.text);
 				join.OnInviteApply();
 				PlayerLoop.Frame();
 				AllianceMoreInvitesApplicantsDlg dlg = UnityEngine.Object.FindObjectOfType<AllianceMoreInvitesApplicantsDlg>();
 				Assert.True(dlg.mInvitesRoot.activeSelf);
-				Assert.False(dlg.mApplicantsRoot.activeSelf);
-				// No invitation: the empty message shows and the badge does not.
-				Assert.True(dlg.mAllianceInvitesPage.mNoDataMessage.activeSelf);
-				Assert.False(dlg.mAllianceInvitesPage.mBadge.activeSelf);
+				Assert.False(dlg.mAllianceInvitesPage.mNoDataMessage.activeSelf);
+				Assert.Equal("1", dlg.mAllianceInvitesPage.mBadge.GetComponent<LabelBinder>().labels[0].text);
+				AllianceInvitesPanel invitation = dlg.mAllianceInvitesPage.mSearchResultList[0].GetComponent<AllianceInvitesPanel>();
+				Assert.Equal("Silver Hawks", invitation.mAllianceName.text);
 
-				PageTabsMonitor tabs = dlg.GetComponentInChildren<PageTabsMonitor>();
-				Assert.True(UICamera.Tap(tabs.buttons[1].gameObject));
-				Assert.False(dlg.mInvitesRoot.activeSelf);
-				Assert.True(dlg.mApplicantsRoot.activeSelf);
-				Assert.True(dlg.mApplicationsSentPage.mNoDataMessage.activeSelf);
+				Hashtable sent = CityJobTests.Sent("Alliance:denyOrAcceptInviteByUser", () => invitation.OnAcceptBtnPressed());
+				Assert.Equal("30003", sent["alliance_id"].ToString());
+				Assert.Equal("accept", sent["operate"].ToString());
+			});
+		}
+
+		[Fact]
+		public void CreatingSendsTheNameAndTheNewAllianceBecomesThePlayers()
+		{
+			InTheJoinDialog(join =>
+			{
+				join.OnCreateAlliance();
+				AllianceCreatePopup popup = Opened<AllianceCreatePopup>();
+				popup.m_NameInput.value = "Dawn Riders";
+				BootTests.Until(() => popup.m_CreateGoldButton.isEnabled);
+				Hashtable sent = CityJobTests.Sent("Alliance:createAlliance", () => Assert.True(UICamera.Tap(popup.m_CreateGoldButton.gameObject)));
+				Assert.Equal("Dawn Riders", sent["name"].ToString());
+				// The reply's user row comes before its alliance row; the HUD's badge waits for the alliance.
+				BootTests.Until(() => PlayerData.inst.allianceData != null);
+				Assert.Equal(30009, PlayerData.inst.allianceId);
+				Assert.Equal("Dawn Riders", PlayerData.inst.allianceData.allianceName);
 			});
 		}
 
