@@ -236,7 +236,7 @@ namespace UnityEngine
 				else
 				{
 					Component c = root.AddComponent(t);
-					FillFields(c, 0);
+					FillFields(c, new List<Type>());
 				}
 			}
 			// "path#child/grandchild Type" lines give the view's inner objects their components (a
@@ -253,8 +253,9 @@ namespace UnityEngine
 
 		static void BuildPart(GameObject root, string childPath, string typeName)
 		{
-			// "path#child/field[] N": the array field of that child's component holds N elements, as
-			// the scene filled it (a field's array has one element otherwise).
+			// "path#child/field[] N": the array or List field of that child's component (public or
+			// [SerializeField], or in a [Serializable] panel that the component holds) has N elements, as
+			// the scene filled it (one element otherwise).
 			if (childPath.EndsWith("[]"))
 			{
 				int slash = childPath.LastIndexOf('/');
@@ -262,17 +263,28 @@ namespace UnityEngine
 				Transform owner = slash < 0 ? root.transform : root.transform.Find(childPath.Substring(0, slash));
 				foreach (Component c in owner.GetComponents<Component>())
 				{
-					FieldInfo f = c.GetType().GetField(field);
-					if (f == null || !f.FieldType.IsArray)
-						continue;
-					// The one element that the field got at first gives way to the N.
-					Transform first = c.transform.Find(field);
-					if (first != null)
-						Object.DestroyImmediate(first.gameObject);
-					Array arr = Array.CreateInstance(f.FieldType.GetElementType(), int.Parse(typeName));
-					for (int i = 0; i < arr.Length; i++)
-						arr.SetValue(Child(c, field + i, f.FieldType.GetElementType(), 1), i);
-					f.SetValue(c, arr);
+					foreach (FieldInfo held in Cloner.SerializedFields(c.GetType()))
+					{
+						object holder = held.Name == field ? c : IsGamePanel(held.FieldType) ? held.GetValue(c) : null;
+						FieldInfo f = holder == c ? held : holder == null ? null : Cloner.SerializedFields(holder.GetType()).FirstOrDefault(p => p.Name == field);
+						Type element = f == null ? null : ElementType(f.FieldType);
+						if (element == null)
+							continue;
+						// The elements that the field got at first give way to the N.
+						if (f.GetValue(holder) is System.Collections.IList first)
+						{
+							foreach (object item in first)
+							{
+								Transform made = Cloner.TransformOf(item as Object);
+								if (made != null && made.parent == owner)
+									Object.DestroyImmediate(made.gameObject);
+							}
+						}
+						object[] items = new object[int.Parse(typeName)];
+						for (int i = 0; i < items.Length; i++)
+							items[i] = Child(c, field + i, element, new List<Type> { c.GetType() });
+						f.SetValue(holder, Collection(f.FieldType, items));
+					}
 				}
 				return;
 			}
@@ -294,7 +306,7 @@ namespace UnityEngine
 						Object.DestroyImmediate(own.gameObject);
 					Component shared = f.FieldType == typeof(GameObject) ? null : other.GetComponent(f.FieldType);
 					if (f.FieldType != typeof(GameObject) && shared == null)
-						FillFields(shared = other.AddComponent(f.FieldType), 1);
+						FillFields(shared = other.AddComponent(f.FieldType), new List<Type>());
 					f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)other : shared);
 				}
 				return;
@@ -398,7 +410,7 @@ namespace UnityEngine
 				return;
 			}
 			if (node.gameObject.GetComponent(t) == null)
-				FillFields(node.gameObject.AddComponent(t), 1);
+				FillFields(node.gameObject.AddComponent(t), new List<Type>());
 		}
 
 		internal static Type FindType(string name)
@@ -412,59 +424,84 @@ namespace UnityEngine
 			return null;
 		}
 
-		// Each serialized field of a Component or GameObject type (or an array of them) gets a child of
-		// its own, named after the field; the game's own components are filled the same way below them.
-		static void FillFields(Component c, int depth)
+		// Each serialized field of a Component or GameObject type (or an array or List of them) gets a child
+		// of its own, named after the field; the game's own components are filled the same way below them,
+		// at any depth, except a type inside itself (the chain holds the types being filled above).
+		static void FillFields(Component c, List<Type> chain)
 		{
+			chain.Add(c.GetType());
 			foreach (FieldInfo f in Cloner.SerializedFields(c.GetType()))
 			{
 				Type ft = f.FieldType;
-				if (ft.IsArray && IsViewType(ft.GetElementType()))
+				Type element = ElementType(ft);
+				if (element != null)
 				{
-					Array arr = Array.CreateInstance(ft.GetElementType(), 1);
-					arr.SetValue(Child(c, f.Name, ft.GetElementType(), depth), 0);
-					f.SetValue(c, arr);
+					f.SetValue(c, Collection(ft, new[] { Child(c, f.Name, element, chain) }));
 				}
 				else if (IsViewType(ft) && f.GetValue(c) == null)
 				{
-					f.SetValue(c, Child(c, f.Name, ft, depth));
+					f.SetValue(c, Child(c, f.Name, ft, chain));
 				}
 				else if (ft == typeof(TextAsset) && f.GetValue(c) == null)
 				{
 					// A text asset that the scene gave the field: the file TextAsset/<field> under the data folder.
 					f.SetValue(c, Load<TextAsset>("TextAsset/" + f.Name));
 				}
-				else if (IsGamePanel(ft) && depth < 3)
+				else if (IsGamePanel(ft) && !chain.Contains(ft))
 				{
 					object panel = f.GetValue(c) ?? Activator.CreateInstance(ft, true);
-					FillPanel(panel, c, depth + 1);
+					chain.Add(ft);
+					FillPanel(panel, c, chain);
+					chain.RemoveAt(chain.Count - 1);
 					f.SetValue(c, panel);
 				}
 			}
+			chain.RemoveAt(chain.Count - 1);
 		}
 
 		// A [Serializable] class of the game's own (e.g. a dialog's Panel of buttons and labels) is
 		// serialized inline: its view fields get children of the component's object, named after them.
-		static void FillPanel(object panel, Component owner, int depth)
+		static void FillPanel(object panel, Component owner, List<Type> chain)
 		{
 			foreach (FieldInfo f in Cloner.SerializedFields(panel.GetType()))
 			{
 				Type ft = f.FieldType;
+				Type element = ElementType(ft);
 				if (IsViewType(ft) && f.GetValue(panel) == null)
-					f.SetValue(panel, Child(owner, f.Name, ft, depth));
-				else if (ft.IsArray && IsViewType(ft.GetElementType()))
+					f.SetValue(panel, Child(owner, f.Name, ft, chain));
+				else if (element != null)
 				{
 					// An array the panel sized itself keeps its length; each empty element gets a child
-					// named after the field and its index (one element when there is no array).
-					Array arr = f.GetValue(panel) as Array ?? Array.CreateInstance(ft.GetElementType(), 1);
-					for (int i = 0; i < arr.Length; i++)
-					{
-						if (arr.GetValue(i) == null)
-							arr.SetValue(Child(owner, f.Name + i, ft.GetElementType(), depth), i);
-					}
-					f.SetValue(panel, arr);
+					// named after the field and its index (one element when there is none).
+					System.Collections.IList given = f.GetValue(panel) as System.Collections.IList;
+					object[] items = new object[given == null || given.Count == 0 ? 1 : given.Count];
+					for (int i = 0; i < items.Length; i++)
+						items[i] = i < (given == null ? 0 : given.Count) && given[i] != null ? given[i] : Child(owner, f.Name + i, element, chain);
+					f.SetValue(panel, Collection(ft, items));
 				}
 			}
+		}
+
+		// The element type of an array or List<T> of view objects; null for any other type.
+		static Type ElementType(Type t)
+		{
+			Type element = t.IsArray ? t.GetElementType()
+				: t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+			return element != null && IsViewType(element) ? element : null;
+		}
+
+		// An array or List<T> of the field's type holding the items.
+		static object Collection(Type t, object[] items)
+		{
+			System.Collections.IList result = t.IsArray ? Array.CreateInstance(t.GetElementType(), items.Length) : (System.Collections.IList)Activator.CreateInstance(t);
+			for (int i = 0; i < items.Length; i++)
+			{
+				if (t.IsArray)
+					result[i] = items[i];
+				else
+					result.Add(items[i]);
+			}
+			return result;
 		}
 
 		static bool IsGamePanel(Type t)
@@ -478,7 +515,7 @@ namespace UnityEngine
 			return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Component));
 		}
 
-		static object Child(Component parent, string name, Type type, int depth)
+		static object Child(Component parent, string name, Type type, List<Type> chain)
 		{
 			GameObject go = new GameObject(name, true);
 			go.transform.SetParent(parent.transform, false);
@@ -487,8 +524,8 @@ namespace UnityEngine
 			if (type == typeof(Transform))
 				return go.transform;
 			Component c = go.AddComponent(type);
-			if (depth < 3 && type.Assembly != typeof(Object).Assembly)
-				FillFields(c, depth + 1);
+			if (type.Assembly != typeof(Object).Assembly && !chain.Contains(type))
+				FillFields(c, chain);
 			return c;
 		}
 
