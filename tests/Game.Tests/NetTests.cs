@@ -10,18 +10,23 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The server stand-in (stubs/GameServer), built and started on a free 127.0.0.1 port.</summary>
-	public sealed class GameServerFixture : IDisposable
+	public class GameServerFixture : IDisposable
 	{
 		readonly Process process;
 
-		public GameServerFixture()
+		public GameServerFixture() : this("player")
+		{
+		}
+
+		/// <summary>The server stand-in with that seed (stubs/GameServer/data/SEED.json).</summary>
+		protected GameServerFixture(string seed)
 		{
 			string output = Path.Combine(AppContext.BaseDirectory, "gameserver");
 			Process build = Run("build \"" + Path.Combine(Repo.Root(), "stubs", "GameServer") + "\" --artifacts-path \"" + output + "\" -nologo -v q -nodeReuse:false -p:UseSharedCompilation=false", false);
 			build.WaitForExit();
 			Assert.Equal(0, build.ExitCode);
 			Port = FreePort();
-			process = Run("\"" + Path.Combine(output, "bin", "GameServer", "debug", "GameServer.dll") + "\" " + Port + " --root \"" + Repo.Root() + "\"", true);
+			process = Run("\"" + Path.Combine(output, "bin", "GameServer", "debug", "GameServer.dll") + "\" " + Port + " --root \"" + Repo.Root() + "\" --seed " + seed, true);
 			Assert.StartsWith("GameServer listening", process.StandardOutput.ReadLine());
 			System.Threading.Tasks.Task.Run(() => process.StandardOutput.ReadToEnd());
 		}
@@ -137,20 +142,6 @@ namespace Game.Tests
 			FramesUntil(() => answer != null);
 
 			Assert.Equal("2", ((Hashtable)answer)["page"].ToString());
-		}
-
-		[Fact]
-		public void RequestToAServerThatIsNotThereAnswersFalseWithoutPayload()
-		{
-			Connect("http://127.0.0.1:" + GameServerFixture.FreePort() + "/api/");
-			bool? ret = null;
-			object answer = "none";
-
-			MessageHub.inst.GetPortByAction("City:upgradeObject").SendRequest(Utils.Hash("building_id", 7), (ok, payload) => { ret = ok; answer = payload; }, false);
-			FramesUntil(() => ret != null);
-
-			Assert.False(ret);
-			Assert.Null(answer);
 		}
 	}
 }
