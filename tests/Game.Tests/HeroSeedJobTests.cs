@@ -50,6 +50,24 @@ namespace Game.Tests
 				Assert.Equal("Smaug", sent["name"].ToString());
 			});
 		}
+
+		[Fact]
+		public void LordsNewLevelShowsItsPowerTalentPointAndRewardAndIsRecordedAsNotified()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				// The level-up waits in the queue of popups behind the sign-in's.
+				UnityEngine.Object.FindObjectOfType<SignPopup>().OnCloseButtonPressed();
+				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<LordLevelUp>() != null);
+				LordLevelUp popup = UnityEngine.Object.FindObjectOfType<LordLevelUp>();
+				Assert.Equal("LEVEL 2", popup.transform.Find("level").GetComponent<UILabel>().text);
+				Assert.Equal("+20", popup.transform.Find("power").GetComponent<UILabel>().text);
+				Assert.Equal("+1", popup.transform.Find("talentpoint").GetComponent<UILabel>().text);
+				Assert.Equal("5-Minute Speed Up", popup.transform.Find("items0/name").GetComponent<UILabel>().text);
+				// The seed's last notified level 1 becomes 2, as Hero:notifyLastLevel tells the server.
+				Assert.Equal(2, DB.DBManager.inst.DB_Stats.Get("last_notify_level").count);
+			});
+		}
 	}
 
 	// The hero area's jobs that need a job running: the running research's speed-up and cancel, the
