@@ -173,6 +173,7 @@ namespace Game.Tests
 			{
 				EquipmentTreasuryDlg treasury = Treasury();
 				Assert.True(UICamera.Tap(treasury.tabBar.bar.buttons[1].gameObject));
+				Assert.Equal("March Speed", treasury.scrollContent.content.info.benefitContent.grid.transform.GetChild(0).Find("descriptionLabel").GetComponent<UILabel>().text);
 				Tap(treasury.scrollContent, "sellBtn");
 				SellScrollPopup sell = Open<SellScrollPopup>();
 				Assert.Equal("Leather Boots Blueprint", sell.itemNameLabel.text);
