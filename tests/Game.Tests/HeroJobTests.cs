@@ -189,5 +189,23 @@ namespace Game.Tests
 				Assert.Equal(501, Convert.ToInt32(sent["item_id"]));
 			});
 		}
+
+		[Fact]
+		public void ForgesInstantForgeAsksForItsGoldThenShowsTheForgedPiece()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(9, "id_blacksmith");
+				EquipmentForgeDlg forge = Open<EquipmentForgeDlg>();
+				Tap(forge.content.info.bottom, "instantBtn");
+				GoldConsumePopup confirm = Open<GoldConsumePopup>();
+				Assert.Equal("Spend 10 gold to forge it at once?", confirm.transform.Find("LB_description").GetComponent<UILabel>().text);
+				Hashtable sent = CityJobTests.Sent("Blacksmith:forge", () => Tap(confirm, "ConfirmButton"));
+				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<EquipmentForgeSuccessfullyPopup>() != null);
+				// The seed answers an instant forge with the piece made.
+				Assert.Equal(9003, Convert.ToInt32(sent["equip_id"]));
+				Assert.Equal("Leather Boots", Open<EquipmentForgeSuccessfullyPopup>().equipmentName.text);
+			});
+		}
 	}
 }
