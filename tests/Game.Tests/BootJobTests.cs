@@ -122,6 +122,60 @@ namespace Game.Tests
 				Assert.True(PVPSystem.inst.Map.gameObject.activeSelf);
 			});
 		}
+
+		[Fact]
+		public void GoToOnAnUnmetBuildingRequirementPointsTheHintAtThatBuilding()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(1, "id_upgrade");
+				BuildingConstruction dlg = UnityEngine.Object.FindObjectOfType<BuildingConstruction>();
+				Assert.True(UICamera.Tap(dlg.transform.Find("mBuildingReqBtn(Clone)/mGetMoreBtn").gameObject));
+				PlayerLoop.Run(1f);
+				HintPrefab hint = UnityEngine.Object.FindObjectOfType<HintPrefab>();
+				Assert.Equal("farm", hint.GetComponentInParent<BuildingController>().mBuildingItem.mType);
+				Assert.True(hint.modes[0].activeSelf);
+			});
+		}
+
+		[Fact]
+		public void QuestLinksPointAtTheStrongholdToUpgradeAndTheBarracksToTrain()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Func<int, string> link = id => ConfigManager.inst.DB_QuestLinkHud.GetQuestLinkHudInfo(ConfigManager.inst.DB_Quest.GetData(id).LinkHudId).Param;
+				LinkerHub.Instance.Distribute(link(3001));
+				PlayerLoop.Run(1f);
+				HintPrefab hint = UnityEngine.Object.FindObjectOfType<HintPrefab>();
+				Assert.Same(CitadelSystem.inst.MStronghold.transform, hint.transform.parent);
+				Assert.True(hint.modes[1].activeSelf);
+
+				LinkerHub.Instance.Distribute(link(3002));
+				PlayerLoop.Run(1f);
+				Assert.Equal("barracks", hint.GetComponentInParent<BuildingController>().mBuildingItem.mType);
+				Assert.Equal(1, hint.Para);
+			});
+		}
+
+		[Fact]
+		public void PostedPushesReachTheirHandlersAHealingToastAndTheVipLostPopup()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Action<string> push = body => new System.Net.Http.HttpClient().PostAsync("http://127.0.0.1:" + server.Port + "/push", new System.Net.Http.StringContent(body)).Result.EnsureSuccessStatusCode();
+				push("{\"cmd\":\"job_complete\",\"payload\":{\"event_type\":34}}");
+				StandardToast toast = null;
+				BootTests.Until(() => (toast = UnityEngine.Object.FindObjectOfType<StandardToast>()) != null);
+				Assert.Equal("Healing complete", toast.title.text);
+
+				UI.UIManager.inst.CloseAllPopup(null);
+				push("{\"cmd\":\"job_complete\",\"payload\":{\"event_type\":39}}");
+				VIPLosePopup lost = null;
+				BootTests.Until(() => (lost = UnityEngine.Object.FindObjectOfType<VIPLosePopup>()) != null);
+				Assert.Equal("1", lost.levelLabe.text);
+				Assert.Equal("Construction Speed", lost.entriesGrid.GetComponentInChildren<VIPEntryRender>().descriptionLabel.text);
+			});
+		}
 	}
 
 	public class FreshSeedFixture : GameServerFixture
