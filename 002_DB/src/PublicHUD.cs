@@ -206,7 +206,8 @@ public class PublicHUD : UI.Hud
 
 	/// <summary>
 	/// The Init calls run before the name and icon tables are loaded, and the alliance badge is
-	/// counted last, after InitPublic has subscribed to the data events.
+	/// counted last, after InitPublic has subscribed to the data events; the mail badge waits for
+	/// the server's unread count.
 	/// </summary>
 	private void Start()
 	{
@@ -218,6 +219,20 @@ public class PublicHUD : UI.Hud
 		IconManager.Instance.Initialize(GameEngine.Instance.iconLookupTable.text);
 
 		UpdateAllianceBadgeCount();
+		PlayerData.inst.mail.API.GetUnreadCount(OnUnreadMailCount);
+	}
+
+	/// <summary>
+	/// The server counts the unread mails of each category; the badge shows their sum.
+	/// </summary>
+	private void OnUnreadMailCount(Hashtable countByCategory)
+	{
+		int count = 0;
+		foreach (object value in countByCategory.Values)
+		{
+			count += Convert.ToInt32(value);
+		}
+		SetMailBadgeCount(count);
 	}
 
 	/// <summary>
@@ -416,14 +431,15 @@ public class PublicHUD : UI.Hud
 
 	/// <summary>
 	/// The badge shows help requests plus alliance war count plus pending invites and applications;
-	/// help and war are only counted when the player has an alliance id above 0.
+	/// help and war are only counted when the player's alliance row is there (a join applies the
+	/// player's new alliance id before the alliance's row).
 	/// </summary>
 	private void UpdateAllianceBadgeCount()
 	{
 		int helpCount = 0;
 		int allianceWarCount = 0;
 		int inviteAndApplyCount = 0;
-		if (PlayerData.inst.allianceId > 0)
+		if (PlayerData.inst.allianceData != null)
 		{
 			helpCount = PlayerData.inst.allianceData.helps.GetValidHelpCount();
 			allianceWarCount = GameEngine.Instance.marchSystem.allianceWarCount;
