@@ -176,6 +176,41 @@ namespace Game.Tests
 				Assert.Equal("Construction Speed", lost.entriesGrid.GetComponentInChildren<VIPEntryRender>().descriptionLabel.text);
 			});
 		}
+
+		[Fact]
+		public void BackKeyClosesTheTopPopupThenAsksToQuitAndExitQuits()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Action back = () =>
+				{
+					Input.Feed(null, new[] { KeyCode.Escape });
+					PlayerLoop.Frame();
+					Input.Feed(null, null);
+					PlayerLoop.Frame();
+				};
+				bool quit = false;
+				Application.platform = RuntimePlatform.Android;
+				Application.quitHandler = () => quit = true;
+				try
+				{
+					UI.UIManager.inst.CloseAllPopup(null);
+					UI.UIManager.inst.OpenPopup("SingleButtonPopup", new SingleButtonPopup.Parameter());
+					back();
+					Assert.Null(UnityEngine.Object.FindObjectOfType<SingleButtonPopup>());
+					back();
+					DoubleButtonPopup ask = UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>();
+					Assert.Equal("Do you want to leave the game?", ask.transform.Find("LB_description").GetComponent<UILabel>().text);
+					Assert.True(UICamera.Tap(ask.transform.Find("BTN_rightButton").gameObject));
+					Assert.True(quit);
+				}
+				finally
+				{
+					Application.platform = RuntimePlatform.LinuxPlayer;
+					Application.quitHandler = null;
+				}
+			});
+		}
 	}
 
 	public class FreshSeedFixture : GameServerFixture
