@@ -265,7 +265,10 @@ namespace Game.Tests
 				Assert.Equal("{\"currentProcess\":{\"beginner\":\"finished\"}}", Saved(sent));
 				PlayerLoop.Run(0.5f);
 				Assert.False(TutorialManager.Instance.IsRunning);
-				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mAllianceBtn));
+				// With one farm and the first quests to do, the kingdom map stays shut and says why.
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
+				Assert.StartsWith("Build a second farm", UI.UIManager.inst.toast.label.text);
+				Assert.Equal(GameEngine.GameMode.CityMode, GameEngine.Instance.CurrentGameMode);
 			});
 		}
 	}
