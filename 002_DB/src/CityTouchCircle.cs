@@ -69,7 +69,8 @@ public class CityTouchCircle : MonoBehaviour
 
 	private GameObject AddButton(CityCircleBtnPara para, Vector3 position)
 	{
-		GameObject go = new GameObject(string.IsNullOrEmpty(para.locKey) ? para.spriteName : para.locKey);
+		// A two-line label (a title over a value) names the button by its title.
+		GameObject go = new GameObject(string.IsNullOrEmpty(para.locKey) ? para.spriteName : para.locKey.Split('\n')[0]);
 		go.transform.parent = transform;
 		go.transform.localPosition = position;
 		go.transform.localScale = Vector3.one;

@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The server stand-in (stubs/GameServer), built and started on a free 127.0.0.1 port.</summary>
-	public sealed class GameServerFixture : IDisposable
+	public class GameServerFixture : IDisposable
 	{
 		readonly Process process;
 

@@ -1,0 +1,115 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The seed whose city is busy: an upgrade, a training and a heal running, troops and food waiting.</summary>
+	public class CityBusySeedFixture : GameServerFixture
+	{
+		public CityBusySeedFixture() : base("alliance")
+		{
+		}
+	}
+
+	// The busy city's jobs: cancelling the running training, heal and upgrade; a second builder when the
+	// queue is busy; collecting the trained troops; boosting a farm.
+	[Collection("PlayerLoop")]
+	public class CityBusyJobTests : IClassFixture<CityBusySeedFixture>
+	{
+		readonly GameServerFixture server;
+
+		public CityBusyJobTests(CityBusySeedFixture server)
+		{
+			this.server = server;
+		}
+
+		static GameObject Child(Component parent, string path)
+		{
+			return parent.transform.Find(path).gameObject;
+		}
+
+		[Fact]
+		public void CancellingTheTrainingSendsItsJob()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(6, "id_train");
+				TrainTroopDlg dlg = UnityEngine.Object.FindObjectOfType<TrainTroopDlg>();
+				PlayerLoop.Run(0.1f);
+				CancelTrainPopup confirm = CityJobTests2.TapFor<CancelTrainPopup>(Child(dlg, "rightBottomBusyGameOject/cancelBtn"));
+				Hashtable sent = CityJobTests.Sent("City:cancelTrain", () => Assert.True(UICamera.Tap(Child(confirm, "m_OkayButton"))));
+				Assert.Equal("9002", sent["job_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void CancellingTheHealSendsItsJob()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(7, "id_heal");
+				HospitalHealDlg dlg = UnityEngine.Object.FindObjectOfType<HospitalHealDlg>();
+				CancelHealConfirmPopup confirm = CityJobTests2.TapFor<CancelHealConfirmPopup>(Child(dlg.actionPanel.busyPanel, "cancelBtn"));
+				Hashtable sent = CityJobTests.Sent("City:cancelHealing", () => Assert.True(UICamera.Tap(Child(confirm, "yesBtn"))));
+				Assert.Equal("9003", sent["job_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void CancellingTheUpgradeSendsItsBuilding()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(3, "id_info");
+				BuildingInfoBaseDlg info = UnityEngine.Object.FindObjectOfType<BuildingInfoBaseDlg>();
+				MessageBoxWithIconAnd2Buttons box = CityJobTests2.TapFor<MessageBoxWithIconAnd2Buttons>(info.leftBtn.gameObject);
+				Hashtable sent = CityJobTests.Sent("City:cancelBuild", () => Assert.True(UICamera.Tap(Child(box, "yesBtn"))));
+				Assert.Equal("3", sent["building_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void ABusyQueueOffersASecondBuilderForTheTimeTheBuildNeeds()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(2, "id_upgrade");
+				BuildingConstruction dlg = UnityEngine.Object.FindObjectOfType<BuildingConstruction>();
+				BuildQueuePopup offer = CityJobTests2.TapFor<BuildQueuePopup>(dlg.mBuildBtn.gameObject);
+				Assert.Equal("00:00:40", offer.needTime.text);
+				Assert.Equal("250", offer.goldCostLabel.text);
+				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(Child(offer, "buyBtn"))));
+				Assert.Equal("1", sent["amount"].ToString());
+				Assert.Equal("4004", sent["shop_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void CollectingTheTrainedTroopsToastsTheirCount()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				BuildingController barracks = CitadelSystem.inst.GetBuildControllerFromBuildingItem(CityManager.inst.GetBuildingFromID(6));
+				GameObject collect = barracks.GetComponentInChildren<CollectionUI>().transform.Find("button").gameObject;
+				Hashtable sent = CityJobTests.Sent("City:collectTroop", () => Assert.True(UICamera.Tap(collect)));
+				Assert.Equal("6", sent["building_id"].ToString());
+				BootTests.Until(() => UI.UIManager.inst.toast.label.text != "");
+				Assert.Equal("30 Infantry II joined your army", UI.UIManager.inst.toast.label.text);
+			});
+		}
+
+		[Fact]
+		public void BoostingAFarmAsksForTheGoldThenSendsIt()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(2, "kingdom_city_mycity_boost");
+				GoldConsumePopup confirm = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
+				Hashtable sent = CityJobTests.Sent("City:boostResourceBuilding", () => Assert.True(UICamera.Tap(Child(confirm, "ConfirmButton"))));
+				Assert.Equal("2", sent["building_id"].ToString());
+			});
+		}
+	}
+}
