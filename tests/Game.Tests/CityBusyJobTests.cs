@@ -62,11 +62,11 @@ namespace Game.Tests
 		{
 			BootTests.InTheCity(server, () =>
 			{
-				CityJobTests.TapCircle(3, "id_info");
+				CityJobTests.TapCircle(5, "id_info");
 				BuildingInfoBaseDlg info = UnityEngine.Object.FindObjectOfType<BuildingInfoBaseDlg>();
 				MessageBoxWithIconAnd2Buttons box = CityJobTests2.TapFor<MessageBoxWithIconAnd2Buttons>(info.leftBtn.gameObject);
 				Hashtable sent = CityJobTests.Sent("City:cancelBuild", () => Assert.True(UICamera.Tap(Child(box, "yesBtn"))));
-				Assert.Equal("3", sent["building_id"].ToString());
+				Assert.Equal("5", sent["building_id"].ToString());
 			});
 		}
 
