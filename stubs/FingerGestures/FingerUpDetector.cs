@@ -1,5 +1,6 @@
 // Stand-in for the FingerGestures library's FingerUpDetector: a component that raises OnFingerUp in
-// the frame that a finger lifts off the screen.
+// the frame that a finger lifts off the screen, after that frame's touches reached NGUI (a tap's click
+// is handled before the lift is reported).
 using System;
 using UnityEngine;
 
@@ -7,7 +8,7 @@ public class FingerUpDetector : MonoBehaviour
 {
 	public event Action<FingerEvent> OnFingerUp;
 
-	void Update()
+	void LateUpdate()
 	{
 		foreach (FingerGestures.Finger finger in FingerGestures.Fingers)
 		{

@@ -14,7 +14,7 @@ namespace Game.Tests
 	}
 
 	// The busy city's jobs: cancelling the running training, heal and upgrade; a second builder when the
-	// queue is busy; collecting the trained troops; boosting a farm.
+	// queue is busy; collecting the trained troops; collecting and boosting a farm.
 	[Collection("PlayerLoop")]
 	public class CityBusyJobTests : IClassFixture<CityBusySeedFixture>
 	{
@@ -28,6 +28,18 @@ namespace Game.Tests
 		static GameObject Child(Component parent, string path)
 		{
 			return parent.transform.Find(path).gameObject;
+		}
+
+		/// <summary>A finger on the object for a frame, then lifted, as the player's tap feeds it.</summary>
+		static void Touch(GameObject go)
+		{
+			Vector2 position;
+			Assert.True(UICamera.Hold(0, go, out position));
+			Input.Feed(new[] { new UnityEngine.Touch { fingerId = 0, position = position, phase = TouchPhase.Began } }, null);
+			PlayerLoop.Frame();
+			Input.Feed(new[] { new UnityEngine.Touch { fingerId = 0, position = position, phase = TouchPhase.Ended } }, null);
+			PlayerLoop.Frame();
+			Input.Feed(null, null);
 		}
 
 		[Fact]
@@ -97,6 +109,18 @@ namespace Game.Tests
 				Assert.Equal("6", sent["building_id"].ToString());
 				BootTests.Until(() => UI.UIManager.inst.toast.label.text != "");
 				Assert.Equal("30 Infantry II joined your army", UI.UIManager.inst.toast.label.text);
+			});
+		}
+
+		[Fact]
+		public void CollectingAFarmSendsItAsTheFingerLifts()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				BuildingController farm = CitadelSystem.inst.GetBuildControllerFromBuildingItem(CityManager.inst.GetBuildingFromID(2));
+				GameObject collect = farm.GetComponentInChildren<CollectionUI>().transform.Find("button").gameObject;
+				Hashtable sent = CityJobTests.Sent("City:collectResource", () => Touch(collect));
+				Assert.Equal("2", ((IList)sent["building_ids"])[0].ToString());
 			});
 		}
 
