@@ -32,6 +32,11 @@ public class ConstructionSelectDlg : Dialog
 	{
 		base.OnShow(orgParam);
 		Parameter param = orgParam as Parameter;
+		// Shown again without a parameter (back from a construction), it keeps its plot and buttons.
+		if (param == null)
+		{
+			return;
+		}
 		_targetPlot = param.targetPlot;
 		string zone = param.zone == 1 ? "rural" : "urban";
 

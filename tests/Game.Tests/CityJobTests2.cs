@@ -7,7 +7,7 @@ namespace Game.Tests
 {
 	// More of the city's jobs from the seed city: a unit's details and its dismissal, the wounded's
 	// dismissal, a building's demolition, the city's stats, the
-	// parade ground's army.
+	// parade ground's army, building on an empty plot.
 	[Collection("PlayerLoop")]
 	public class CityJobTests2 : IClassFixture<GameServerFixture>
 	{
@@ -113,6 +113,20 @@ namespace Game.Tests
 				Assert.Equal(new[] { "10/10", "50/50" }, counts);
 				Assert.Equal("100%", dlg.classProgress[0].percentText.text);
 				Assert.Equal("0%", dlg.classProgress[1].percentText.text);
+			});
+		}
+
+		[Fact]
+		public void AnEmptyRuralPlotOffersRuralBuildingsAndBuildsTheChosenOne()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				ConstructionSelectDlg menu = TapFor<ConstructionSelectDlg>(CitadelSystem.inst.MapRoot.transform.Find("Plot14").gameObject);
+				Assert.Equal(new[] { "farm", "lumber_mill", "mine" }, Array.ConvertAll(menu.grid.GetComponentsInChildren<UIButton>(), b => b.name));
+				BuildingConstruction dlg = TapFor<BuildingConstruction>(Child(menu.grid, "mine"));
+				Hashtable sent = CityJobTests.Sent("City:addObject", () => Assert.True(UICamera.Tap(dlg.mBuildBtn.gameObject)));
+				Assert.Equal("14", sent["slot_id"].ToString());
+				Assert.Equal("mine", sent["type"].ToString());
 			});
 		}
 	}
