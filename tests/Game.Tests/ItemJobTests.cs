@@ -183,6 +183,37 @@ namespace Game.Tests
 			});
 		}
 
+		[Fact]
+		public void GoldStoreShowsTheBundleOnSaleItsItemsAndAnUnpaidPurchaseGivesNothing()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Tapped<IAPStoreDialog>(UI.UIManager.inst.publicHUD.mGoldValue.gameObject);
+				IAPStorePackagePanel panel = Object.FindObjectOfType<IAPStoreRotator>().m_WrapContent.GetComponentInChildren<IAPStorePackagePanel>();
+				Assert.Equal("Builder's Bundle", panel.m_PackageName.text);
+				Assert.Equal("One purchase only", panel.m_Tip.text);
+
+				IAPBuyConfirmPopup popup = Tapped<IAPBuyConfirmPopup>(panel.gameObject);
+				Assert.Equal(new[] { "1-Hour Speed Up 2", "Builder's Hammer 1" }, popup.m_Grid.GetComponentsInChildren<IAPStoreContentRenderer>()
+					.Select(r => r.m_ItemName.text + " " + r.m_ItemCount.text).OrderBy(t => t));
+
+				string refusal = null;
+				Application.LogCallback listen = (text, stack, type) => { if (text.StartsWith("[Payment]")) refusal = text; };
+				Application.logMessageReceived += listen;
+				try
+				{
+					Assert.True(UICamera.Tap(popup.transform.Find("buyBtn").gameObject));
+					BootTests.Until(() => refusal != null);
+				}
+				finally
+				{
+					Application.logMessageReceived -= listen;
+				}
+				Assert.Contains("package_builder_1 was cancelled", refusal);
+				Assert.Equal(500, PlayerData.inst.hostPlayer.Currency);
+			});
+		}
+
 		static T Tapped<T>(GameObject go) where T : Component
 		{
 			Assert.True(UICamera.Tap(go));
