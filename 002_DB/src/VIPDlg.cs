@@ -4,7 +4,8 @@ using UI;
 
 /// <summary>
 /// The VIP dialog ("VIP/VipBaseDlg"): the player's VIP level and points, one cell a VIP level (open
-/// up to the player's level), and the benefits of the selected level, the player's own at first.
+/// up to the player's level), and the benefits of the selected level, the player's own at first; its
+/// buttons open the VIP items and the VIP point items.
 /// </summary>
 public class VIPDlg : Dialog
 {
@@ -91,5 +92,21 @@ public class VIPDlg : Dialog
 			}
 		}
 		statGrid.Reposition();
+	}
+
+	/// <summary>
+	/// The VIP items, which turn VIP on for a while.
+	/// </summary>
+	public void OnActivateVIPPressed()
+	{
+		UIManager.inst.OpenDlg("VIP/VIPItemsDlg", null, true, true, true);
+	}
+
+	/// <summary>
+	/// The VIP point items, which raise the VIP level.
+	/// </summary>
+	public void OnAddVIPPointsPressed()
+	{
+		UIManager.inst.OpenDlg("VIP/VIPPointItemsDlg", null, true, true, true);
 	}
 }

@@ -72,6 +72,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void VipDialogOpensTheVipItemsAndBuyingOneUsesItsShopRow()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				VIPDlg vip = Tapped<VIPDlg>(UI.UIManager.inst.publicHUD.transform.Find("VIPGameobject").gameObject);
+				VIPItemsDlg items = Tapped<VIPItemsDlg>(vip.transform.Find("activateBtn").gameObject);
+				VIPListItem row = items.grid.GetComponentsInChildren<VIPListItem>().Single();
+				Assert.Equal("24-Hour VIP", row.itemName.text);
+				Assert.Equal("250", row.itemPrice.text);
+				ItemUseOrBuyPopup popup = Tapped<ItemUseOrBuyPopup>(row.buyBtn.gameObject);
+				Assert.Equal("4010", Sent("Item:buyAndUseConsumableGoods", popup.buyBtn.gameObject)["shop_id"].ToString());
+			});
+		}
+
+		[Fact]
 		public void ReceptionReopensTheDailySignIn()
 		{
 			BootTests.InTheCity(server, () =>
