@@ -236,4 +236,44 @@ namespace Game.Tests
 			return Object.FindObjectOfType<T>();
 		}
 	}
+
+	public class ShortSeedFixture : GameServerFixture
+	{
+		public ShortSeedFixture() : base("short")
+		{
+		}
+	}
+
+	// The short seed: the player has 500 food, less than the farm's upgrade costs.
+	[Collection("PlayerLoop")]
+	public class ShortSeedJobTests : IClassFixture<ShortSeedFixture>
+	{
+		readonly ShortSeedFixture server;
+
+		public ShortSeedJobTests(ShortSeedFixture server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void UpgradeShortOfFoodOffersTheShortfallForGoldAndSendsTheGold()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(2, "id_upgrade");
+				BuildingConstruction dlg = Object.FindObjectOfType<BuildingConstruction>();
+				Assert.True(UICamera.Tap(dlg.mBuildBtn.gameObject));
+				PlayerLoop.Frame();
+				BuildingResPopUp popup = Object.FindObjectOfType<BuildingResPopUp>();
+				Assert.Equal("Not Enough Resources", popup.title.text);
+				Assert.Equal("5", popup.needGold.text);
+				// The farm needs 1,000 food: 500 are missing.
+				Assert.Equal(new[] { "500" }, popup.GetComponentsInChildren<UILabel>().Where(l => l.name == "num").Select(l => l.text));
+
+				Hashtable sent = ItemJobTests.Sent("City:upgradeObject", popup.transform.Find("actionBtn").gameObject);
+				Assert.Equal("5", sent["gold"].ToString());
+				Assert.Equal("2", sent["building_id"].ToString());
+			});
+		}
+	}
 }
