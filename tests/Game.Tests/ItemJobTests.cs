@@ -199,6 +199,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DockOpensTheRunningMonthCardAndTakingTodaysRewardTurnsItsButtonOff()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				BuildingControllerDock dock = GameObject.Find("CityMap/mDockBuilding").GetComponent<BuildingControllerDock>();
+				Assert.True(dock.collecthint.activeSelf);
+				MonthCardPopup popup = Tapped<MonthCardPopup>(dock.gameObject);
+				Assert.Equal("15", popup.leftDaysLabel.text);
+				Assert.True(popup.collectBtn.isEnabled);
+
+				ItemJobTests.Sent("Player:monthCardRewards", popup.collectBtn.gameObject);
+				PlayerLoop.Frame();
+				Assert.False(popup.collectBtn.isEnabled);
+				Assert.False(dock.collecthint.activeSelf);
+			});
+		}
+
+		[Fact]
 		public void GoldStoreShowsTheBundleOnSaleItsItemsAndAnUnpaidPurchaseGivesNothing()
 		{
 			BootTests.InTheCity(server, () =>
