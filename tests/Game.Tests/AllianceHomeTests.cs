@@ -187,5 +187,23 @@ namespace Game.Tests
 				Assert.Equal("Rally at dawn", sent["text"].ToString());
 			});
 		}
+
+		[Fact]
+		public void HelpListsTheMembersRequestsAndHelpAllSendsIt()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.transform.Find("mHelpBtn").gameObject));
+				AllianceHelpRequestDlg help = Opened<AllianceHelpRequestDlg>();
+				BootTests.Until(() => help.GetComponentsInChildren<AllianceHelpRequestItem>().Length == 2);
+				AllianceHelpRequestItem[] rows = help.GetComponentsInChildren<AllianceHelpRequestItem>();
+				Assert.Equal("Upgrade to level 4: Stronghold", rows[0].m_TaskLabel.text);
+				// Helped once by Corwin out of five.
+				Assert.Equal("1/5", rows[0].m_HelpCountLabel.text);
+				Assert.True(help.m_HelpAllButton.activeSelf);
+				Hashtable sent = CityJobTests.Sent("Alliance:helpMembers", () => Assert.True(UICamera.Tap(help.m_HelpAllButton)));
+				Assert.Equal("30001", sent["alliance_id"].ToString());
+			});
+		}
 	}
 }
