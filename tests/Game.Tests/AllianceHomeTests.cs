@@ -205,5 +205,24 @@ namespace Game.Tests
 				Assert.Equal("30001", sent["alliance_id"].ToString());
 			});
 		}
+
+		[Fact]
+		public void CustomizeRenamesTheAlliancesFortress()
+		{
+			AtHome(dlg =>
+			{
+				dlg.OnEditNameBtnPressed();
+				AllianceCustomizeDialog customize = Opened<AllianceCustomizeDialog>();
+				Assert.True(UICamera.Tap(customize.m_LanguageHeader.gameObject));
+				Assert.True(customize.m_LanguageHeader.m_Grid.GetComponentInChildren<UIToggle>().value);
+				Assert.True(UICamera.Tap(customize.m_FortressHeader.gameObject));
+				AllianceChangeFortressItemRenderer fortress = customize.m_FortressHeader.m_Grid.GetComponentInChildren<AllianceChangeFortressItemRenderer>();
+				Assert.Equal("Wolf Den", fortress.m_NameLabel.text);
+				fortress.m_NameInput.value = "Wolf Keep";
+				Assert.True(fortress.isOkay);
+				Hashtable sent = CityJobTests.Sent("Alliance:changeFortressName", () => Assert.True(UICamera.Tap(customize.m_FortressHeader.m_ChangeButton.gameObject)));
+				Assert.Equal("Wolf Keep", ((Hashtable)sent["fortress_names"])["1"].ToString());
+			});
+		}
 	}
 }
