@@ -1607,20 +1607,22 @@ public class CitadelSystem : MonoBehaviour
 	public void Dispose ()
 	{
 		if (null != mCMP) {
-			UnityEngine.Object.Destroy (mCMP.gameObject);
+			// At once, so that the buildings let go of the DB tables before a restart disposes them.
+			UnityEngine.Object.DestroyImmediate (mCMP.gameObject);
 			mCMP = null;
 		}
 	}
 	
 	private void BroadcastOpeningCinematic ()
 	{
-		// The beginner tutorial starts from its saved point unless the point is "finished" or the
-		// tutorial is skipped.
+		// The opening cinematic (once a device) and the beginner tutorial from its saved point,
+		// unless the point is "finished" or the tutorial is skipped.
 		if (NewTutorial.skipTutorial)
 			return;
 		NewTutorialRecord rec = NewTutorial.Instance.GetNewRecord ();
 		string str = NewTutorial.Instance.GetRecordPoint ("beginner");
 		if ("finished" != str) {
+			GameEngine.Instance.PlayOpeningCinematic ();
 			NewTutorial.Instance.InitTutorial ("beginner");
 			NewTutorial.Instance.LoadTutorialData (str);
 		}
