@@ -224,5 +224,34 @@ namespace Game.Tests
 				Assert.Equal("Wolf Keep", ((Hashtable)sent["fortress_names"])["1"].ToString());
 			});
 		}
+
+		[Fact]
+		public void StoreSellsItsStockForHonorAndStocksFromTheFund()
+		{
+			AtHome(dlg =>
+			{
+				dlg.OnMainShopBtnPressed();
+				AllianceStore store = Opened<AllianceStore>();
+				BootTests.Until(() => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>().Length == 2);
+				AllianceStoreHonorItem food = store.m_HonorPanel.m_Grid.GetComponentInChildren<AllianceStoreHonorItem>();
+				Assert.Equal("6", food.m_ItemQuantity.text);
+				Assert.True(UICamera.Tap(food.gameObject));
+				AllianceHonorBuyDialog buy = Opened<AllianceHonorBuyDialog>();
+				buy.m_Input.value = "3";
+				Hashtable sent = CityJobTests.Sent("AllianceStore:buyAllianceStoreItem", () => Assert.True(UICamera.Tap(buy.m_BuyButton.gameObject)));
+				Assert.Equal("3", sent["quantity"].ToString());
+
+				Assert.True(UICamera.Tap(store.m_Toggles[1].gameObject));
+				AllianceStoreFundItem[] shop = store.m_FundPanel.m_Grid.GetComponentsInChildren<AllianceStoreFundItem>();
+				// The wood needs alliance level 5: locked at level 3.
+				Assert.True(Array.Find(shop, i => i.m_ItemName.text == "1K Wood").m_LockPanel.activeSelf);
+				Assert.True(UICamera.Tap(Array.Find(shop, i => i.m_ItemName.text == "1K Food").gameObject));
+				AllianceFundBuyDialog stock = Opened<AllianceFundBuyDialog>();
+				stock.m_Input.value = "5";
+				sent = CityJobTests.Sent("AllianceStore:addItemToStore", () => Assert.True(UICamera.Tap(stock.m_BuyButton.gameObject)));
+				Assert.Equal("12001", sent["internalId"].ToString());
+				Assert.Equal("5", sent["quantity"].ToString());
+			});
+		}
 	}
 }
