@@ -249,6 +249,11 @@ public class AllianceDlg : global::UI.Dialog
         UIManager.inst.OpenDlg("Alliance/AllianceTechDlg");
     }
 
+    public void OnGiftsPressed()
+    {
+        UIManager.inst.OpenDlg("Alliance/AllianceGiftsDlg");
+    }
+
     public void OnCityPressed()
     {
         UIManager.inst.OpenDlg("Alliance/AllianceCityDlg");

@@ -253,5 +253,22 @@ namespace Game.Tests
 				Assert.Equal("5", sent["quantity"].ToString());
 			});
 		}
+
+		[Fact]
+		public void GiftsOpenFromTheOverviewAndOpenAGift()
+		{
+			AtHome(dlg =>
+			{
+				Assert.Equal("2", dlg.mOverviewRoot.m_GiftLabel.text);
+				Assert.True(UICamera.Tap(dlg.mOverviewRoot.transform.Find("giftsBtn").gameObject));
+				AllianceGiftsDlg gifts = Opened<AllianceGiftsDlg>();
+				BootTests.Until(() => gifts.GetComponentsInChildren<AllianceGiftItem>().Length == 2);
+				// 450 points: level 1 of the 1,000 that level 2 needs.
+				Assert.Equal("Gift Level 1 : 450 / 1000", gifts.mGiftLevelLabel.text);
+				AllianceGiftItem closed = Array.Find(gifts.GetComponentsInChildren<AllianceGiftItem>(), g => g.mOpenBtn.activeSelf);
+				Hashtable sent = CityJobTests.Sent("Gift:openAllianceGift", () => Assert.True(UICamera.Tap(closed.mOpenBtn)));
+				Assert.Equal("1", sent["gift_id"].ToString());
+			});
+		}
 	}
 }
