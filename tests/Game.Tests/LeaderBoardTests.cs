@@ -29,9 +29,8 @@ namespace Game.Tests
 
 			OptionItem[] items = dlg.grid.GetComponentsInChildren<OptionItem>();
 			// Ids 3 and 4 are the dragon and the individual kills boards.
-			Assert.Equal(new[] { "leaderboards_uppercase_alliance_power", "leaderboards_uppercase_alliance_kills",
-				"leaderboards_uppercase_individual_power", "leaderboards_uppercase_dragon_level",
-				"leaderboards_uppercase_individual_kills", "leaderboards_uppercase_stronghold" }, items.Select(i => i.optText.text));
+			Assert.Equal(new[] { "ALLIANCE POWER", "ALLIANCE KILLS", "INDIVIDUAL POWER", "DRAGON LEVEL", "INDIVIDUAL KILLS", "STRONGHOLD" },
+				items.Select(i => i.optText.text));
 			// Showing again reuses the rows.
 			dlg.OnShow(null);
 			Assert.Equal(6, dlg.grid.GetComponentsInChildren<OptionItem>().Length);

@@ -74,7 +74,7 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.transform.Find("mMailBtn").gameObject));
 				MailMainDlg mailbox = Shown<MailMainDlg>();
 				Func<string[]> rows = () => mailbox.mailGrid.GetComponentsInChildren<UILabel>().Where(l => l.gameObject.activeSelf).Select(l => l.text).ToArray();
-				BootTests.Until(() => rows().Length == 2);
+				BootTests.Until(() => rows().Length == 5);
 				check(mailbox, rows);
 			});
 		}
@@ -84,7 +84,8 @@ namespace Game.Tests
 		{
 			InTheMailbox((mailbox, rows) =>
 			{
-				Assert.Equal(new[] { "Bertram: Iron for grain?", "Cedric: Welcome to the kingdom!" }, rows());
+				Assert.Equal(new[] { "Bertram: Iron for grain?", "Cedric: Welcome to the kingdom!", "Council: The Council sends you supplies for the road ahead.",
+					"Report: Bertram attacked your city and was driven back.", "Report: Your troops gathered 1200 food." }, rows());
 				AbstractMailEntry mail = PlayerData.inst.mail.mailsById[501];
 				Assert.False(mail.isRead);
 
@@ -109,13 +110,13 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(mailbox.transform.Find("composeBtn").gameObject));
 				MailComposeDlg compose = Shown<MailComposeDlg>();
 				Assert.False(compose.sendBtn.isEnabled);
-				compose.inputLabel.value = "Bertram";
+				compose.inputLabel.value = "Dorian";
 				compose.inputLabel.Submit();
 				compose.mailContentInputLabel.value = "Deal, 500 ore.";
 				Assert.True(compose.sendBtn.isEnabled);
 
 				Assert.True(UICamera.Tap(compose.sendBtn.gameObject));
-				// The stand-in resolves no names, so the recipient is dropped and the player told.
+				// The server knows no such player, so the recipient is dropped and the player told.
 				BootTests.Until(() => Shown<MessageBoxWith1Button>() != null);
 				Assert.NotNull(Shown<MessageBoxWith1Button>());
 				Assert.False(compose.sendBtn.isEnabled);

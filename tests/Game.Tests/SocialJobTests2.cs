@@ -1,0 +1,296 @@
+using System.Collections;
+using System.Linq;
+using System.Net.Http;
+using UI;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The mailbox's badge, delete, copy, reports and rewards, the leaderboards, profiles, settings,
+	// the account, the chat's rooms and contacts and the broadcasts, each reached from the city as a
+	// player reaches them, against the seed player and its social overlay (stubs/GameServer/data/player/social.json).
+	[Collection("PlayerLoop")]
+	public class SocialJobTests2 : IClassFixture<GameServerFixture>
+	{
+		readonly GameServerFixture server;
+
+		public SocialJobTests2(GameServerFixture server)
+		{
+			this.server = server;
+		}
+
+		static T Shown<T>() where T : Component
+		{
+			return UIManager.inst.uiRoot.GetComponentsInChildren<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+		}
+
+		static T Tap<T>(GameObject button) where T : Component
+		{
+			Assert.True(UICamera.Tap(button));
+			BootTests.Until(() => Shown<T>() != null);
+			return Shown<T>();
+		}
+
+		static GameObject Part(Component view, string path)
+		{
+			return view.transform.Find(path).gameObject;
+		}
+
+		// The mailbox with the server's five mails in; the row whose text starts with the sender's name.
+		static MailMainDlg Mailbox(out System.Func<string, GameObject> row)
+		{
+			MailMainDlg mailbox = Tap<MailMainDlg>(Part(UIManager.inst.publicHUD, "mMailBtn"));
+			BootTests.Until(() => PlayerData.inst.mail.mailsById.Count == 5);
+			row = sender => mailbox.mailGrid.GetComponentsInChildren<UILabel>().First(l => l.text.StartsWith(sender + ":")).gameObject;
+			return mailbox;
+		}
+
+		static SettingDlg SettingsMenu()
+		{
+			PlayerProfileDlg profile = Tap<PlayerProfileDlg>(UIManager.inst.publicHUD.heroMiniDlg.gameObject);
+			return Tap<SettingDlg>(Part(profile, "settingBtn"));
+		}
+
+		[Fact]
+		public void MailBadgeCountsTheUnreadAndAThreadsDeleteTakesItOut()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				BootTests.Until(() => UIManager.inst.publicHUD.mMailBadge.activeSelf);
+				Assert.Equal("2", UIManager.inst.publicHUD.mMailBadgeCount.text);
+				System.Func<string, GameObject> row;
+				Mailbox(out row);
+				MailHistrotyDlg thread = Tap<MailHistrotyDlg>(row("Cedric"));
+
+				Assert.True(UICamera.Tap(Part(thread, "deleteBtn")));
+				BootTests.Until(() => !PlayerData.inst.mail.mailsById.ContainsKey(502));
+				Assert.False(PlayerData.inst.mail.mailsById.ContainsKey(502));
+				Assert.NotNull(Shown<MailMainDlg>());
+			});
+		}
+
+		[Fact]
+		public void ComposedMailToAKnownPlayerIsSentAndTheComposeDialogCloses()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				System.Func<string, GameObject> row;
+				MailComposeDlg compose = Tap<MailComposeDlg>(Part(Mailbox(out row), "composeBtn"));
+				compose.inputLabel.value = "Cedric";
+				compose.inputLabel.Submit();
+				compose.mailContentInputLabel.value = "Meet at the river.";
+
+				Assert.True(UICamera.Tap(compose.sendBtn.gameObject));
+				BootTests.Until(() => Shown<MailComposeDlg>() == null);
+				Assert.Null(Shown<MessageBoxWith1Button>());
+				Assert.NotNull(Shown<MailMainDlg>());
+			});
+		}
+
+		[Fact]
+		public void ThreadLineCopiesItsTextAndItsTipTranslates()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				System.Func<string, GameObject> row;
+				Mailbox(out row);
+				MailEntryView line = Tap<MailHistrotyDlg>(row("Bertram")).contentTable.GetComponentsInChildren<MailEntryView>().Last();
+				ClipboardPopup copy = Tap<ClipboardPopup>(line.contentLabel.gameObject);
+				Assert.True(UICamera.Tap(Part(copy, "copyBtn")));
+				Assert.Equal("Iron for grain?", GUIUtility.systemCopyBuffer);
+
+				Assert.True(UICamera.Tap(line.translateTip.gameObject));
+				BootTests.Until(() => line.translateTip.text != "Original");
+				Assert.Equal("Translated", line.translateTip.text);
+			});
+		}
+
+		[Fact]
+		public void ReportMailsOpenTheBattleReportAndTheGatheringReport()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				System.Func<string, GameObject> row;
+				Mailbox(out row);
+				AllianceMailPopup battle = Tap<AllianceMailPopup>(row("Report").transform.parent.GetComponentsInChildren<UILabel>().First(l => l.text.Contains("attacked")).gameObject);
+				// The reader defended and won.
+				Assert.True(battle.winLbl.gameObject.activeSelf);
+				Assert.Equal("Aldric", battle.mywaroverview.playername.text);
+				Assert.Equal("Bertram", battle.otherwaroverview.playername.text);
+				battle.OnCloseBtnPressed();
+
+				OtherReportPopup gathering = Tap<OtherReportPopup>(row("Report").transform.parent.GetComponentsInChildren<UILabel>().First(l => l.text.Contains("gathered")).gameObject);
+				Assert.Equal("Your troops gathered 1200 food.", gathering.contentLabel.text);
+			});
+		}
+
+		[Fact]
+		public void SystemMailShowsItsRewardsAndClaimsThem()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				System.Func<string, GameObject> row;
+				Mailbox(out row);
+				SystemMailPopup mail = Tap<SystemMailPopup>(row("Council"));
+				Assert.Equal("The Council sends you supplies for the road ahead.", mail.content.text);
+				Assert.Equal("Megaphone x2\nGold x50", mail.rewards.text);
+				Assert.True(mail.claimBtn.isEnabled);
+
+				Assert.True(UICamera.Tap(mail.claimBtn.gameObject));
+				BootTests.Until(() => PlayerData.inst.mail.mailsById[503].attachment_status == 2);
+				Assert.Equal(2, PlayerData.inst.mail.mailsById[503].attachment_status);
+				Assert.False(mail.claimBtn.isEnabled);
+			});
+		}
+
+		[Fact]
+		public void LeaderboardRowOpensThePlayersCardWhoseMailButtonAddressesHim()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				PlayerProfileDlg profile = Tap<PlayerProfileDlg>(UIManager.inst.publicHUD.heroMiniDlg.gameObject);
+				LeaderBoardDlg boards = Tap<LeaderBoardDlg>(Part(profile, "leaderBoardBtn"));
+				OptionItem individualPower = boards.GetComponentsInChildren<OptionItem>().First(o => o.optText.text == "INDIVIDUAL POWER");
+				LeaderBoardDetailDlg board = Tap<LeaderBoardDetailDlg>(individualPower.gameObject);
+				BootTests.Until(() => board.GetComponentsInChildren<LeaderDetailItem>().Length == 3);
+				Assert.Equal(new[] { "Bertram", "Cedric", "Aldric" }, board.GetComponentsInChildren<LeaderDetailItem>().Select(r => r.Name.text));
+
+				LeaderBoardPlayerInfo card = Tap<LeaderBoardPlayerInfo>(board.GetComponentsInChildren<LeaderDetailItem>()[0].gameObject);
+				Assert.Equal("Bertram", card.playerName.text);
+				MailComposeDlg compose = Tap<MailComposeDlg>(card.emailBtn.gameObject);
+				Assert.Equal(new[] { "Bertram" }, compose.GetComponentsInChildren<RecipientEntry>().Select(r => r.recipient.text));
+			});
+		}
+
+		[Fact]
+		public void AnotherPlayersProfileShowsTheServersRowForHim()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				System.Func<string, GameObject> row;
+				Mailbox(out row);
+				MailEntryView line = Tap<MailHistrotyDlg>(row("Bertram")).contentTable.GetComponentsInChildren<MailEntryView>().Last();
+				MailContactFunctionPopUp functions = Tap<MailContactFunctionPopUp>(line.portraitBtn.gameObject);
+				PlayerProfileDlgDetail detail = Tap<PlayerProfileDlgDetail>(functions.btn1.gameObject);
+				BootTests.Until(() => detail.info.nameValue.text == "Bertram");
+				Assert.Equal("Iron for grain", detail.info.mottoValue.text);
+				Assert.Equal("3400", detail.info.powerValue.text);
+				Assert.True(detail.otherView.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void RenameChecksTheNameWithTheServerBeforeItCanBeBought()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				PlayerProfileDlg profile = Tap<PlayerProfileDlg>(UIManager.inst.publicHUD.heroMiniDlg.gameObject);
+				PlayerProfileRenamePopup rename = Tap<PlayerProfileRenamePopup>(Part(profile, "renameBtn"));
+				Assert.Equal("500", rename.mGetAndUseBtnValue.text);
+				PlayerLoop.Run(0.2f);
+				rename.mPlayerNameInput.value = "Aldwin";
+				Assert.False(rename.mGetAndUseBtn.isEnabled);
+				BootTests.Until(() => rename.mGetAndUseBtn.isEnabled);
+				Assert.Equal("green_tick", rename.mStatusSprite.spriteName);
+			});
+		}
+
+		[Fact]
+		public void PortraitTappedInTheGalleryIsCentredAndCanBeBought()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				PlayerProfileDlg profile = Tap<PlayerProfileDlg>(UIManager.inst.publicHUD.heroMiniDlg.gameObject);
+				PlayerProfileDlgDetail detail = Tap<PlayerProfileDlgDetail>(Part(profile, "moreInfoBtn"));
+				PlayerProfileChangePortraitDlg portraits = Tap<PlayerProfileChangePortraitDlg>(Part(detail, "selfView/portraitBtn"));
+				Assert.False(portraits.mGetAndUseBtn.isEnabled);
+
+				Assert.True(UICamera.Tap(portraits.galleryGrid.transform.Find("3").gameObject));
+				Assert.True(portraits.mGetAndUseBtn.isEnabled);
+				Assert.False(portraits.galleryGrid.transform.Find("3/zBlock").gameObject.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void LanguageChangeAskedAndDeclinedKeepsTheLanguage()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				SettingDlg settings = SettingsMenu();
+				Assert.True(UICamera.Tap(Part(settings, "tabSettingMenuContent/languageBtn")));
+				PlayerLoop.Frame();
+				UIToggle[] languages = settings.languageGrid.GetComponentsInChildren<UIToggle>();
+				Assert.Equal(new[] { "English", "Deutsch" }, languages.Select(t => t.GetComponentInChildren<UILabel>().text));
+
+				Assert.True(UICamera.Tap(languages[1].gameObject));
+				MessageBoxWith2Buttons prompt = Shown<MessageBoxWith2Buttons>();
+				Assert.Equal("The game restarts to apply this setting.", prompt.content.text);
+				Assert.True(UICamera.Tap(prompt.no.gameObject));
+				Assert.Null(Shown<MessageBoxWith2Buttons>());
+				Assert.True(languages[0].value);
+			});
+		}
+
+		[Fact]
+		public void SettingsAccountIconShowsThePlayersAccount()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				AccountDialog account = Tap<AccountDialog>(Part(SettingsMenu(), "accountIcon"));
+				Assert.Equal("Aldric", account.playerName.text);
+				Assert.Equal("10001", account.playerId.text);
+				Assert.Equal(AccountManager.Instance.AccountId, account.accountId.text);
+			});
+		}
+
+		[Fact]
+		public void ChatRoomTabShowsTheSeedRoomAndItsSettings()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Chat.ChatDlg chat = Tap<Chat.ChatDlg>(UIManager.inst.publicHUD.chatMiniDlg.gameObject);
+				Assert.True(UICamera.Tap(Part(chat, "roomBtn")));
+				Assert.Equal("Knights", chat.channelName.text);
+				Assert.True(UICamera.Tap(Part(chat, "roomSettingBtn")));
+				Assert.True(chat.roomSetting.gameObject.activeSelf);
+				Assert.Equal("Welcome, knights", chat.roomSetting.transform.Find("welText").GetComponent<UILabel>().text);
+			});
+		}
+
+		[Fact]
+		public void NewRoomsNameIsCheckedThenTheRoomIsAskedFor()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Chat.ChatDlg chat = Tap<Chat.ChatDlg>(UIManager.inst.publicHUD.chatMiniDlg.gameObject);
+				Assert.True(UICamera.Tap(Part(chat, "createRoomBtn")));
+				UIInput name = chat.createRoom.transform.Find("input").GetComponent<UIInput>();
+				UIButton next = chat.createRoom.transform.Find("BT_Next").GetComponent<UIButton>();
+				name.value = "Archers";
+				BootTests.Until(() => next.isEnabled);
+				Assert.True(UICamera.Tap(next.gameObject));
+				GameObject second = Part(chat, "createRoom2");
+				Assert.True(second.activeSelf);
+				Assert.False(chat.createRoom.gameObject.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void MegaphonePushShowsOverTheCity()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				BootTests.Until(() => UIManager.inst.systemMegaphone != null);
+				using (HttpClient http = new HttpClient())
+				{
+					http.PostAsync("http://127.0.0.1:" + server.Port + "/push", new StringContent("{\"cmd\":\"megaphone\",\"payload\":{\"user_name\":\"Bertram\",\"message\":\"Iron for sale\"}}")).Wait();
+				}
+				BootTests.Until(() => UIManager.inst.systemMegaphone.gameObject.activeSelf);
+				MegaphoneContentItemRenerer line = UIManager.inst.systemMegaphone.container.GetComponentInChildren<MegaphoneContentItemRenerer>();
+				Assert.Equal("Bertram : ", line.userName.text);
+				Assert.Equal("Iron for sale", line.content.text);
+			});
+		}
+	}
+}
