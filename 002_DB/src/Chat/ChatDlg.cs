@@ -10,7 +10,9 @@ namespace Chat
 	/// talk with that player; otherwise the kingdom channel. Its tabs switch to the kingdom, the
 	/// alliance's channel or the next of the rooms the player is in; a room's settings and members
 	/// open over it, as do the room search (JoinRoomDlg), the new room's steps (CreateRoomStepDlg1)
-	/// and the contacts (ContactDlg). It follows new messages while shown.
+	/// and the contacts (ContactDlg). With the megaphone switched on, a line goes out with a megaphone
+	/// (owned, or bought with gold) for the server to broadcast to the kingdom (the megaphone push,
+	/// SystemMegaphone). It follows new messages while shown.
 	/// </summary>
 	public class ChatDlg : Dialog
 	{
@@ -38,6 +40,9 @@ namespace Chat
 		public ChatRoomSetting roomSetting;
 		public ChatRoomMemberList roomMembers;
 		public ContactDlg contacts;
+		public UIToggle megaphone;
+
+		private const string MEGAPHONE_SHOP_ITEM = "shopitem_megaphone";
 
 		private Parameter.ChannelType _channelType;
 		private long _privateChannelId;
@@ -159,7 +164,11 @@ namespace Chat
 				return;
 			}
 			ChatManager chat = GameEngine.Instance.ChatManager;
-			if (_channelType == Parameter.ChannelType.personal)
+			if (megaphone.value)
+			{
+				SendMegaphone(text);
+			}
+			else if (_channelType == Parameter.ChannelType.personal)
 			{
 				chat.SendPersonalMessage(_privateChannelId, text);
 			}
@@ -169,6 +178,19 @@ namespace Chat
 			}
 			input.value = string.Empty;
 			ShowMessages();
+		}
+
+		private void SendMegaphone(string text)
+		{
+			System.Collections.Hashtable extra = Utils.Hash("message", text);
+			if (ItemBag.Instance.GetItemCountByShopID(MEGAPHONE_SHOP_ITEM) > 0)
+			{
+				ItemBag.Instance.UseItem(ConfigManager.inst.DB_Shop.GetShopData(MEGAPHONE_SHOP_ITEM).Item_InternalId, 1, extra, null);
+			}
+			else
+			{
+				ItemBag.Instance.BuyAndUseShopItem(MEGAPHONE_SHOP_ITEM, extra, null);
+			}
 		}
 
 		/// <summary>
