@@ -364,6 +364,12 @@ namespace UnityEngine
 			if (equals > 0)
 			{
 				string text = typeName.Substring(equals + 1);
+				// "path#child layer=NAME": the object's layer.
+				if (typeName.StartsWith("layer=", StringComparison.Ordinal))
+				{
+					node.gameObject.layer = LayerMask.NameToLayer(text);
+					return;
+				}
 				foreach (Component c in node.GetComponents<Component>())
 				{
 					FieldInfo f = c.GetType().GetField(typeName.Substring(0, equals), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
@@ -390,7 +396,7 @@ namespace UnityEngine
 				string method = typeName.Substring(colon + 1);
 				Component target = null;
 				for (Transform up = node; target == null && up != null; up = up.parent)
-					target = Array.Find(up.GetComponents<Component>(), c => c.GetType().GetMethod(method) != null);
+					target = Array.Find(up.GetComponents<Component>(), c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(m => m.Name == method));
 				foreach (Component c in node.GetComponents<Component>())
 				{
 					FieldInfo list = c.GetType().GetField(typeName.Substring(0, colon));
@@ -439,6 +445,11 @@ namespace UnityEngine
 				else if (IsViewType(ft) && f.GetValue(c) == null)
 				{
 					f.SetValue(c, Child(c, f.Name, ft, depth));
+				}
+				else if (ft == typeof(AnimationCurve) && f.GetValue(c) == null)
+				{
+					// The scene serializes a curve field as a curve, never as nothing.
+					f.SetValue(c, new AnimationCurve());
 				}
 				else if (ft == typeof(TextAsset) && f.GetValue(c) == null)
 				{

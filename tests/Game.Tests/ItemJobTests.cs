@@ -1,0 +1,193 @@
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Item and store jobs from the city: the count picked in the use popup, more resources from the
+	// HUD's resource bars, the reception's sign-in.
+	[Collection("PlayerLoop")]
+	public class ItemJobTests : IClassFixture<GameServerFixture>
+	{
+		readonly GameServerFixture server;
+
+		public ItemJobTests(GameServerFixture server)
+		{
+			this.server = server;
+		}
+
+		static T Tapped<T>(GameObject go) where T : Component
+		{
+			Assert.True(UICamera.Tap(go));
+			PlayerLoop.Frame();
+			return Object.FindObjectOfType<T>();
+		}
+
+		internal static Hashtable Sent(string action, GameObject button)
+		{
+			Hashtable sent = CityJobTests.Sent(action, () => Assert.True(UICamera.Tap(button)));
+			Assert.NotNull(sent);
+			return sent;
+		}
+
+		[Fact]
+		public void UsePopupSendsTheCountTypedIntoItsPicker()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				ItemStore store = Tapped<ItemStore>(UI.UIManager.inst.publicHUD.mInventoryBtn.gameObject);
+				ItemGroupRenderer row = store.itemStoreDlg.table.GetComponentInChildren<ItemGroupRenderer>();
+				Assert.True(UICamera.Tap(row.itemRenderers[0].gameObject));
+				ItemUseOrBuyPopup popup = Tapped<ItemUseOrBuyPopup>(row.useBt.gameObject);
+				popup.progress.input.value = "2";
+				Assert.Equal(2f / 3f, popup.progress.bar.value, 3);
+
+				Hashtable sent = Sent("Item:useConsumableItem", popup.useBtn.gameObject);
+				Assert.Equal("10001", sent["item_id"].ToString());
+				Assert.Equal("2", sent["amount"].ToString());
+			});
+		}
+
+		[Fact]
+		public void HudWoodBarOpensMoreResourcesOnItsTabAndBuyingUsesTheShopRow()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				UserOrBuyResourceItemsDlg dlg = Tapped<UserOrBuyResourceItemsDlg>(UI.UIManager.inst.publicHUD.mWood.gameObject);
+				Assert.Equal(1, dlg.SelectedIndex);
+				ShortCutItemRenderer offer = dlg.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
+				Assert.Equal("1K Wood", offer.itemName.text);
+				Assert.Equal("x0", offer.ownNum.text);
+				Assert.Equal("10", offer.itemPrice.text);
+
+				ItemUseOrBuyPopup popup = Tapped<ItemUseOrBuyPopup>(offer.buyBtn.gameObject);
+				Hashtable sent = Sent("Item:buyAndUseConsumableGoods", popup.buyBtn.gameObject);
+				Assert.Equal("4006", sent["shop_id"].ToString());
+
+				// The ore tab lists the ore offer.
+				Assert.True(UICamera.Tap(dlg.bar.buttons[2].gameObject));
+				Assert.Equal("1K Ore", dlg.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single().itemName.text);
+			});
+		}
+
+		[Fact]
+		public void ReceptionReopensTheDailySignIn()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				SignPopup sign = Object.FindObjectOfType<SignPopup>();
+				Assert.NotNull(sign);
+				sign.OnCloseButtonPressed();
+				PlayerLoop.Frame();
+				Assert.Null(Object.FindObjectOfType<SignPopup>());
+
+				Assert.NotNull(Tapped<SignPopup>(GameObject.Find("CityMap/mReceptionBuilding")));
+			});
+		}
+	}
+
+	public class ItemsSeedFixture : GameServerFixture
+	{
+		public ItemsSeedFixture() : base("alliance")
+		{
+		}
+	}
+
+	// Item jobs on the alliance seed: its house being built, its recommended quest done, its speed-up
+	// fragments and its timer chest.
+	[Collection("PlayerLoop")]
+	public class ItemSeedJobTests : IClassFixture<ItemsSeedFixture>
+	{
+		readonly ItemsSeedFixture server;
+
+		public ItemSeedJobTests(ItemsSeedFixture server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void SpeedUpPopupListsTheOwnedSpeedUpsAndUsesTheSelectedOnTheRunningJob()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(5, "march_speedup");
+				SpeedUpPopUp popup = Object.FindObjectOfType<SpeedUpPopUp>();
+				SpeedUpItem[] items = popup.group.GetComponentsInChildren<SpeedUpItem>();
+				Assert.Equal(new[] { "1-Minute Speed Up", "1-Hour Speed Up" }, items.Select(i => i.labels[0].text));
+				Assert.True(items[0].Selected);
+				// 5 one-minute items cover less than the time left: all 5 are offered.
+				Assert.Equal("5", popup.inputLabel.value);
+
+				Hashtable sent = ItemJobTests.Sent("Item:useConsumableItem", popup.useButton.gameObject);
+				Assert.Equal("79001", sent["job_id"].ToString());
+				Assert.Equal("10005", sent["item_id"].ToString());
+				Assert.Equal("5", sent["amount"].ToString());
+			});
+		}
+
+		[Fact]
+		public void ComposeButtonOfAFragmentOpensItsRecipeAndSendsTheCountPicked()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				ItemStore store = Tapped<ItemStore>(UI.UIManager.inst.publicHUD.mInventoryBtn.gameObject);
+				Assert.True(UICamera.Tap(store.itemStoreDlg.buttonBar.buttons[1].gameObject));
+				ItemGroupRenderer row = store.itemStoreDlg.table.GetComponentsInChildren<ItemGroupRenderer>().Single();
+				Assert.True(UICamera.Tap(row.itemRenderers[0].gameObject));
+				Assert.False(row.useBt.gameObject.activeSelf);
+				ItemComposePopup popup = Tapped<ItemComposePopup>(row.composeBt.gameObject);
+				Assert.Equal("1-Hour Speed Up", popup.tarItem.labels[0].text);
+				Assert.Equal("25/10", popup.notscrollroot.GetComponentInChildren<Icon>().labels[0].text);
+				// The picker starts at none, which cannot be combined; 25 fragments at 10 a speed-up make 2 at most.
+				Assert.Equal("0", popup.tarNum.text);
+				Assert.False(popup.useBtn.isEnabled);
+				popup.spb.input.value = "3";
+				Assert.Equal("2", popup.tarNum.text);
+				popup.spb.input.value = "1";
+				Assert.True(popup.useBtn.isEnabled);
+				Hashtable sent = ItemJobTests.Sent("Item:compose", popup.useBtn.gameObject);
+				Assert.Equal("1", sent["compose_id"].ToString());
+				Assert.Equal("1", sent["amount"].ToString());
+			});
+		}
+
+		[Fact]
+		public void QuestTipClaimsTheDoneRecommendedQuestAndThenHides()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				QuestTipDlg tip = UI.UIManager.inst.publicHUD.GetComponentInChildren<QuestTipDlg>();
+				Assert.Equal("Upgrade the Stronghold to level 3", tip.questName.text);
+				Assert.True(tip.finish.gameObject.activeSelf);
+
+				Hashtable sent = ItemJobTests.Sent("Quest:collectEmpireQuestReward", tip.gameObject);
+				Assert.Equal("1", sent["quest_id"].ToString());
+				PlayerLoop.Frame();
+				Assert.Null(DB.DBManager.inst.DB_Quest.RecommendQuest);
+				Assert.False(tip.gameObject.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void PostClaimsTheTimerChestAndShowsEachItemItHeld()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				GameObject post = GameObject.Find("CityMap/mPostBuilding");
+				CityJobTests.Sent("Gift:openTimerChest", () => Assert.True(UICamera.Tap(post)));
+				PlayerLoop.Frame();
+				TimerChestConfirmPopup popup = Object.FindObjectOfType<TimerChestConfirmPopup>();
+				Assert.Equal("5-Minute Speed Up", popup.LB_Name.text);
+				Assert.Equal("X 2", popup.LB_Count.text);
+			});
+		}
+
+		static T Tapped<T>(GameObject go) where T : Component
+		{
+			Assert.True(UICamera.Tap(go));
+			PlayerLoop.Frame();
+			return Object.FindObjectOfType<T>();
+		}
+	}
+}
