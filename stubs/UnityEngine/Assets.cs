@@ -277,36 +277,36 @@ namespace UnityEngine
 				return;
 			}
 			// "path#child/field =other/path": the field refers to the object at other/path in the view
-			// (its component of the field's type), as the scene shared one object between two fields;
-			// the field may be one of a [Serializable] panel of the child's component.
+			// ("." the view's root; its component of the field's type), as the scene shared one object
+			// between two fields; the field may be one of the [Serializable] panels of the child's component.
 			if (typeName.StartsWith("="))
 			{
 				int slash = childPath.LastIndexOf('/');
 				string field = childPath.Substring(slash + 1);
 				Transform owner = slash < 0 ? root.transform : root.transform.Find(childPath.Substring(0, slash));
-				GameObject other = root.transform.Find(typeName.Substring(1)).gameObject;
+				GameObject other = typeName == "=." ? root : root.transform.Find(typeName.Substring(1)).gameObject;
+				BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 				foreach (Component c in owner.GetComponents<Component>())
 				{
-					BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-					FieldInfo f = c.GetType().GetField(field, any);
-					object holder = c;
+					List<object> holders = new List<object> { c };
 					foreach (FieldInfo pf in Cloner.SerializedFields(c.GetType()))
 					{
-						if (f == null && IsGamePanel(pf.FieldType) && pf.GetValue(c) != null && pf.FieldType.GetField(field, any) != null)
-						{
-							holder = pf.GetValue(c);
-							f = pf.FieldType.GetField(field, any);
-						}
+						if (IsGamePanel(pf.FieldType) && pf.GetValue(c) != null)
+							holders.Add(pf.GetValue(c));
 					}
-					if (f == null || !IsViewType(f.FieldType))
-						continue;
-					Transform own = owner.Find(field);
-					if (own != null && own != other.transform)
-						Object.DestroyImmediate(own.gameObject);
-					Component shared = f.FieldType == typeof(GameObject) ? null : other.GetComponent(f.FieldType);
-					if (f.FieldType != typeof(GameObject) && shared == null)
-						FillFields(shared = other.AddComponent(f.FieldType), 1);
-					f.SetValue(holder, f.FieldType == typeof(GameObject) ? (object)other : shared);
+					foreach (object holder in holders)
+					{
+						FieldInfo f = holder.GetType().GetField(field, any);
+						if (f == null || !IsViewType(f.FieldType))
+							continue;
+						Transform own = owner.Find(field);
+						if (own != null && own != other.transform)
+							Object.DestroyImmediate(own.gameObject);
+						Component shared = f.FieldType == typeof(GameObject) ? null : other.GetComponent(f.FieldType);
+						if (f.FieldType != typeof(GameObject) && shared == null)
+							FillFields(shared = other.AddComponent(f.FieldType), 1);
+						f.SetValue(holder, f.FieldType == typeof(GameObject) ? (object)other : shared);
+					}
 				}
 				return;
 			}

@@ -277,6 +277,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ContactsListTheServersFriendsAndInvitations()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Chat.ChatDlg chat = Tap<Chat.ChatDlg>(UIManager.inst.publicHUD.chatMiniDlg.gameObject);
+				ContactDlg contacts = Tap<ContactDlg>(Part(chat, "contactsBtn"));
+				BootTests.Until(() => DB.DBManager.inst.DB_Contacts.friends.Count > 0);
+				Assert.Equal(new[] { 10002L }, DB.DBManager.inst.DB_Contacts.friends);
+				Assert.Equal(new[] { 10003L }, DB.DBManager.inst.DB_Contacts.beInvited);
+				Assert.Equal("(1/1)", contacts.transform.Find("contactNumber").GetComponent<UILabel>().text);
+			});
+		}
+
+		[Fact]
 		public void MegaphonePushShowsOverTheCity()
 		{
 			BootTests.InTheCity(server, () =>
@@ -290,6 +304,49 @@ namespace Game.Tests
 				MegaphoneContentItemRenerer line = UIManager.inst.systemMegaphone.container.GetComponentInChildren<MegaphoneContentItemRenerer>();
 				Assert.Equal("Bertram : ", line.userName.text);
 				Assert.Equal("Iron for sale", line.content.text);
+			});
+		}
+	}
+}
+
+namespace Game.Tests
+{
+	// The chat's alliance tab, against the alliance seed (its alliance's own chat channel).
+	[Collection("PlayerLoop")]
+	public class SocialAllianceJobTests : IClassFixture<AllianceHomeTests.Seed>
+	{
+		readonly AllianceHomeTests.Seed server;
+
+		public SocialAllianceJobTests(AllianceHomeTests.Seed server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void AllianceTabSendsTheLineToTheAlliancesChannel()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				System.Collections.Generic.List<string> heard = new System.Collections.Generic.List<string>();
+				Rtm.RtmClient other = new Rtm.RtmClient(NetApi.inst.PushSystemHosts[0].ToString(), 10002);
+				other.OnMessage += msg => heard.Add(msg.Body);
+				other.JoinGroup(40001);
+				other.Connect(ok => { });
+				try
+				{
+					Assert.True(UICamera.Tap(UIManager.inst.publicHUD.chatMiniDlg.gameObject));
+					Chat.ChatDlg chat = UIManager.inst.uiRoot.GetComponentInChildren<Chat.ChatDlg>();
+					Assert.True(UICamera.Tap(chat.transform.Find("allianceBtn").gameObject));
+					chat.input.value = "Hello alliance";
+					chat.input.Submit();
+					Assert.Equal("Aldric: Hello alliance", chat.messageList.text);
+					BootTests.Until(() => heard.Count > 0);
+					Assert.Contains("Hello alliance", Assert.Single(heard));
+				}
+				finally
+				{
+					other.Close();
+				}
 			});
 		}
 	}

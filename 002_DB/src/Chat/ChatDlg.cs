@@ -9,10 +9,11 @@ namespace Chat
 	/// input to send a line to it. Opened with a personal Parameter it shows the player's private
 	/// talk with that player; otherwise the kingdom channel. Its tabs switch to the kingdom, the
 	/// alliance's channel or the next of the rooms the player is in; a room's settings and members
-	/// open over it, as do the room search (JoinRoomDlg), the new room's steps (CreateRoomStepDlg1)
-	/// and the contacts (ContactDlg). With the megaphone switched on, a line goes out with a megaphone
-	/// (owned, or bought with gold) for the server to broadcast to the kingdom (the megaphone push,
-	/// SystemMegaphone). It follows new messages while shown.
+	/// open over it, as do the room search (JoinRoomDlg) and the new room's steps
+	/// (CreateRoomStepDlg1); the contacts (ContactDlg) open as a dialog of their own. With the
+	/// megaphone switched on, a line goes out with a megaphone (owned, or bought with gold) for the
+	/// server to broadcast to the kingdom (the megaphone push, SystemMegaphone). It follows new
+	/// messages while shown.
 	/// </summary>
 	public class ChatDlg : Dialog
 	{
@@ -39,7 +40,6 @@ namespace Chat
 		public CreateRoomStepDlg1 createRoom;
 		public ChatRoomSetting roomSetting;
 		public ChatRoomMemberList roomMembers;
-		public ContactDlg contacts;
 		public UIToggle megaphone;
 
 		private const string MEGAPHONE_SHOP_ITEM = "shopitem_megaphone";
@@ -148,7 +148,7 @@ namespace Chat
 
 		public void OnContactsClick()
 		{
-			contacts.OpenDialog();
+			((ContactDlg)UIManager.inst.OpenDlg("ContactDlg")).OpenDialog();
 		}
 
 		/// <summary>
