@@ -130,8 +130,13 @@ public class BookmarkPopup : Popup
 	{
 		BookmarkItemRenderer render;
 		m_ItemDict.TryGetValue (bookmark.coordinate, out render);
-		// Same assumption as removal: only bookmarks that have a visible row can be updated here.
-		render.UpdateUI ();
+		// A new bookmark that the tab shows gets its row; one the tab filters out has none.
+		if (render == null && CanShow (m_SelectedIndex, bookmark)) {
+			m_ItemDict.Add (bookmark.coordinate, CreateItemRenderer (m_ItemDict.Count, bookmark));
+			Reposition ();
+		}
+		else if (render != null)
+			render.UpdateUI ();
 		UpdateTip ();
 	}
 

@@ -601,6 +601,8 @@ public class MarchAllocDlg : Dialog
                 obj.SetActive(true);
                 TroopSlider slider = obj.GetComponent<TroopSlider>();
                 slider.troopMaxCount = allTroops.troops[idEnumerator.Current];
+                // The + button runs the bar up to this count.
+                slider.targetCount = slider.troopMaxCount;
                 slider.troopInfo = troopConfig;
                 slider.Zero();
 

@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIButton (OnClick executes onClick with UIButton.current set, while isEnabled;
-// pressing swaps its sprite as NGUI does), UIEventTrigger (OnClick executes its onClick) and
+// pressing swaps its sprite as NGUI does), UIEventTrigger (OnPress executes its onPress or onRelease, OnClick its onClick) and
 // UIToggle (value, groups in which one toggle is on, onChange). Touches reach them as NGUI's messages,
 // through UICamera (see UICamera.Tap) or the object's SendMessage("OnClick").
 using System.Collections.Generic;
@@ -128,16 +128,28 @@ public class UIEventTrigger : MonoBehaviour
 {
 	public static UIEventTrigger current;
 
+	public List<EventDelegate> onPress = new List<EventDelegate>();
+	public List<EventDelegate> onRelease = new List<EventDelegate>();
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
+	void OnPress(bool pressed)
+	{
+		Execute(pressed ? onPress : onRelease);
+	}
+
 	void OnClick()
+	{
+		Execute(onClick);
+	}
+
+	void Execute(List<EventDelegate> list)
 	{
 		if (current != null)
 			return;
 		current = this;
 		try
 		{
-			EventDelegate.Execute(onClick);
+			EventDelegate.Execute(list);
 		}
 		finally
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -81,17 +82,34 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(Hud.partKingdom.transform.Find("BookmarkBtn").gameObject));
 				PlayerLoop.Frame();
 				BookmarkPopup popup = UnityEngine.Object.FindObjectOfType<BookmarkPopup>();
-				Assert.Equal("Iron Hills", popup.m_Grid.GetComponentInChildren<BookmarkItemRenderer>().m_TileName.text);
-				// The alliance tab has none of the landmark, the landmark tab has it.
+				Assert.Equal(3, popup.m_Grid.GetComponentsInChildren<BookmarkItemRenderer>().Length);
+				// Each tab shows its own: the alliance tab the fields, the landmark tab the hills.
 				Assert.True(UICamera.Tap(popup.m_Categories[1].gameObject));
-				Assert.True(popup.m_Tip.activeSelf);
+				Assert.Equal("Wheat Fields", popup.m_Grid.GetComponentInChildren<BookmarkItemRenderer>().m_TileName.text);
 				Assert.True(UICamera.Tap(popup.m_Categories[3].gameObject));
-				Assert.False(popup.m_Tip.activeSelf);
 				BookmarkItemRenderer row = popup.m_Grid.GetComponentInChildren<BookmarkItemRenderer>();
+				Assert.Equal("Iron Hills", row.m_TileName.text);
 
 				row.OnGotoClick();
 				PlayerLoop.Run(0.5f);
 				Assert.Equal(new[] { "130", "250" }, Shown());
+			});
+		}
+			[Fact]
+		public void BookmarkArrivingWhileTheListIsOpenGetsItsRow()
+		{
+			InTheKingdom(() =>
+			{
+				Assert.True(UICamera.Tap(Hud.partKingdom.transform.Find("BookmarkBtn").gameObject));
+				PlayerLoop.Frame();
+				BookmarkPopup popup = UnityEngine.Object.FindObjectOfType<BookmarkPopup>();
+				Assert.True(UICamera.Tap(popup.m_Categories[3].gameObject));
+				System.Collections.Hashtable row = new System.Collections.Hashtable { { "uid", 10001 }, { "k", 1 }, { "x", 140 }, { "y", 260 }, { "name", "Salt Lake" }, { "type", 3 } };
+				DB.DBManager.inst.DB_Bookmark.UpdateDatas(new System.Collections.ArrayList { row }, 1);
+				// An enemy one is not for the landmark tab.
+				row = new System.Collections.Hashtable { { "uid", 10001 }, { "k", 1 }, { "x", 141 }, { "y", 260 }, { "name", "Camp" }, { "type", 2 } };
+				DB.DBManager.inst.DB_Bookmark.UpdateDatas(new System.Collections.ArrayList { row }, 1);
+				Assert.Equal(new[] { "Iron Hills", "Salt Lake" }, popup.m_Grid.GetComponentsInChildren<BookmarkItemRenderer>().Select(r => r.m_TileName.text).OrderBy(n => n).ToArray());
 			});
 		}
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,12 @@ namespace Game.Tests
 
 		void AtTheBookmarkCircle(Action check)
 		{
+			AtTheBookmarkCircle(server, 3, check);
+		}
+
+		/// <summary>Opens the circle of the first bookmark of that tab (0 all, 1 alliance, 2 enemy, 3 landmark).</summary>
+		internal static void AtTheBookmarkCircle(GameServerFixture server, int tab, Action check)
+		{
 			BootTests.InTheCity(server, () =>
 			{
 				PublicHUD hud = UI.UIManager.inst.publicHUD;
@@ -29,6 +36,7 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(hud.partKingdom.transform.Find("BookmarkBtn").gameObject));
 				PlayerLoop.Frame();
 				BookmarkPopup popup = UnityEngine.Object.FindObjectOfType<BookmarkPopup>();
+				Assert.True(UICamera.Tap(popup.m_Categories[tab].gameObject));
 				Assert.True(UICamera.Tap(popup.m_Grid.GetComponentInChildren<BookmarkItemRenderer>().transform.Find("gotoBtn").gameObject));
 				PlayerLoop.Run(0.5f);
 				check();
@@ -66,6 +74,58 @@ namespace Game.Tests
 				// The echo carries no march: the dialog closes and no march is known.
 				Assert.False(dlg && dlg.gameObject.activeInHierarchy);
 				Assert.Empty(DB.DBManager.inst.DB_March.marchOwner);
+			});
+		}
+			[Fact]
+		public void MinusAndPlusMoveOneTroopOfTheirKind()
+		{
+			AtTheBookmarkCircle(() =>
+			{
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_encamp").gameObject));
+				PlayerLoop.Frame();
+				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				Transform infantry = dlg.transform.Find("troopTable/0_1_class_infantry");
+				Assert.True(UICamera.Tap(infantry.Find("BT_decrease").gameObject));
+				Assert.True(UICamera.Tap(infantry.Find("BT_decrease").gameObject));
+				Assert.True(UICamera.Tap(infantry.Find("BT_increase").gameObject));
+				PlayerLoop.Run(0.5f);
+				// A tap moves one troop and the release stops the bar there.
+				Assert.Equal("49", infantry.GetComponent<TroopSlider>().LB_troopCurrentCount.text);
+				Assert.Equal("59/60", dlg.transform.Find("troopsCount").GetComponent<UILabel>().text);
+			});
+		}
+
+		[Fact]
+		public void EnemyCityCircleOffersScoutWhichSendsItsPlace()
+		{
+			AtTheBookmarkCircle(server, 2, () =>
+			{
+				string[] buttons = KingdomTouchCircle.Instance.GetComponentsInChildren<KingdomTouchCircleBtn>().Select(b => b.name).ToArray();
+				Assert.Equal(new[] { "kingdom_city_player_profile", "id_scout" }, buttons.Take(2));
+				Assert.Equal("id_attack", buttons.Last());
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_scout").gameObject));
+				PlayerLoop.Frame();
+				ScoutConfirmDlg dlg = UnityEngine.Object.FindObjectOfType<ScoutConfirmDlg>();
+				Assert.Equal("Bertram's city", dlg.transform.Find("title").GetComponent<UILabel>().text);
+				Hashtable sent = CityJobTests.Sent("PVP:startScout", () => Assert.True(UICamera.Tap(dlg.transform.Find("scoutBtn").gameObject)));
+				Assert.Equal("126", sent["x"].ToString());
+				Assert.Equal("246", sent["y"].ToString());
+			});
+		}
+
+		[Fact]
+		public void CircleEditButtonSavesTheTypedNameAndKind()
+		{
+			AtTheBookmarkCircle(() =>
+			{
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.editButton));
+				PlayerLoop.Frame();
+				BookmarkUpdatePopup popup = UnityEngine.Object.FindObjectOfType<BookmarkUpdatePopup>();
+				popup.m_Input.value = "Copper Hills";
+				Assert.True(UICamera.Tap(popup.m_Toggles[1].gameObject));
+				Hashtable sent = CityJobTests.Sent("Player:modifyBookmark", () => Assert.True(UICamera.Tap(popup.transform.Find("updateBtn").gameObject)));
+				Assert.Equal("Copper Hills", sent["name"]);
+				Assert.Equal("2", sent["type"].ToString());
 			});
 		}
 	}
