@@ -48,6 +48,8 @@ public class ItemBag
 		chest,
 		casino,
 		equipment,
+		marchrecall,
+		teleport,
 	}
 
 	/// <summary>Time bought with gold: one gold for each started minute unless a caller gives its own rate.</summary>

@@ -64,6 +64,7 @@ namespace March
             GameEngine.Instance.DBManager.DB_March.onDataCreate += OnMarchDataCreate;
             GameEngine.Instance.DBManager.DB_March.onDataChanged += OnMarchDataChanged;
             GameEngine.Instance.DBManager.DB_March.onDataRemove += OnMarchDataRemoved;
+            GameEngine.Instance.DBManager.DB_March.onDataRemoved += OnMarchRowsRemoved;
 
             marchPushPort.AddEvent(OnMarchCommandPushRecived);
             marchRecall.AddEvent(RecallHandler);
@@ -990,6 +991,78 @@ namespace March
             MarchData data = DBManager.inst.DB_March.Get(marchId);
             if (data != null && data.ownerUid == PlayerData.inst.uid)
             {
+                UpdateMarchJob(data);
+            }
+        }
+
+        /// <summary>
+        /// The time bar's job of each own march, by march id.
+        /// </summary>
+        private Dictionary<long, long> _marchJobIds = new Dictionary<long, long>();
+
+        /// <summary>
+        /// An own march that is not a rally's has a client job on the time bar, as RallyData gives
+        /// the rally's march: its event follows the march's state, its times the march's; a state the
+        /// bar shows no row for drops it.
+        /// </summary>
+        private void UpdateMarchJob(MarchData data)
+        {
+            JobEvent jobEvent = JobEvent.JOB_UNKNOWN;
+            if (data.rallyId == 0)
+            {
+                if (data.IsExpedition)
+                    jobEvent = JobEvent.JOB_PVP_MARCHING;
+                else if (data.IsReturn)
+                    jobEvent = JobEvent.JOB_PVP_RETURNING;
+                else if (data.state == MarchData.MarchState.gathering)
+                    jobEvent = JobEvent.JOB_PVP_GATHERING;
+                else if (data.IsEncamp)
+                    jobEvent = JobEvent.JOB_PVP_ENCAMPING;
+                else if (data.state == MarchData.MarchState.reinforcing)
+                    jobEvent = JobEvent.JOB_PVP_REINFORCING;
+            }
+            long jobId;
+            JobHandle handle = _marchJobIds.TryGetValue(data.marchId, out jobId) ? JobManager.Instance.GetJob(jobId) : null;
+            if (jobEvent == JobEvent.JOB_UNKNOWN)
+            {
+                RemoveMarchJob(data.marchId);
+            }
+            else if (handle != null)
+            {
+                handle.Reset(jobEvent, data.timeDuration.startTime, data.timeDuration.endTime);
+            }
+            else
+            {
+                Hashtable jobData = new Hashtable();
+                jobData["marchId"] = data.marchId;
+                jobData["marchData"] = data;
+                _marchJobIds[data.marchId] = JobManager.Instance.CreateClientJob(jobEvent, data.timeDuration.startTime, data.timeDuration.endTime, jobData, null);
+            }
+        }
+
+        /// <summary>
+        /// Once rows have left the table (it raises their change while they are still in it), the
+        /// jobs of the marches gone are dropped.
+        /// </summary>
+        private void OnMarchRowsRemoved()
+        {
+            List<long> gone = new List<long>();
+            foreach (long marchId in _marchJobIds.Keys)
+            {
+                if (DBManager.inst.DB_March.Get(marchId) == null)
+                    gone.Add(marchId);
+            }
+            for (int i = 0; i < gone.Count; i++)
+                RemoveMarchJob(gone[i]);
+        }
+
+        private void RemoveMarchJob(long marchId)
+        {
+            long jobId;
+            if (_marchJobIds.TryGetValue(marchId, out jobId))
+            {
+                _marchJobIds.Remove(marchId);
+                JobManager.Instance.RemoveJob(jobId);
             }
         }
 
@@ -1004,6 +1077,10 @@ namespace March
             MarchData _marchData = DBManager.inst.DB_March.Get(marchId);
             // This reads _marchData without a null check, so the row must already be in DB_March
             // when onDataCreate fires.
+            if (_marchData.ownerUid == PlayerData.inst.uid)
+            {
+                UpdateMarchJob(_marchData);
+            }
             if (_marchData.rallyId > 0)
             {
                 if(_marchData.type == MarchData.MarchType.rally_attack

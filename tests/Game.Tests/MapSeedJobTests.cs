@@ -1,0 +1,119 @@
+using System;
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The server stand-in with the alliance seed: own marches out (one gathering, one marching), an attack and a reinforcement coming.</summary>
+	public class MapSeedFixture : GameServerFixture
+	{
+		public MapSeedFixture() : base("alliance")
+		{
+		}
+	}
+
+	// The map's jobs that need marches: the time bar's rows of the player's own marches (return, speed-up),
+	// the watchtower's incoming attack (its details) and reinforcement (sent home).
+	[Collection("PlayerLoop")]
+	public class MapSeedJobTests : IClassFixture<MapSeedFixture>
+	{
+		readonly MapSeedFixture server;
+
+		public MapSeedJobTests(MapSeedFixture server)
+		{
+			this.server = server;
+		}
+
+		static TimerRenderer[] TimerRows()
+		{
+			return UI.UIManager.inst.timerHUD.GetComponentsInChildren<TimerRenderer>().Where(r => r.Job != null).ToArray();
+		}
+
+		void OnTheMap(Action check)
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				PlayerLoop.Run(0.5f);
+				check();
+			});
+		}
+
+		static GameObject WatchtowerRow(int index)
+		{
+			Assert.True(UICamera.Tap(CitadelSystem.inst.WatchTower.gameObject));
+			PlayerLoop.Frame();
+			Assert.True(UICamera.Tap(CityTouchCircle.Instance.transform.Find("id_watch").gameObject));
+			BootTests.Until(() => UnityEngine.Object.FindObjectsOfType<WatchtowerMarchesItemRenderer>().Length == 2);
+			return UnityEngine.Object.FindObjectsOfType<WatchtowerMarchesItemRenderer>()[index].gameObject;
+		}
+
+		[Fact]
+		public void OwnMarchesRowsReturnTheGatheringOneAndSpeedUpTheMarchingOne()
+		{
+			OnTheMap(() =>
+			{
+				TimerRenderer[] rows = TimerRows();
+				Assert.Equal(new[] { JobEvent.JOB_PVP_GATHERING, JobEvent.JOB_PVP_MARCHING }, rows.Select(r => r.Job.GetJobEvent()).ToArray());
+				Assert.True(UICamera.Tap(rows[1].transform.Find("m_Speedup").gameObject));
+				PlayerLoop.Frame();
+				MarchSpeedUpPopup popup = UnityEngine.Object.FindObjectOfType<MarchSpeedUpPopup>();
+				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(popup.m_Items[0].m_BuyButton.gameObject)));
+				Assert.Equal(50005L, Convert.ToInt64(sent["march_id"]));
+				Assert.Equal(4123L, Convert.ToInt64(sent["shop_id"]));
+
+				sent = CityJobTests.Sent("PVP:recallMarch", () => Assert.True(UICamera.Tap(rows[0].transform.Find("m_Return").gameObject)));
+				Assert.Equal(50003L, Convert.ToInt64(sent["march_id"]));
+			});
+		}
+
+		[Fact]
+		public void MarchChangingStateMovesItsRowAndLeavingDropsIt()
+		{
+			OnTheMap(() =>
+			{
+				Hashtable row = new Hashtable { { "march_id", 50003 }, { "uid", 10001 }, { "state", "returning" }, { "time_start", NetServerTime.inst.ServerTimestamp }, { "time_end", NetServerTime.inst.ServerTimestamp + 60 } };
+				long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+				DB.DBManager.inst.DB_March.UpdateDatas(new ArrayList { row }, now);
+				PlayerLoop.Frame();
+				Assert.Equal(new[] { JobEvent.JOB_PVP_RETURNING, JobEvent.JOB_PVP_MARCHING }, TimerRows().Select(r => r.Job.GetJobEvent()).ToArray());
+				DB.DBManager.inst.DB_March.RemoveDatas(new ArrayList { row }, now + 1);
+				PlayerLoop.Frame();
+				Assert.Equal(new[] { JobEvent.JOB_PVP_MARCHING }, TimerRows().Select(r => r.Job.GetJobEvent()).ToArray());
+			});
+		}
+
+		[Fact]
+		public void WatchtowerListsTheAttackWhoseDetailsShowItsTroops()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				GameObject attack = WatchtowerRow(0);
+				Assert.Equal("Dorian", attack.transform.Find("ownerNameLable").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Tap(attack.transform.Find("m_InfoButton").gameObject));
+				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<WatchTowerDetailPopup>() != null);
+				// The seed answers the details of march 60001 only.
+				WatchTowerDetailPopup popup = UnityEngine.Object.FindObjectOfType<WatchTowerDetailPopup>();
+				Assert.Equal("40", popup.contentTable.transform.Find("container(Clone)/troopCount(Clone)/TroopCountLabel").GetComponent<UILabel>().text);
+			});
+		}
+
+		[Fact]
+		public void ReinforcementIsSentHomeAfterTheQuestion()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				GameObject reinforcement = WatchtowerRow(1);
+				Assert.True(UICamera.Tap(reinforcement.transform.Find("repatriateBtn").gameObject));
+				PlayerLoop.Frame();
+				DoubleButtonPopup popup = UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>();
+				Hashtable sent = CityJobTests.Sent("PVP:sendIncomingReinforceBack", () => Assert.True(UICamera.Tap(popup.transform.Find("BTN_rightButton").gameObject)));
+				Assert.Equal(60002L, Convert.ToInt64(sent["march_id"]));
+				Assert.Equal(10011L, Convert.ToInt64(sent["back_uid"]));
+			});
+		}
+	}
+}
