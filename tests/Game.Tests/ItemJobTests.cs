@@ -40,6 +40,9 @@ namespace Game.Tests
 				ItemGroupRenderer row = store.itemStoreDlg.table.GetComponentInChildren<ItemGroupRenderer>();
 				Assert.True(UICamera.Tap(row.itemRenderers[0].gameObject));
 				ItemUseOrBuyPopup popup = Tapped<ItemUseOrBuyPopup>(row.useBt.gameObject);
+				// A count over the 3 owned is held to 3.
+				popup.progress.input.value = "9";
+				Assert.Equal("3", popup.progress.input.value);
 				popup.progress.input.value = "2";
 				Assert.Equal(2f / 3f, popup.progress.bar.value, 3);
 
@@ -83,6 +86,20 @@ namespace Game.Tests
 				Assert.Equal("250", row.itemPrice.text);
 				ItemUseOrBuyPopup popup = Tapped<ItemUseOrBuyPopup>(row.buyBtn.gameObject);
 				Assert.Equal("4010", Sent("Item:buyAndUseConsumableGoods", popup.buyBtn.gameObject)["shop_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void DockWithoutARunningMonthCardShowsTheBuyHint()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				BuildingControllerDock dock = GameObject.Find("CityMap/mDockBuilding").GetComponent<BuildingControllerDock>();
+				Assert.True(dock.activehint.activeSelf);
+				Assert.False(dock.collecthint.activeSelf);
+				MonthCardPopup popup = Tapped<MonthCardPopup>(dock.gameObject);
+				Assert.True(popup.inactiveContent.activeSelf);
+				Assert.False(popup.activeContent.activeSelf);
 			});
 		}
 
