@@ -104,6 +104,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BlackMarketListsTheServersGoodsAndBuyingASlotEmptiesIt()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				GameObject market = GameObject.Find("CityMap/mBlackMarketBuilding");
+				CityJobTests.Sent("npcstore:loadGoods", () => Assert.True(UICamera.Tap(market)));
+				PlayerLoop.Frame();
+				NpcStoreDialog store = Object.FindObjectOfType<NpcStoreDialog>();
+				NpcStoreItemSlot[] slots = store.grid.GetComponentsInChildren<NpcStoreItemSlot>();
+				Assert.Equal(new[] { "1K Food", "1-Hour Speed Up" }, slots.Select(s => s.itemName));
+				// The food costs 4,000 wood, which the 5,000 held pay.
+				Assert.Equal("wood", slots[0].costType);
+				Assert.True(slots[0].transform.Find("BT_Buy").GetComponent<UIButton>().isEnabled);
+
+				Hashtable sent = Sent("npcstore:buyGoods", slots[0].transform.Find("BT_Buy").gameObject);
+				Assert.Equal("1", sent["slot"].ToString());
+				PlayerLoop.Frame();
+				Assert.Equal(new[] { "1-Hour Speed Up" }, store.grid.GetComponentsInChildren<NpcStoreItemSlot>().Select(s => s.itemName));
+			});
+		}
+
+		[Fact]
 		public void ReceptionReopensTheDailySignIn()
 		{
 			BootTests.InTheCity(server, () =>
