@@ -122,6 +122,95 @@ namespace Game.Tests
 				Assert.True(PVPSystem.inst.Map.gameObject.activeSelf);
 			});
 		}
+
+		[Fact]
+		public void GoToOnAnUnmetBuildingRequirementPointsTheHintAtThatBuilding()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(1, "id_upgrade");
+				BuildingConstruction dlg = UnityEngine.Object.FindObjectOfType<BuildingConstruction>();
+				Assert.True(UICamera.Tap(dlg.transform.Find("mBuildingReqBtn(Clone)/mGetMoreBtn").gameObject));
+				PlayerLoop.Run(1f);
+				HintPrefab hint = UnityEngine.Object.FindObjectOfType<HintPrefab>();
+				Assert.Equal("farm", hint.GetComponentInParent<BuildingController>().mBuildingItem.mType);
+				Assert.True(hint.modes[0].activeSelf);
+			});
+		}
+
+		[Fact]
+		public void QuestLinksPointAtTheStrongholdToUpgradeAndTheBarracksToTrain()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Func<int, string> link = id => ConfigManager.inst.DB_QuestLinkHud.GetQuestLinkHudInfo(ConfigManager.inst.DB_Quest.GetData(id).LinkHudId).Param;
+				LinkerHub.Instance.Distribute(link(3001));
+				PlayerLoop.Run(1f);
+				HintPrefab hint = UnityEngine.Object.FindObjectOfType<HintPrefab>();
+				Assert.Same(CitadelSystem.inst.MStronghold.transform, hint.transform.parent);
+				Assert.True(hint.modes[1].activeSelf);
+
+				LinkerHub.Instance.Distribute(link(3002));
+				PlayerLoop.Run(1f);
+				Assert.Equal("barracks", hint.GetComponentInParent<BuildingController>().mBuildingItem.mType);
+				Assert.Equal(1, hint.Para);
+			});
+		}
+
+		[Fact]
+		public void PostedPushesReachTheirHandlersAHealingToastAndTheVipLostPopup()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Action<string> push = body => new System.Net.Http.HttpClient().PostAsync("http://127.0.0.1:" + server.Port + "/push", new System.Net.Http.StringContent(body)).Result.EnsureSuccessStatusCode();
+				push("{\"cmd\":\"job_complete\",\"payload\":{\"event_type\":34}}");
+				StandardToast toast = null;
+				BootTests.Until(() => (toast = UnityEngine.Object.FindObjectOfType<StandardToast>()) != null);
+				Assert.Equal("Healing complete", toast.title.text);
+
+				UI.UIManager.inst.CloseAllPopup(null);
+				push("{\"cmd\":\"job_complete\",\"payload\":{\"event_type\":39}}");
+				VIPLosePopup lost = null;
+				BootTests.Until(() => (lost = UnityEngine.Object.FindObjectOfType<VIPLosePopup>()) != null);
+				Assert.Equal("1", lost.levelLabe.text);
+				Assert.Equal("Construction Speed", lost.entriesGrid.GetComponentInChildren<VIPEntryRender>().descriptionLabel.text);
+			});
+		}
+
+		[Fact]
+		public void BackKeyClosesTheTopPopupThenAsksToQuitAndExitQuits()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Action back = () =>
+				{
+					Input.Feed(null, new[] { KeyCode.Escape });
+					PlayerLoop.Frame();
+					Input.Feed(null, null);
+					PlayerLoop.Frame();
+				};
+				bool quit = false;
+				Application.platform = RuntimePlatform.Android;
+				Application.quitHandler = () => quit = true;
+				try
+				{
+					UI.UIManager.inst.CloseAllPopup(null);
+					UI.UIManager.inst.OpenPopup("SingleButtonPopup", new SingleButtonPopup.Parameter());
+					back();
+					Assert.Null(UnityEngine.Object.FindObjectOfType<SingleButtonPopup>());
+					back();
+					DoubleButtonPopup ask = UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>();
+					Assert.Equal("Do you want to leave the game?", ask.transform.Find("LB_description").GetComponent<UILabel>().text);
+					Assert.True(UICamera.Tap(ask.transform.Find("BTN_rightButton").gameObject));
+					Assert.True(quit);
+				}
+				finally
+				{
+					Application.platform = RuntimePlatform.LinuxPlayer;
+					Application.quitHandler = null;
+				}
+			});
+		}
 	}
 
 	public class FreshSeedFixture : GameServerFixture
@@ -176,7 +265,10 @@ namespace Game.Tests
 				Assert.Equal("{\"currentProcess\":{\"beginner\":\"finished\"}}", Saved(sent));
 				PlayerLoop.Run(0.5f);
 				Assert.False(TutorialManager.Instance.IsRunning);
-				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mAllianceBtn));
+				// With one farm and the first quests to do, the kingdom map stays shut and says why.
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
+				Assert.StartsWith("Build a second farm", UI.UIManager.inst.toast.label.text);
+				Assert.Equal(GameEngine.GameMode.CityMode, GameEngine.Instance.CurrentGameMode);
 			});
 		}
 	}
