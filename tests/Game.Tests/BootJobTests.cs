@@ -158,6 +158,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DragonAboveItsLastNotifiedLevelOpensTheLevelUpPopupWhichClaimsIt()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Hashtable dragon = new Hashtable { { "uid", PlayerData.inst.uid }, { "level", 2 } };
+				DB.DBManager.inst.ReciveDatas(new Hashtable { { "set", new Hashtable { { "user_dragon", new ArrayList { dragon } } } } }, (long)NetServerTime.inst.ServerTimestamp * 1000);
+				Hashtable sent = CityJobTests.Sent(PortType.DRAGON_CLAIM_LEVELUP, () => CitadelSystem.inst.OpenDragonLevelUpPopUp());
+				Assert.Equal("2", sent["level"].ToString());
+				// It waits behind the sign-in popup, which goes first, and shows once that closes.
+				Assert.Null(UnityEngine.Object.FindObjectOfType<DragonLevelUpPopup>());
+				Assert.True(UICamera.Tap(UnityEngine.Object.FindObjectOfType<SignPopup>().transform.Find("CloseButton").gameObject));
+				PlayerLoop.Frame();
+				Assert.NotNull(UnityEngine.Object.FindObjectOfType<DragonLevelUpPopup>());
+				// The shown level is recorded as notified, so closing it opens no other.
+				UI.UIManager.inst.CloseAllPopup(null);
+				PlayerLoop.Frame();
+				Assert.Null(UnityEngine.Object.FindObjectOfType<DragonLevelUpPopup>());
+			});
+		}
+
+		[Fact]
 		public void PostedPushesReachTheirHandlersAHealingToastAndTheVipLostPopup()
 		{
 			BootTests.InTheCity(server, () =>
