@@ -270,5 +270,53 @@ namespace Game.Tests
 				Assert.Equal("1", sent["gift_id"].ToString());
 			});
 		}
+
+		// The tech dialog's slots, once the researches have come.
+		static AllianceTechSlot[] TechSlots(AllianceDlg dlg)
+		{
+			dlg.OnDonationPressed();
+			AllianceTechDlg tech = Opened<AllianceTechDlg>();
+			Transform grid = tech.transform.Find("panel/allianceGrid");
+			BootTests.Until(() => grid.GetComponentsInChildren<AllianceTechSlot>().Length == 2);
+			return grid.GetComponentsInChildren<AllianceTechSlot>();
+		}
+
+		[Fact]
+		public void TechListsTheTiersResearchesAndMarksOne()
+		{
+			AtHome(dlg =>
+			{
+				AllianceTechSlot[] slots = TechSlots(dlg);
+				Assert.Equal("March Size", slots[0].techName.text);
+				Assert.Equal("350/1000", slots[0].progressText.text);
+				// Gathering is the marked research.
+				Assert.False(slots[0].mark.activeSelf);
+				Assert.True(slots[1].mark.activeSelf);
+				Hashtable sent = CityJobTests.Sent("AllianceTech:mark", () => slots[0].OnMarkClick());
+				Assert.Equal("14101", sent["research_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void DonatingSendsTheChosenDonationAndTheRankingListsTheDonors()
+		{
+			AtHome(dlg =>
+			{
+				Assert.True(UICamera.Tap(TechSlots(dlg)[0].gameObject));
+				AllianceTechDonateDlg donate = Opened<AllianceTechDonateDlg>();
+				Assert.Equal("500", donate.donateItems[1].donateValue.text);
+				Hashtable sent = CityJobTests.Sent("AllianceTech:donate", () => donate.donateItems[1].OnDonateHandler());
+				Assert.Equal("1", sent["index"].ToString());
+				Assert.Equal("14101", sent["research_id"].ToString());
+				donate.OnCloseHandler();
+				UI.UIManager.inst.CloseDlg();
+				PlayerLoop.Frame();
+
+				dlg.OnDonateRanking();
+				AllianceDonateRankPopUp ranking = Opened<AllianceDonateRankPopUp>();
+				BootTests.Until(() => ranking.tableContainer.GetComponentsInChildren<AllianceDonateRankItem>().Length == 2);
+				Assert.Equal("Brenna", ranking.tableContainer.GetComponentsInChildren<AllianceDonateRankItem>()[0].playerName.text);
+			});
+		}
 	}
 }
