@@ -72,6 +72,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void VipDialogOpensTheVipItemsAndBuyingOneUsesItsShopRow()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				VIPDlg vip = Tapped<VIPDlg>(UI.UIManager.inst.publicHUD.transform.Find("VIPGameobject").gameObject);
+				VIPItemsDlg items = Tapped<VIPItemsDlg>(vip.transform.Find("activateBtn").gameObject);
+				VIPListItem row = items.grid.GetComponentsInChildren<VIPListItem>().Single();
+				Assert.Equal("24-Hour VIP", row.itemName.text);
+				Assert.Equal("250", row.itemPrice.text);
+				ItemUseOrBuyPopup popup = Tapped<ItemUseOrBuyPopup>(row.buyBtn.gameObject);
+				Assert.Equal("4010", Sent("Item:buyAndUseConsumableGoods", popup.buyBtn.gameObject)["shop_id"].ToString());
+			});
+		}
+
+		[Fact]
 		public void ReceptionReopensTheDailySignIn()
 		{
 			BootTests.InTheCity(server, () =>
@@ -183,11 +198,100 @@ namespace Game.Tests
 			});
 		}
 
+		[Fact]
+		public void DockOpensTheRunningMonthCardAndTakingTodaysRewardTurnsItsButtonOff()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				BuildingControllerDock dock = GameObject.Find("CityMap/mDockBuilding").GetComponent<BuildingControllerDock>();
+				Assert.True(dock.collecthint.activeSelf);
+				MonthCardPopup popup = Tapped<MonthCardPopup>(dock.gameObject);
+				Assert.Equal("15", popup.leftDaysLabel.text);
+				Assert.True(popup.collectBtn.isEnabled);
+
+				ItemJobTests.Sent("Player:monthCardRewards", popup.collectBtn.gameObject);
+				PlayerLoop.Frame();
+				Assert.False(popup.collectBtn.isEnabled);
+				Assert.False(dock.collecthint.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void GoldStoreShowsTheBundleOnSaleItsItemsAndAnUnpaidPurchaseGivesNothing()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Tapped<IAPStoreDialog>(UI.UIManager.inst.publicHUD.mGoldValue.gameObject);
+				IAPStorePackagePanel panel = Object.FindObjectOfType<IAPStoreRotator>().m_WrapContent.GetComponentInChildren<IAPStorePackagePanel>();
+				Assert.Equal("Builder's Bundle", panel.m_PackageName.text);
+				Assert.Equal("One purchase only", panel.m_Tip.text);
+
+				IAPBuyConfirmPopup popup = Tapped<IAPBuyConfirmPopup>(panel.gameObject);
+				Assert.Equal(new[] { "1-Hour Speed Up 2", "Builder's Hammer 1" }, popup.m_Grid.GetComponentsInChildren<IAPStoreContentRenderer>()
+					.Select(r => r.m_ItemName.text + " " + r.m_ItemCount.text).OrderBy(t => t));
+
+				string refusal = null;
+				Application.LogCallback listen = (text, stack, type) => { if (text.StartsWith("[Payment]")) refusal = text; };
+				Application.logMessageReceived += listen;
+				try
+				{
+					Assert.True(UICamera.Tap(popup.transform.Find("buyBtn").gameObject));
+					BootTests.Until(() => refusal != null);
+				}
+				finally
+				{
+					Application.logMessageReceived -= listen;
+				}
+				Assert.Contains("package_builder_1 was cancelled", refusal);
+				Assert.Equal(500, PlayerData.inst.hostPlayer.Currency);
+			});
+		}
+
 		static T Tapped<T>(GameObject go) where T : Component
 		{
 			Assert.True(UICamera.Tap(go));
 			PlayerLoop.Frame();
 			return Object.FindObjectOfType<T>();
+		}
+	}
+
+	public class ShortSeedFixture : GameServerFixture
+	{
+		public ShortSeedFixture() : base("short")
+		{
+		}
+	}
+
+	// The short seed: the player has 500 food, less than the farm's upgrade costs.
+	[Collection("PlayerLoop")]
+	public class ShortSeedJobTests : IClassFixture<ShortSeedFixture>
+	{
+		readonly ShortSeedFixture server;
+
+		public ShortSeedJobTests(ShortSeedFixture server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void UpgradeShortOfFoodOffersTheShortfallForGoldAndSendsTheGold()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(2, "id_upgrade");
+				BuildingConstruction dlg = Object.FindObjectOfType<BuildingConstruction>();
+				Assert.True(UICamera.Tap(dlg.mBuildBtn.gameObject));
+				PlayerLoop.Frame();
+				BuildingResPopUp popup = Object.FindObjectOfType<BuildingResPopUp>();
+				Assert.Equal("Not Enough Resources", popup.title.text);
+				Assert.Equal("5", popup.needGold.text);
+				// The farm needs 1,000 food: 500 are missing.
+				Assert.Equal(new[] { "500" }, popup.GetComponentsInChildren<UILabel>().Where(l => l.name == "num").Select(l => l.text));
+
+				Hashtable sent = ItemJobTests.Sent("City:upgradeObject", popup.transform.Find("actionBtn").gameObject);
+				Assert.Equal("5", sent["gold"].ToString());
+				Assert.Equal("2", sent["building_id"].ToString());
+			});
 		}
 	}
 }
