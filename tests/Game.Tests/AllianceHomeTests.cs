@@ -318,5 +318,18 @@ namespace Game.Tests
 				Assert.Equal("Brenna", ranking.tableContainer.GetComponentsInChildren<AllianceDonateRankItem>()[0].playerName.text);
 			});
 		}
+
+		[Fact]
+		public void WarRoomLoadsTheWarsAndWithNoneShowsTheEmptyNote()
+		{
+			AtHome(dlg =>
+			{
+				Hashtable sent = CityJobTests.Sent("Alliance:loadWarList", () => dlg.OnMainWarRallyBtnPressed());
+				AllianceWar_MainDlg war = Opened<AllianceWar_MainDlg>();
+				PlayerLoop.Frame();
+				Assert.True(war.transform.Find("NoWarContainer").gameObject.activeSelf);
+				Assert.True(war.transform.Find("mainPanel").gameObject.activeSelf);
+			});
+		}
 	}
 }
