@@ -6,7 +6,9 @@ using UI;
 /// The mailbox ("Mail/MailMainDlg", the HUD's mail button): the mails the mail controller holds,
 /// newest first, one row each with the sender and the mail's text. On show it asks the server for
 /// the list (Mail:getList through the controller's MailAPI) and draws again once the answer's mails
-/// are in. A row opens its mail; the compose button opens a new, unaddressed one.
+/// are in. A row opens its mail; the compose button opens a new, unaddressed one. The favourites
+/// tab shows only the mails marked favourite, asking the server for its favourites list
+/// (Mail:getList of category 5); the inbox tab shows all again.
 /// </summary>
 public class MailMainDlg : Dialog
 {
@@ -18,6 +20,7 @@ public class MailMainDlg : Dialog
 
 	private MailController _controller;
 	private List<GameObject> _rows = new List<GameObject>();
+	private bool _favorites;
 
 	public override void OnShow(UIControler.UIParameter orgParam)
 	{
@@ -26,6 +29,20 @@ public class MailMainDlg : Dialog
 		DrawList();
 		// MailCategory names one category alone, System; the list is asked for it.
 		_controller.API.GetList(AbstractMailEntry.InvalidMailID, (int)MailCategory.System, DrawList);
+	}
+
+	public void OnInboxTabPressed()
+	{
+		_favorites = false;
+		DrawList();
+		_controller.API.GetList(AbstractMailEntry.InvalidMailID, (int)MailCategory.System, DrawList);
+	}
+
+	public void OnFavoritesTabPressed()
+	{
+		_favorites = true;
+		DrawList();
+		_controller.API.GetFavList(AbstractMailEntry.InvalidMailID, DrawList);
 	}
 
 	public void OnComposeBtnPressed()
@@ -45,6 +62,10 @@ public class MailMainDlg : Dialog
 		for (int i = 0; i < mails.Count; i++)
 		{
 			AbstractMailEntry mail = mails[i];
+			if (_favorites && !mail.isFavorite)
+			{
+				continue;
+			}
 			GameObject row = NGUITools.AddChild(mailGrid.gameObject, mailRow.gameObject);
 			row.GetComponent<UILabel>().text = mail.sender + ": " + mail.GetBodyString();
 			row.GetComponent<UIButton>().onClick.Add(new EventDelegate(() => mail.Display()));

@@ -71,6 +71,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FavouritesTabListsOnlyTheFavouriteMailsAndTheInboxAllAgain()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				System.Func<string, GameObject> row;
+				MailMainDlg mailbox = Mailbox(out row);
+				System.Func<string[]> rows = () => mailbox.mailGrid.GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
+				Assert.True(UICamera.Tap(Part(mailbox, "favoritesTab")));
+				BootTests.Until(() => rows().Length == 1);
+				Assert.Equal(new[] { "Cedric: The ford is north of the mill." }, rows());
+
+				Assert.True(UICamera.Tap(Part(mailbox, "inboxTab")));
+				BootTests.Until(() => rows().Length == 6);
+				Assert.Equal(6, rows().Length);
+			});
+		}
+
+		[Fact]
 		public void ComposedMailToAKnownPlayerIsSentAndTheComposeDialogCloses()
 		{
 			BootTests.InTheCity(server, () =>
