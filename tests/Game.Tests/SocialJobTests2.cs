@@ -263,7 +263,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ChatRoomTabShowsTheSeedRoomAndItsSettings()
+		public void ChatRoomTabShowsTheSeedRoomItsSettingsAndMembers()
 		{
 			BootTests.InTheCity(server, () =>
 			{
@@ -273,6 +273,8 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(Part(chat, "roomSettingBtn")));
 				Assert.True(chat.roomSetting.gameObject.activeSelf);
 				Assert.Equal("Welcome, knights", chat.roomSetting.transform.Find("welText").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Tap(Part(chat, "roomMembersBtn")));
+				Assert.Equal(new[] { "Aldric", "Bertram" }, chat.roomMembers.GetComponentsInChildren<ChatRoomMemberBar>().Select(b => b.transform.Find("playerName").GetComponent<UILabel>().text));
 			});
 		}
 
