@@ -107,13 +107,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThreadLineCopiesItsTextAndItsTipTranslates()
+		public void ThreadLineCopiesAndTranslatesAndTheStarMakesItAFavourite()
 		{
 			BootTests.InTheCity(server, () =>
 			{
 				System.Func<string, GameObject> row;
 				Mailbox(out row);
-				MailEntryView line = Tap<MailHistrotyDlg>(row("Bertram")).contentTable.GetComponentsInChildren<MailEntryView>().Last();
+				MailHistrotyDlg thread = Tap<MailHistrotyDlg>(row("Bertram"));
+				MailEntryView line = thread.contentTable.GetComponentsInChildren<MailEntryView>().Last();
 				ClipboardPopup copy = Tap<ClipboardPopup>(line.contentLabel.gameObject);
 				Assert.True(UICamera.Tap(Part(copy, "copyBtn")));
 				Assert.Equal("Iron for grain?", GUIUtility.systemCopyBuffer);
@@ -121,6 +122,12 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(line.translateTip.gameObject));
 				BootTests.Until(() => line.translateTip.text != "Original");
 				Assert.Equal("Translated", line.translateTip.text);
+
+				// The star marks the mail a favourite once the server has it, with a toast.
+				Assert.True(UICamera.Tap(thread.starBtn.gameObject));
+				BootTests.Until(() => UIManager.inst.ui2DOverlayCamera.GetComponentInChildren<StandardToast>() != null);
+				Assert.True(PlayerData.inst.mail.mailsById[501].isFavorite);
+				Assert.Equal("The mail is among your favourites.", UIManager.inst.ui2DOverlayCamera.GetComponentInChildren<StandardToast>().transform.Find("content").GetComponent<UILabel>().text);
 			});
 		}
 
