@@ -71,6 +71,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FavouritesTabListsOnlyTheFavouriteMailsAndTheInboxAllAgain()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				System.Func<string, GameObject> row;
+				MailMainDlg mailbox = Mailbox(out row);
+				System.Func<string[]> rows = () => mailbox.mailGrid.GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
+				Assert.True(UICamera.Tap(Part(mailbox, "favoritesTab")));
+				BootTests.Until(() => rows().Length == 1);
+				Assert.Equal(new[] { "Cedric: The ford is north of the mill." }, rows());
+
+				Assert.True(UICamera.Tap(Part(mailbox, "inboxTab")));
+				BootTests.Until(() => rows().Length == 6);
+				Assert.Equal(6, rows().Length);
+			});
+		}
+
+		[Fact]
 		public void ComposedMailToAKnownPlayerIsSentAndTheComposeDialogCloses()
 		{
 			BootTests.InTheCity(server, () =>
@@ -89,13 +107,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThreadLineCopiesItsTextAndItsTipTranslates()
+		public void ThreadLineCopiesAndTranslatesAndTheStarMakesItAFavourite()
 		{
 			BootTests.InTheCity(server, () =>
 			{
 				System.Func<string, GameObject> row;
 				Mailbox(out row);
-				MailEntryView line = Tap<MailHistrotyDlg>(row("Bertram")).contentTable.GetComponentsInChildren<MailEntryView>().Last();
+				MailHistrotyDlg thread = Tap<MailHistrotyDlg>(row("Bertram"));
+				MailEntryView line = thread.contentTable.GetComponentsInChildren<MailEntryView>().Last();
 				ClipboardPopup copy = Tap<ClipboardPopup>(line.contentLabel.gameObject);
 				Assert.True(UICamera.Tap(Part(copy, "copyBtn")));
 				Assert.Equal("Iron for grain?", GUIUtility.systemCopyBuffer);
@@ -103,6 +122,12 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(line.translateTip.gameObject));
 				BootTests.Until(() => line.translateTip.text != "Original");
 				Assert.Equal("Translated", line.translateTip.text);
+
+				// The star marks the mail a favourite once the server has it, with a toast.
+				Assert.True(UICamera.Tap(thread.starBtn.gameObject));
+				BootTests.Until(() => UIManager.inst.ui2DOverlayCamera.GetComponentInChildren<StandardToast>() != null);
+				Assert.True(PlayerData.inst.mail.mailsById[501].isFavorite);
+				Assert.Equal("The mail is among your favourites.", UIManager.inst.ui2DOverlayCamera.GetComponentInChildren<StandardToast>().transform.Find("content").GetComponent<UILabel>().text);
 			});
 		}
 
@@ -245,7 +270,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ChatRoomTabShowsTheSeedRoomAndItsSettings()
+		public void ChatRoomTabShowsTheSeedRoomItsSettingsAndMembers()
 		{
 			BootTests.InTheCity(server, () =>
 			{
@@ -255,6 +280,8 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(Part(chat, "roomSettingBtn")));
 				Assert.True(chat.roomSetting.gameObject.activeSelf);
 				Assert.Equal("Welcome, knights", chat.roomSetting.transform.Find("welText").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Tap(Part(chat, "roomMembersBtn")));
+				Assert.Equal(new[] { "Aldric", "Bertram" }, chat.roomMembers.GetComponentsInChildren<ChatRoomMemberBar>().Select(b => b.transform.Find("playerName").GetComponent<UILabel>().text));
 			});
 		}
 
