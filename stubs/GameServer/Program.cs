@@ -14,7 +14,8 @@
 // answered from the seed's "answers": "Class:method" (or the nearer "Class:method?param=value") maps
 // to the keys that replace the echo's ("payload", "data"). A seed is data/NAME.json deep-merged with
 // each data/NAME/*.json in name order (objects by key, arrays appended); a string "now", "now+N" or
-// "now-N" in it is the server's unix time in seconds plus N. Answers are gzipped when the client
+// "now-N" in it is the server's unix time in seconds plus N (with " as text" after it, that number
+// as a string, for the rows the client reads as text). Answers are gzipped when the client
 // accepts gzip. The log names each command with its parameters, and each push.
 // Usage: GameServer PORT [--root REPO] [--seed NAME|FILE]
 using System;
@@ -294,16 +295,20 @@ namespace GameServer
 				: node is JsonArray array ? array.Select((e, i) => new KeyValuePair<object, JsonNode>(i, e)).ToList() : new List<KeyValuePair<object, JsonNode>>();
 			foreach (KeyValuePair<object, JsonNode> child in children)
 			{
-				long? time = child.Value is JsonValue value && value.GetValueKind() == System.Text.Json.JsonValueKind.String ? Time((string)value, now) : null;
+				string text = child.Value is JsonValue value && value.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)value : null;
+				bool asText = text != null && text.EndsWith(" as text");
+				long? time = text != null ? Time(asText ? text.Substring(0, text.Length - 8) : text, now) : null;
 				if (time == null)
 				{
 					if (child.Value != null)
 						Times(child.Value, now);
+					continue;
 				}
-				else if (child.Key is string key)
-					node[key] = time.Value;
+				JsonNode replaced = asText ? JsonValue.Create(time.Value.ToString()) : JsonValue.Create(time.Value);
+				if (child.Key is string key)
+					node[key] = replaced;
 				else
-					node[(int)child.Key] = time.Value;
+					node[(int)child.Key] = replaced;
 			}
 		}
 
