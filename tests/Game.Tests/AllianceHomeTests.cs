@@ -331,5 +331,55 @@ namespace Game.Tests
 				Assert.True(war.transform.Find("mainPanel").gameObject.activeSelf);
 			});
 		}
+
+		// From the trade dialog that the marketplace's circle button opens, once its requests are listed.
+		void AtTheMarket(Action<AllianceTradeDlg, AllianceTradeRequestItem[]> check)
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(20, "id_market");
+				AllianceTradeDlg dlg = Opened<AllianceTradeDlg>();
+				BootTests.Until(() => dlg.mRequestItem.transform.parent.GetComponentsInChildren<AllianceTradeRequestItem>().Length > 0);
+				check(dlg, dlg.mRequestItem.transform.parent.GetComponentsInChildren<AllianceTradeRequestItem>());
+			});
+		}
+
+		[Fact]
+		public void AskingForResourcesSendsTheChosenOneAndListsTheRequestToCancel()
+		{
+			AtTheMarket((dlg, rows) =>
+			{
+				Assert.Equal("Brenna", rows[0].mPlayerName.text);
+				// The seed's stronghold (level 2) unlocks food, wood and ore, not silver.
+				Assert.Equal(3, dlg.mRequestType.GetComponentsInChildren<UIButton>().Length);
+				Assert.True(UICamera.Tap(dlg.mRequestType.buttons[1].gameObject));
+				Hashtable sent = CityJobTests.Sent("Alliance:askForTradeHelp", () => Assert.True(UICamera.Tap(dlg.mRequestBtn.gameObject)));
+				Assert.Equal("wood", sent["class"].ToString());
+				BootTests.Until(() => dlg.mRequestBoxUsed.activeSelf);
+				AllianceTradeRequestItem mine = dlg.mRequestItem.transform.parent.GetComponentsInChildren<AllianceTradeRequestItem>()[1];
+				sent = CityJobTests.Sent("Alliance:cancelTradeHelp", () => Assert.True(UICamera.Tap(mine.mCancelBtn)));
+				Assert.Equal("92002", sent["job_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void SendingResourcesOffersTheTypedAmountsCappedByTheStock()
+		{
+			AtTheMarket((dlg, rows) =>
+			{
+				Assert.True(UICamera.Tap(rows[0].mSendBtn));
+				AllianceSendResources popup = Opened<AllianceSendResources>();
+				UIInput[] inputs = popup.GetComponentsInChildren<UIInput>();
+				inputs[1].value = "500";
+				// Ore weighs 5 a unit: with 500 of the 10,000 load taken, 9,000 ore is cut to 1,900.
+				inputs[2].value = "9000";
+				PlayerLoop.Frame();
+				Hashtable sent = CityJobTests.Sent("Alliance:offerTradeHelp", () => Assert.True(UICamera.Tap(popup.transform.Find("m_SendButton").gameObject)));
+				Assert.Equal("10011", sent["help_uid"].ToString());
+				Hashtable resource = (Hashtable)sent["resource"];
+				Assert.Equal("500", resource["wood"].ToString());
+				Assert.Equal("1900", resource["ore"].ToString());
+			});
+		}
 	}
 }
