@@ -37,6 +37,7 @@ namespace Rtm
 			using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
 			{
 				int seen = -1;
+				bool failing = false;
 				while (!stopped)
 				{
 					try
@@ -45,11 +46,14 @@ namespace Rtm
 						foreach (JsonNode push in answer["pushes"].AsArray())
 							arrived.Enqueue((string)push);
 						seen = (int)answer["count"];
+						failing = false;
 					}
 					catch (Exception e)
 					{
-						Console.Error.WriteLine("[RTM] poll: " + e.Message);
-						// No server at that address (yet): try again a little later.
+						// No server at that address (yet): said once, tried again a little later.
+						if (!failing)
+							Console.Error.WriteLine("[RTM] poll: " + e.Message);
+						failing = true;
 						Thread.Sleep(1000);
 					}
 				}
