@@ -222,13 +222,19 @@ public class BuildingInfoStronghold : UI.Dialog
 
     #endregion
 
+    public override void OnOpen(UIControler.UIParameter orgParam)
+    {
+        base.OnOpen(orgParam);
+        // Read on open, so that a show without a parameter (back from the rename) keeps the building.
+        buildingItem = (orgParam as Parameter).buildingItem;
+    }
+
     /// <summary>
     /// The info key is type and level joined by an underscore, for example "stronghold_12".
     /// </summary>
     public override void OnShow(UIControler.UIParameter orgParam)
     {
         base.OnShow(orgParam);
-        buildingItem = (orgParam as Parameter).buildingItem;
 
         var infoKey = buildingItem.mType + "_" + buildingItem.mLevel.ToString();
         buildingInfo = ConfigManager.inst.DB_Building.GetData(infoKey);

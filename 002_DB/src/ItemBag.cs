@@ -48,6 +48,7 @@ public class ItemBag
 		chest,
 		casino,
 		equipment,
+		city_rename,
 	}
 
 	/// <summary>Time bought with gold: one gold for each started minute unless a caller gives its own rate.</summary>

@@ -7,7 +7,8 @@ namespace Game.Tests
 {
 	// More of the city's jobs from the seed city: a unit's details and its dismissal, the wounded's
 	// dismissal, a building's demolition, the city's stats, the
-	// parade ground's army, building on an empty plot.
+	// parade ground's army, building on an empty plot, the city's
+	// new name.
 	[Collection("PlayerLoop")]
 	public class CityJobTests2 : IClassFixture<GameServerFixture>
 	{
@@ -127,6 +128,26 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("City:addObject", () => Assert.True(UICamera.Tap(dlg.mBuildBtn.gameObject)));
 				Assert.Equal("14", sent["slot_id"].ToString());
 				Assert.Equal("mine", sent["type"].ToString());
+			});
+		}
+
+		[Fact]
+		public void RenamingTheCityChecksTheNameThenBuysTheRenameWithIt()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(1, "id_info");
+				BuildingInfoStronghold info = UnityEngine.Object.FindObjectOfType<BuildingInfoStronghold>();
+				RenameCity rename = TapFor<RenameCity>(Child(info, "renameBtn"));
+				Assert.False(rename.mGetAndUseBtn.isEnabled);
+				// The name it shows at first is not checked.
+				PlayerLoop.Run(0.2f);
+				Hashtable check = CityJobTests.Sent("City:checkCityNameAvailable", () => rename.mCityNameInput.value = "Ravenhold");
+				Assert.Equal("Ravenhold", check["name"].ToString());
+				BootTests.Until(() => rename.mGetAndUseBtn.isEnabled);
+				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(rename.mGetAndUseBtn.gameObject)));
+				Assert.Equal("Ravenhold", sent["name"].ToString());
+				Assert.Equal("Ravenhold", CityManager.inst.GetName());
 			});
 		}
 	}
