@@ -187,5 +187,88 @@ namespace Game.Tests
 				Assert.Equal("Rally at dawn", sent["text"].ToString());
 			});
 		}
+
+		[Fact]
+		public void HelpListsTheMembersRequestsAndHelpAllSendsIt()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.transform.Find("mHelpBtn").gameObject));
+				AllianceHelpRequestDlg help = Opened<AllianceHelpRequestDlg>();
+				BootTests.Until(() => help.GetComponentsInChildren<AllianceHelpRequestItem>().Length == 2);
+				AllianceHelpRequestItem[] rows = help.GetComponentsInChildren<AllianceHelpRequestItem>();
+				Assert.Equal("Upgrade to level 4: Stronghold", rows[0].m_TaskLabel.text);
+				// Helped once by Corwin out of five.
+				Assert.Equal("1/5", rows[0].m_HelpCountLabel.text);
+				Assert.True(help.m_HelpAllButton.activeSelf);
+				Hashtable sent = CityJobTests.Sent("Alliance:helpMembers", () => Assert.True(UICamera.Tap(help.m_HelpAllButton)));
+				Assert.Equal("30001", sent["alliance_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void CustomizeRenamesTheAlliancesFortress()
+		{
+			AtHome(dlg =>
+			{
+				dlg.OnEditNameBtnPressed();
+				AllianceCustomizeDialog customize = Opened<AllianceCustomizeDialog>();
+				Assert.True(UICamera.Tap(customize.m_LanguageHeader.gameObject));
+				Assert.True(customize.m_LanguageHeader.m_Grid.GetComponentInChildren<UIToggle>().value);
+				Assert.True(UICamera.Tap(customize.m_FortressHeader.gameObject));
+				AllianceChangeFortressItemRenderer fortress = customize.m_FortressHeader.m_Grid.GetComponentInChildren<AllianceChangeFortressItemRenderer>();
+				Assert.Equal("Wolf Den", fortress.m_NameLabel.text);
+				fortress.m_NameInput.value = "Wolf Keep";
+				Assert.True(fortress.isOkay);
+				Hashtable sent = CityJobTests.Sent("Alliance:changeFortressName", () => Assert.True(UICamera.Tap(customize.m_FortressHeader.m_ChangeButton.gameObject)));
+				Assert.Equal("Wolf Keep", ((Hashtable)sent["fortress_names"])["1"].ToString());
+			});
+		}
+
+		[Fact]
+		public void StoreSellsItsStockForHonorAndStocksFromTheFund()
+		{
+			AtHome(dlg =>
+			{
+				dlg.OnMainShopBtnPressed();
+				AllianceStore store = Opened<AllianceStore>();
+				BootTests.Until(() => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>().Length == 2);
+				AllianceStoreHonorItem food = store.m_HonorPanel.m_Grid.GetComponentInChildren<AllianceStoreHonorItem>();
+				Assert.Equal("6", food.m_ItemQuantity.text);
+				Assert.True(UICamera.Tap(food.gameObject));
+				AllianceHonorBuyDialog buy = Opened<AllianceHonorBuyDialog>();
+				buy.m_Input.value = "3";
+				Hashtable sent = CityJobTests.Sent("AllianceStore:buyAllianceStoreItem", () => Assert.True(UICamera.Tap(buy.m_BuyButton.gameObject)));
+				Assert.Equal("3", sent["quantity"].ToString());
+
+				Assert.True(UICamera.Tap(store.m_Toggles[1].gameObject));
+				AllianceStoreFundItem[] shop = store.m_FundPanel.m_Grid.GetComponentsInChildren<AllianceStoreFundItem>();
+				// The wood needs alliance level 5: locked at level 3.
+				Assert.True(Array.Find(shop, i => i.m_ItemName.text == "1K Wood").m_LockPanel.activeSelf);
+				Assert.True(UICamera.Tap(Array.Find(shop, i => i.m_ItemName.text == "1K Food").gameObject));
+				AllianceFundBuyDialog stock = Opened<AllianceFundBuyDialog>();
+				stock.m_Input.value = "5";
+				sent = CityJobTests.Sent("AllianceStore:addItemToStore", () => Assert.True(UICamera.Tap(stock.m_BuyButton.gameObject)));
+				Assert.Equal("12001", sent["internalId"].ToString());
+				Assert.Equal("5", sent["quantity"].ToString());
+			});
+		}
+
+		[Fact]
+		public void GiftsOpenFromTheOverviewAndOpenAGift()
+		{
+			AtHome(dlg =>
+			{
+				Assert.Equal("2", dlg.mOverviewRoot.m_GiftLabel.text);
+				Assert.True(UICamera.Tap(dlg.mOverviewRoot.transform.Find("giftsBtn").gameObject));
+				AllianceGiftsDlg gifts = Opened<AllianceGiftsDlg>();
+				BootTests.Until(() => gifts.GetComponentsInChildren<AllianceGiftItem>().Length == 2);
+				// 450 points: level 1 of the 1,000 that level 2 needs.
+				Assert.Equal("Gift Level 1 : 450 / 1000", gifts.mGiftLevelLabel.text);
+				AllianceGiftItem closed = Array.Find(gifts.GetComponentsInChildren<AllianceGiftItem>(), g => g.mOpenBtn.activeSelf);
+				Hashtable sent = CityJobTests.Sent("Gift:openAllianceGift", () => Assert.True(UICamera.Tap(closed.mOpenBtn)));
+				Assert.Equal("1", sent["gift_id"].ToString());
+			});
+		}
 	}
 }
