@@ -8,7 +8,7 @@ namespace Game.Tests
 	// More of the city's jobs from the seed city: a unit's details and its dismissal, the wounded's
 	// dismissal, a building's demolition, the city's stats, the
 	// parade ground's army, building on an empty plot, the city's
-	// new name.
+	// new name, the fortress's traps.
 	[Collection("PlayerLoop")]
 	public class CityJobTests2 : IClassFixture<GameServerFixture>
 	{
@@ -148,6 +148,27 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(rename.mGetAndUseBtn.gameObject)));
 				Assert.Equal("Ravenhold", sent["name"].ToString());
 				Assert.Equal("Ravenhold", CityManager.inst.GetName());
+			});
+		}
+
+		[Fact]
+		public void FortressShowsItsTrapsDetailsAndBuildsTheTypedCount()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(14, "id_build");
+				TrainTroopDlg dlg = UnityEngine.Object.FindObjectOfType<TrainTroopDlg>();
+				PlayerLoop.Run(0.1f);
+				BarracksMoreInfoPopup details = TapFor<BarracksMoreInfoPopup>(dlg.moreInfoBtn.gameObject);
+				Assert.Equal("TrapMoreInfoPopup", details.name);
+				Assert.Equal("DESTROY", details.dismissTittleLabel.text);
+				details.OnClose();
+				PlayerLoop.Frame();
+
+				dlg.trainNumInput.value = "12";
+				Hashtable sent = CityJobTests.Sent("City:trainTroop", () => Assert.True(UICamera.Tap(dlg.trainBtn.gameObject)));
+				Assert.Equal("trap_t1", sent["class"].ToString());
+				Assert.Equal("12", sent["count"].ToString());
 			});
 		}
 	}
