@@ -14,7 +14,8 @@ namespace Game.Tests
 	}
 
 	// The busy city's jobs: cancelling the running training, heal and upgrade; a second builder when the
-	// queue is busy; collecting the trained troops; collecting and boosting a farm.
+	// queue is busy; collecting the trained troops; collecting and boosting a farm; the
+	// embassy's reinforcements.
 	[Collection("PlayerLoop")]
 	public class CityBusyJobTests : IClassFixture<CityBusySeedFixture>
 	{
@@ -133,6 +134,24 @@ namespace Game.Tests
 				GoldConsumePopup confirm = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
 				Hashtable sent = CityJobTests.Sent("City:boostResourceBuilding", () => Assert.True(UICamera.Tap(Child(confirm, "ConfirmButton"))));
 				Assert.Equal("2", sent["building_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void EmbassyListsTheReinforcementsAndSendsTheirOwnersTroopsHome()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(15, "id_reinforce");
+				EmbassyDlg dlg = UnityEngine.Object.FindObjectOfType<EmbassyDlg>();
+				Transform march = dlg.grid.transform.Find("marchTemplate(Clone)");
+				Assert.Equal("Brenna", march.Find("ownerLabel").GetComponent<UILabel>().text);
+				Assert.Equal("250", march.Find("countLabel").GetComponent<UILabel>().text);
+				Assert.Equal(2, dlg.grid.GetComponentsInChildren<EmbassySlotBarDetail>().Length);
+
+				DoubleButtonPopup confirm = CityJobTests2.TapFor<DoubleButtonPopup>(march.Find("sendBackBtn").gameObject);
+				Hashtable sent = CityJobTests.Sent("City:sendEmbassyTroopsBack", () => Assert.True(UICamera.Tap(Child(confirm, "BTN_rightButton"))));
+				Assert.Equal("10011", sent["back_uid"].ToString());
 			});
 		}
 	}
