@@ -49,6 +49,8 @@ public class ItemBag
 		casino,
 		equipment,
 		city_rename,
+		marchrecall,
+		teleport,
 	}
 
 	/// <summary>Time bought with gold: one gold for each started minute unless a caller gives its own rate.</summary>

@@ -40,6 +40,9 @@ namespace Game.Tests
 				ItemGroupRenderer row = store.itemStoreDlg.table.GetComponentInChildren<ItemGroupRenderer>();
 				Assert.True(UICamera.Tap(row.itemRenderers[0].gameObject));
 				ItemUseOrBuyPopup popup = Tapped<ItemUseOrBuyPopup>(row.useBt.gameObject);
+				// A count over the 3 owned is held to 3.
+				popup.progress.input.value = "9";
+				Assert.Equal("3", popup.progress.input.value);
 				popup.progress.input.value = "2";
 				Assert.Equal(2f / 3f, popup.progress.bar.value, 3);
 
@@ -83,6 +86,42 @@ namespace Game.Tests
 				Assert.Equal("250", row.itemPrice.text);
 				ItemUseOrBuyPopup popup = Tapped<ItemUseOrBuyPopup>(row.buyBtn.gameObject);
 				Assert.Equal("4010", Sent("Item:buyAndUseConsumableGoods", popup.buyBtn.gameObject)["shop_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void DockWithoutARunningMonthCardShowsTheBuyHint()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				BuildingControllerDock dock = GameObject.Find("CityMap/mDockBuilding").GetComponent<BuildingControllerDock>();
+				Assert.True(dock.activehint.activeSelf);
+				Assert.False(dock.collecthint.activeSelf);
+				MonthCardPopup popup = Tapped<MonthCardPopup>(dock.gameObject);
+				Assert.True(popup.inactiveContent.activeSelf);
+				Assert.False(popup.activeContent.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void BlackMarketListsTheServersGoodsAndBuyingASlotEmptiesIt()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				GameObject market = GameObject.Find("CityMap/mBlackMarketBuilding");
+				CityJobTests.Sent("npcstore:loadGoods", () => Assert.True(UICamera.Tap(market)));
+				PlayerLoop.Frame();
+				NpcStoreDialog store = Object.FindObjectOfType<NpcStoreDialog>();
+				NpcStoreItemSlot[] slots = store.grid.GetComponentsInChildren<NpcStoreItemSlot>();
+				Assert.Equal(new[] { "1K Food", "1-Hour Speed Up" }, slots.Select(s => s.itemName));
+				// The food costs 4,000 wood, which the 5,000 held pay.
+				Assert.Equal("wood", slots[0].costType);
+				Assert.True(slots[0].transform.Find("BT_Buy").GetComponent<UIButton>().isEnabled);
+
+				Hashtable sent = Sent("npcstore:buyGoods", slots[0].transform.Find("BT_Buy").gameObject);
+				Assert.Equal("1", sent["slot"].ToString());
+				PlayerLoop.Frame();
+				Assert.Equal(new[] { "1-Hour Speed Up" }, store.grid.GetComponentsInChildren<NpcStoreItemSlot>().Select(s => s.itemName));
 			});
 		}
 
