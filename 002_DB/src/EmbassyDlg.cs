@@ -4,8 +4,9 @@ using UI;
 using DB;
 
 /// <summary>
-/// The embassy's reinforcements: a row a march reinforcing the city, with its owner, troop count and a
-/// button that sends the troops home (MarchSystem.SendTroopHome), each followed by a row a troop type.
+/// The embassy's reinforcements: a row a march that stands in the city reinforcing it, with its owner,
+/// troop count and a button that sends the troops home (MarchSystem.SendTroopHome), each followed by a
+/// row a troop type.
 /// </summary>
 public class EmbassyDlg : Dialog
 {
@@ -19,7 +20,8 @@ public class EmbassyDlg : Dialog
 	public override void OnShow(UIControler.UIParameter orgParam)
 	{
 		base.OnShow(orgParam);
-		List<MarchData> marches = DBManager.inst.DB_March.GetReinforceByUid(PlayerData.inst.uid);
+		// Only the reinforcements that have arrived stand in the embassy; those on their way do not.
+		List<MarchData> marches = DBManager.inst.DB_March.GetReinforceByUid(PlayerData.inst.uid).FindAll(march => march.state == MarchData.MarchState.reinforcing);
 		foreach (MarchData march in marches)
 		{
 			GameObject header = AddRow(marchTemplate);
