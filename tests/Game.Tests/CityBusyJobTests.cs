@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The seed whose city is busy: an upgrade, a training and a heal running, troops and food waiting.</summary>
+	/// <summary>The seed whose city is busy: an upgrade, a training and a heal running, troops and food waiting, the walls burning.</summary>
 	public class CityBusySeedFixture : GameServerFixture
 	{
 		public CityBusySeedFixture() : base("alliance")
@@ -15,7 +15,7 @@ namespace Game.Tests
 
 	// The busy city's jobs: cancelling the running training, heal and upgrade; a second builder when the
 	// queue is busy; collecting the trained troops; collecting and boosting a farm; the
-	// embassy's reinforcements.
+	// embassy's reinforcements; the burning walls.
 	[Collection("PlayerLoop")]
 	public class CityBusyJobTests : IClassFixture<CityBusySeedFixture>
 	{
@@ -152,6 +152,19 @@ namespace Game.Tests
 				DoubleButtonPopup confirm = CityJobTests2.TapFor<DoubleButtonPopup>(march.Find("sendBackBtn").gameObject);
 				Hashtable sent = CityJobTests.Sent("City:sendEmbassyTroopsBack", () => Assert.True(UICamera.Tap(Child(confirm, "BTN_rightButton"))));
 				Assert.Equal("10011", sent["back_uid"].ToString());
+			});
+		}
+
+		[Fact]
+		public void TheBurningWallsCanBePutOut()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(10, "id_wall_defense");
+				WallDefense dlg = UnityEngine.Object.FindObjectOfType<WallDefense>();
+				Assert.True(dlg.m_Extinguish.isEnabled);
+				Hashtable sent = CityJobTests.Sent("City:outfire", () => Assert.True(UICamera.Tap(dlg.m_Extinguish.gameObject)));
+				Assert.Equal("20001", sent["city_id"].ToString());
 			});
 		}
 	}
