@@ -173,6 +173,7 @@ namespace Game.Tests
 			{
 				EquipmentTreasuryDlg treasury = Treasury();
 				Assert.True(UICamera.Tap(treasury.tabBar.bar.buttons[1].gameObject));
+				Assert.Equal("March Speed", treasury.scrollContent.content.info.benefitContent.grid.transform.GetChild(0).Find("descriptionLabel").GetComponent<UILabel>().text);
 				Tap(treasury.scrollContent, "sellBtn");
 				SellScrollPopup sell = Open<SellScrollPopup>();
 				Assert.Equal("Leather Boots Blueprint", sell.itemNameLabel.text);
@@ -186,6 +187,24 @@ namespace Game.Tests
 				EquipmentDecomposePopup decompose = Open<EquipmentDecomposePopup>();
 				sent = CityJobTests.Sent("Blacksmith:disassemble", () => Tap(decompose, "decomposeBtn"));
 				Assert.Equal(501, Convert.ToInt32(sent["item_id"]));
+			});
+		}
+
+		[Fact]
+		public void ForgesInstantForgeAsksForItsGoldThenShowsTheForgedPiece()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(9, "id_blacksmith");
+				EquipmentForgeDlg forge = Open<EquipmentForgeDlg>();
+				Tap(forge.content.info.bottom, "instantBtn");
+				GoldConsumePopup confirm = Open<GoldConsumePopup>();
+				Assert.Equal("Spend 10 gold to forge it at once?", confirm.transform.Find("LB_description").GetComponent<UILabel>().text);
+				Hashtable sent = CityJobTests.Sent("Blacksmith:forge", () => Tap(confirm, "ConfirmButton"));
+				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<EquipmentForgeSuccessfullyPopup>() != null);
+				// The seed answers an instant forge with the piece made.
+				Assert.Equal(9003, Convert.ToInt32(sent["equip_id"]));
+				Assert.Equal("Leather Boots", Open<EquipmentForgeSuccessfullyPopup>().equipmentName.text);
 			});
 		}
 	}
