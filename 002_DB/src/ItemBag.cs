@@ -48,6 +48,7 @@ public class ItemBag
 		chest,
 		casino,
 		equipment,
+		city_rename,
 		marchrecall,
 		teleport,
 	}
