@@ -55,6 +55,12 @@ public class AllianceWar_MainDlg_Rally_Slot : AllianceWar_MainDlg_Slot
 			SetupBelowList(rallyData, rallyData.targetUid, rallyData.targetAllianceId, warData.defenseCount);
 			SetupTargetSlot(rallyData);
 			RefreshTime();
+			// The entry's hall of war part holds its detail buttons (RallyDlg, DefenseDlg).
+			HallOfWarSlot hallOfWar = GetComponent<HallOfWarSlot>();
+			if (hallOfWar != null)
+			{
+				hallOfWar.Setup(rallyId);
+			}
 		}
 	}
 

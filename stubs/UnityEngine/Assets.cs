@@ -427,7 +427,47 @@ namespace UnityEngine
 				return;
 			}
 			if (node.gameObject.GetComponent(t) == null)
-				FillFields(node.gameObject.AddComponent(t), new List<Type>());
+			{
+				// A kind derived from the one that a field's element was made as (the scene held the
+				// derived one in a base-typed array): it takes the base component's place in the field.
+				Component held = Array.Find(node.GetComponents<Component>(), h => h.GetType().IsAssignableFrom(t) && h.GetType().Assembly == t.Assembly);
+				Component made = node.gameObject.AddComponent(t);
+				FillFields(made, new List<Type>());
+				if (held != null)
+				{
+					Replace(node.parent, held, made);
+					Object.DestroyImmediate(held);
+				}
+			}
+		}
+
+		static void Replace(Transform owner, Component held, Component made)
+		{
+			foreach (Component c in owner.GetComponents<Component>())
+			{
+				List<object> holders = new List<object> { c };
+				foreach (FieldInfo pf in Cloner.SerializedFields(c.GetType()))
+				{
+					if (IsGamePanel(pf.FieldType) && pf.GetValue(c) != null)
+						holders.Add(pf.GetValue(c));
+				}
+				foreach (object holder in holders)
+				{
+					foreach (FieldInfo f in Cloner.SerializedFields(holder.GetType()))
+					{
+						if (f.GetValue(holder) == (object)held)
+							f.SetValue(holder, made);
+						else if (ElementType(f.FieldType) != null && f.GetValue(holder) is System.Collections.IList list)
+						{
+							for (int i = 0; i < list.Count; i++)
+							{
+								if (list[i] == (object)held)
+									list[i] = made;
+							}
+						}
+					}
+				}
+			}
 		}
 
 		internal static Type FindType(string name)

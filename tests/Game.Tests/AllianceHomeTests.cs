@@ -319,16 +319,50 @@ namespace Game.Tests
 			});
 		}
 
-		[Fact]
-		public void WarRoomLoadsTheWarsAndWithNoneShowsTheEmptyNote()
+		// From the war room that the home's war button opens, once its entries are listed.
+		void AtTheWarRoom(Action<AllianceWar_MainDlg, AllianceWar_MainDlg_Slot[]> check)
 		{
 			AtHome(dlg =>
 			{
-				Hashtable sent = CityJobTests.Sent("Alliance:loadWarList", () => dlg.OnMainWarRallyBtnPressed());
+				CityJobTests.Sent("Alliance:loadWarList", () => dlg.OnMainWarRallyBtnPressed());
 				AllianceWar_MainDlg war = Opened<AllianceWar_MainDlg>();
+				BootTests.Until(() => war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>().Length == 3);
+				check(war, war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>());
+			});
+		}
+
+		[Fact]
+		public void WarRoomListsTheRallyAndTheMarchesByStartTime()
+		{
+			AtTheWarRoom((war, slots) =>
+			{
+				Assert.False(war.transform.Find("NoWarContainer").gameObject.activeSelf);
+				// Brenna's rally began first, then Dorian's attack on the player, then the player's on Dorian.
+				Assert.IsType<AllianceWar_MainDlg_City_Rally_Attack>(slots[0]);
+				Assert.IsType<AllianceWar_MainDlg_City_March_Defense>(slots[1]);
+				Assert.IsType<AllianceWar_MainDlg_City_March_Attack>(slots[2]);
+				Assert.Equal("[IWF]Brenna", slots[0].transform.Find("aboveList/targetName").GetComponent<UILabel>().text);
+				Assert.Equal("Dorian", slots[0].transform.Find("belowList/targetName").GetComponent<UILabel>().text);
+				Assert.Equal("[IWF]Aldric", slots[1].transform.Find("leftName").GetComponent<UILabel>().text);
+			});
+		}
+
+		[Fact]
+		public void JoiningARallySendsTheTroopsChosenForItsPlace()
+		{
+			AtTheWarRoom((war, slots) =>
+			{
+				Assert.True(UICamera.Tap(slots[0].transform.Find("BT_detail").gameObject));
+				PopupRallyDlg rally = Opened<PopupRallyDlg>();
+				// Three open places and a locked one.
+				AllianceRallyEmptySlotItem[] places = rally.GetComponentsInChildren<AllianceRallyEmptySlotItem>();
+				Assert.Equal(4, places.Length);
+				Assert.True(UICamera.Tap(places[0].joinBt.gameObject));
+				MarchAllocDlg march = Opened<MarchAllocDlg>();
 				PlayerLoop.Frame();
-				Assert.True(war.transform.Find("NoWarContainer").gameObject.activeSelf);
-				Assert.True(war.transform.Find("mainPanel").gameObject.activeSelf);
+				Hashtable sent = CityJobTests.Sent("Rally:joinRally", () => march.OnMarchButtonClick());
+				Assert.Equal("70001", sent["rally_id"].ToString());
+				Assert.Equal("50", ((Hashtable)sent["troops"])["infantry_t1"].ToString());
 			});
 		}
 
