@@ -128,7 +128,7 @@ public class KingdomCircleBtnCollection
 
 	private void OnTeleport()
 	{
-		PVPSystem.inst.Map.EnterTeleportMode(SelectedTile.Location);
+		PVPSystem.inst.Map.EnterTeleportMode(SelectedTile.Location, TeleportMode.ADVANCE_TELEPORT);
 	}
 
 	private void OnInviteTeleport()

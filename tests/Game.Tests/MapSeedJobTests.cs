@@ -115,5 +115,26 @@ namespace Game.Tests
 				Assert.Equal(10011L, Convert.ToInt64(sent["back_uid"]));
 			});
 		}
+			[Fact]
+		public void HeldTilesDetailsShowItsGatheringMarch()
+		{
+			OnTheMap(() =>
+			{
+				Coordinate held = new Coordinate(1, 128, 248);
+				PVPSystem.inst.Map.GotoLocation(held, false);
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(held) != null);
+				// The map's blocks outlive a restart (another seed's test may have loaded them): the row the
+				// seed's block answer carries is set as DBManager sets it.
+				PVPMapData.Instance.SetKingdomMap(new Hashtable { { "world_id", 1 }, { "x", 128 }, { "y", 248 }, { "owner_id", 10001 }, { "city_id", 20001 }, { "march_id", 50003 }, { "resource_type", "4" }, { "resource_level", 1 }, { "resource_amt", 58000 } });
+				PVPSystem.inst.Map.ShowCircleAt(held);
+				PlayerLoop.Run(0.5f);
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_view_details").gameObject));
+				PlayerLoop.Frame();
+				ResourceTileDlg dlg = UnityEngine.Object.FindObjectOfType<ResourceTileDlg>();
+				Assert.Equal("58000", dlg.transform.Find("resourceTotlaCount").GetComponent<UILabel>().text);
+				Assert.Equal("20", dlg.transform.Find("troopCount").GetComponent<UILabel>().text);
+				Assert.Contains("Infantry I", dlg.GetComponentsInChildren<UILabel>().Select(l => l.text));
+			});
+		}
 	}
 }

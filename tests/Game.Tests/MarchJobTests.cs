@@ -128,5 +128,43 @@ namespace Game.Tests
 				Assert.Equal("2", sent["type"].ToString());
 			});
 		}
+			[Fact]
+		public void CitysOwnTileCircleOffersProfileBoostsEnterAndBookmarkAdd()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				Coordinate city = new Coordinate(1, 120, 240);
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(city) != null && PVPMapData.Instance.GetReferenceAt(city).TileType == TileType.City);
+				// The tile a touch picks (PVPMap.TapInNormalMode).
+				PVPSystem.inst.Map.ShowCircleAt(city);
+				PlayerLoop.Run(0.5f);
+				KingdomTouchCircle circle = KingdomTouchCircle.Instance;
+				Assert.Equal("X:120,Y:240", circle.lblCoord.text);
+				Assert.Equal(new[] { "id_profile", "id_city_buff", "id_enter_city" }, circle.GetComponentsInChildren<KingdomTouchCircleBtn>().Select(b => b.name).ToArray());
+				// No bookmark there: the add button shows.
+				Assert.True(circle.addButton.activeInHierarchy);
+			});
+		}
+
+		[Fact]
+		public void TeleportBoughtWithGoldSendsTheHighlightsPlace()
+		{
+			AtTheBookmarkCircle(() =>
+			{
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_teleport").gameObject));
+				PlayerLoop.Frame();
+				TeleportHighlight highlight = UnityEngine.Object.FindObjectOfType<TeleportHighlight>();
+				Assert.Equal("300", highlight.Price.text);
+				Assert.True(UICamera.Tap(highlight.BuyAndUseTeleport.gameObject));
+				PlayerLoop.Frame();
+				GameObject confirm = UI.UIManager.inst.uiRoot.transform.Find("GoldConsumePopup/ConfirmButton").gameObject;
+				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(confirm)));
+				Assert.Equal("130", sent["map_x"].ToString());
+				Assert.Equal("250", sent["map_y"].ToString());
+				Assert.Equal("4122", sent["shop_id"].ToString());
+			});
+		}
 	}
 }
