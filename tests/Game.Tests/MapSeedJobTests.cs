@@ -42,6 +42,29 @@ namespace Game.Tests
 			});
 		}
 
+		/// <summary>
+		/// The map's blocks outlive a restart (another seed's test may have loaded them), so the block
+		/// request is sent again and its answer applied as the map's own is.
+		/// </summary>
+		static void SeedBlocks()
+		{
+			bool answered = false;
+			MessageHub.inst.GetPortByAction("Map:enterKingdomBlock").SendLoader(new Hashtable(), (ret, data) => answered = true, true, true);
+			BootTests.Until(() => answered);
+		}
+
+		/// <summary>Opens the circle of that tile.</summary>
+		static KingdomTouchCircle CircleAt(int x, int y)
+		{
+			Coordinate tile = new Coordinate(1, x, y);
+			PVPSystem.inst.Map.GotoLocation(tile, false);
+			BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(tile) != null);
+			SeedBlocks();
+			PVPSystem.inst.Map.ShowCircleAt(tile);
+			PlayerLoop.Run(0.5f);
+			return KingdomTouchCircle.Instance;
+		}
+
 		static GameObject WatchtowerRow(int index)
 		{
 			Assert.True(UICamera.Tap(CitadelSystem.inst.WatchTower.gameObject));
@@ -120,20 +143,39 @@ namespace Game.Tests
 		{
 			OnTheMap(() =>
 			{
-				Coordinate held = new Coordinate(1, 128, 248);
-				PVPSystem.inst.Map.GotoLocation(held, false);
-				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(held) != null);
-				// The map's blocks outlive a restart (another seed's test may have loaded them): the row the
-				// seed's block answer carries is set as DBManager sets it.
-				PVPMapData.Instance.SetKingdomMap(new Hashtable { { "world_id", 1 }, { "x", 128 }, { "y", 248 }, { "owner_id", 10001 }, { "city_id", 20001 }, { "march_id", 50003 }, { "resource_type", "4" }, { "resource_level", 1 }, { "resource_amt", 58000 } });
-				PVPSystem.inst.Map.ShowCircleAt(held);
-				PlayerLoop.Run(0.5f);
-				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_view_details").gameObject));
+				Assert.True(UICamera.Tap(CircleAt(128, 248).transform.Find("id_view_details").gameObject));
 				PlayerLoop.Frame();
 				ResourceTileDlg dlg = UnityEngine.Object.FindObjectOfType<ResourceTileDlg>();
 				Assert.Equal("58000", dlg.transform.Find("resourceTotlaCount").GetComponent<UILabel>().text);
 				Assert.Equal("20", dlg.transform.Find("troopCount").GetComponent<UILabel>().text);
 				Assert.Contains("Infantry I", dlg.GetComponentsInChildren<UILabel>().Select(l => l.text));
+			});
+		}
+			[Fact]
+		public void RallyOnTheEnemyCityGoesOutWithItsWaitingTime()
+		{
+			OnTheMap(() =>
+			{
+				Assert.True(UICamera.Tap(CircleAt(132, 236).transform.Find("id_rally").gameObject));
+				PlayerLoop.Frame();
+				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				Hashtable sent = CityJobTests.Sent("Rally:startRally", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
+				Assert.Equal(300L, Convert.ToInt64(sent["rally_time"]));
+				Assert.Equal(132L, Convert.ToInt64(sent["x"]));
+			});
+		}
+
+		[Fact]
+		public void ReinforcementGoesToTheAllysCity()
+		{
+			OnTheMap(() =>
+			{
+				Hashtable asked = CityJobTests.Sent("PVP:getReinforceList", () => Assert.True(UICamera.Tap(CircleAt(126, 238).transform.Find("id_reinforce").gameObject)));
+				Assert.Equal(10011L, Convert.ToInt64(asked["opp_uid"]));
+				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				Hashtable sent = CityJobTests.Sent("PVP:startReinforce", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
+				Assert.Equal(126L, Convert.ToInt64(sent["x"]));
+				Assert.Equal(238L, Convert.ToInt64(sent["y"]));
 			});
 		}
 	}
