@@ -46,7 +46,7 @@ namespace Game.Tests
 		/// The map's blocks outlive a restart (another seed's test may have loaded them), so the block
 		/// request is sent again and its answer applied as the map's own is.
 		/// </summary>
-		static void SeedBlocks()
+		internal static void SeedBlocks()
 		{
 			bool answered = false;
 			MessageHub.inst.GetPortByAction("Map:enterKingdomBlock").SendLoader(new Hashtable(), (ret, data) => answered = true, true, true);
@@ -176,6 +176,23 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("PVP:startReinforce", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
 				Assert.Equal(126L, Convert.ToInt64(sent["x"]));
 				Assert.Equal(238L, Convert.ToInt64(sent["y"]));
+			});
+		}
+			[Fact]
+		public void MovingMarchsCircleRecallsItWithABoughtRecall()
+		{
+			OnTheMap(() =>
+			{
+				BootTests.Until(() => GameEngine.Instance.marchSystem.marches[50005].troopsView != null);
+				MarchViewControler view = GameEngine.Instance.marchSystem.marches[50005].troopsView;
+				Assert.True(UICamera.Tap(view._clickCollider.gameObject));
+				PlayerLoop.Frame();
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_recall").gameObject));
+				PlayerLoop.Frame();
+				MarchCallbackDlg dlg = UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>();
+				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_buy").gameObject)));
+				Assert.Equal(50005L, Convert.ToInt64(sent["march_id"]));
+				Assert.Equal(4121L, Convert.ToInt64(sent["shop_id"]));
 			});
 		}
 	}

@@ -166,5 +166,28 @@ namespace Game.Tests
 				Assert.Equal("4122", sent["shop_id"].ToString());
 			});
 		}
+			[Fact]
+		public void MonsterDetailsAttackSendsAMonsterMarch()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				Coordinate den = new Coordinate(1, 118, 236);
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(den) != null);
+				MapSeedJobTests.SeedBlocks();
+				// The tile a touch picks (PVPMap.TapInNormalMode): a monster opens its details.
+				PVPSystem.inst.Map.ShowCircleAt(den);
+				PlayerLoop.Frame();
+				PVEMonsterDetailDialog dlg = UnityEngine.Object.FindObjectOfType<PVEMonsterDetailDialog>();
+				Assert.Equal("Goblin", dlg.monsterName.text);
+				Assert.True(UICamera.Tap(dlg.transform.Find("attackBtn").gameObject));
+				PlayerLoop.Frame();
+				MarchAllocDlg_Dragon march = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				Hashtable sent = CityJobTests.Sent("PVP:startMarch", () => Assert.True(UICamera.Tap(march.transform.Find("BT_March").gameObject)));
+				Assert.Equal("monster_attack", sent["type"]);
+				Assert.Equal("118", sent["x"].ToString());
+			});
+		}
 	}
 }
