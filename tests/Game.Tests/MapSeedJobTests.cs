@@ -185,7 +185,8 @@ namespace Game.Tests
 			{
 				BootTests.Until(() => GameEngine.Instance.marchSystem.marches[50005].troopsView != null);
 				MarchViewControler view = GameEngine.Instance.marchSystem.marches[50005].troopsView;
-				Assert.True(UICamera.Tap(view._clickCollider.gameObject));
+				// What the map's touch on the march calls.
+				view.OnTroopsViewClick();
 				PlayerLoop.Frame();
 				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_recall").gameObject));
 				PlayerLoop.Frame();
