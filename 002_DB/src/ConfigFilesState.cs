@@ -14,13 +14,13 @@ public class ConfigFilesState : LoadBaseState
 		"ConfigAddress", "activity_main", "activity_rank_reward", "activity_score_main", "activity_score_req",
 		"adr_rewards", "alliance_buildings", "alliance_levels", "alliance_quest", "alliance_research_main",
 		"alliance_research_tier", "alliance_shop", "audio_setup", "benefit_calc", "benefits", "boosts",
-		"buildings", "dragon", "dragon_skill_group", "dragon_skill_main", "dragon_tendency_boost", "drop_main",
+		"buildings", "daily_reward", "daily_reward_type", "dragon", "dragon_skill_group", "dragon_skill_main", "dragon_tendency_boost", "drop_main",
 		"equipment_main", "equipment_property", "equipment_scroll", "equipment_scroll_chip",
 		"event_fallen_knight_difficult", "event_fallen_knight_main", "event_fallen_knight_rank_reward",
 		"event_fallen_knight_score_req", "game_configs", "gift_levels", "gift_types", "gve_boss", "hero_point",
 		"iap_gold", "iap_package", "iap_package_group", "iap_rewards", "item_compose", "itemlist",
 		"kingdom_definition", "legend", "notification", "npc", "npc_store", "player_profile", "quest_link_hud", "quests",
-		"researches", "shop", "sign_in", "skill_display_effect", "tech", "tile_stats", "toast", "unit_stats",
+		"researches", "shop", "sign_in", "skill_display_effect", "stronghold_level_ratio", "tech", "tile_stats", "toast", "unit_stats",
 		"vip_level", "wish_well", "wish_well_times", "world_encounter"
 	};
 

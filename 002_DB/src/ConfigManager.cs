@@ -55,6 +55,7 @@ public class ConfigManager
 	public ConfigIAPPackage DB_IAPPackage;
 	public ConfigIAPPackageGroup DB_IAPPackageGroup;
 	public ConfigIAPGold DB_IAPGold;
+	public ConfigDailyActivy DB_DailyActivy;
 	public ConfigActivityMain DB_ActivityMain;
 	public ConfigActivityMainSub DB_ActivityMainSub;
 	public ConfigActivityRankReward DB_ActivityRankReward;
@@ -121,6 +122,7 @@ public class ConfigManager
 		DB_IAPPackage = new ConfigIAPPackage();
 		DB_IAPPackageGroup = new ConfigIAPPackageGroup();
 		DB_IAPGold = new ConfigIAPGold();
+		DB_DailyActivy = new ConfigDailyActivy();
 		DB_ActivityMain = new ConfigActivityMain();
 		DB_ActivityMainSub = new ConfigActivityMainSub();
 		DB_ActivityRankReward = new ConfigActivityRankReward();
@@ -261,6 +263,15 @@ public class ConfigManager
 				break;
 			case "iap_gold":
 				DB_IAPGold.BuildDB(data);
+				break;
+			case ConfigConst.str_config_file_aily_activies:
+				DB_DailyActivy.BuildDB_DailyActivyInfo(data);
+				break;
+			case ConfigConst.str_config_file_daily_activies_reward:
+				DB_DailyActivy.BuildDB_DailyActiveRewardInfo(data);
+				break;
+			case ConfigConst.str_config_file_daily_activies_reward_factor:
+				DB_DailyActivy.BuildDB_DailyRewardFactor(data);
 				break;
 			case ConfigConst.str_config_file_activity_main:
 				DB_ActivityMain.BuildDB(data);

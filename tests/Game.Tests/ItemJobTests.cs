@@ -126,6 +126,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TavernShowsTheDaysScoreAndOpensTheChestItReached()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				GameObject tavern = GameObject.Find("CityMap/mTavernBuilding");
+				CityJobTests.Sent("Quest:loadDailyQuest", () => Assert.True(UICamera.Tap(tavern)));
+				PlayerLoop.Frame();
+				DailyActiviesDlg dlg = Object.FindObjectOfType<DailyActiviesDlg>();
+				Assert.Equal("70/120", dlg.scoreLabel.text);
+				Icon[] chests = dlg.grid.GetComponentsInChildren<Icon>();
+				// Tiers by score; the stronghold's level 2 doubles the item counts.
+				Assert.Equal(new[] { "30", "60", "120" }, chests.Select(c => c.labels[0].text));
+				Assert.Equal(new[] { "X4", "X4", "X2" }, chests.Select(c => c.labels[2].text));
+				// Only the chest of 60 is reached and not yet opened.
+				Assert.Equal(new[] { false, true, false }, chests.Select(c => c.GetComponentInChildren<UIButton>().isEnabled));
+
+				Hashtable sent = Sent("Quest:openDailyChest", chests[1].GetComponentInChildren<UIButton>().gameObject);
+				Assert.Equal("2", sent["chest_id"].ToString());
+				PlayerLoop.Frame();
+				Assert.DoesNotContain(dlg.grid.GetComponentsInChildren<Icon>(), c => c.GetComponentInChildren<UIButton>().isEnabled);
+			});
+		}
+
+		[Fact]
 		public void ReceptionReopensTheDailySignIn()
 		{
 			BootTests.InTheCity(server, () =>

@@ -38,6 +38,16 @@ namespace DB
 			}
 		}
 
+		/// <summary>
+		/// The chest's status, 0 for a chest the server has not named.
+		/// </summary>
+		public int GetStatus(int chestId)
+		{
+			int status = 0;
+			_chestStatus.TryGetValue(chestId, out status);
+			return status;
+		}
+
 		public bool HadReadyOpenChest()
 		{
 			foreach (int status in _chestStatus.Values)
