@@ -8,7 +8,8 @@ using DB;
 /// The events the player takes part in: the time-limited points event and the fallen knight
 /// invasion. Both come from the reply to activity:getIntegralActivityState, which this manager
 /// reads on its port whoever sent the request, and the knight also from its pushes. The reply holds
-/// "activity" (start_time, end_time, score and round: activity_sub_id, start_time, end_time) and
+/// "activity" (start_time, end_time, score and round: activity_sub_id, start_time, end_time and the
+/// round's score targets require_score_N with their items reward_id_N, reward_value_N, N 1 to 3) and
 /// "knight" (see KnightActivityData.Decode); a missing or empty "activity" means no event.
 /// </summary>
 public class ActivityManager
@@ -208,7 +209,6 @@ public class ActivityManager
 	public KnightActivityData knightData = new KnightActivityData();
 
 	private TimeLimitActivityData _timeLimitActivity;
-	private bool _inited = false;
 
 	/// <summary>
 	/// Null when no points event is on or it has ended.
@@ -259,19 +259,22 @@ public class ActivityManager
 	}
 
 	/// <summary>
-	/// Listens once, then loads the current state.
+	/// Listens on the event ports, then loads the current state. Each load listens anew, as a
+	/// restart's MessageHub.Dispose drops the listeners; a listener is never added twice.
 	/// </summary>
 	public void Init()
 	{
-		if (!_inited)
-		{
-			_inited = true;
-			MessageHub.inst.GetPortByAction(PortType.ACTIVITY_LOAD_DATA).AddEvent(OnActivityData);
-			MessageHub.inst.GetPortByAction(PortType.PUSH_KNIGHT_START).AddEvent(OnKnightPush);
-			MessageHub.inst.GetPortByAction(PortType.PUSH_KNIGHT_MARCH_START).AddEvent(OnKnightPush);
-			MessageHub.inst.GetPortByAction(PortType.PUSH_KNIGHT_FINISH).AddEvent(OnKnightFinish);
-		}
+		Listen(PortType.ACTIVITY_LOAD_DATA, OnActivityData);
+		Listen(PortType.PUSH_KNIGHT_START, OnKnightPush);
+		Listen(PortType.PUSH_KNIGHT_MARCH_START, OnKnightPush);
+		Listen(PortType.PUSH_KNIGHT_FINISH, OnKnightFinish);
 		LoadTimeLimitActivityData(null);
+	}
+
+	private void Listen(string action, Action<object> handler)
+	{
+		MessageHub.inst.GetPortByAction(action).RemoveEvent(handler);
+		MessageHub.inst.GetPortByAction(action).AddEvent(handler);
 	}
 
 	/// <summary>
@@ -286,6 +289,25 @@ public class ActivityManager
 				callBack();
 			}
 		}, false);
+	}
+
+	/// <summary>
+	/// The HUD's events button: with fresh data, the event centre while an event runs, else a toast
+	/// that none has started.
+	/// </summary>
+	public void ShowTimeLimitActivity()
+	{
+		LoadTimeLimitActivityData(() =>
+		{
+			if (isActivityExist)
+			{
+				UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true);
+			}
+			else
+			{
+				UI.UIManager.inst.toast.Show(I2.Loc.ScriptLocalization.Get("event_not_started_description", false), null, 4f, false);
+			}
+		});
 	}
 
 	private void OnActivityData(object payload)
@@ -318,6 +340,16 @@ public class ActivityManager
 			DatabaseTools.UpdateData(round, "activity_sub_id", ref activity.CurrentRound.ActivitySubID);
 			DatabaseTools.UpdateData(round, "start_time", ref activity.CurrentRound.startTime);
 			DatabaseTools.UpdateData(round, "end_time", ref activity.CurrentRound.endTime);
+			ActivityRewardInfo reward = activity.CurrentRound.RewardInfo;
+			DatabaseTools.UpdateData(round, "require_score_1", ref reward.RequireScore_1);
+			DatabaseTools.UpdateData(round, "require_score_2", ref reward.RequireScore_2);
+			DatabaseTools.UpdateData(round, "require_score_3", ref reward.RequireScore_3);
+			DatabaseTools.UpdateData(round, "reward_id_1", ref reward.ItemRewardID_1);
+			DatabaseTools.UpdateData(round, "reward_value_1", ref reward.ItemRewardValue_1);
+			DatabaseTools.UpdateData(round, "reward_id_2", ref reward.ItemRewardID_2);
+			DatabaseTools.UpdateData(round, "reward_value_2", ref reward.ItemRewardValue_2);
+			DatabaseTools.UpdateData(round, "reward_id_3", ref reward.ItemRewardID_3);
+			DatabaseTools.UpdateData(round, "reward_value_3", ref reward.ItemRewardValue_3);
 		}
 		return activity;
 	}

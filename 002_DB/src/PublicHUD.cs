@@ -809,6 +809,8 @@ public class PublicHUD : UI.Hud
 		DBManager.inst.DB_City.onDataChanged += OnCityStatChanged;
 
 		GameEngine.Instance.events.onResearchStateChanged += OnResearchStateChanged;
+
+		onEventsBtnPressed += ActivityManager.Intance.ShowTimeLimitActivity;
 	    
 		// This lambda is never unsubscribed, since an anonymous handler cannot be removed with -=
 		// later.

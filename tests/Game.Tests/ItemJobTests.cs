@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// Item and store jobs from the city: the count picked in the use popup, more resources from the
-	// HUD's resource bars, the reception's sign-in.
+	// HUD's resource bars, the reception's sign-in, the tavern's daily activities.
 	[Collection("PlayerLoop")]
 	public class ItemJobTests : IClassFixture<GameServerFixture>
 	{
@@ -173,7 +173,7 @@ namespace Game.Tests
 	}
 
 	// Item jobs on the alliance seed: its house being built, its recommended quest done, its speed-up
-	// fragments and its timer chest.
+	// fragments, its timer chest and its running event.
 	[Collection("PlayerLoop")]
 	public class ItemSeedJobTests : IClassFixture<ItemsSeedFixture>
 	{
@@ -244,6 +244,25 @@ namespace Game.Tests
 				PlayerLoop.Frame();
 				Assert.Null(DB.DBManager.inst.DB_Quest.RecommendQuest);
 				Assert.False(tip.gameObject.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void HudEventsButtonOpensTheRunningEventWithItsTargetsAndRewards()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				GameObject events = UI.UIManager.inst.publicHUD.transform.Find("mEventsBtn").gameObject;
+				CityJobTests.Sent("activity:getIntegralActivityState", () => Assert.True(UICamera.Tap(events)));
+				PlayerLoop.Frame();
+				ActivityMainDlg dlg = Object.FindObjectOfType<ActivityMainDlg>();
+				Assert.Equal("Gold Rush", dlg.titleLabel.text);
+				Assert.Equal("250", dlg.scoreLabel.text);
+				// 250 lies three quarters of the way from the target 100 to 300, in the bar's second third.
+				Assert.Equal(1.75f / 3f, dlg.stepReward.progressSlider.value, 3);
+				Assert.Equal("600", dlg.stepReward.stepReward3.labels[0].text);
+				Assert.Equal(2, dlg.stepRequire.grid.GetComponentsInChildren<Icon>().Length);
+				Assert.Equal(new[] { "1-Hour Speed Up", "100 Gold" }, dlg.stageRank.grid.GetComponentsInChildren<Icon>().Select(i => i.labels[0].text));
 			});
 		}
 

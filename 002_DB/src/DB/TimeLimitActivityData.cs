@@ -2,7 +2,7 @@ namespace DB
 {
 	/// <summary>
 	/// A time-limited activity as the activity manager fills it: its span in server seconds, the
-	/// round now running and the player's score in that round.
+	/// round now running with its score targets and the player's score in that round.
 	/// </summary>
 	public class TimeLimitActivityData
 	{
@@ -11,6 +11,7 @@ namespace DB
 			public int ActivitySubID;
 			public int startTime;
 			public int endTime;
+			public ActivityRewardInfo RewardInfo = new ActivityRewardInfo();
 		}
 
 		public int startTime;
