@@ -173,7 +173,7 @@ namespace Game.Tests
 	}
 
 	// Item jobs on the alliance seed: its house being built, its recommended quest done, its speed-up
-	// fragments, its timer chest and its running event.
+	// fragments, its timer chest, its running event and its Fallen Knight to start.
 	[Collection("PlayerLoop")]
 	public class ItemSeedJobTests : IClassFixture<ItemsSeedFixture>
 	{
@@ -263,6 +263,39 @@ namespace Game.Tests
 				Assert.Equal("600", dlg.stepReward.stepReward3.labels[0].text);
 				Assert.Equal(2, dlg.stepRequire.grid.GetComponentsInChildren<Icon>().Length);
 				Assert.Equal(new[] { "1-Hour Speed Up", "100 Gold" }, dlg.stageRank.grid.GetComponentsInChildren<Icon>().Select(i => i.labels[0].text));
+			});
+		}
+
+		[Fact]
+		public void GveCampOpensTheFallenKnightAndTheLeaderStartsItAtAnOpenDifficulty()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				Coordinate camp = new Coordinate(1, 122, 242);
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(camp) != null);
+				// The map keeps the blocks an earlier test's seed filled; the camp's block is asked again.
+				CityJobTests.Sent("Map:enterKingdomBlock", () => MessageHub.inst.GetPortByAction("Map:enterKingdomBlock").SendLoader(new Hashtable(), null, true, true));
+				Assert.Equal(TileType.GveCamp, PVPMapData.Instance.GetReferenceAt(camp).TileType);
+				PVPSystem.inst.Map.ShowCircleAt(camp);
+				PlayerLoop.Run(0.5f);
+				GameObject knight = KingdomTouchCircle.Instance.transform.Find("id_fallen_knight").gameObject;
+				CityJobTests.Sent("activity:getIntegralActivityState", () => Assert.True(UICamera.Tap(knight)));
+				PlayerLoop.Frame();
+				ActivityFallenKnightDlg dlg = Object.FindObjectOfType<ActivityFallenKnightDlg>();
+				Assert.True(dlg.AbleToStartPanel.activeInHierarchy);
+				Assert.False(dlg.EventUnstartLabel.gameObject.activeInHierarchy);
+				// The alliance's best score of 600 opens difficulty 2 of the three; 3 needs 1000.
+				Assert.Equal("2", dlg.DifficultyLevelLabel.text);
+				dlg.IncreaseDifficultyLevel();
+				Assert.Equal("2", dlg.DifficultyLevelLabel.text);
+				dlg.DecreaseDifficultyLevel();
+
+				ActivityFallenKnightStartPopup popup = Tapped<ActivityFallenKnightStartPopup>(dlg.AbleToStartR4.transform.Find("startBtn").gameObject);
+				Hashtable sent = ItemJobTests.Sent("alliance:startKnightAttack", popup.transform.Find("confirmBtn").gameObject);
+				Assert.Equal("1", sent["difficulty"].ToString());
+				Assert.Equal("30001", sent["alliance_id"].ToString());
 			});
 		}
 
