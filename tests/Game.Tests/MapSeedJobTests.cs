@@ -42,6 +42,29 @@ namespace Game.Tests
 			});
 		}
 
+		/// <summary>
+		/// The map's blocks outlive a restart (another seed's test may have loaded them), so the block
+		/// request is sent again and its answer applied as the map's own is.
+		/// </summary>
+		internal static void SeedBlocks()
+		{
+			bool answered = false;
+			MessageHub.inst.GetPortByAction("Map:enterKingdomBlock").SendLoader(new Hashtable(), (ret, data) => answered = true, true, true);
+			BootTests.Until(() => answered);
+		}
+
+		/// <summary>Opens the circle of that tile.</summary>
+		static KingdomTouchCircle CircleAt(int x, int y)
+		{
+			Coordinate tile = new Coordinate(1, x, y);
+			PVPSystem.inst.Map.GotoLocation(tile, false);
+			BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(tile) != null);
+			SeedBlocks();
+			PVPSystem.inst.Map.ShowCircleAt(tile);
+			PlayerLoop.Run(0.5f);
+			return KingdomTouchCircle.Instance;
+		}
+
 		static GameObject WatchtowerRow(int index)
 		{
 			Assert.True(UICamera.Tap(CitadelSystem.inst.WatchTower.gameObject));
@@ -113,6 +136,64 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("PVP:sendIncomingReinforceBack", () => Assert.True(UICamera.Tap(popup.transform.Find("BTN_rightButton").gameObject)));
 				Assert.Equal(60002L, Convert.ToInt64(sent["march_id"]));
 				Assert.Equal(10011L, Convert.ToInt64(sent["back_uid"]));
+			});
+		}
+			[Fact]
+		public void HeldTilesDetailsShowItsGatheringMarch()
+		{
+			OnTheMap(() =>
+			{
+				Assert.True(UICamera.Tap(CircleAt(128, 248).transform.Find("id_view_details").gameObject));
+				PlayerLoop.Frame();
+				ResourceTileDlg dlg = UnityEngine.Object.FindObjectOfType<ResourceTileDlg>();
+				Assert.Equal("58000", dlg.transform.Find("resourceTotlaCount").GetComponent<UILabel>().text);
+				Assert.Equal("20", dlg.transform.Find("troopCount").GetComponent<UILabel>().text);
+				Assert.Contains("Infantry I", dlg.GetComponentsInChildren<UILabel>().Select(l => l.text));
+			});
+		}
+			[Fact]
+		public void RallyOnTheEnemyCityGoesOutWithItsWaitingTime()
+		{
+			OnTheMap(() =>
+			{
+				Assert.True(UICamera.Tap(CircleAt(132, 236).transform.Find("id_rally").gameObject));
+				PlayerLoop.Frame();
+				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				Hashtable sent = CityJobTests.Sent("Rally:startRally", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
+				Assert.Equal(300L, Convert.ToInt64(sent["rally_time"]));
+				Assert.Equal(132L, Convert.ToInt64(sent["x"]));
+			});
+		}
+
+		[Fact]
+		public void ReinforcementGoesToTheAllysCity()
+		{
+			OnTheMap(() =>
+			{
+				Hashtable asked = CityJobTests.Sent("PVP:getReinforceList", () => Assert.True(UICamera.Tap(CircleAt(126, 238).transform.Find("id_reinforce").gameObject)));
+				Assert.Equal(10011L, Convert.ToInt64(asked["opp_uid"]));
+				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				Hashtable sent = CityJobTests.Sent("PVP:startReinforce", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
+				Assert.Equal(126L, Convert.ToInt64(sent["x"]));
+				Assert.Equal(238L, Convert.ToInt64(sent["y"]));
+			});
+		}
+			[Fact]
+		public void MovingMarchsCircleRecallsItWithABoughtRecall()
+		{
+			OnTheMap(() =>
+			{
+				BootTests.Until(() => GameEngine.Instance.marchSystem.marches[50005].troopsView != null);
+				MarchViewControler view = GameEngine.Instance.marchSystem.marches[50005].troopsView;
+				// What the map's touch on the march calls.
+				view.OnTroopsViewClick();
+				PlayerLoop.Frame();
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_recall").gameObject));
+				PlayerLoop.Frame();
+				MarchCallbackDlg dlg = UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>();
+				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_buy").gameObject)));
+				Assert.Equal(50005L, Convert.ToInt64(sent["march_id"]));
+				Assert.Equal(4121L, Convert.ToInt64(sent["shop_id"]));
 			});
 		}
 	}
