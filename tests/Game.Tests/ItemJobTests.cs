@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// Item and store jobs from the city: the count picked in the use popup, more resources from the
-	// HUD's resource bars, the reception's sign-in.
+	// HUD's resource bars, the reception's sign-in, the tavern's daily activities.
 	[Collection("PlayerLoop")]
 	public class ItemJobTests : IClassFixture<GameServerFixture>
 	{
@@ -126,6 +126,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TavernShowsTheDaysScoreAndOpensTheChestItReached()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				GameObject tavern = GameObject.Find("CityMap/mTavernBuilding");
+				CityJobTests.Sent("Quest:loadDailyQuest", () => Assert.True(UICamera.Tap(tavern)));
+				PlayerLoop.Frame();
+				DailyActiviesDlg dlg = Object.FindObjectOfType<DailyActiviesDlg>();
+				Assert.Equal("70/120", dlg.scoreLabel.text);
+				Icon[] chests = dlg.grid.GetComponentsInChildren<Icon>();
+				// Tiers by score; the stronghold's level 2 doubles the item counts.
+				Assert.Equal(new[] { "30", "60", "120" }, chests.Select(c => c.labels[0].text));
+				Assert.Equal(new[] { "X4", "X4", "X2" }, chests.Select(c => c.labels[2].text));
+				// Only the chest of 60 is reached and not yet opened.
+				Assert.Equal(new[] { false, true, false }, chests.Select(c => c.GetComponentInChildren<UIButton>().isEnabled));
+
+				Hashtable sent = Sent("Quest:openDailyChest", chests[1].GetComponentInChildren<UIButton>().gameObject);
+				Assert.Equal("2", sent["chest_id"].ToString());
+				PlayerLoop.Frame();
+				Assert.DoesNotContain(dlg.grid.GetComponentsInChildren<Icon>(), c => c.GetComponentInChildren<UIButton>().isEnabled);
+			});
+		}
+
+		[Fact]
 		public void ReceptionReopensTheDailySignIn()
 		{
 			BootTests.InTheCity(server, () =>
@@ -149,7 +173,7 @@ namespace Game.Tests
 	}
 
 	// Item jobs on the alliance seed: its house being built, its recommended quest done, its speed-up
-	// fragments and its timer chest.
+	// fragments, its timer chest, its running event and its Fallen Knight to start.
 	[Collection("PlayerLoop")]
 	public class ItemSeedJobTests : IClassFixture<ItemsSeedFixture>
 	{
@@ -220,6 +244,58 @@ namespace Game.Tests
 				PlayerLoop.Frame();
 				Assert.Null(DB.DBManager.inst.DB_Quest.RecommendQuest);
 				Assert.False(tip.gameObject.activeSelf);
+			});
+		}
+
+		[Fact]
+		public void HudEventsButtonOpensTheRunningEventWithItsTargetsAndRewards()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				GameObject events = UI.UIManager.inst.publicHUD.transform.Find("mEventsBtn").gameObject;
+				CityJobTests.Sent("activity:getIntegralActivityState", () => Assert.True(UICamera.Tap(events)));
+				PlayerLoop.Frame();
+				ActivityMainDlg dlg = Object.FindObjectOfType<ActivityMainDlg>();
+				Assert.Equal("Gold Rush", dlg.titleLabel.text);
+				Assert.Equal("250", dlg.scoreLabel.text);
+				// 250 lies three quarters of the way from the target 100 to 300, in the bar's second third.
+				Assert.Equal(1.75f / 3f, dlg.stepReward.progressSlider.value, 3);
+				Assert.Equal("600", dlg.stepReward.stepReward3.labels[0].text);
+				Assert.Equal(2, dlg.stepRequire.grid.GetComponentsInChildren<Icon>().Length);
+				Assert.Equal(new[] { "1-Hour Speed Up", "100 Gold" }, dlg.stageRank.grid.GetComponentsInChildren<Icon>().Select(i => i.labels[0].text));
+			});
+		}
+
+		[Fact]
+		public void GveCampOpensTheFallenKnightAndTheLeaderStartsItAtAnOpenDifficulty()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				Coordinate camp = new Coordinate(1, 122, 242);
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(camp) != null);
+				// The map keeps the blocks an earlier test's seed filled; the camp's block is asked again.
+				CityJobTests.Sent("Map:enterKingdomBlock", () => MessageHub.inst.GetPortByAction("Map:enterKingdomBlock").SendLoader(new Hashtable(), null, true, true));
+				Assert.Equal(TileType.GveCamp, PVPMapData.Instance.GetReferenceAt(camp).TileType);
+				PVPSystem.inst.Map.ShowCircleAt(camp);
+				PlayerLoop.Run(0.5f);
+				GameObject knight = KingdomTouchCircle.Instance.transform.Find("id_fallen_knight").gameObject;
+				CityJobTests.Sent("activity:getIntegralActivityState", () => Assert.True(UICamera.Tap(knight)));
+				PlayerLoop.Frame();
+				ActivityFallenKnightDlg dlg = Object.FindObjectOfType<ActivityFallenKnightDlg>();
+				Assert.True(dlg.AbleToStartPanel.activeInHierarchy);
+				Assert.False(dlg.EventUnstartLabel.gameObject.activeInHierarchy);
+				// The alliance's best score of 600 opens difficulty 2 of the three; 3 needs 1000.
+				Assert.Equal("2", dlg.DifficultyLevelLabel.text);
+				dlg.IncreaseDifficultyLevel();
+				Assert.Equal("2", dlg.DifficultyLevelLabel.text);
+				dlg.DecreaseDifficultyLevel();
+
+				ActivityFallenKnightStartPopup popup = Tapped<ActivityFallenKnightStartPopup>(dlg.AbleToStartR4.transform.Find("startBtn").gameObject);
+				Hashtable sent = ItemJobTests.Sent("alliance:startKnightAttack", popup.transform.Find("confirmBtn").gameObject);
+				Assert.Equal("1", sent["difficulty"].ToString());
+				Assert.Equal("30001", sent["alliance_id"].ToString());
 			});
 		}
 
