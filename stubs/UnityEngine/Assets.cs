@@ -371,7 +371,7 @@ namespace UnityEngine
 				return;
 			}
 			// "path#child Field=value": that child's components' field holds the value the scene gave it
-			// (a bool, a number, an enum's name or a text); "Field=" leaves an object field empty, as the scene did.
+			// (a bool, a number, a layer mask as a number, an enum's name or a text); "Field=" leaves an object field empty, as the scene did.
 			int equals = typeName.IndexOf('=');
 			if (equals > 0)
 			{
@@ -395,7 +395,7 @@ namespace UnityEngine
 						f.SetValue(c, null);
 					}
 					else
-						f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, text) : Convert.ChangeType(text, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+						f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, text) : f.FieldType == typeof(LayerMask) ? (LayerMask)int.Parse(text) : Convert.ChangeType(text, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
 				}
 				return;
 			}

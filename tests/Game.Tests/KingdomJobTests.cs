@@ -58,6 +58,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TouchAtTheScreensCentreOpensTheCityTilesCircle()
+		{
+			InTheKingdom(() =>
+			{
+				// Through Input, as the player's touch: NGUI hit-tests it (the march view's click box at the
+				// origin is not NGUI's), the touch filter lets it through and the map takes the tap.
+				Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+				Input.Feed(new[] { new UnityEngine.Touch { fingerId = 0, position = centre, phase = TouchPhase.Began } }, null);
+				PlayerLoop.Frame();
+				Input.Feed(new[] { new UnityEngine.Touch { fingerId = 0, position = centre, phase = TouchPhase.Ended } }, null);
+				PlayerLoop.Frame();
+				Input.Feed(null, null);
+				PlayerLoop.Run(0.5f);
+				Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
+				Assert.Equal("X:120,Y:240", KingdomTouchCircle.Instance.lblCoord.text);
+			});
+		}
+
+		[Fact]
 		public void CoordinateSearchStartsAtTheCityAndGoesToTheTypedTile()
 		{
 			InTheKingdom(() =>
