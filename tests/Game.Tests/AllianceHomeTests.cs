@@ -319,16 +319,100 @@ namespace Game.Tests
 			});
 		}
 
-		[Fact]
-		public void WarRoomLoadsTheWarsAndWithNoneShowsTheEmptyNote()
+		// From the war room that the home's war button opens, once its entries are listed.
+		void AtTheWarRoom(Action<AllianceWar_MainDlg, AllianceWar_MainDlg_Slot[]> check)
 		{
 			AtHome(dlg =>
 			{
-				Hashtable sent = CityJobTests.Sent("Alliance:loadWarList", () => dlg.OnMainWarRallyBtnPressed());
+				CityJobTests.Sent("Alliance:loadWarList", () => dlg.OnMainWarRallyBtnPressed());
 				AllianceWar_MainDlg war = Opened<AllianceWar_MainDlg>();
+				BootTests.Until(() => war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>().Length == 3);
+				check(war, war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>());
+			});
+		}
+
+		[Fact]
+		public void WarRoomListsTheRallyAndTheMarchesByStartTime()
+		{
+			AtTheWarRoom((war, slots) =>
+			{
+				Assert.False(war.transform.Find("NoWarContainer").gameObject.activeSelf);
+				// Brenna's rally began first, then Dorian's attack on the player, then the player's on Dorian.
+				Assert.IsType<AllianceWar_MainDlg_City_Rally_Attack>(slots[0]);
+				Assert.IsType<AllianceWar_MainDlg_City_March_Defense>(slots[1]);
+				Assert.IsType<AllianceWar_MainDlg_City_March_Attack>(slots[2]);
+				Assert.Equal("[IWF]Brenna", slots[0].transform.Find("aboveList/targetName").GetComponent<UILabel>().text);
+				Assert.Equal("Dorian", slots[0].transform.Find("belowList/targetName").GetComponent<UILabel>().text);
+				Assert.Equal("[IWF]Aldric", slots[1].transform.Find("leftName").GetComponent<UILabel>().text);
+			});
+		}
+
+		[Fact]
+		public void JoiningARallySendsTheTroopsChosenForItsPlace()
+		{
+			AtTheWarRoom((war, slots) =>
+			{
+				Assert.True(UICamera.Tap(slots[0].transform.Find("BT_detail").gameObject));
+				PopupRallyDlg rally = Opened<PopupRallyDlg>();
+				// Three open places and a locked one.
+				AllianceRallyEmptySlotItem[] places = rally.GetComponentsInChildren<AllianceRallyEmptySlotItem>();
+				Assert.Equal(4, places.Length);
+				Assert.True(UICamera.Tap(places[0].joinBt.gameObject));
+				MarchAllocDlg march = Opened<MarchAllocDlg>();
 				PlayerLoop.Frame();
-				Assert.True(war.transform.Find("NoWarContainer").gameObject.activeSelf);
-				Assert.True(war.transform.Find("mainPanel").gameObject.activeSelf);
+				Hashtable sent = CityJobTests.Sent("Rally:joinRally", () => march.OnMarchButtonClick());
+				Assert.Equal("70001", sent["rally_id"].ToString());
+				Assert.Equal("50", ((Hashtable)sent["troops"])["infantry_t1"].ToString());
+			});
+		}
+
+		// From the trade dialog that the marketplace's circle button opens, once its requests are listed.
+		void AtTheMarket(Action<AllianceTradeDlg, AllianceTradeRequestItem[]> check)
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(20, "id_market");
+				AllianceTradeDlg dlg = Opened<AllianceTradeDlg>();
+				BootTests.Until(() => dlg.mRequestItem.transform.parent.GetComponentsInChildren<AllianceTradeRequestItem>().Length > 0);
+				check(dlg, dlg.mRequestItem.transform.parent.GetComponentsInChildren<AllianceTradeRequestItem>());
+			});
+		}
+
+		[Fact]
+		public void AskingForResourcesSendsTheChosenOneAndListsTheRequestToCancel()
+		{
+			AtTheMarket((dlg, rows) =>
+			{
+				Assert.Equal("Brenna", rows[0].mPlayerName.text);
+				// The seed's stronghold (level 2) unlocks food, wood and ore, not silver.
+				Assert.Equal(3, dlg.mRequestType.GetComponentsInChildren<UIButton>().Length);
+				Assert.True(UICamera.Tap(dlg.mRequestType.buttons[1].gameObject));
+				Hashtable sent = CityJobTests.Sent("Alliance:askForTradeHelp", () => Assert.True(UICamera.Tap(dlg.mRequestBtn.gameObject)));
+				Assert.Equal("wood", sent["class"].ToString());
+				BootTests.Until(() => dlg.mRequestBoxUsed.activeSelf);
+				AllianceTradeRequestItem mine = dlg.mRequestItem.transform.parent.GetComponentsInChildren<AllianceTradeRequestItem>()[1];
+				sent = CityJobTests.Sent("Alliance:cancelTradeHelp", () => Assert.True(UICamera.Tap(mine.mCancelBtn)));
+				Assert.Equal("92002", sent["job_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void SendingResourcesOffersTheTypedAmountsCappedByTheStock()
+		{
+			AtTheMarket((dlg, rows) =>
+			{
+				Assert.True(UICamera.Tap(rows[0].mSendBtn));
+				AllianceSendResources popup = Opened<AllianceSendResources>();
+				UIInput[] inputs = popup.GetComponentsInChildren<UIInput>();
+				inputs[1].value = "500";
+				// Ore weighs 5 a unit: with 500 of the 10,000 load taken, 9,000 ore is cut to 1,900.
+				inputs[2].value = "9000";
+				PlayerLoop.Frame();
+				Hashtable sent = CityJobTests.Sent("Alliance:offerTradeHelp", () => Assert.True(UICamera.Tap(popup.transform.Find("m_SendButton").gameObject)));
+				Assert.Equal("10011", sent["help_uid"].ToString());
+				Hashtable resource = (Hashtable)sent["resource"];
+				Assert.Equal("500", resource["wood"].ToString());
+				Assert.Equal("1900", resource["ore"].ToString());
 			});
 		}
 	}
