@@ -26,17 +26,26 @@ namespace Rtm
 			UnityEngine.Object.DontDestroyOnLoad(go);
 			ServerPushes pushes = go.AddComponent<ServerPushes>();
 			pushes.service = service;
-			Thread poller = new Thread(() => pushes.Poll("http://" + endpoint + "/push/poll?after="));
+			// What was posted before the connection is not for it: the count so far is taken now.
+			int seen = -1;
+			try
+			{
+				using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(2) })
+					seen = (int)JsonNode.Parse(http.GetStringAsync("http://" + endpoint + "/push/poll?after=-1").Result)["count"];
+			}
+			catch (Exception)
+			{
+			}
+			Thread poller = new Thread(() => pushes.Poll("http://" + endpoint + "/push/poll?after=", seen));
 			poller.IsBackground = true;
 			poller.Start();
 			return pushes;
 		}
 
-		void Poll(string url)
+		void Poll(string url, int seen)
 		{
 			using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
 			{
-				int seen = -1;
 				bool failing = false;
 				while (!stopped)
 				{
