@@ -24,19 +24,13 @@ namespace Game.Tests
 			this.server = server;
 		}
 
-		static T Opened<T>() where T : UnityEngine.Object
-		{
-			BootTests.Until(() => UnityEngine.Object.FindObjectOfType<T>() != null);
-			return UnityEngine.Object.FindObjectOfType<T>();
-		}
-
 		// From the alliance dialog that the city HUD's alliance button opens, once its overview is filled.
 		void AtHome(Action<AllianceDlg> check)
 		{
 			BootTests.InTheCity(server, () =>
 			{
 				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mAllianceBtn));
-				AllianceDlg dlg = Opened<AllianceDlg>();
+				AllianceDlg dlg = AllianceTests.Opened<AllianceDlg>();
 				BootTests.Until(() => dlg.mOverviewRoot.m_AllianceName.text.Length > 0);
 				check(dlg);
 			});
@@ -68,7 +62,7 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				Assert.True(UICamera.Tap(dlg.mOverviewRoot.m_ChangeAnnouncementBtn.gameObject));
-				AllianceChangePublicMessagePopup popup = Opened<AllianceChangePublicMessagePopup>();
+				AllianceChangePublicMessagePopup popup = AllianceTests.Opened<AllianceChangePublicMessagePopup>();
 				popup.inputLabel.value = "Rally at noon";
 				Hashtable sent = CityJobTests.Sent("Alliance:updateAnnouncement", () => Assert.True(UICamera.Tap(popup.confirmBtn.gameObject)));
 				Assert.Equal("Rally at noon", sent["content"].ToString());
@@ -81,7 +75,7 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				dlg.OnInviteBtnPressed();
-				AllianceInvitesApplicantsDlg recruit = Opened<AllianceInvitesApplicantsDlg>();
+				AllianceInvitesApplicantsDlg recruit = AllianceTests.Opened<AllianceInvitesApplicantsDlg>();
 				recruit.mInvitesSearchPage.mSearchInput.value = "Osric";
 				Assert.True(recruit.mInvitesSearchPage.mSearchButton.isEnabled);
 				recruit.OnSearch();
@@ -108,7 +102,7 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				dlg.OnBlockListBtnPressed();
-				AllianceBlockListDlg block = Opened<AllianceBlockListDlg>();
+				AllianceBlockListDlg block = AllianceTests.Opened<AllianceBlockListDlg>();
 				block.mMembersSearchPage.mSearchInput.value = "Osric";
 				block.OnSearch();
 				BootTests.Until(() => block.mMembersSearchPage.mSearchResultList.Count == 1);
@@ -131,7 +125,7 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				dlg.OnDisbandBtnPressed();
-				MessageBoxWith2Buttons box = Opened<MessageBoxWith2Buttons>();
+				MessageBoxWith2Buttons box = AllianceTests.Opened<MessageBoxWith2Buttons>();
 				Hashtable sent = CityJobTests.Sent("Alliance:disbandAlliance", () => box.OnYesPressed());
 				Assert.Equal("30001", sent["alliance_id"].ToString());
 				PlayerLoop.Frame();
@@ -145,7 +139,7 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				dlg.OnBoardPressed();
-				AllianceBoardDialog board = Opened<AllianceBoardDialog>();
+				AllianceBoardDialog board = AllianceTests.Opened<AllianceBoardDialog>();
 				BootTests.Until(() => board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>().Length == 2);
 				board.m_Input.value = "Wood for ore?";
 				Hashtable sent = CityJobTests.Sent("Alliance:addComment", () => board.OnSendMessage());
@@ -161,11 +155,11 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				dlg.OnBoardPressed();
-				AllianceBoardDialog board = Opened<AllianceBoardDialog>();
+				AllianceBoardDialog board = AllianceTests.Opened<AllianceBoardDialog>();
 				BootTests.Until(() => board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>().Length == 2);
 				AllianceBoardItemRenderer brenna = Array.Find(board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>(), r => r.m_UserName.text == "Brenna");
 				Assert.True(UICamera.Tap(brenna.gameObject));
-				AllianceBoardMenuPopup menu = Opened<AllianceBoardMenuPopup>();
+				AllianceBoardMenuPopup menu = AllianceTests.Opened<AllianceBoardMenuPopup>();
 				// The leader may kick an officer, and need not invite one who is in the alliance.
 				Assert.True(menu.m_Kick.gameObject.activeSelf);
 				Assert.False(menu.m_Invite.gameObject.activeSelf);
@@ -180,7 +174,7 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				dlg.OnMailPressed();
-				MailComposeDlg compose = Opened<MailComposeDlg>();
+				MailComposeDlg compose = AllianceTests.Opened<MailComposeDlg>();
 				BootTests.Until(() => compose.recipientParent.transform.childCount == 3);
 				compose.mailContentInputLabel.value = "Rally at dawn";
 				Hashtable sent = CityJobTests.Sent("Mail:sendAllianceMail", () => Assert.True(UICamera.Tap(compose.sendBtn.gameObject)));
@@ -194,7 +188,7 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.transform.Find("mHelpBtn").gameObject));
-				AllianceHelpRequestDlg help = Opened<AllianceHelpRequestDlg>();
+				AllianceHelpRequestDlg help = AllianceTests.Opened<AllianceHelpRequestDlg>();
 				BootTests.Until(() => help.GetComponentsInChildren<AllianceHelpRequestItem>().Length == 2);
 				AllianceHelpRequestItem[] rows = help.GetComponentsInChildren<AllianceHelpRequestItem>();
 				Assert.Equal("Upgrade to level 4: Stronghold", rows[0].m_TaskLabel.text);
@@ -212,7 +206,7 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				dlg.OnEditNameBtnPressed();
-				AllianceCustomizeDialog customize = Opened<AllianceCustomizeDialog>();
+				AllianceCustomizeDialog customize = AllianceTests.Opened<AllianceCustomizeDialog>();
 				Assert.True(UICamera.Tap(customize.m_LanguageHeader.gameObject));
 				Assert.True(customize.m_LanguageHeader.m_Grid.GetComponentInChildren<UIToggle>().value);
 				Assert.True(UICamera.Tap(customize.m_FortressHeader.gameObject));
@@ -231,12 +225,12 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				dlg.OnMainShopBtnPressed();
-				AllianceStore store = Opened<AllianceStore>();
+				AllianceStore store = AllianceTests.Opened<AllianceStore>();
 				BootTests.Until(() => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>().Length == 2);
 				AllianceStoreHonorItem food = store.m_HonorPanel.m_Grid.GetComponentInChildren<AllianceStoreHonorItem>();
 				Assert.Equal("6", food.m_ItemQuantity.text);
 				Assert.True(UICamera.Tap(food.gameObject));
-				AllianceHonorBuyDialog buy = Opened<AllianceHonorBuyDialog>();
+				AllianceHonorBuyDialog buy = AllianceTests.Opened<AllianceHonorBuyDialog>();
 				buy.m_Input.value = "3";
 				Hashtable sent = CityJobTests.Sent("AllianceStore:buyAllianceStoreItem", () => Assert.True(UICamera.Tap(buy.m_BuyButton.gameObject)));
 				Assert.Equal("3", sent["quantity"].ToString());
@@ -246,7 +240,7 @@ namespace Game.Tests
 				// The wood needs alliance level 5: locked at level 3.
 				Assert.True(Array.Find(shop, i => i.m_ItemName.text == "1K Wood").m_LockPanel.activeSelf);
 				Assert.True(UICamera.Tap(Array.Find(shop, i => i.m_ItemName.text == "1K Food").gameObject));
-				AllianceFundBuyDialog stock = Opened<AllianceFundBuyDialog>();
+				AllianceFundBuyDialog stock = AllianceTests.Opened<AllianceFundBuyDialog>();
 				stock.m_Input.value = "5";
 				sent = CityJobTests.Sent("AllianceStore:addItemToStore", () => Assert.True(UICamera.Tap(stock.m_BuyButton.gameObject)));
 				Assert.Equal("12001", sent["internalId"].ToString());
@@ -261,7 +255,7 @@ namespace Game.Tests
 			{
 				Assert.Equal("2", dlg.mOverviewRoot.m_GiftLabel.text);
 				Assert.True(UICamera.Tap(dlg.mOverviewRoot.transform.Find("giftsBtn").gameObject));
-				AllianceGiftsDlg gifts = Opened<AllianceGiftsDlg>();
+				AllianceGiftsDlg gifts = AllianceTests.Opened<AllianceGiftsDlg>();
 				BootTests.Until(() => gifts.GetComponentsInChildren<AllianceGiftItem>().Length == 2);
 				// 450 points: level 1 of the 1,000 that level 2 needs.
 				Assert.Equal("Gift Level 1 : 450 / 1000", gifts.mGiftLevelLabel.text);
@@ -275,7 +269,7 @@ namespace Game.Tests
 		static AllianceTechSlot[] TechSlots(AllianceDlg dlg)
 		{
 			dlg.OnDonationPressed();
-			AllianceTechDlg tech = Opened<AllianceTechDlg>();
+			AllianceTechDlg tech = AllianceTests.Opened<AllianceTechDlg>();
 			Transform grid = tech.transform.Find("panel/allianceGrid");
 			BootTests.Until(() => grid.GetComponentsInChildren<AllianceTechSlot>().Length == 2);
 			return grid.GetComponentsInChildren<AllianceTechSlot>();
@@ -303,7 +297,7 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				Assert.True(UICamera.Tap(TechSlots(dlg)[0].gameObject));
-				AllianceTechDonateDlg donate = Opened<AllianceTechDonateDlg>();
+				AllianceTechDonateDlg donate = AllianceTests.Opened<AllianceTechDonateDlg>();
 				Assert.Equal("500", donate.donateItems[1].donateValue.text);
 				Hashtable sent = CityJobTests.Sent("AllianceTech:donate", () => donate.donateItems[1].OnDonateHandler());
 				Assert.Equal("1", sent["index"].ToString());
@@ -313,7 +307,7 @@ namespace Game.Tests
 				PlayerLoop.Frame();
 
 				dlg.OnDonateRanking();
-				AllianceDonateRankPopUp ranking = Opened<AllianceDonateRankPopUp>();
+				AllianceDonateRankPopUp ranking = AllianceTests.Opened<AllianceDonateRankPopUp>();
 				BootTests.Until(() => ranking.tableContainer.GetComponentsInChildren<AllianceDonateRankItem>().Length == 2);
 				Assert.Equal("Brenna", ranking.tableContainer.GetComponentsInChildren<AllianceDonateRankItem>()[0].playerName.text);
 			});
@@ -325,7 +319,7 @@ namespace Game.Tests
 			AtHome(dlg =>
 			{
 				CityJobTests.Sent("Alliance:loadWarList", () => dlg.OnMainWarRallyBtnPressed());
-				AllianceWar_MainDlg war = Opened<AllianceWar_MainDlg>();
+				AllianceWar_MainDlg war = AllianceTests.Opened<AllianceWar_MainDlg>();
 				BootTests.Until(() => war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>().Length == 3);
 				check(war, war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>());
 			});
@@ -353,12 +347,12 @@ namespace Game.Tests
 			AtTheWarRoom((war, slots) =>
 			{
 				Assert.True(UICamera.Tap(slots[0].transform.Find("BT_detail").gameObject));
-				PopupRallyDlg rally = Opened<PopupRallyDlg>();
+				PopupRallyDlg rally = AllianceTests.Opened<PopupRallyDlg>();
 				// Three open places and a locked one.
 				AllianceRallyEmptySlotItem[] places = rally.GetComponentsInChildren<AllianceRallyEmptySlotItem>();
 				Assert.Equal(4, places.Length);
 				Assert.True(UICamera.Tap(places[0].joinBt.gameObject));
-				MarchAllocDlg march = Opened<MarchAllocDlg>();
+				MarchAllocDlg march = AllianceTests.Opened<MarchAllocDlg>();
 				PlayerLoop.Frame();
 				Hashtable sent = CityJobTests.Sent("Rally:joinRally", () => march.OnMarchButtonClick());
 				Assert.Equal("70001", sent["rally_id"].ToString());
@@ -372,7 +366,7 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				CityJobTests.TapCircle(20, "id_market");
-				AllianceTradeDlg dlg = Opened<AllianceTradeDlg>();
+				AllianceTradeDlg dlg = AllianceTests.Opened<AllianceTradeDlg>();
 				BootTests.Until(() => dlg.mRequestItem.transform.parent.GetComponentsInChildren<AllianceTradeRequestItem>().Length > 0);
 				check(dlg, dlg.mRequestItem.transform.parent.GetComponentsInChildren<AllianceTradeRequestItem>());
 			});
@@ -402,7 +396,7 @@ namespace Game.Tests
 			AtTheMarket((dlg, rows) =>
 			{
 				Assert.True(UICamera.Tap(rows[0].mSendBtn));
-				AllianceSendResources popup = Opened<AllianceSendResources>();
+				AllianceSendResources popup = AllianceTests.Opened<AllianceSendResources>();
 				UIInput[] inputs = popup.GetComponentsInChildren<UIInput>();
 				inputs[1].value = "500";
 				// Ore weighs 5 a unit: with 500 of the 10,000 load taken, 9,000 ore is cut to 1,900.

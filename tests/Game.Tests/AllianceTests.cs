@@ -35,7 +35,7 @@ namespace Game.Tests
 			return join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>();
 		}
 
-		static T Opened<T>() where T : UnityEngine.Object
+		internal static T Opened<T>() where T : UnityEngine.Object
 		{
 			BootTests.Until(() => UnityEngine.Object.FindObjectOfType<T>() != null);
 			return UnityEngine.Object.FindObjectOfType<T>();
