@@ -111,17 +111,15 @@ public class PVPMapData
 
 	#region life cycle
 	/// <summary>
-	/// Makes the block and kingdom agents once, and lays out one Kingdom for each kingdom
+	/// Makes the block and kingdom agents for a new map (after a restart the old ones hold the
+	/// last game's blocks and its disposed request port), and lays out one Kingdom for each kingdom
 	/// definition.
 	/// </summary>
 	public void Initialize()
 	{
-		if (m_BlockAgent == null)
-		{
-			m_BlockAgent = new BlockAgent();
-			m_BlockAgent.onEnterKingdomBlock = OnEnterKingdomBlock;
-			m_KingdomAgent = new KingdomAgent();
-		}
+		m_BlockAgent = new BlockAgent();
+		m_BlockAgent.onEnterKingdomBlock = OnEnterKingdomBlock;
+		m_KingdomAgent = new KingdomAgent();
 
 		Kingdoms.Clear();
 		foreach (KingdomDefinition definition in ConfigManager.inst.DB_KingdomDefinitions.Values)

@@ -42,24 +42,12 @@ namespace Game.Tests
 			});
 		}
 
-		/// <summary>
-		/// The map's blocks outlive a restart (another seed's test may have loaded them), so the block
-		/// request is sent again and its answer applied as the map's own is.
-		/// </summary>
-		internal static void SeedBlocks()
-		{
-			bool answered = false;
-			MessageHub.inst.GetPortByAction("Map:enterKingdomBlock").SendLoader(new Hashtable(), (ret, data) => answered = true, true, true);
-			BootTests.Until(() => answered);
-		}
-
-		/// <summary>Opens the circle of that tile.</summary>
+		/// <summary>Opens the circle of that tile, once its block's answer has put what stands on it.</summary>
 		static KingdomTouchCircle CircleAt(int x, int y)
 		{
 			Coordinate tile = new Coordinate(1, x, y);
 			PVPSystem.inst.Map.GotoLocation(tile, false);
-			BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(tile) != null);
-			SeedBlocks();
+			BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(tile) != null && PVPMapData.Instance.GetReferenceAt(tile).TileType != TileType.Terrain);
 			PVPSystem.inst.Map.ShowCircleAt(tile);
 			PlayerLoop.Run(0.5f);
 			return KingdomTouchCircle.Instance;
@@ -72,6 +60,26 @@ namespace Game.Tests
 			Assert.True(UICamera.Tap(CityTouchCircle.Instance.transform.Find("id_watch").gameObject));
 			BootTests.Until(() => UnityEngine.Object.FindObjectsOfType<WatchtowerMarchesItemRenderer>().Length == 2);
 			return UnityEngine.Object.FindObjectsOfType<WatchtowerMarchesItemRenderer>()[index].gameObject;
+		}
+
+		[Fact]
+		public void MapAsksForItsBlocksAgainAfterARestart()
+		{
+			OnTheMap(() =>
+			{
+				// The restart that the settings' language change asks for; the player then loads the boot scene.
+				GameEngine.Instance.MarkRestartGame();
+				PlayerLoop.Frame();
+				PlayerLoop.Quit();
+				UnityPlayer.Program.LoadBootScene();
+				BootTests.Until(() => GameEngine.IsReady());
+				PlayerLoop.Run(1f);
+				Hashtable asked = CityJobTests.Sent("Map:enterKingdomBlock", () => Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn)));
+				Assert.NotEmpty((ArrayList)asked["enter"]);
+				Coordinate fort = new Coordinate(1, 132, 236);
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(fort) != null && PVPMapData.Instance.GetReferenceAt(fort).TileType == TileType.City);
+				Assert.Equal(TileType.City, PVPMapData.Instance.GetReferenceAt(fort).TileType);
+			});
 		}
 
 		[Fact]
@@ -152,15 +160,19 @@ namespace Game.Tests
 			});
 		}
 			[Fact]
-		public void RallyOnTheEnemyCityGoesOutWithItsWaitingTime()
+		public void RallyOnTheEnemyCityGoesOutWithTheChosenWaitingTime()
 		{
 			OnTheMap(() =>
 			{
 				Assert.True(UICamera.Tap(CircleAt(132, 236).transform.Find("id_rally").gameObject));
 				PlayerLoop.Frame();
 				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				// The time popup opens with the dialog at 300 s; the second time is 900 s.
+				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/time1").gameObject));
+				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/BT_set").gameObject));
+				Assert.False(dlg.transform.Find("timePopup").gameObject.activeSelf);
 				Hashtable sent = CityJobTests.Sent("Rally:startRally", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
-				Assert.Equal(300L, Convert.ToInt64(sent["rally_time"]));
+				Assert.Equal(900L, Convert.ToInt64(sent["rally_time"]));
 				Assert.Equal(132L, Convert.ToInt64(sent["x"]));
 			});
 		}

@@ -32,6 +32,9 @@ namespace Game.Tests
 				PublicHUD hud = UI.UIManager.inst.publicHUD;
 				Assert.True(UICamera.Tap(hud.mKingdomBtn));
 				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				// The blocks around the city (the bookmarks' among them) have come in with the player's city.
+				Coordinate city = PlayerData.inst.playerCityData.cityLocation;
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(city) != null && PVPMapData.Instance.GetReferenceAt(city).TileType == TileType.City);
 				PlayerLoop.Run(0.5f);
 				Assert.True(UICamera.Tap(hud.partKingdom.transform.Find("BookmarkBtn").gameObject));
 				PlayerLoop.Frame();
@@ -174,8 +177,7 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
 				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
 				Coordinate den = new Coordinate(1, 118, 236);
-				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(den) != null);
-				MapSeedJobTests.SeedBlocks();
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(den) != null && PVPMapData.Instance.GetReferenceAt(den).TileType == TileType.Encounter);
 				// The tile a touch picks (PVPMap.TapInNormalMode): a monster opens its details.
 				PVPSystem.inst.Map.ShowCircleAt(den);
 				PlayerLoop.Frame();
