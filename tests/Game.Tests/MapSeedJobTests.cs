@@ -171,6 +171,10 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/time1").gameObject));
 				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/BT_set").gameObject));
 				Assert.False(dlg.transform.Find("timePopup").gameObject.activeSelf);
+				// Opened again, the popup checks the chosen time.
+				Assert.True(UICamera.Tap(dlg.transform.Find("BT_setTime").gameObject));
+				Assert.True(dlg.transform.Find("timePopup/checkers1").gameObject.activeSelf);
+				Assert.False(dlg.transform.Find("timePopup/checkers0").gameObject.activeSelf);
 				Hashtable sent = CityJobTests.Sent("Rally:startRally", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
 				Assert.Equal(900L, Convert.ToInt64(sent["rally_time"]));
 				Assert.Equal(132L, Convert.ToInt64(sent["x"]));
