@@ -1,7 +1,8 @@
 /// <summary>
-/// Kinds of alliance building, the "type" column of the alliance buildings table.
+/// Kinds of alliance building, the "type" column of the alliance buildings table; the alliance's
+/// buildings dialog lists one kind a tab, from 0 (AllianceCityDlg's categories).
 /// </summary>
 public enum AllianceBuildingTypes
 {
-	Alliance_Fortress = 1
+	Alliance_Fortress = 0
 }

@@ -320,7 +320,7 @@ namespace Game.Tests
 			{
 				CityJobTests.Sent("Alliance:loadWarList", () => dlg.OnMainWarRallyBtnPressed());
 				AllianceWar_MainDlg war = AllianceTests.Opened<AllianceWar_MainDlg>();
-				BootTests.Until(() => war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>().Length == 3);
+				BootTests.Until(() => war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>().Length == 4);
 				check(war, war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>());
 			});
 		}
@@ -331,10 +331,12 @@ namespace Game.Tests
 			AtTheWarRoom((war, slots) =>
 			{
 				Assert.False(war.transform.Find("NoWarContainer").gameObject.activeSelf);
-				// Brenna's rally began first, then Dorian's attack on the player, then the player's on Dorian.
+				// Brenna's rally began first, then Dorian's attack on the player, then the player's on Dorian,
+				// then the player's rally on Garrick.
 				Assert.IsType<AllianceWar_MainDlg_City_Rally_Attack>(slots[0]);
 				Assert.IsType<AllianceWar_MainDlg_City_March_Defense>(slots[1]);
 				Assert.IsType<AllianceWar_MainDlg_City_March_Attack>(slots[2]);
+				Assert.IsType<AllianceWar_MainDlg_City_Rally_Attack>(slots[3]);
 				Assert.Equal("[IWF]Brenna", slots[0].transform.Find("aboveList/targetName").GetComponent<UILabel>().text);
 				Assert.Equal("Dorian", slots[0].transform.Find("belowList/targetName").GetComponent<UILabel>().text);
 				Assert.Equal("[IWF]Aldric", slots[1].transform.Find("leftName").GetComponent<UILabel>().text);
@@ -357,6 +359,32 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("Rally:joinRally", () => march.OnMarchButtonClick());
 				Assert.Equal("70001", sent["rally_id"].ToString());
 				Assert.Equal("50", ((Hashtable)sent["troops"])["infantry_t1"].ToString());
+			});
+		}
+
+		[Fact]
+		public void TheLeaderCancelsHisRallyAfterTheConfirm()
+		{
+			AtTheWarRoom((war, slots) =>
+			{
+				Assert.True(UICamera.Tap(slots[0].transform.Find("BT_detail").gameObject));
+				PopupRallyDlg rally = AllianceTests.Opened<PopupRallyDlg>();
+				// Only a rally's leader may disband it: Brenna's shows no disband button.
+				BootTests.Until(() => rally.rallyInfo.leaderName.text.Length > 0);
+				Assert.Equal("[IWF] Brenna", rally.rallyInfo.leaderName.text);
+				Assert.False(rally.rallyInfo.disband.gameObject.activeSelf);
+				UI.UIManager.inst.CloseDlg();
+				PlayerLoop.Frame();
+
+				Assert.True(UICamera.Tap(slots[3].transform.Find("BT_detail").gameObject));
+				rally = AllianceTests.Opened<PopupRallyDlg>();
+				BootTests.Until(() => rally.rallyInfo.leaderName.text.Length > 0);
+				Assert.Equal("[IWF] Aldric", rally.rallyInfo.leaderName.text);
+				Assert.Equal("0/4,000", rally.rallyInfo.troopsCount.text);
+				Assert.True(UICamera.Tap(rally.rallyInfo.disband.gameObject));
+				DoubleButtonPopup confirm = AllianceTests.Opened<DoubleButtonPopup>();
+				Hashtable sent = CityJobTests.Sent("Rally:cancelRally", () => Assert.True(UICamera.Tap(confirm.transform.Find("BTN_rightButton").gameObject)));
+				Assert.Equal("70002", sent["rally_id"].ToString());
 			});
 		}
 
