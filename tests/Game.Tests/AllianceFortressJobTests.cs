@@ -1,10 +1,12 @@
+using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	// The alliance's fortress (jobs 67, 68): its founder places a new alliance's fortress on empty land.
+	// The alliance's fortress (job 67): its founder places a new alliance's fortress on empty land.
 	[Collection("PlayerLoop")]
 	public class AllianceFortressJobTests : IClassFixture<GameServerFixture>
 	{
@@ -41,6 +43,65 @@ namespace Game.Tests
 				MessageBoxWith1Button confirm = AllianceTests.Opened<MessageBoxWith1Button>();
 				Hashtable sent = CityJobTests.Sent("Map:placeAllianceFortress", () => confirm.OnOkayPressed());
 				Assert.Equal("130", sent["x"].ToString());
+				Assert.Equal("250", sent["y"].ToString());
+			});
+		}
+	}
+
+	// The fortresses on the kingdom map (the alliance seed: Iron Wolves' Wolf Den, Stone Bears' Bear Cave).
+	[Collection("PlayerLoop")]
+	public class AllianceFortressSeedJobTests : IClassFixture<AllianceHomeTests.Seed>
+	{
+		readonly AllianceHomeTests.Seed server;
+
+		public AllianceFortressSeedJobTests(AllianceHomeTests.Seed server)
+		{
+			this.server = server;
+		}
+
+		/// <summary>Opens the circle of the fortress tile at x, y on the kingdom map.</summary>
+		void AtTheFortressCircle(int x, int y, Action<string[]> check)
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				Coordinate tile = new Coordinate(1, x, y);
+				PVPSystem.inst.Map.GotoLocation(tile, false);
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(tile) != null);
+				MapSeedJobTests.SeedBlocks();
+				Assert.Equal(TileType.AllianceFortress, PVPMapData.Instance.GetReferenceAt(tile).TileType);
+				PVPSystem.inst.Map.ShowCircleAt(tile);
+				PlayerLoop.Run(0.5f);
+				check(KingdomTouchCircle.Instance.GetComponentsInChildren<KingdomTouchCircleBtn>().Select(b => b.name).ToArray());
+			});
+		}
+
+		[Fact]
+		public void OwnFortressIsGarrisonedThroughTheMarchDialog()
+		{
+			AtTheFortressCircle(126, 246, buttons =>
+			{
+				// Complete, at full durability and held by no one else: the alliance garrisons it.
+				Assert.Equal(new[] { "id_view_details", "id_view_features", "id_garrison" }, buttons);
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_garrison").gameObject));
+				MarchAllocDlg march = AllianceTests.Opened<MarchAllocDlg>();
+				PlayerLoop.Frame();
+				Hashtable sent = CityJobTests.Sent("PVP:startMarch", () => march.OnMarchButtonClick());
+				Assert.Equal("fortress_reinforce", sent["type"].ToString());
+				Assert.Equal("126", sent["x"].ToString());
+				Assert.Equal("246", sent["y"].ToString());
+			});
+		}
+
+		[Fact]
+		public void EnemyFortressWithoutTroopsIsDemolished()
+		{
+			AtTheFortressCircle(136, 250, buttons =>
+			{
+				Assert.Equal(new[] { "id_view_details", "id_scout", "id_rally", "id_demolish" }, buttons);
+				Hashtable sent = CityJobTests.Sent("Map:takeBackAllianceFortress", () => Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_demolish").gameObject)));
+				Assert.Equal("136", sent["x"].ToString());
 				Assert.Equal("250", sent["y"].ToString());
 			});
 		}
