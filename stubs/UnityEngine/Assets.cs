@@ -291,19 +291,23 @@ namespace UnityEngine
 			// "path#child/field =other/path": the field refers to the object at other/path in the view
 			// ("." the view's root; its component of the field's type), as the scene shared one object
 			// between two fields; the field may be one of the [Serializable] panels of the child's component.
+			// "panel/field =other/path": the field of that one panel of the root's component, where two
+			// panels hold fields of one name (their children would share that name).
 			if (typeName.StartsWith("="))
 			{
 				int slash = childPath.LastIndexOf('/');
 				string field = childPath.Substring(slash + 1);
 				Transform owner = slash < 0 ? root.transform : root.transform.Find(childPath.Substring(0, slash));
+				string panel = owner == null ? childPath.Substring(0, slash) : null;
+				owner = owner ?? root.transform;
 				GameObject other = typeName == "=." ? root : root.transform.Find(typeName.Substring(1)).gameObject;
 				BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 				foreach (Component c in owner.GetComponents<Component>())
 				{
-					List<object> holders = new List<object> { c };
+					List<object> holders = panel == null ? new List<object> { c } : new List<object>();
 					foreach (FieldInfo pf in Cloner.SerializedFields(c.GetType()))
 					{
-						if (IsGamePanel(pf.FieldType) && pf.GetValue(c) != null)
+						if (IsGamePanel(pf.FieldType) && pf.GetValue(c) != null && (panel == null || pf.Name == panel))
 							holders.Add(pf.GetValue(c));
 					}
 					foreach (object holder in holders)
@@ -311,7 +315,7 @@ namespace UnityEngine
 						FieldInfo f = holder.GetType().GetField(field, any);
 						if (f == null || !IsViewType(f.FieldType))
 							continue;
-						Transform own = owner.Find(field);
+						Transform own = panel == null ? owner.Find(field) : Cloner.TransformOf(f.GetValue(holder) as Object);
 						if (own != null && own != other.transform)
 							Object.DestroyImmediate(own.gameObject);
 						Component shared = f.FieldType == typeof(GameObject) ? null : other.GetComponent(f.FieldType);

@@ -97,6 +97,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SentApplicationIsListedWithItsCountAndRevoked()
+		{
+			InTheJoinDialog(join =>
+			{
+				// The reply to an application holds the player's asking row (the seed's applications.json).
+				bool applied = false;
+				MessageHub.inst.GetPortByAction("Alliance:applyAlliance").SendRequest(Utils.Hash("alliance_id", 30003), (ret, data) => applied = true, true);
+				BootTests.Until(() => applied);
+				join.OnInviteApply();
+				AllianceMoreInvitesApplicantsDlg dlg = Opened<AllianceMoreInvitesApplicantsDlg>();
+				// The two pages' badges are two objects: the sent one counts the application.
+				Assert.NotSame(dlg.mAllianceInvitesPage.mBadge, dlg.mApplicationsSentPage.mBadge);
+				Assert.Equal("1", dlg.mApplicationsSentPage.mBadge.GetComponent<LabelBinder>().labels[0].text);
+				AllianceInvitesPanel application = dlg.mApplicationsSentPage.mSearchResultList[0].GetComponent<AllianceInvitesPanel>();
+				Assert.Equal("Silver Hawks", application.mAllianceName.text);
+				Hashtable sent = CityJobTests.Sent("Alliance:revokeApplyByUser", () => Assert.True(UICamera.Tap(application.transform.Find("revokeBtn").gameObject)));
+				Assert.Equal("30003", sent["alliance_id"].ToString());
+			});
+		}
+
+		[Fact]
 		public void InvitationsDialogListsTheInvitationAndAcceptingItSendsTheAnswer()
 		{
 			InTheJoinDialog(join =>
