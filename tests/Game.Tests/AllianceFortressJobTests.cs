@@ -68,9 +68,7 @@ namespace Game.Tests
 				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
 				Coordinate tile = new Coordinate(1, x, y);
 				PVPSystem.inst.Map.GotoLocation(tile, false);
-				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(tile) != null);
-				MapSeedJobTests.SeedBlocks();
-				Assert.Equal(TileType.AllianceFortress, PVPMapData.Instance.GetReferenceAt(tile).TileType);
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(tile) != null && PVPMapData.Instance.GetReferenceAt(tile).TileType == TileType.AllianceFortress);
 				PVPSystem.inst.Map.ShowCircleAt(tile);
 				PlayerLoop.Run(0.5f);
 				check(KingdomTouchCircle.Instance.GetComponentsInChildren<KingdomTouchCircleBtn>().Select(b => b.name).ToArray());

@@ -42,17 +42,6 @@ namespace Game.Tests
 			});
 		}
 
-		/// <summary>
-		/// Asks for the blocks once more and waits for the answer, applied as the map's own is, so that
-		/// the seed's tiles are in whether or not the map's own request has been answered yet.
-		/// </summary>
-		internal static void SeedBlocks()
-		{
-			bool answered = false;
-			MessageHub.inst.GetPortByAction("Map:enterKingdomBlock").SendLoader(new Hashtable(), (ret, data) => answered = true, true, true);
-			BootTests.Until(() => answered);
-		}
-
 		/// <summary>Opens the circle of that tile, once its block's answer has put what stands on it.</summary>
 		static KingdomTouchCircle CircleAt(int x, int y)
 		{
