@@ -50,11 +50,11 @@ namespace Game.Tests
 
 	// The fortresses on the kingdom map (the alliance seed: Iron Wolves' Wolf Den, Stone Bears' Bear Cave).
 	[Collection("PlayerLoop")]
-	public class AllianceFortressSeedJobTests : IClassFixture<AllianceHomeTests.Seed>
+	public class AllianceFortressSeedJobTests : IClassFixture<AllianceSeedFixture>
 	{
-		readonly AllianceHomeTests.Seed server;
+		readonly AllianceSeedFixture server;
 
-		public AllianceFortressSeedJobTests(AllianceHomeTests.Seed server)
+		public AllianceFortressSeedJobTests(AllianceSeedFixture server)
 		{
 			this.server = server;
 		}

@@ -8,18 +8,11 @@ namespace Game.Tests
 	// The player's own alliance (the alliance seed: Aldric leads Iron Wolves): its home, members,
 	// announcement, recruiting, block list, board, member menu, mail to all and disbanding.
 	[Collection("PlayerLoop")]
-	public class AllianceHomeTests : IClassFixture<AllianceHomeTests.Seed>
+	public class AllianceHomeTests : IClassFixture<AllianceSeedFixture>
 	{
-		public class Seed : GameServerFixture
-		{
-			public Seed() : base("alliance")
-			{
-			}
-		}
+		readonly AllianceSeedFixture server;
 
-		readonly Seed server;
-
-		public AllianceHomeTests(Seed server)
+		public AllianceHomeTests(AllianceSeedFixture server)
 		{
 			this.server = server;
 		}

@@ -5,30 +5,17 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The seed whose city is busy: an upgrade, a training and a heal running, troops and food waiting, the walls burning.</summary>
-	public class CityBusySeedFixture : GameServerFixture
-	{
-		public CityBusySeedFixture() : base("alliance")
-		{
-		}
-	}
-
 	// The busy city's jobs: cancelling the running training, heal and upgrade; a second builder when the
 	// queue is busy; collecting the trained troops; collecting and boosting a farm; the
 	// embassy's reinforcements; the burning walls.
 	[Collection("PlayerLoop")]
-	public class CityBusyJobTests : IClassFixture<CityBusySeedFixture>
+	public class CityBusyJobTests : IClassFixture<AllianceSeedFixture>
 	{
 		readonly GameServerFixture server;
 
-		public CityBusyJobTests(CityBusySeedFixture server)
+		public CityBusyJobTests(AllianceSeedFixture server)
 		{
 			this.server = server;
-		}
-
-		static GameObject Child(Component parent, string path)
-		{
-			return parent.transform.Find(path).gameObject;
 		}
 
 		/// <summary>A finger on the object for a frame, then lifted, as the player's tap feeds it.</summary>
@@ -51,8 +38,8 @@ namespace Game.Tests
 				CityJobTests.TapCircle(6, "id_train");
 				TrainTroopDlg dlg = UnityEngine.Object.FindObjectOfType<TrainTroopDlg>();
 				PlayerLoop.Run(0.1f);
-				CancelTrainPopup confirm = CityJobTests2.TapFor<CancelTrainPopup>(Child(dlg, "rightBottomBusyGameOject/cancelBtn"));
-				Hashtable sent = CityJobTests.Sent("City:cancelTrain", () => Assert.True(UICamera.Tap(Child(confirm, "m_OkayButton"))));
+				CancelTrainPopup confirm = CityJobTests2.TapFor<CancelTrainPopup>(CityJobTests2.Child(dlg, "rightBottomBusyGameOject/cancelBtn"));
+				Hashtable sent = CityJobTests.Sent("City:cancelTrain", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "m_OkayButton"))));
 				Assert.Equal("9002", sent["job_id"].ToString());
 			});
 		}
@@ -64,8 +51,8 @@ namespace Game.Tests
 			{
 				CityJobTests.TapCircle(7, "id_heal");
 				HospitalHealDlg dlg = UnityEngine.Object.FindObjectOfType<HospitalHealDlg>();
-				CancelHealConfirmPopup confirm = CityJobTests2.TapFor<CancelHealConfirmPopup>(Child(dlg.actionPanel.busyPanel, "cancelBtn"));
-				Hashtable sent = CityJobTests.Sent("City:cancelHealing", () => Assert.True(UICamera.Tap(Child(confirm, "yesBtn"))));
+				CancelHealConfirmPopup confirm = CityJobTests2.TapFor<CancelHealConfirmPopup>(CityJobTests2.Child(dlg.actionPanel.busyPanel, "cancelBtn"));
+				Hashtable sent = CityJobTests.Sent("City:cancelHealing", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "yesBtn"))));
 				Assert.Equal("9003", sent["job_id"].ToString());
 			});
 		}
@@ -78,7 +65,7 @@ namespace Game.Tests
 				CityJobTests.TapCircle(5, "id_info");
 				BuildingInfoBaseDlg info = UnityEngine.Object.FindObjectOfType<BuildingInfoBaseDlg>();
 				MessageBoxWithIconAnd2Buttons box = CityJobTests2.TapFor<MessageBoxWithIconAnd2Buttons>(info.leftBtn.gameObject);
-				Hashtable sent = CityJobTests.Sent("City:cancelBuild", () => Assert.True(UICamera.Tap(Child(box, "yesBtn"))));
+				Hashtable sent = CityJobTests.Sent("City:cancelBuild", () => Assert.True(UICamera.Tap(CityJobTests2.Child(box, "yesBtn"))));
 				Assert.Equal("5", sent["building_id"].ToString());
 			});
 		}
@@ -93,7 +80,7 @@ namespace Game.Tests
 				BuildQueuePopup offer = CityJobTests2.TapFor<BuildQueuePopup>(dlg.mBuildBtn.gameObject);
 				Assert.Equal("00:00:40", offer.needTime.text);
 				Assert.Equal("250", offer.goldCostLabel.text);
-				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(Child(offer, "buyBtn"))));
+				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(CityJobTests2.Child(offer, "buyBtn"))));
 				Assert.Equal("1", sent["amount"].ToString());
 				Assert.Equal("4004", sent["shop_id"].ToString());
 			});
@@ -132,7 +119,7 @@ namespace Game.Tests
 			{
 				CityJobTests.TapCircle(2, "kingdom_city_mycity_boost");
 				GoldConsumePopup confirm = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
-				Hashtable sent = CityJobTests.Sent("City:boostResourceBuilding", () => Assert.True(UICamera.Tap(Child(confirm, "ConfirmButton"))));
+				Hashtable sent = CityJobTests.Sent("City:boostResourceBuilding", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "ConfirmButton"))));
 				Assert.Equal("2", sent["building_id"].ToString());
 			});
 		}
@@ -150,7 +137,7 @@ namespace Game.Tests
 				Assert.Equal(2, dlg.grid.GetComponentsInChildren<EmbassySlotBarDetail>().Length);
 
 				DoubleButtonPopup confirm = CityJobTests2.TapFor<DoubleButtonPopup>(march.Find("sendBackBtn").gameObject);
-				Hashtable sent = CityJobTests.Sent("City:sendEmbassyTroopsBack", () => Assert.True(UICamera.Tap(Child(confirm, "BTN_rightButton"))));
+				Hashtable sent = CityJobTests.Sent("City:sendEmbassyTroopsBack", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "BTN_rightButton"))));
 				Assert.Equal("10011", sent["back_uid"].ToString());
 			});
 		}

@@ -19,7 +19,7 @@ namespace Game.Tests
 			this.server = server;
 		}
 
-		static GameObject Child(Component parent, string name)
+		internal static GameObject Child(Component parent, string name)
 		{
 			return parent.transform.Find(name).gameObject;
 		}

@@ -5,14 +5,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The server stand-in with the alliance seed: a research running, a forged piece waiting in the forge.</summary>
-	public class HeroAllianceSeedFixture : GameServerFixture
-	{
-		public HeroAllianceSeedFixture() : base("alliance")
-		{
-		}
-	}
-
 	/// <summary>The server stand-in with the hero seed: the dragon still an egg in the lair, the lord's last level not yet shown.</summary>
 	public class HeroSeedFixture : GameServerFixture
 	{
@@ -73,11 +65,11 @@ namespace Game.Tests
 	// The hero area's jobs that need a job running: the running research's speed-up and cancel, the
 	// forge's collect.
 	[Collection("PlayerLoop")]
-	public class HeroSeedJobTests : IClassFixture<HeroAllianceSeedFixture>
+	public class HeroSeedJobTests : IClassFixture<AllianceSeedFixture>
 	{
-		readonly HeroAllianceSeedFixture server;
+		readonly AllianceSeedFixture server;
 
-		public HeroSeedJobTests(HeroAllianceSeedFixture server)
+		public HeroSeedJobTests(AllianceSeedFixture server)
 		{
 			this.server = server;
 		}

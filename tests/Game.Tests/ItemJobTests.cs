@@ -17,7 +17,7 @@ namespace Game.Tests
 			this.server = server;
 		}
 
-		static T Tapped<T>(GameObject go) where T : Component
+		internal static T Tapped<T>(GameObject go) where T : Component
 		{
 			Assert.True(UICamera.Tap(go));
 			PlayerLoop.Frame();
@@ -165,21 +165,14 @@ namespace Game.Tests
 		}
 	}
 
-	public class ItemsSeedFixture : GameServerFixture
-	{
-		public ItemsSeedFixture() : base("alliance")
-		{
-		}
-	}
-
 	// Item jobs on the alliance seed: its house being built, its recommended quest done, its speed-up
 	// fragments, its timer chest, its running event and its Fallen Knight to start.
 	[Collection("PlayerLoop")]
-	public class ItemSeedJobTests : IClassFixture<ItemsSeedFixture>
+	public class ItemSeedJobTests : IClassFixture<AllianceSeedFixture>
 	{
-		readonly ItemsSeedFixture server;
+		readonly AllianceSeedFixture server;
 
-		public ItemSeedJobTests(ItemsSeedFixture server)
+		public ItemSeedJobTests(AllianceSeedFixture server)
 		{
 			this.server = server;
 		}
@@ -209,12 +202,12 @@ namespace Game.Tests
 		{
 			BootTests.InTheCity(server, () =>
 			{
-				ItemStore store = Tapped<ItemStore>(UI.UIManager.inst.publicHUD.mInventoryBtn.gameObject);
+				ItemStore store = ItemJobTests.Tapped<ItemStore>(UI.UIManager.inst.publicHUD.mInventoryBtn.gameObject);
 				Assert.True(UICamera.Tap(store.itemStoreDlg.buttonBar.buttons[1].gameObject));
 				ItemGroupRenderer row = store.itemStoreDlg.table.GetComponentsInChildren<ItemGroupRenderer>().Single();
 				Assert.True(UICamera.Tap(row.itemRenderers[0].gameObject));
 				Assert.False(row.useBt.gameObject.activeSelf);
-				ItemComposePopup popup = Tapped<ItemComposePopup>(row.composeBt.gameObject);
+				ItemComposePopup popup = ItemJobTests.Tapped<ItemComposePopup>(row.composeBt.gameObject);
 				Assert.Equal("1-Hour Speed Up", popup.tarItem.labels[0].text);
 				Assert.Equal("25/10", popup.notscrollroot.GetComponentInChildren<Icon>().labels[0].text);
 				// The picker starts at none, which cannot be combined; 25 fragments at 10 a speed-up make 2 at most.
@@ -292,7 +285,7 @@ namespace Game.Tests
 				Assert.Equal("2", dlg.DifficultyLevelLabel.text);
 				dlg.DecreaseDifficultyLevel();
 
-				ActivityFallenKnightStartPopup popup = Tapped<ActivityFallenKnightStartPopup>(dlg.AbleToStartR4.transform.Find("startBtn").gameObject);
+				ActivityFallenKnightStartPopup popup = ItemJobTests.Tapped<ActivityFallenKnightStartPopup>(dlg.AbleToStartR4.transform.Find("startBtn").gameObject);
 				Hashtable sent = ItemJobTests.Sent("alliance:startKnightAttack", popup.transform.Find("confirmBtn").gameObject);
 				Assert.Equal("1", sent["difficulty"].ToString());
 				Assert.Equal("30001", sent["alliance_id"].ToString());
@@ -320,7 +313,7 @@ namespace Game.Tests
 			{
 				BuildingControllerDock dock = GameObject.Find("CityMap/mDockBuilding").GetComponent<BuildingControllerDock>();
 				Assert.True(dock.collecthint.activeSelf);
-				MonthCardPopup popup = Tapped<MonthCardPopup>(dock.gameObject);
+				MonthCardPopup popup = ItemJobTests.Tapped<MonthCardPopup>(dock.gameObject);
 				Assert.Equal("15", popup.leftDaysLabel.text);
 				Assert.True(popup.collectBtn.isEnabled);
 
@@ -336,12 +329,12 @@ namespace Game.Tests
 		{
 			BootTests.InTheCity(server, () =>
 			{
-				Tapped<IAPStoreDialog>(UI.UIManager.inst.publicHUD.mGoldValue.gameObject);
+				ItemJobTests.Tapped<IAPStoreDialog>(UI.UIManager.inst.publicHUD.mGoldValue.gameObject);
 				IAPStorePackagePanel panel = Object.FindObjectOfType<IAPStoreRotator>().m_WrapContent.GetComponentInChildren<IAPStorePackagePanel>();
 				Assert.Equal("Builder's Bundle", panel.m_PackageName.text);
 				Assert.Equal("One purchase only", panel.m_Tip.text);
 
-				IAPBuyConfirmPopup popup = Tapped<IAPBuyConfirmPopup>(panel.gameObject);
+				IAPBuyConfirmPopup popup = ItemJobTests.Tapped<IAPBuyConfirmPopup>(panel.gameObject);
 				Assert.Equal(new[] { "1-Hour Speed Up 2", "Builder's Hammer 1" }, popup.m_Grid.GetComponentsInChildren<IAPStoreContentRenderer>()
 					.Select(r => r.m_ItemName.text + " " + r.m_ItemCount.text).OrderBy(t => t));
 
@@ -360,13 +353,6 @@ namespace Game.Tests
 				Assert.Contains("package_builder_1 was cancelled", refusal);
 				Assert.Equal(500, PlayerData.inst.hostPlayer.Currency);
 			});
-		}
-
-		static T Tapped<T>(GameObject go) where T : Component
-		{
-			Assert.True(UICamera.Tap(go));
-			PlayerLoop.Frame();
-			return Object.FindObjectOfType<T>();
 		}
 	}
 

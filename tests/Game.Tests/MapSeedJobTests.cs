@@ -6,22 +6,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The server stand-in with the alliance seed: own marches out (one gathering, one marching), an attack and a reinforcement coming.</summary>
-	public class MapSeedFixture : GameServerFixture
-	{
-		public MapSeedFixture() : base("alliance")
-		{
-		}
-	}
-
 	// The map's jobs that need marches: the time bar's rows of the player's own marches (return, speed-up),
 	// the watchtower's incoming attack (its details) and reinforcement (sent home).
 	[Collection("PlayerLoop")]
-	public class MapSeedJobTests : IClassFixture<MapSeedFixture>
+	public class MapSeedJobTests : IClassFixture<AllianceSeedFixture>
 	{
-		readonly MapSeedFixture server;
+		readonly AllianceSeedFixture server;
 
-		public MapSeedJobTests(MapSeedFixture server)
+		public MapSeedJobTests(AllianceSeedFixture server)
 		{
 			this.server = server;
 		}

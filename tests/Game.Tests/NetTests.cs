@@ -59,6 +59,15 @@ namespace Game.Tests
 		}
 	}
 
+	/// <summary>The server stand-in with the alliance seed (stubs/GameServer/data/alliance.json and its overlays):
+	/// Aldric leads Iron Wolves, his city busy, marches out and coming, jobs running.</summary>
+	public class AllianceSeedFixture : GameServerFixture
+	{
+		public AllianceSeedFixture() : base("alliance")
+		{
+		}
+	}
+
 	// A command goes HubPort → RequestManager → LoaderManager/LoaderHttp → the server stand-in, and
 	// its answer comes back through MessageHub on the player loop.
 	[Collection("PlayerLoop")]

@@ -16,17 +16,10 @@ namespace Game.Tests
 			this.server = server;
 		}
 
-		static T Tapped<T>(GameObject go) where T : Component
-		{
-			Assert.True(UICamera.Tap(go));
-			PlayerLoop.Frame();
-			return Object.FindObjectOfType<T>();
-		}
-
 		static SettingDlg Settings()
 		{
-			PlayerProfileDlg profile = Tapped<PlayerProfileDlg>(UI.UIManager.inst.publicHUD.heroMiniDlg.gameObject);
-			return Tapped<SettingDlg>(profile.transform.Find("settingBtn").gameObject);
+			PlayerProfileDlg profile = ItemJobTests.Tapped<PlayerProfileDlg>(UI.UIManager.inst.publicHUD.heroMiniDlg.gameObject);
+			return ItemJobTests.Tapped<SettingDlg>(profile.transform.Find("settingBtn").gameObject);
 		}
 
 		[Fact]
@@ -34,11 +27,11 @@ namespace Game.Tests
 		{
 			BootTests.InTheCity(server, () =>
 			{
-				ItemStore store = Tapped<ItemStore>(UI.UIManager.inst.publicHUD.mInventoryBtn.gameObject);
+				ItemStore store = ItemJobTests.Tapped<ItemStore>(UI.UIManager.inst.publicHUD.mInventoryBtn.gameObject);
 				ItemGroupRenderer row = store.itemStoreDlg.table.GetComponentInChildren<ItemGroupRenderer>();
 				Assert.True(UICamera.Tap(row.itemRenderers[0].gameObject));
 				Assert.Equal(10001, row.SelectedItemId);
-				ItemUseOrBuyPopup popup = Tapped<ItemUseOrBuyPopup>(row.useBt.gameObject);
+				ItemUseOrBuyPopup popup = ItemJobTests.Tapped<ItemUseOrBuyPopup>(row.useBt.gameObject);
 				Assert.Equal("3", popup.ownLabel.text);
 
 				Hashtable sent = null;
@@ -82,7 +75,7 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				SettingDlg dlg = Settings();
-				NotificationSettingPopup popup = Tapped<NotificationSettingPopup>(dlg.tabSettingMenuContent.transform.Find("notificationBtn").gameObject);
+				NotificationSettingPopup popup = ItemJobTests.Tapped<NotificationSettingPopup>(dlg.tabSettingMenuContent.transform.Find("notificationBtn").gameObject);
 				NotificationSettingItem mail = popup.grid.GetComponentsInChildren<NotificationSettingItem>()[2];
 				Assert.Equal("Mail", mail.title.text);
 				try

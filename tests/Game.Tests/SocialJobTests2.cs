@@ -340,11 +340,11 @@ namespace Game.Tests
 {
 	// The chat's alliance tab, against the alliance seed (its alliance's own chat channel).
 	[Collection("PlayerLoop")]
-	public class SocialAllianceJobTests : IClassFixture<AllianceHomeTests.Seed>
+	public class SocialAllianceJobTests : IClassFixture<AllianceSeedFixture>
 	{
-		readonly AllianceHomeTests.Seed server;
+		readonly AllianceSeedFixture server;
 
-		public SocialAllianceJobTests(AllianceHomeTests.Seed server)
+		public SocialAllianceJobTests(AllianceSeedFixture server)
 		{
 			this.server = server;
 		}

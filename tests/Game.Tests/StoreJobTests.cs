@@ -18,16 +18,9 @@ namespace Game.Tests
 			this.server = server;
 		}
 
-		static T Tapped<T>(GameObject go) where T : Component
-		{
-			Assert.True(UICamera.Tap(go));
-			PlayerLoop.Frame();
-			return UnityEngine.Object.FindObjectOfType<T>();
-		}
-
 		static PlayerProfileDlg Profile()
 		{
-			return Tapped<PlayerProfileDlg>(UI.UIManager.inst.publicHUD.heroMiniDlg.gameObject);
+			return ItemJobTests.Tapped<PlayerProfileDlg>(UI.UIManager.inst.publicHUD.heroMiniDlg.gameObject);
 		}
 
 		[Fact]
@@ -35,7 +28,7 @@ namespace Game.Tests
 		{
 			BootTests.InTheCity(server, () =>
 			{
-				IAPStoreDialog store = Tapped<IAPStoreDialog>(UI.UIManager.inst.publicHUD.mGoldValue.gameObject);
+				IAPStoreDialog store = ItemJobTests.Tapped<IAPStoreDialog>(UI.UIManager.inst.publicHUD.mGoldValue.gameObject);
 				IAPStoreItemRenderer[] packs = store.m_GoldGrid.GetComponentsInChildren<IAPStoreItemRenderer>();
 				Assert.Equal(new[] { "100", "500", "1,200" }, packs.Select(p => p.m_Quantity.text));
 				// The payment stand-in sells no product, so no price is known.
@@ -66,13 +59,13 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				Assert.True(UICamera.Tap(CitadelSystem.inst.MStronghold.gameObject));
-				BoostMenuDlg menu = Tapped<BoostMenuDlg>(CityTouchCircle.Instance.transform.Find("id_city_buff").gameObject);
+				BoostMenuDlg menu = ItemJobTests.Tapped<BoostMenuDlg>(CityTouchCircle.Instance.transform.Find("id_city_buff").gameObject);
 				BoostMenuItem row = menu.container.GetComponentsInChildren<BoostMenuItem>().Single();
 				Assert.Equal("Gathering Speed", row.boostName.text);
 				// No boost runs: no time left is shown.
 				Assert.False(row.remainTime.gameObject.activeSelf);
 
-				BoostsItemsDlg items = Tapped<BoostsItemsDlg>(row.gameObject);
+				BoostsItemsDlg items = ItemJobTests.Tapped<BoostsItemsDlg>(row.gameObject);
 				ShortCutItemRenderer item = items.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
 				Assert.Equal("8-Hour Gathering Boost", item.itemName.text);
 				Assert.Equal("x0", item.ownNum.text);
@@ -87,7 +80,7 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				PlayerProfileDlg profile = Profile();
-				PlayerEquipmentDialog dlg = Tapped<PlayerEquipmentDialog>(profile.transform.Find("equipment/chest").gameObject);
+				PlayerEquipmentDialog dlg = ItemJobTests.Tapped<PlayerEquipmentDialog>(profile.transform.Find("equipment/chest").gameObject);
 				Assert.Equal("Chest", dlg.transform.Find("m_ItemTypeName").GetComponent<UILabel>().text);
 				Assert.Equal(0, dlg.transform.Find("m_ItemGrid").childCount);
 				Assert.True(dlg.transform.Find("m_LeftEmpty").gameObject.activeSelf);
@@ -100,13 +93,13 @@ namespace Game.Tests
 		{
 			BootTests.InTheCity(server, () =>
 			{
-				LeaderBoardDlg boards = Tapped<LeaderBoardDlg>(Profile().transform.Find("leaderBoardBtn").gameObject);
+				LeaderBoardDlg boards = ItemJobTests.Tapped<LeaderBoardDlg>(Profile().transform.Find("leaderBoardBtn").gameObject);
 				OptionItem[] options = boards.grid.GetComponentsInChildren<OptionItem>();
 				Assert.Equal(6, options.Length);
 
 				Hashtable sent = null;
 				MessageHub.inst.GetPortByAction("Player:loadUserLeaderboard").AddEvent(payload => sent = payload as Hashtable);
-				LeaderBoardDetailDlg detail = Tapped<LeaderBoardDetailDlg>(options[OptionItem.CATEGORY_PLAYER_POWER].gameObject);
+				LeaderBoardDetailDlg detail = ItemJobTests.Tapped<LeaderBoardDetailDlg>(options[OptionItem.CATEGORY_PLAYER_POWER].gameObject);
 				BootTests.Until(() => sent != null);
 				Assert.Equal("power", sent["category"].ToString());
 				Assert.Equal(options[OptionItem.CATEGORY_PLAYER_POWER].optText.text, detail.titleLabel.text);
