@@ -405,11 +405,17 @@ namespace UnityEngine
 			}
 			// "path#child list:Method": a call to Method of the nearest component that has it, from
 			// that child up to the view's root, as the scene put it in that child's event list (e.g.
-			// a button's onClick calling its dialog, or the panel it sits in).
+			// a button's onClick calling its dialog, or the panel it sits in). "list:Method(field)":
+			// the call passes the field of that child's component that has it, read at the call (an
+			// NGUI EventDelegate parameter, e.g. a slot's number).
 			int colon = typeName.IndexOf(':');
 			if (colon > 0)
 			{
 				string method = typeName.Substring(colon + 1);
+				int paren = method.IndexOf('(');
+				string argument = paren > 0 ? method.Substring(paren + 1, method.Length - paren - 2) : null;
+				method = paren > 0 ? method.Substring(0, paren) : method;
+				Component holder = argument == null ? null : Array.Find(node.GetComponents<Component>(), c => c.GetType().GetField(argument) != null);
 				Component target = null;
 				for (Transform up = node; target == null && up != null; up = up.parent)
 					target = Array.Find(up.GetComponents<Component>(), c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(m => m.Name == method));
@@ -419,7 +425,10 @@ namespace UnityEngine
 					if (list != null && target != null)
 					{
 						System.Collections.IList calls = (System.Collections.IList)list.GetValue(c);
-						calls.Add(Activator.CreateInstance(list.FieldType.GetGenericArguments()[0], target, method));
+						object call = Activator.CreateInstance(list.FieldType.GetGenericArguments()[0], target, method);
+						if (holder != null)
+							((EventDelegate)call).mParameters = new[] { new EventDelegate.Parameter(holder, argument) };
+						calls.Add(call);
 					}
 				}
 				return;

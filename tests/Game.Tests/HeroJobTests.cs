@@ -36,7 +36,7 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				CityJobTests.TapCircle(8, "id_research");
-				Open<ResearchBaseDlg>().OnResearchSlotClick(2);
+				Tap(Open<ResearchBaseDlg>(), "ResearchBaseSlot1");
 				ResearchTreeDlg tree = Open<ResearchTreeDlg>();
 				Assert.Equal("Economy", tree.title.text);
 				Tap(tree.grid, "research_resource_production");

@@ -54,7 +54,7 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				TapCircleButton(CitadelSystem.inst.GetUniversity(), "id_research");
-				UnityEngine.Object.FindObjectOfType<ResearchBaseDlg>().OnResearchSlotClick(1);
+				Assert.True(UICamera.Tap(UnityEngine.Object.FindObjectOfType<ResearchBaseDlg>().transform.Find("ResearchBaseSlot0").gameObject));
 				PlayerLoop.Frame();
 				ResearchTreeDlg tree = UnityEngine.Object.FindObjectOfType<ResearchTreeDlg>();
 				Assert.Equal(new[] { "0/2", "0/1" }, tree.grid.GetChildList().Select(t => Label(t, "rank")).ToArray());
