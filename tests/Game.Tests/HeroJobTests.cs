@@ -197,7 +197,7 @@ namespace Game.Tests
 			{
 				CityJobTests.TapCircle(9, "id_blacksmith");
 				EquipmentForgeDlg forge = Open<EquipmentForgeDlg>();
-				Tap(forge.content.info.bottom, "instantBtn");
+				Tap(forge.content.info.bottom, "normal/instantBtn");
 				GoldConsumePopup confirm = Open<GoldConsumePopup>();
 				Assert.Equal("Spend 10 gold to forge it at once?", confirm.transform.Find("LB_description").GetComponent<UILabel>().text);
 				Hashtable sent = CityJobTests.Sent("Blacksmith:forge", () => Tap(confirm, "ConfirmButton"));

@@ -86,6 +86,12 @@ namespace Game.Tests
 				Assert.False(forge.empty.activeSelf);
 				Assert.Equal("Leather Boots Blueprint", forge.content.info.scrollEquipment.nameLabel.text);
 				Assert.Equal("00:10:00", forge.content.info.bottom.timeCost.text);
+				// The sword's blueprint tab: the sword is owned, so its forge is not offered.
+				Assert.True(UICamera.Tap(forge.tabBar.buttons[1].gameObject));
+				Assert.True(forge.content.info.bottom.hasEquipment.activeSelf);
+				Assert.False(forge.content.info.bottom.normalBtn.gameObject.activeInHierarchy);
+				Assert.False(forge.content.info.bottom.instantBtn.gameObject.activeInHierarchy);
+				Assert.True(UICamera.Tap(forge.tabBar.buttons[0].gameObject));
 				Hashtable sent = CityJobTests.Sent("Blacksmith:forge", () => Assert.True(UICamera.Tap(forge.content.info.bottom.normalBtn.gameObject)));
 				Assert.Equal(9102, Convert.ToInt32(sent["scroll_id"]));
 				Assert.False(Convert.ToBoolean(sent["instant"]));
