@@ -114,7 +114,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LordsWeaponInTheBagIsEquippedAndTheWornHelmRemoved()
+		public void LordsWeaponInTheBagIsEquippedAndTheWornHelmReplacedOrRemoved()
 		{
 			BootTests.InTheCity(server, () =>
 			{
@@ -131,6 +131,13 @@ namespace Game.Tests
 				PlayerEquipmentDialog helm = Open<PlayerEquipmentDialog>();
 				Assert.Equal("Iron Helm", helm.transform.Find("m_ItemName").GetComponent<UILabel>().text);
 				Assert.False(helm.transform.Find("m_RightNormal/m_EquipButton").gameObject.activeSelf);
+				// The bag's second Iron Helm, listed after the worn one, replaces it.
+				Transform[] helms = helm.transform.Find("m_ItemGrid").Cast<Transform>().ToArray();
+				Tap(helms[1], "");
+				sent = CityJobTests.Sent("Hero:replaceEquipment", () => Tap(helm, "m_RightNormal/m_ReplaceButton"));
+				Assert.Equal(502, Convert.ToInt32(sent["old_item_id"]));
+				Assert.Equal(503, Convert.ToInt32(sent["new_item_id"]));
+				Tap(helms[0], "");
 				sent = CityJobTests.Sent("Hero:unequip", () => Tap(helm, "m_RightNormal/m_UnequipButton"));
 				Assert.Equal(502, Convert.ToInt32(sent["item_id"]));
 			});
@@ -160,9 +167,16 @@ namespace Game.Tests
 				Tap(chips, "sellBtn");
 				SellScrollChipPopup sell = Open<SellScrollChipPopup>();
 				Assert.Equal("10", sell.woodLabel.text);
+				// A typed count over the 6 owned is held to 6; the + and - step it.
+				sell.progress.input.value = "9";
+				Assert.Equal("60", sell.woodLabel.text);
+				sell.progress.input.value = "3";
+				Tap(sell.progress, "plusBtn");
+				Assert.Equal("40", sell.woodLabel.text);
+				Tap(sell.progress, "minusBtn");
 				Hashtable sent = CityJobTests.Sent("Blacksmith:sellItem", () => Tap(sell, "sellBtn"));
 				Assert.Equal(9301, Convert.ToInt32(sent["item_id"]));
-				Assert.Equal(1, Convert.ToInt32(sent["amount"]));
+				Assert.Equal(3, Convert.ToInt32(sent["amount"]));
 			});
 		}
 
@@ -178,8 +192,11 @@ namespace Game.Tests
 				SellScrollPopup sell = Open<SellScrollPopup>();
 				Assert.Equal("Leather Boots Blueprint", sell.itemNameLabel.text);
 				Assert.Equal("100", sell.woodLabel.text);
+				Tap(sell.progress, "plusBtn");
+				Assert.Equal("200", sell.woodLabel.text);
 				Hashtable sent = CityJobTests.Sent("Blacksmith:sellItem", () => Tap(sell, "sellBtn"));
 				Assert.Equal(9102, Convert.ToInt32(sent["item_id"]));
+				Assert.Equal(2, Convert.ToInt32(sent["amount"]));
 
 				Assert.True(UICamera.Tap(treasury.tabBar.bar.buttons[2].gameObject));
 				Assert.Equal("Iron Sword", treasury.equipmentContent.info.equipComponent.equipmentScrollName.text);

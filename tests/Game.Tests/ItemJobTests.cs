@@ -45,6 +45,13 @@ namespace Game.Tests
 				Assert.Equal("3", popup.progress.input.value);
 				popup.progress.input.value = "2";
 				Assert.Equal(2f / 3f, popup.progress.bar.value, 3);
+				// The + and - step the count by one.
+				Assert.True(UICamera.Tap(popup.progress.plusBtn.gameObject));
+				Assert.Equal("3", popup.progress.input.value);
+				Assert.True(UICamera.Tap(popup.progress.minusBtn.gameObject));
+				Assert.True(UICamera.Tap(popup.progress.minusBtn.gameObject));
+				Assert.Equal("1", popup.progress.input.value);
+				Assert.True(UICamera.Tap(popup.progress.plusBtn.gameObject));
 
 				Hashtable sent = Sent("Item:useConsumableItem", popup.useBtn.gameObject);
 				Assert.Equal("10001", sent["item_id"].ToString());
@@ -217,9 +224,11 @@ namespace Game.Tests
 				Assert.Equal("2", popup.tarNum.text);
 				popup.spb.input.value = "1";
 				Assert.True(popup.useBtn.isEnabled);
+				Assert.True(UICamera.Tap(popup.spb.plusBtn.gameObject));
+				Assert.Equal("2", popup.tarNum.text);
 				Hashtable sent = ItemJobTests.Sent("Item:compose", popup.useBtn.gameObject);
 				Assert.Equal("1", sent["compose_id"].ToString());
-				Assert.Equal("1", sent["amount"].ToString());
+				Assert.Equal("2", sent["amount"].ToString());
 			});
 		}
 
