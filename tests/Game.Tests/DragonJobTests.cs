@@ -63,6 +63,9 @@ namespace Game.Tests
 
 				Hashtable sent = CityJobTests.Sent("Wishing:wish", () => Assert.True(UICamera.Tap(popup.m_WishWellItems[0].gameObject)));
 				Assert.Equal("food", sent["type"].ToString());
+				Assert.True(UICamera.Tap(popup.transform.Find("closeBtn").gameObject));
+				PlayerLoop.Frame();
+				Assert.Null(Object.FindObjectOfType<WishWellPopup>());
 			});
 		}
 	}

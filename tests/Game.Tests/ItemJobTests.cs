@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// Item and store jobs from the city: the count picked in the use popup, more resources from the
-	// HUD's resource bars, the reception's sign-in, the tavern's daily activities.
+	// HUD's resource bars, the daily sign-in and the reception's, the tavern's daily activities.
 	[Collection("PlayerLoop")]
 	public class ItemJobTests : IClassFixture<GameServerFixture>
 	{
@@ -157,13 +157,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ReceptionReopensTheDailySignIn()
+		public void DailySignInCollectsTheDaysRewardAndTheReceptionReopensIt()
 		{
 			BootTests.InTheCity(server, () =>
 			{
 				SignPopup sign = Object.FindObjectOfType<SignPopup>();
 				Assert.NotNull(sign);
-				sign.OnCloseButtonPressed();
+				// The seed answers the day's sign-in with its reward, 1K Food, and one day signed.
+				Sent("Player:signIn", sign.m_Collect.gameObject);
+				BootTests.Until(() => !sign.m_Collect.isEnabled);
+				Assert.Equal("Signed in [00FF00]1[-] days in a row", sign.m_Tip.text);
+				Assert.Equal(4, ItemBag.Instance.GetItemCount(10001));
+				Assert.True(UICamera.Tap(sign.transform.Find("CloseButton").gameObject));
 				PlayerLoop.Frame();
 				Assert.Null(Object.FindObjectOfType<SignPopup>());
 
@@ -330,6 +335,9 @@ namespace Game.Tests
 				PlayerLoop.Frame();
 				Assert.False(popup.collectBtn.isEnabled);
 				Assert.False(dock.collecthint.activeSelf);
+				Assert.True(UICamera.Tap(popup.transform.Find("closeBtn").gameObject));
+				PlayerLoop.Frame();
+				Assert.Null(Object.FindObjectOfType<MonthCardPopup>());
 			});
 		}
 

@@ -107,7 +107,7 @@ namespace Game.Tests
 				Assert.False(talents.panel.activeSelf);
 				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.transform.Find("mTalentBtn").gameObject));
 				Assert.True(talents.panel.activeSelf);
-				talents.OnClosePressed();
+				Assert.True(UICamera.Tap(talents.panel.transform.Find("closeBtn").gameObject));
 				Assert.False(talents.panel.activeSelf);
 			});
 		}
