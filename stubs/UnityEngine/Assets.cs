@@ -160,7 +160,9 @@ namespace UnityEngine
 							string line = raw.Trim();
 							if (line.Length == 0 || line.StartsWith("#"))
 								continue;
-							int space = line.LastIndexOf(' ');
+							// A part line's value may hold spaces (a label's text): it begins after the child's path.
+							int hash = line.IndexOf('#');
+							int space = hash > 0 ? line.IndexOf(' ', hash) : line.LastIndexOf(' ');
 							if (space <= 0)
 								continue;
 							string key = line.Substring(0, space).Trim(), value = line.Substring(space + 1).Trim();
