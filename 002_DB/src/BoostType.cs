@@ -3,5 +3,8 @@
 /// </summary>
 public enum BoostType
 {
-	gatherspeed
+	gatherspeed,
+	peaceshield,
+	antiscout,
+	marchsize
 }

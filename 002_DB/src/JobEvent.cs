@@ -31,6 +31,8 @@ public enum JobEvent
 	JOB_PVP_DEFENDING_FORTRESS = 58,
 	JOB_PVP_STAY = 59,
 
-	/// <summary>A boost's run; Utils.BoostType2JobEvent names each BoostType's event "JOB_BOOST_" and the type in capitals.</summary>
+	/// <summary>A boost's run; Utils.BoostType2JobEvent names each BoostType's event "JOB_BOOST_" and the type in capitals (the peace shield's is JOB_PEACE_SHIELD).</summary>
 	JOB_BOOST_GATHERSPEED = 60,
+	JOB_BOOST_ANTISCOUT = 61,
+	JOB_BOOST_MARCHSIZE = 62,
 }

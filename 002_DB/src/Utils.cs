@@ -448,9 +448,14 @@ public static class Utils
 		}
 	}
 
-	/// <summary>The job kind of a boost's run: JobEvent "JOB_BOOST_" and the type in capitals; JOB_UNKNOWN when there is none.</summary>
+	/// <summary>The job kind of a boost's run: the peace shield's own JOB_PEACE_SHIELD, else JobEvent "JOB_BOOST_" and the type in
+	/// capitals; JOB_UNKNOWN when there is none.</summary>
 	public static JobEvent BoostType2JobEvent(BoostType type)
 	{
+		if (type == BoostType.peaceshield)
+		{
+			return JobEvent.JOB_PEACE_SHIELD;
+		}
 		JobEvent jobEvent;
 		if (Enum.TryParse("JOB_BOOST_" + type.ToString().ToUpperInvariant(), out jobEvent))
 		{

@@ -171,8 +171,8 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(UnityEngine.Object.FindObjectOfType<SignPopup>().transform.Find("CloseButton").gameObject));
 				PlayerLoop.Frame();
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<DragonLevelUpPopup>());
-				// The shown level is recorded as notified, so closing it opens no other.
-				UI.UIManager.inst.CloseAllPopup(null);
+				// The shown level is recorded as notified, so its button closes it and opens no other.
+				Assert.True(UICamera.Tap(UnityEngine.Object.FindObjectOfType<DragonLevelUpPopup>().transform.Find("closeButton").gameObject));
 				PlayerLoop.Frame();
 				Assert.Null(UnityEngine.Object.FindObjectOfType<DragonLevelUpPopup>());
 			});

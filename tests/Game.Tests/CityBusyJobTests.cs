@@ -52,6 +52,7 @@ namespace Game.Tests
 				CityJobTests.TapCircle(7, "id_heal");
 				HospitalHealDlg dlg = UnityEngine.Object.FindObjectOfType<HospitalHealDlg>();
 				CancelHealConfirmPopup confirm = CityJobTests2.TapFor<CancelHealConfirmPopup>(CityJobTests2.Child(dlg.actionPanel.busyPanel, "cancelBtn"));
+				Assert.Equal("YES", CityJobTests2.Child(confirm, "yesBtn/label").GetComponent<UILabel>().text);
 				Hashtable sent = CityJobTests.Sent("City:cancelHealing", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "yesBtn"))));
 				Assert.Equal("9003", sent["job_id"].ToString());
 			});
@@ -137,6 +138,7 @@ namespace Game.Tests
 				Assert.Equal(2, dlg.grid.GetComponentsInChildren<EmbassySlotBarDetail>().Length);
 
 				DoubleButtonPopup confirm = CityJobTests2.TapFor<DoubleButtonPopup>(march.Find("sendBackBtn").gameObject);
+				Assert.Equal("Confirm", CityJobTests2.Child(confirm, "LB_rightButtonText").GetComponent<UILabel>().text);
 				Hashtable sent = CityJobTests.Sent("City:sendEmbassyTroopsBack", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "BTN_rightButton"))));
 				Assert.Equal("10011", sent["back_uid"].ToString());
 			});

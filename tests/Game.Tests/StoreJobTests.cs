@@ -60,8 +60,9 @@ namespace Game.Tests
 			{
 				Assert.True(UICamera.Tap(CitadelSystem.inst.MStronghold.gameObject));
 				BoostMenuDlg menu = ItemJobTests.Tapped<BoostMenuDlg>(CityTouchCircle.Instance.transform.Find("id_city_buff").gameObject);
-				BoostMenuItem row = menu.container.GetComponentsInChildren<BoostMenuItem>().Single();
-				Assert.Equal("Gathering Speed", row.boostName.text);
+				BoostMenuItem[] rows = menu.container.GetComponentsInChildren<BoostMenuItem>();
+				Assert.Equal(new[] { "March Size", "Gathering Speed", "Peace Shield", "Anti-Scout" }, rows.Select(r => r.boostName.text));
+				BoostMenuItem row = rows[1];
 				// No boost runs: no time left is shown.
 				Assert.False(row.remainTime.gameObject.activeSelf);
 

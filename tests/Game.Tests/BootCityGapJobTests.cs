@@ -1,0 +1,136 @@
+using System;
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The boot's and the city's jobs that lacked a button or an answer: the pushed warning's button, the
+	// lord's level-up button with its reward, the four buildings without a collider on an urban plot,
+	// instant training and traps.
+	[Collection("PlayerLoop")]
+	public class BootCityGapJobTests : IClassFixture<GameServerFixture>
+	{
+		readonly GameServerFixture server;
+
+		public BootCityGapJobTests(GameServerFixture server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void PushedMarchCollisionWarnsAndItsOkButtonClosesTheWarning()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				UI.UIManager.inst.CloseAllPopup(null);
+				new System.Net.Http.HttpClient().PostAsync("http://127.0.0.1:" + server.Port + "/push",
+					new System.Net.Http.StringContent("{\"cmd\":\"marchCollision\",\"payload\":{\"player\":\"Godwin\",\"x\":77,\"y\":412}}")).Result.EnsureSuccessStatusCode();
+				SingleButtonPopup warning = null;
+				BootTests.Until(() => (warning = UnityEngine.Object.FindObjectOfType<SingleButtonPopup>()) != null);
+				Assert.Equal("Attention, The player Godwin is marching to X : 77 Y : 412", CityJobTests2.Child(warning, "LB_description").GetComponent<UILabel>().text);
+				Assert.Equal("OK", CityJobTests2.Child(warning, "LB_buttonText").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Tap(CityJobTests2.Child(warning, "BTN_button")));
+				PlayerLoop.Frame();
+				Assert.Null(UnityEngine.Object.FindObjectOfType<SingleButtonPopup>());
+			});
+		}
+
+		[Fact]
+		public void LordsLevelUpButtonCollectsItsRewardAndCloses()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Hashtable hero = new Hashtable { { "uid", PlayerData.inst.uid }, { "level", 3 } };
+				DB.DBManager.inst.ReciveDatas(new Hashtable { { "set", new Hashtable { { "user_hero", new ArrayList { hero } } } } }, (long)NetServerTime.inst.ServerTimestamp * 1000);
+				CitadelSystem.inst.OpenLordLevelUpPopUp();
+				Assert.True(UICamera.Tap(UnityEngine.Object.FindObjectOfType<SignPopup>().transform.Find("CloseButton").gameObject));
+				PlayerLoop.Frame();
+				LordLevelUp popup = UnityEngine.Object.FindObjectOfType<LordLevelUp>();
+				Assert.Equal("LEVEL 3", CityJobTests2.Child(popup, "level").GetComponent<UILabel>().text);
+
+				Assert.True(UICamera.Tap(CityJobTests2.Child(popup, "closeButton")));
+				// The level's reward, a 5-minute speed-up, is handed to the collect animation.
+				Assert.Equal(ConfigManager.inst.DB_Items.GetItem(10006).ImagePath, RewardsCollectionAnimator.Instance.items.Single().icon);
+				PlayerLoop.Frame();
+				Assert.Null(UnityEngine.Object.FindObjectOfType<LordLevelUp>());
+			});
+		}
+
+		[Fact]
+		public void AnUrbanPlotBuildsTheForgeUniversityHallOfWarAndWishingWell()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				UI.UIManager.inst.CloseAllPopup(null);
+				foreach (string kind in new[] { "forge", "university", "war_rally", "wish_well" })
+				{
+					ConstructionSelectDlg menu = CityJobTests2.TapFor<ConstructionSelectDlg>(CitadelSystem.inst.MapRoot.transform.Find("Plot15").gameObject);
+					BuildingConstruction dlg = CityJobTests2.TapFor<BuildingConstruction>(CityJobTests2.Child(menu.grid, kind));
+					Hashtable sent = CityJobTests.Sent("City:addObject", () => Assert.True(UICamera.Tap(dlg.mBuildBtn.gameObject)));
+					Assert.Equal(kind, sent["type"].ToString());
+					Assert.Equal("15", sent["slot_id"].ToString());
+					PlayerLoop.Frame();
+					// No exception's "Fatal Error" box.
+					Assert.Null(UnityEngine.Object.FindObjectOfType<CommonBlocker>());
+				}
+			});
+		}
+
+		[Fact]
+		public void InstantTrainingAndInstantTrapsCollectWhatTheServerPutInTheBuilding()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				UI.UIManager.inst.CloseAllPopup(null);
+				CityJobTests.TapCircle(6, "id_train");
+				TrainTroopDlg dlg = UnityEngine.Object.FindObjectOfType<TrainTroopDlg>();
+				PlayerLoop.Run(0.1f);
+				dlg.trainNumInput.value = "3";
+				Hashtable sent = CityJobTests.Sent("City:collectTroop", () => Assert.True(UICamera.Tap(dlg.instantBtn.gameObject)));
+				Assert.Equal("6", sent["building_id"].ToString());
+				BootTests.Until(() => UI.UIManager.inst.toast.label.text != "");
+				Assert.Equal("3 Infantry II joined your army", UI.UIManager.inst.toast.label.text);
+
+				UI.UIManager.inst.CloseDlg();
+				PlayerLoop.Frame();
+				CityJobTests.TapCircle(14, "id_build");
+				dlg = UnityEngine.Object.FindObjectOfType<TrainTroopDlg>();
+				PlayerLoop.Run(0.1f);
+				dlg.trainNumInput.value = "9";
+				sent = CityJobTests.Sent("City:collectTroop", () => Assert.True(UICamera.Tap(dlg.instantBtn.gameObject)));
+				Assert.Equal("14", sent["building_id"].ToString());
+			});
+		}
+	}
+
+	// The busy city's boost: using a boost item while a boost of its kind runs asks whether to replace it.
+	[Collection("PlayerLoop")]
+	public class BusyCityGapJobTests : IClassFixture<AllianceSeedFixture>
+	{
+		readonly GameServerFixture server;
+
+		public BusyCityGapJobTests(AllianceSeedFixture server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void UsingABoostWhileOneOfItsKindRunsAsksToReplaceItFirst()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				UI.UIManager.inst.CloseAllPopup(null);
+				ItemStore store = ItemJobTests.Tapped<ItemStore>(UI.UIManager.inst.publicHUD.mInventoryBtn.gameObject);
+				ItemGroupRenderer row = store.itemStoreDlg.table.GetComponentsInChildren<ItemGroupRenderer>()[1];
+				Assert.True(UICamera.Tap(row.itemRenderers[1].gameObject));
+				Assert.Equal("4-Hour Anti-Scout", row.itemName.text);
+				DoubleButtonPopup ask = ItemJobTests.Tapped<DoubleButtonPopup>(row.useBt.gameObject);
+				Assert.Equal("A boost of this kind is running. Replace it with the new one?", CityJobTests2.Child(ask, "LB_description").GetComponent<UILabel>().text);
+				Hashtable sent = ItemJobTests.Sent("Item:useConsumableItem", CityJobTests2.Child(ask, "BTN_rightButton"));
+				Assert.Equal("10402", sent["item_id"].ToString());
+			});
+		}
+	}
+}
