@@ -29,6 +29,12 @@ namespace Game.Tests
 				// 40 xp of the 100 that level 2 needs.
 				Assert.Equal("40/100", dlg.powerItem.exp.text);
 				Assert.Equal(0.5f, dlg.powerItem.progressBar.value);
+				// The power icon opens the dragon's stats; its close button closes them.
+				Assert.True(UICamera.Tap(dlg.transform.Find("powerItem/powerIcon").gameObject));
+				DragonStatsInfoPopup stats = null;
+				BootTests.Until(() => (stats = Object.FindObjectOfType<DragonStatsInfoPopup>()) != null);
+				Assert.True(UICamera.Tap(stats.transform.Find("closeButton").gameObject));
+				BootTests.Until(() => Object.FindObjectOfType<DragonStatsInfoPopup>() == null);
 			});
 		}
 

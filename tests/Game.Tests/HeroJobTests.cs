@@ -84,7 +84,7 @@ namespace Game.Tests
 				Assert.Equal("50/40", popup.item1.contentLabel.text);
 				Hashtable sent = CityJobTests.Sent("dragon:upgradeSkill", () => Assert.True(UICamera.Tap(popup.upgradeBtn.gameObject)));
 				Assert.Equal(7703, Convert.ToInt32(sent["skill_id"]));
-				popup.OnCloseButtonClick();
+				Tap(popup, "closeButton");
 
 				Tap(dlg, "resetButton");
 				UseOrBuyAndUseItemPopup reset = Open<UseOrBuyAndUseItemPopup>();
@@ -125,7 +125,7 @@ namespace Game.Tests
 				Assert.Equal("Iron Sword", weapon.transform.Find("m_ItemName").GetComponent<UILabel>().text);
 				Hashtable sent = CityJobTests.Sent("Hero:equip", () => Tap(weapon, "m_RightNormal/m_EquipButton"));
 				Assert.Equal(501, Convert.ToInt32(sent["item_id"]));
-				weapon.OnCloseClicked();
+				Tap(weapon, "closeBtn");
 
 				Tap(Open<PlayerProfileDlg>(), "equipment/helm");
 				PlayerEquipmentDialog helm = Open<PlayerEquipmentDialog>();
@@ -162,7 +162,7 @@ namespace Game.Tests
 				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<ScrollChipSynthesizeSuccessfullyPopup>() != null);
 				ScrollChipSynthesizeSuccessfullyPopup combined = Open<ScrollChipSynthesizeSuccessfullyPopup>();
 				Assert.Equal("Leather Boots Blueprint", combined.scrollComponent.nameLabel.text);
-				combined.OnCloseBtnClick();
+				Tap(combined, "closeBtn");
 
 				Tap(chips, "sellBtn");
 				SellScrollChipPopup sell = Open<SellScrollChipPopup>();
