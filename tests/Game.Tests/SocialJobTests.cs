@@ -74,7 +74,7 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.transform.Find("mMailBtn").gameObject));
 				MailMainDlg mailbox = Shown<MailMainDlg>();
 				Func<string[]> rows = () => mailbox.mailGrid.GetComponentsInChildren<UILabel>().Where(l => l.gameObject.activeSelf).Select(l => l.text).ToArray();
-				BootTests.Until(() => rows().Length == 5);
+				BootTests.Until(() => rows().Length == 6);
 				check(mailbox, rows);
 			});
 		}
@@ -85,7 +85,8 @@ namespace Game.Tests
 			InTheMailbox((mailbox, rows) =>
 			{
 				Assert.Equal(new[] { "Bertram: Iron for grain?", "Cedric: Welcome to the kingdom!", "Council: The Council sends you supplies for the road ahead.",
-					"Report: Bertram attacked your city and was driven back.", "Report: Your troops gathered 1200 food." }, rows());
+					"Report: Bertram attacked your city and was driven back.", "Report: Your troops gathered 1200 food.",
+					"Council: Your rank in the tournament earns these rewards." }, rows());
 				AbstractMailEntry mail = PlayerData.inst.mail.mailsById[501];
 				Assert.False(mail.isRead);
 
@@ -116,10 +117,13 @@ namespace Game.Tests
 				Assert.True(compose.sendBtn.isEnabled);
 
 				Assert.True(UICamera.Tap(compose.sendBtn.gameObject));
-				// The server knows no such player, so the recipient is dropped and the player told.
+				// The server knows no such player, so the recipient is dropped and the player told; the
+				// box's okay closes it.
 				BootTests.Until(() => Shown<MessageBoxWith1Button>() != null);
-				Assert.NotNull(Shown<MessageBoxWith1Button>());
 				Assert.False(compose.sendBtn.isEnabled);
+				Assert.True(UICamera.Tap(Shown<MessageBoxWith1Button>().okay.gameObject));
+				Assert.Null(Shown<MessageBoxWith1Button>());
+				Assert.NotNull(Shown<MailComposeDlg>());
 			});
 		}
 

@@ -20,28 +20,28 @@ namespace Game.Tests
 			this.server = server;
 		}
 
-		static T Shown<T>() where T : Component
+		internal static T Shown<T>() where T : Component
 		{
 			return UIManager.inst.uiRoot.GetComponentsInChildren<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 		}
 
-		static T Tap<T>(GameObject button) where T : Component
+		internal static T Tap<T>(GameObject button) where T : Component
 		{
 			Assert.True(UICamera.Tap(button));
 			BootTests.Until(() => Shown<T>() != null);
 			return Shown<T>();
 		}
 
-		static GameObject Part(Component view, string path)
+		internal static GameObject Part(Component view, string path)
 		{
 			return view.transform.Find(path).gameObject;
 		}
 
-		// The mailbox with the server's five mails in; the row whose text starts with the sender's name.
-		static MailMainDlg Mailbox(out System.Func<string, GameObject> row)
+		// The mailbox with the server's six mails in; the row whose text starts with the sender's name.
+		internal static MailMainDlg Mailbox(out System.Func<string, GameObject> row)
 		{
 			MailMainDlg mailbox = Tap<MailMainDlg>(Part(UIManager.inst.publicHUD, "mMailBtn"));
-			BootTests.Until(() => PlayerData.inst.mail.mailsById.Count == 5);
+			BootTests.Until(() => PlayerData.inst.mail.mailsById.Count == 6);
 			row = sender => mailbox.mailGrid.GetComponentsInChildren<UILabel>().First(l => l.text.StartsWith(sender + ":")).gameObject;
 			return mailbox;
 		}
@@ -83,8 +83,8 @@ namespace Game.Tests
 				Assert.Equal(new[] { "Cedric: The ford is north of the mill." }, rows());
 
 				Assert.True(UICamera.Tap(Part(mailbox, "inboxTab")));
-				BootTests.Until(() => rows().Length == 6);
-				Assert.Equal(6, rows().Length);
+				BootTests.Until(() => rows().Length == 7);
+				Assert.Equal(7, rows().Length);
 			});
 		}
 
@@ -281,7 +281,7 @@ namespace Game.Tests
 				Assert.True(chat.roomSetting.gameObject.activeSelf);
 				Assert.Equal("Welcome, knights", chat.roomSetting.transform.Find("welText").GetComponent<UILabel>().text);
 				Assert.True(UICamera.Tap(Part(chat, "roomMembersBtn")));
-				Assert.Equal(new[] { "Aldric", "Bertram" }, chat.roomMembers.GetComponentsInChildren<ChatRoomMemberBar>().Select(b => b.transform.Find("playerName").GetComponent<UILabel>().text));
+				Assert.Equal(new[] { "Aldric", "Cedric", "Bertram" }, chat.roomMembers.GetComponentsInChildren<ChatRoomMemberBar>().Select(b => b.transform.Find("playerName").GetComponent<UILabel>().text));
 			});
 		}
 
