@@ -55,6 +55,7 @@ public class MarchAllocDlg : Dialog
         public int setTimeIndex;
         public bool isDragonIn;
         public long adjustCapacity;
+        public int bossIndex;
     }
 
     public enum MarchType
@@ -146,6 +147,7 @@ public class MarchAllocDlg : Dialog
         data.targetLocation = parameter.location;
         data.marchType = parameter.marchType;
         data.rallyId = parameter.rallyId;
+        data.bossIndex = parameter.bossIndex;
     }
 
     public override void OnShow(UIControler.UIParameter orgParam)
@@ -233,7 +235,7 @@ public class MarchAllocDlg : Dialog
 
         if (data.isInit)
         {
-            if(data.marchType == MarchType.startRally)
+            if(data.marchType == MarchType.startRally || data.marchType == MarchType.startGveRally)
             {
                 panel.timePopup.ShowPopup(data.setTimeIndex);
             }
@@ -322,6 +324,7 @@ public class MarchAllocDlg : Dialog
         switch (data.marchType)
         {
             case MarchType.startRally:
+            case MarchType.startGveRally:
                 // Every refresh resets the rally wait to the first option.
                 data.setTimeIndex = 0;
                 panel.timePopup.onSetTime = OnSetTime;
@@ -426,6 +429,9 @@ public class MarchAllocDlg : Dialog
                 case MarchType.startRally:
                     // setTimeIndex picks the rally wait from setTimeSecond.
                     GameEngine.Instance.marchSystem.StartRally(data.targetLocation, troops, setTimeSecond[data.setTimeIndex], data.isDragonIn, OnStartMarchCallback);
+                    break;
+                case MarchType.startGveRally:
+                    GameEngine.Instance.marchSystem.StartGvERally(data.targetLocation, data.bossIndex, troops, setTimeSecond[data.setTimeIndex], data.isDragonIn, OnStartMarchCallback);
                     break;
                 default:
                     GameEngine.Instance.marchSystem.StartMarch(data.marchType, data.targetLocation, troops, data.isDragonIn, OnStartMarchCallback);

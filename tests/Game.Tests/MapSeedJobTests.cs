@@ -174,6 +174,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void GvECampsBossIsRalliedWithTheChosenWaitingTime()
+		{
+			OnTheMap(() =>
+			{
+				Assert.True(UICamera.Tap(CircleAt(122, 242).transform.Find("id_attack").gameObject));
+				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<GveBossDetailDialog>() != null);
+				GveBossDetailDialog boss = UnityEngine.Object.FindObjectOfType<GveBossDetailDialog>();
+				Assert.Equal("Orc Chief", boss.bossName.text);
+				Assert.True(UICamera.Tap(boss.rallyButton.gameObject));
+				PlayerLoop.Frame();
+				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/time3").gameObject));
+				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/BT_set").gameObject));
+				Hashtable sent = CityJobTests.Sent("Rally:startGveRally", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
+				Assert.Equal(0L, Convert.ToInt64(sent["boss_index"]));
+				Assert.Equal(1800L, Convert.ToInt64(sent["rally_time"]));
+				Assert.Equal(122L, Convert.ToInt64(sent["x"]));
+				Assert.Equal(60L, ((Hashtable)sent["troops"]).Values.Cast<object>().Sum(Convert.ToInt64));
+			});
+		}
+
+		[Fact]
 		public void ReinforcementGoesToTheAllysCity()
 		{
 			OnTheMap(() =>
