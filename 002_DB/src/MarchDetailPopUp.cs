@@ -32,6 +32,7 @@ public class MarchDetailPopUp : UI.Popup
         Parameter param = orgParam as Parameter;
         // Assumes the parameter is this popup's Parameter type; any other type throws here.
         marchId = param.marchId;
+        Clear();
         UpdateUI();
     }
 
@@ -46,6 +47,7 @@ public class MarchDetailPopUp : UI.Popup
         for (int i = 0; i < items.Count; i++)
         {
             items[i].Clear();
+            NGUITools.Destroy(items[i].gameObject);
         }
         items.Clear();
         dragon.Clear();
@@ -148,8 +150,8 @@ public class MarchDetailPopUp : UI.Popup
     }
     public MarchTroopContainer GetItem()
     {
-        // A new copy of the prefab is added on every call; Clear only disposes each item's icon
-        // group and forgets the list.
+        // A new copy of the prefab is added on every call; Clear disposes each item's icon group
+        // and destroys the item.
         GameObject go = NGUITools.AddChild(table.gameObject, troopPrefab.gameObject);
         MarchTroopContainer item = go.GetComponent<MarchTroopContainer>();
         NGUITools.SetActive(go, true);

@@ -45,6 +45,16 @@ namespace Game.Tests
 			return KingdomTouchCircle.Instance;
 		}
 
+		/// <summary>A finger on the screen for a frame, then lifted, as the player's touch feeds it.</summary>
+		static void Touch(Vector2 position)
+		{
+			Input.Feed(new[] { new UnityEngine.Touch { fingerId = 0, position = position, phase = TouchPhase.Began } }, null);
+			PlayerLoop.Frame();
+			Input.Feed(new[] { new UnityEngine.Touch { fingerId = 0, position = position, phase = TouchPhase.Ended } }, null);
+			PlayerLoop.Frame();
+			Input.Feed(null, null);
+		}
+
 		static GameObject WatchtowerRow(int index)
 		{
 			Assert.True(UICamera.Tap(CitadelSystem.inst.WatchTower.gameObject));
@@ -84,6 +94,10 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(rows[1].transform.Find("m_Speedup").gameObject));
 				PlayerLoop.Frame();
 				MarchSpeedUpPopup popup = UnityEngine.Object.FindObjectOfType<MarchSpeedUpPopup>();
+				// The popup keeps the camera on the march, which stands by the city.
+				PlayerLoop.Run(2f);
+				Assert.InRange(PVPSystem.inst.Map.CurrentKXY.X, 118, 124);
+				Assert.InRange(PVPSystem.inst.Map.CurrentKXY.Y, 236, 242);
 				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(popup.m_Items[0].m_BuyButton.gameObject)));
 				Assert.Equal(50005L, Convert.ToInt64(sent["march_id"]));
 				Assert.Equal(4123L, Convert.ToInt64(sent["shop_id"]));
@@ -149,6 +163,10 @@ namespace Game.Tests
 				Assert.Equal("58000", dlg.transform.Find("resourceTotlaCount").GetComponent<UILabel>().text);
 				Assert.Equal("20", dlg.transform.Find("troopCount").GetComponent<UILabel>().text);
 				Assert.Contains("Infantry I", dlg.GetComponentsInChildren<UILabel>().Select(l => l.text));
+				// The details are refreshed each second; the one troop class stays one row.
+				PlayerLoop.Run(2.5f);
+				PlayerLoop.Frame();
+				Assert.Single(dlg.GetComponentsInChildren<MarchTroopContainer>());
 			});
 		}
 			[Fact]
@@ -215,9 +233,13 @@ namespace Game.Tests
 			{
 				BootTests.Until(() => GameEngine.Instance.marchSystem.marches[50005].troopsView != null);
 				MarchViewControler view = GameEngine.Instance.marchSystem.marches[50005].troopsView;
-				// What the map's touch on the march calls.
-				view.OnTroopsViewClick();
+				// The march has just left the city in the screen's middle; the map's touch on it opens its circle.
+				Vector3 screen = UI.UIManager.inst.tileCamera.GetComponent<Camera>().WorldToScreenPoint(view._clickCollider.transform.position);
+				Assert.InRange(screen.x, 500f, 636f);
+				Assert.InRange(screen.y, 260f, 380f);
+				Touch(screen);
 				PlayerLoop.Frame();
+				Assert.Same(view._circleBtnParent, KingdomTouchCircle.Instance.transform.parent);
 				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_recall").gameObject));
 				PlayerLoop.Frame();
 				MarchCallbackDlg dlg = UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>();

@@ -212,12 +212,12 @@ namespace DB
 
 		public Vector3 startPosition
 		{
-			get { return PVPMapData.ConvertTileKXYToPixelPosition(startLocation); }
+			get { return PVPMapData.ConvertTileKXYToWorldPosition(startLocation); }
 		}
 
 		public Vector3 endPosition
 		{
-			get { return PVPMapData.ConvertTileKXYToPixelPosition(endLocation); }
+			get { return PVPMapData.ConvertTileKXYToWorldPosition(endLocation); }
 		}
 
 		public bool isNormalAttack
