@@ -7,6 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// The map's jobs that need marches: the time bar's rows of the player's own marches (return, speed-up),
+	// a march's own circle, rallies (a city, a GvE camp's boss), reinforcing an ally, a held tile's details,
 	// the watchtower's incoming attack (its details) and reinforcement (sent home).
 	[Collection("PlayerLoop")]
 	public class MapSeedJobTests : IClassFixture<AllianceSeedFixture>
@@ -147,6 +148,7 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(reinforcement.transform.Find("repatriateBtn").gameObject));
 				PlayerLoop.Frame();
 				DoubleButtonPopup popup = UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>();
+				Assert.Equal("CONFIRM", popup.transform.Find("LB_rightButtonText").GetComponent<UILabel>().text);
 				Hashtable sent = CityJobTests.Sent("PVP:sendIncomingReinforceBack", () => Assert.True(UICamera.Tap(popup.transform.Find("BTN_rightButton").gameObject)));
 				Assert.Equal(60002L, Convert.ToInt64(sent["march_id"]));
 				Assert.Equal(10011L, Convert.ToInt64(sent["back_uid"]));
@@ -221,6 +223,10 @@ namespace Game.Tests
 				Hashtable asked = CityJobTests.Sent("PVP:getReinforceList", () => Assert.True(UICamera.Tap(CircleAt(126, 238).transform.Find("id_reinforce").gameObject)));
 				Assert.Equal(10011L, Convert.ToInt64(asked["opp_uid"]));
 				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				// Brenna's embassy (level 2) holds 2,000; none of it is taken.
+				Assert.Equal("0/2,000", dlg.transform.Find("reinforcePopup/reinforceContainer/reinforceCount").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Tap(dlg.transform.Find("reinforcePopup/BT_reinforce").gameObject));
+				Assert.False(dlg.transform.Find("reinforcePopup").gameObject.activeSelf);
 				Hashtable sent = CityJobTests.Sent("PVP:startReinforce", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
 				Assert.Equal(126L, Convert.ToInt64(sent["x"]));
 				Assert.Equal(238L, Convert.ToInt64(sent["y"]));
