@@ -7,6 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// The map's jobs that need marches: the time bar's rows of the player's own marches (return, speed-up),
+	// a march's own circle, rallies (a city, a GvE camp's boss), reinforcing an ally, a held tile's details,
 	// the watchtower's incoming attack (its details) and reinforcement (sent home).
 	[Collection("PlayerLoop")]
 	public class MapSeedJobTests : IClassFixture<AllianceSeedFixture>
@@ -43,6 +44,16 @@ namespace Game.Tests
 			PVPSystem.inst.Map.ShowCircleAt(tile);
 			PlayerLoop.Run(0.5f);
 			return KingdomTouchCircle.Instance;
+		}
+
+		/// <summary>A finger on the screen for a frame, then lifted, as the player's touch feeds it.</summary>
+		static void Touch(Vector2 position)
+		{
+			Input.Feed(new[] { new UnityEngine.Touch { fingerId = 0, position = position, phase = TouchPhase.Began } }, null);
+			PlayerLoop.Frame();
+			Input.Feed(new[] { new UnityEngine.Touch { fingerId = 0, position = position, phase = TouchPhase.Ended } }, null);
+			PlayerLoop.Frame();
+			Input.Feed(null, null);
 		}
 
 		static GameObject WatchtowerRow(int index)
@@ -84,6 +95,10 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(rows[1].transform.Find("m_Speedup").gameObject));
 				PlayerLoop.Frame();
 				MarchSpeedUpPopup popup = UnityEngine.Object.FindObjectOfType<MarchSpeedUpPopup>();
+				// The popup keeps the camera on the march, which stands by the city.
+				PlayerLoop.Run(2f);
+				Assert.InRange(PVPSystem.inst.Map.CurrentKXY.X, 118, 124);
+				Assert.InRange(PVPSystem.inst.Map.CurrentKXY.Y, 236, 242);
 				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(popup.m_Items[0].m_BuyButton.gameObject)));
 				Assert.Equal(50005L, Convert.ToInt64(sent["march_id"]));
 				Assert.Equal(4123L, Convert.ToInt64(sent["shop_id"]));
@@ -133,6 +148,7 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(reinforcement.transform.Find("repatriateBtn").gameObject));
 				PlayerLoop.Frame();
 				DoubleButtonPopup popup = UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>();
+				Assert.Equal("CONFIRM", popup.transform.Find("LB_rightButtonText").GetComponent<UILabel>().text);
 				Hashtable sent = CityJobTests.Sent("PVP:sendIncomingReinforceBack", () => Assert.True(UICamera.Tap(popup.transform.Find("BTN_rightButton").gameObject)));
 				Assert.Equal(60002L, Convert.ToInt64(sent["march_id"]));
 				Assert.Equal(10011L, Convert.ToInt64(sent["back_uid"]));
@@ -149,6 +165,10 @@ namespace Game.Tests
 				Assert.Equal("58000", dlg.transform.Find("resourceTotlaCount").GetComponent<UILabel>().text);
 				Assert.Equal("20", dlg.transform.Find("troopCount").GetComponent<UILabel>().text);
 				Assert.Contains("Infantry I", dlg.GetComponentsInChildren<UILabel>().Select(l => l.text));
+				// The details are refreshed each second; the one troop class stays one row.
+				PlayerLoop.Run(2.5f);
+				PlayerLoop.Frame();
+				Assert.Single(dlg.GetComponentsInChildren<MarchTroopContainer>());
 			});
 		}
 			[Fact]
@@ -174,6 +194,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void GvECampsBossIsRalliedWithTheChosenWaitingTime()
+		{
+			OnTheMap(() =>
+			{
+				Assert.True(UICamera.Tap(CircleAt(122, 242).transform.Find("id_attack").gameObject));
+				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<GveBossDetailDialog>() != null);
+				GveBossDetailDialog boss = UnityEngine.Object.FindObjectOfType<GveBossDetailDialog>();
+				Assert.Equal("Orc Chief", boss.bossName.text);
+				Assert.True(UICamera.Tap(boss.rallyButton.gameObject));
+				PlayerLoop.Frame();
+				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/time3").gameObject));
+				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/BT_set").gameObject));
+				Hashtable sent = CityJobTests.Sent("Rally:startGveRally", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
+				Assert.Equal(0L, Convert.ToInt64(sent["boss_index"]));
+				Assert.Equal(1800L, Convert.ToInt64(sent["rally_time"]));
+				Assert.Equal(122L, Convert.ToInt64(sent["x"]));
+				Assert.Equal(60L, ((Hashtable)sent["troops"]).Values.Cast<object>().Sum(Convert.ToInt64));
+			});
+		}
+
+		[Fact]
 		public void ReinforcementGoesToTheAllysCity()
 		{
 			OnTheMap(() =>
@@ -181,6 +223,10 @@ namespace Game.Tests
 				Hashtable asked = CityJobTests.Sent("PVP:getReinforceList", () => Assert.True(UICamera.Tap(CircleAt(126, 238).transform.Find("id_reinforce").gameObject)));
 				Assert.Equal(10011L, Convert.ToInt64(asked["opp_uid"]));
 				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				// Brenna's embassy (level 2) holds 2,000; none of it is taken.
+				Assert.Equal("0/2,000", dlg.transform.Find("reinforcePopup/reinforceContainer/reinforceCount").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Tap(dlg.transform.Find("reinforcePopup/BT_reinforce").gameObject));
+				Assert.False(dlg.transform.Find("reinforcePopup").gameObject.activeSelf);
 				Hashtable sent = CityJobTests.Sent("PVP:startReinforce", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
 				Assert.Equal(126L, Convert.ToInt64(sent["x"]));
 				Assert.Equal(238L, Convert.ToInt64(sent["y"]));
@@ -193,9 +239,13 @@ namespace Game.Tests
 			{
 				BootTests.Until(() => GameEngine.Instance.marchSystem.marches[50005].troopsView != null);
 				MarchViewControler view = GameEngine.Instance.marchSystem.marches[50005].troopsView;
-				// What the map's touch on the march calls.
-				view.OnTroopsViewClick();
+				// The march has just left the city in the screen's middle; the map's touch on it opens its circle.
+				Vector3 screen = UI.UIManager.inst.tileCamera.GetComponent<Camera>().WorldToScreenPoint(view._clickCollider.transform.position);
+				Assert.InRange(screen.x, 500f, 636f);
+				Assert.InRange(screen.y, 260f, 380f);
+				Touch(screen);
 				PlayerLoop.Frame();
+				Assert.Same(view._circleBtnParent, KingdomTouchCircle.Instance.transform.parent);
 				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_recall").gameObject));
 				PlayerLoop.Frame();
 				MarchCallbackDlg dlg = UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>();
