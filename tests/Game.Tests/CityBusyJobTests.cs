@@ -138,7 +138,7 @@ namespace Game.Tests
 				Assert.Equal(2, dlg.grid.GetComponentsInChildren<EmbassySlotBarDetail>().Length);
 
 				DoubleButtonPopup confirm = CityJobTests2.TapFor<DoubleButtonPopup>(march.Find("sendBackBtn").gameObject);
-				Assert.Equal("Confirm", CityJobTests2.Child(confirm, "LB_rightButtonText").GetComponent<UILabel>().text);
+				Assert.Equal("CONFIRM", CityJobTests2.Child(confirm, "LB_rightButtonText").GetComponent<UILabel>().text);
 				Hashtable sent = CityJobTests.Sent("City:sendEmbassyTroopsBack", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "BTN_rightButton"))));
 				Assert.Equal("10011", sent["back_uid"].ToString());
 			});
