@@ -13,7 +13,8 @@
 // part (who the player is, the city ids) as the payload. A query that lists what the server holds is
 // answered from the seed's "answers": "Class:method" (or the nearer "Class:method?param=value") maps
 // to the keys that replace the echo's ("payload", "data"). A seed is data/NAME.json deep-merged with
-// each data/NAME/*.json in name order (objects by key, arrays appended); a string "now", "now+N" or
+// each data/NAME/*.json in name order (objects by key, arrays appended), over the seed that its "base"
+// names if it names one (the rows it adds come after the base's); a string "now", "now+N" or
 // "now-N" in it is the server's unix time in seconds plus N (with " as text" after it, that number
 // as a string, for the rows the client reads as text). Answers are gzipped when the client
 // accepts gzip. The log names each command with its parameters, and each push.
@@ -254,8 +255,16 @@ namespace GameServer
 		/// <summary>The seed: its file deep-merged with each file of its folder in name order, its times made absolute.</summary>
 		static JsonObject LoadSeed()
 		{
+			JsonObject merged = Seed(seed);
+			Times(merged, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+			return merged;
+		}
+
+		/// <summary>A seed's file and folder; a "base" seed named in the file comes first, this one merged over it.</summary>
+		static JsonObject Seed(string name)
+		{
 			string data = Path.Combine(root, "stubs", "GameServer", "data");
-			string file = File.Exists(seed) ? seed : Path.Combine(data, seed + ".json");
+			string file = File.Exists(name) ? name : Path.Combine(data, name + ".json");
 			JsonObject merged = JsonNode.Parse(File.ReadAllText(file)).AsObject();
 			string folder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(file)), Path.GetFileNameWithoutExtension(file));
 			if (Directory.Exists(folder))
@@ -263,7 +272,13 @@ namespace GameServer
 				foreach (string part in Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal))
 					Merge(merged, JsonNode.Parse(File.ReadAllText(part)).AsObject());
 			}
-			Times(merged, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+			if (merged["base"] is JsonValue under)
+			{
+				merged.Remove("base");
+				JsonObject first = Seed((string)under);
+				Merge(first, merged);
+				merged = first;
+			}
 			return merged;
 		}
 

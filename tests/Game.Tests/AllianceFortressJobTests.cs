@@ -41,7 +41,7 @@ namespace Game.Tests
 				Assert.NotNull(highlight.CityRoot.GetComponentInChildren<AllianceFortressController>());
 				Assert.True(UICamera.Tap(highlight.PlaceFortress.gameObject));
 				MessageBoxWith1Button confirm = AllianceTests.Opened<MessageBoxWith1Button>();
-				Hashtable sent = CityJobTests.Sent("Map:placeAllianceFortress", () => confirm.OnOkayPressed());
+				Hashtable sent = CityJobTests.Sent("Map:placeAllianceFortress", () => Assert.True(UICamera.Tap(confirm.okay.gameObject)));
 				Assert.Equal("130", sent["x"].ToString());
 				Assert.Equal("250", sent["y"].ToString());
 			});

@@ -29,6 +29,14 @@ namespace Game.Tests
 			});
 		}
 
+		// A tap on the home's button at that path; the manage page's buttons show once its tab is on.
+		internal static void TapHome(AllianceDlg dlg, string path)
+		{
+			if (path.StartsWith("mManageRoot/"))
+				Assert.True(UICamera.Tap(dlg.mTabs[2].gameObject));
+			Assert.True(UICamera.Tap(dlg.transform.Find(path).gameObject));
+		}
+
 		[Fact]
 		public void HomeShowsTheAllianceItsLevelProgressAndItsMembersByRank()
 		{
@@ -67,14 +75,14 @@ namespace Game.Tests
 		{
 			AtHome(dlg =>
 			{
-				dlg.OnInviteBtnPressed();
+				TapHome(dlg, "mManageRoot/m_OfficerButtons/inviteBtn");
 				AllianceInvitesApplicantsDlg recruit = AllianceTests.Opened<AllianceInvitesApplicantsDlg>();
 				recruit.mInvitesSearchPage.mSearchInput.value = "Osric";
 				Assert.True(recruit.mInvitesSearchPage.mSearchButton.isEnabled);
-				recruit.OnSearch();
+				Assert.True(UICamera.Tap(recruit.mInvitesSearchPage.mSearchButton.gameObject));
 				BootTests.Until(() => recruit.mInvitesSearchPage.mSearchResultList.Count == 1);
 				AllianceInviteSearchPanel found = recruit.mInvitesSearchPage.mSearchResultList[0].GetComponent<AllianceInviteSearchPanel>();
-				Hashtable sent = CityJobTests.Sent("Alliance:allianceSendInvite", () => found.OnInviteBtnPressed());
+				Hashtable sent = CityJobTests.Sent("Alliance:allianceSendInvite", () => Assert.True(UICamera.Tap(found.transform.Find("inviteBtn").gameObject)));
 				Assert.Equal("10016", sent["invite_uid"].ToString());
 
 				// The sent page lists the invited lord, the applicants' page the applicant.
@@ -84,7 +92,7 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(recruit.mPageTabsMonitor.buttons[2].gameObject));
 				AllianceApplicantsPanel applicant = recruit.mApplicantsPage.mSearchResultList[0].GetComponent<AllianceApplicantsPanel>();
 				Assert.Equal("Fenna", applicant.mName.text);
-				sent = CityJobTests.Sent("Alliance:AcceptOrDenyApplyByAlliance", () => applicant.OnAcceptBtnPressed());
+				sent = CityJobTests.Sent("Alliance:AcceptOrDenyApplyByAlliance", () => Assert.True(UICamera.Tap(applicant.transform.Find("acceptBtn").gameObject)));
 				Assert.Equal("accept", sent["operate"].ToString());
 			});
 		}
@@ -94,19 +102,19 @@ namespace Game.Tests
 		{
 			AtHome(dlg =>
 			{
-				dlg.OnBlockListBtnPressed();
+				TapHome(dlg, "mManageRoot/m_OfficerButtons/blockListBtn");
 				AllianceBlockListDlg block = AllianceTests.Opened<AllianceBlockListDlg>();
 				block.mMembersSearchPage.mSearchInput.value = "Osric";
-				block.OnSearch();
+				Assert.True(UICamera.Tap(block.mMembersSearchPage.mSearchButton.gameObject));
 				BootTests.Until(() => block.mMembersSearchPage.mSearchResultList.Count == 1);
 				AllianceBlockUnblockItem found = block.mMembersSearchPage.mSearchResultList[0].GetComponent<AllianceBlockUnblockItem>();
-				Hashtable sent = CityJobTests.Sent("Alliance:banByAdmin", () => found.OnBlockBtnPressed());
+				Hashtable sent = CityJobTests.Sent("Alliance:banByAdmin", () => Assert.True(UICamera.Tap(found.transform.Find("blockBtn").gameObject)));
 				Assert.Equal("ban", sent["operate"].ToString());
 
 				Assert.True(UICamera.Tap(block.mTabs.buttons[1].gameObject));
 				AllianceBlockUnblockItem blocked = block.mMemberBlockListPage.mSearchResultList[0].GetComponent<AllianceBlockUnblockItem>();
 				Assert.Equal("Hrolf", blocked.mName.text);
-				sent = CityJobTests.Sent("Alliance:banByAdmin", () => blocked.OnUnblockBtnPressed());
+				sent = CityJobTests.Sent("Alliance:banByAdmin", () => Assert.True(UICamera.Tap(blocked.transform.Find("unblockBtn").gameObject)));
 				Assert.Equal("10017", sent["banned_uid"].ToString());
 				Assert.Equal("unban", sent["operate"].ToString());
 			});
@@ -117,9 +125,9 @@ namespace Game.Tests
 		{
 			AtHome(dlg =>
 			{
-				dlg.OnDisbandBtnPressed();
+				TapHome(dlg, "mManageRoot/m_LeaderButtons/disbandBtn");
 				MessageBoxWith2Buttons box = AllianceTests.Opened<MessageBoxWith2Buttons>();
-				Hashtable sent = CityJobTests.Sent("Alliance:disbandAlliance", () => box.OnYesPressed());
+				Hashtable sent = CityJobTests.Sent("Alliance:disbandAlliance", () => Assert.True(UICamera.Tap(box.yes.gameObject)));
 				Assert.Equal("30001", sent["alliance_id"].ToString());
 				PlayerLoop.Frame();
 				Assert.False(dlg.gameObject.activeInHierarchy);
@@ -131,7 +139,7 @@ namespace Game.Tests
 		{
 			AtHome(dlg =>
 			{
-				dlg.OnBoardPressed();
+				TapHome(dlg, "mOverviewRoot/boardBtn");
 				AllianceBoardDialog board = AllianceTests.Opened<AllianceBoardDialog>();
 				BootTests.Until(() => board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>().Length == 2);
 				board.m_Input.value = "Wood for ore?";
@@ -147,7 +155,7 @@ namespace Game.Tests
 		{
 			AtHome(dlg =>
 			{
-				dlg.OnBoardPressed();
+				TapHome(dlg, "mOverviewRoot/boardBtn");
 				AllianceBoardDialog board = AllianceTests.Opened<AllianceBoardDialog>();
 				BootTests.Until(() => board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>().Length == 2);
 				AllianceBoardItemRenderer brenna = Array.Find(board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>(), r => r.m_UserName.text == "Brenna");
@@ -166,7 +174,7 @@ namespace Game.Tests
 		{
 			AtHome(dlg =>
 			{
-				dlg.OnMailPressed();
+				TapHome(dlg, "mManageRoot/m_OfficerButtons/mailBtn");
 				MailComposeDlg compose = AllianceTests.Opened<MailComposeDlg>();
 				BootTests.Until(() => compose.recipientParent.transform.childCount == 3);
 				compose.mailContentInputLabel.value = "Rally at dawn";
@@ -194,14 +202,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CustomizeRenamesTheAlliancesFortress()
+		public void CustomizeChangesTheLanguageAndRenamesTheAlliancesFortress()
 		{
 			AtHome(dlg =>
 			{
-				dlg.OnEditNameBtnPressed();
+				TapHome(dlg, "mManageRoot/m_LeaderButtons/customizeBtn");
 				AllianceCustomizeDialog customize = AllianceTests.Opened<AllianceCustomizeDialog>();
-				Assert.True(UICamera.Tap(customize.m_LanguageHeader.gameObject));
-				Assert.True(customize.m_LanguageHeader.m_Grid.GetComponentInChildren<UIToggle>().value);
 				Assert.True(UICamera.Tap(customize.m_FortressHeader.gameObject));
 				AllianceChangeFortressItemRenderer fortress = customize.m_FortressHeader.m_Grid.GetComponentInChildren<AllianceChangeFortressItemRenderer>();
 				Assert.Equal("Wolf Den", fortress.m_NameLabel.text);
@@ -209,6 +215,13 @@ namespace Game.Tests
 				Assert.True(fortress.isOkay);
 				Hashtable sent = CityJobTests.Sent("Alliance:changeFortressName", () => Assert.True(UICamera.Tap(customize.m_FortressHeader.m_ChangeButton.gameObject)));
 				Assert.Equal("Wolf Keep", ((Hashtable)sent["fortress_names"])["1"].ToString());
+
+				Assert.True(UICamera.Tap(customize.m_LanguageHeader.gameObject));
+				PlayerLoop.Frame();
+				UIToggle[] languages = customize.m_LanguageHeader.m_Grid.GetComponentsInChildren<UIToggle>();
+				Assert.True(languages[0].value);
+				sent = CityJobTests.Sent("Alliance:setupAllianceInfo", () => Assert.True(UICamera.Tap(languages[1].gameObject)));
+				Assert.Equal("de", sent["language"].ToString());
 			});
 		}
 
@@ -217,7 +230,7 @@ namespace Game.Tests
 		{
 			AtHome(dlg =>
 			{
-				dlg.OnMainShopBtnPressed();
+				TapHome(dlg, "mOverviewRoot/storeBtn");
 				AllianceStore store = AllianceTests.Opened<AllianceStore>();
 				BootTests.Until(() => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>().Length == 2);
 				AllianceStoreHonorItem food = store.m_HonorPanel.m_Grid.GetComponentInChildren<AllianceStoreHonorItem>();
@@ -261,7 +274,7 @@ namespace Game.Tests
 		// The tech dialog's slots, once the researches have come.
 		static AllianceTechSlot[] TechSlots(AllianceDlg dlg)
 		{
-			dlg.OnDonationPressed();
+			TapHome(dlg, "mOverviewRoot/techBtn");
 			AllianceTechDlg tech = AllianceTests.Opened<AllianceTechDlg>();
 			Transform grid = tech.transform.Find("panel/allianceGrid");
 			BootTests.Until(() => grid.GetComponentsInChildren<AllianceTechSlot>().Length == 2);
@@ -279,7 +292,7 @@ namespace Game.Tests
 				// Gathering is the marked research.
 				Assert.False(slots[0].mark.activeSelf);
 				Assert.True(slots[1].mark.activeSelf);
-				Hashtable sent = CityJobTests.Sent("AllianceTech:mark", () => slots[0].OnMarkClick());
+				Hashtable sent = CityJobTests.Sent("AllianceTech:mark", () => Assert.True(UICamera.Tap(slots[0].transform.Find("markBtn").gameObject)));
 				Assert.Equal("14101", sent["research_id"].ToString());
 			});
 		}
@@ -292,14 +305,19 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(TechSlots(dlg)[0].gameObject));
 				AllianceTechDonateDlg donate = AllianceTests.Opened<AllianceTechDonateDlg>();
 				Assert.Equal("500", donate.donateItems[1].donateValue.text);
-				Hashtable sent = CityJobTests.Sent("AllianceTech:donate", () => donate.donateItems[1].OnDonateHandler());
+				// 350 donated: 150 into the second of five stages of 200; the level's effect and the next's.
+				Assert.Equal("150/200", donate.exp.text);
+				Assert.Equal(0.75f, donate.progressbar.value, 3);
+				Assert.Equal("March Size +500", donate.currentValue.text);
+				Assert.Equal("March Size +1,000", donate.nextValue.text);
+				Hashtable sent = CityJobTests.Sent("AllianceTech:donate", () => Assert.True(UICamera.Tap(donate.donateItems[1].transform.Find("donateBtn").gameObject)));
 				Assert.Equal("1", sent["index"].ToString());
 				Assert.Equal("14101", sent["research_id"].ToString());
 				donate.OnCloseHandler();
 				UI.UIManager.inst.CloseDlg();
 				PlayerLoop.Frame();
 
-				dlg.OnDonateRanking();
+				TapHome(dlg, "mOverviewRoot/rankingBtn");
 				AllianceDonateRankPopUp ranking = AllianceTests.Opened<AllianceDonateRankPopUp>();
 				BootTests.Until(() => ranking.tableContainer.GetComponentsInChildren<AllianceDonateRankItem>().Length == 2);
 				Assert.Equal("Brenna", ranking.tableContainer.GetComponentsInChildren<AllianceDonateRankItem>()[0].playerName.text);
@@ -311,7 +329,7 @@ namespace Game.Tests
 		{
 			AtHome(dlg =>
 			{
-				CityJobTests.Sent("Alliance:loadWarList", () => dlg.OnMainWarRallyBtnPressed());
+				CityJobTests.Sent("Alliance:loadWarList", () => TapHome(dlg, "mOverviewRoot/warBtn"));
 				AllianceWar_MainDlg war = AllianceTests.Opened<AllianceWar_MainDlg>();
 				BootTests.Until(() => war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>().Length == 4);
 				check(war, war.GetComponentsInChildren<AllianceWar_MainDlg_Slot>());

@@ -58,7 +58,7 @@ namespace Game.Tests
 				Assert.True(card.m_JoinButton.gameObject.activeSelf);
 				Assert.False(card.m_ApplyButton.gameObject.activeSelf);
 
-				card.OnAllianceMember();
+				Assert.True(UICamera.Tap(card.transform.Find("membersBtn").gameObject));
 				AllianceOtherMemberDialog members = Opened<AllianceOtherMemberDialog>();
 				BootTests.Until(() => members.m_Table.GetComponentsInChildren<AllianceRankHeader>().Length == 5);
 				AllianceRankHeader[] headers = members.m_Table.GetComponentsInChildren<AllianceRankHeader>();
@@ -105,7 +105,7 @@ namespace Game.Tests
 				bool applied = false;
 				MessageHub.inst.GetPortByAction("Alliance:applyAlliance").SendRequest(Utils.Hash("alliance_id", 30003), (ret, data) => applied = true, true);
 				BootTests.Until(() => applied);
-				join.OnInviteApply();
+				Assert.True(UICamera.Tap(join.transform.Find("invitesBtn").gameObject));
 				AllianceMoreInvitesApplicantsDlg dlg = Opened<AllianceMoreInvitesApplicantsDlg>();
 				// The two pages' badges are two objects: the sent one counts the application.
 				Assert.NotSame(dlg.mAllianceInvitesPage.mBadge, dlg.mApplicationsSentPage.mBadge);
@@ -123,7 +123,7 @@ namespace Game.Tests
 			InTheJoinDialog(join =>
 			{
 				Assert.Equal("1", join.m_BadgeCount.text);
-				join.OnInviteApply();
+				Assert.True(UICamera.Tap(join.transform.Find("invitesBtn").gameObject));
 				PlayerLoop.Frame();
 				AllianceMoreInvitesApplicantsDlg dlg = UnityEngine.Object.FindObjectOfType<AllianceMoreInvitesApplicantsDlg>();
 				Assert.True(dlg.mInvitesRoot.activeSelf);
@@ -132,7 +132,7 @@ namespace Game.Tests
 				AllianceInvitesPanel invitation = dlg.mAllianceInvitesPage.mSearchResultList[0].GetComponent<AllianceInvitesPanel>();
 				Assert.Equal("Silver Hawks", invitation.mAllianceName.text);
 
-				Hashtable sent = CityJobTests.Sent("Alliance:denyOrAcceptInviteByUser", () => invitation.OnAcceptBtnPressed());
+				Hashtable sent = CityJobTests.Sent("Alliance:denyOrAcceptInviteByUser", () => Assert.True(UICamera.Tap(invitation.transform.Find("acceptBtn").gameObject)));
 				Assert.Equal("30003", sent["alliance_id"].ToString());
 				Assert.Equal("accept", sent["operate"].ToString());
 			});
@@ -143,7 +143,7 @@ namespace Game.Tests
 		{
 			InTheJoinDialog(join =>
 			{
-				join.OnCreateAlliance();
+				Assert.True(UICamera.Tap(join.m_CreateGoldButton.gameObject));
 				AllianceCreatePopup popup = Opened<AllianceCreatePopup>();
 				popup.m_NameInput.value = "Dawn Riders";
 				BootTests.Until(() => popup.m_CreateGoldButton.isEnabled);
@@ -161,7 +161,7 @@ namespace Game.Tests
 		{
 			InTheJoinDialog(join =>
 			{
-				join.OnCreateAlliance();
+				Assert.True(UICamera.Tap(join.m_CreateGoldButton.gameObject));
 				PlayerLoop.Frame();
 				AllianceCreatePopup popup = UnityEngine.Object.FindObjectOfType<AllianceCreatePopup>();
 
