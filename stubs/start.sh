@@ -8,6 +8,8 @@ PORT=${PORT:-18080}
 SEED=${SEED:-player}
 dotnet build stubs/GameServer -nologo -v q >&2
 dotnet build stubs/UnityPlayer -nologo -v q >&2
+# The last run's log goes first, so the wait below reads only this server's "listening".
+rm -f /tmp/gameserver-$PORT.log
 dotnet run --no-build --project stubs/GameServer -- "$PORT" --root "$PWD" --seed "$SEED" > /tmp/gameserver-$PORT.log 2>&1 &
 SERVER=$!
 trap 'kill $SERVER 2>/dev/null || true' EXIT

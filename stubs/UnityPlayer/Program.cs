@@ -192,12 +192,11 @@ namespace UnityPlayer
 			return go;
 		}
 
-		// The active object at the path, as GameObject.Find finds it, where a segment NAME[N] is the Nth
-		// (from 1) of the active objects of that name under one parent (list rows are clones of one template).
+		// The first active object at the path, passing over a hidden object of the same name (a dialog left
+		// in the stack beneath), where a segment NAME[N] is the Nth (from 1) of the active objects of that
+		// name under one parent (list rows are clones of one template).
 		static GameObject Locate(string path)
 		{
-			if (path.IndexOf('[') < 0)
-				return GameObject.Find(path);
 			List<Transform> first = new List<Transform>();
 			foreach (GameObject root in PlayerLoop.Roots())
 			{
