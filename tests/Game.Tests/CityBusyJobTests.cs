@@ -118,8 +118,9 @@ namespace Game.Tests
 		{
 			BootTests.InTheCity(server, () =>
 			{
-				CityJobTests.TapCircle(2, "kingdom_city_mycity_boost");
+				CityJobTests.TapCircle(2, "Boost");
 				GoldConsumePopup confirm = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
+				Assert.StartsWith("Spend 10 gold to boost your ", CityJobTests2.Child(confirm, "LB_description").GetComponent<UILabel>().text);
 				Hashtable sent = CityJobTests.Sent("City:boostResourceBuilding", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "ConfirmButton"))));
 				Assert.Equal("2", sent["building_id"].ToString());
 			});
