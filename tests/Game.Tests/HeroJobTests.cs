@@ -55,7 +55,9 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				CityJobTests.TapCircle(11, "id_dragon_info");
-				Tap(Open<DragonPropertyDlg>(), "renameIcon");
+				DragonPropertyDlg dlg = Open<DragonPropertyDlg>();
+				ItemJobTests.OpensAndCloses<DragonRenamePopup>(dlg.transform.Find("renameIcon").gameObject);
+				Tap(dlg, "renameIcon");
 				DragonRenamePopup popup = Open<DragonRenamePopup>();
 				Assert.Equal("100", popup.mGetAndUseBtnValue.text);
 				popup.mCityNameInput.value = "ab";
@@ -84,11 +86,18 @@ namespace Game.Tests
 				Assert.Equal("50/40", popup.item1.contentLabel.text);
 				Hashtable sent = CityJobTests.Sent("dragon:upgradeSkill", () => Assert.True(UICamera.Tap(popup.upgradeBtn.gameObject)));
 				Assert.Equal(7703, Convert.ToInt32(sent["skill_id"]));
+				Assert.Equal("Power", popup.reward0.contentLabel.text);
+				// The light points' offer and this group's reset open their item popups.
+				Tap(popup, "getMoreLightPointBtn");
+				Assert.Equal("100 Light Points", Open<ItemUseOrBuyPopup>().itemName.text);
+				Tap(Open<ItemUseOrBuyPopup>(), "closeBtn");
+				ItemJobTests.OpensAndCloses<UseOrBuyAndUseItemPopup>(popup.resetSkillBtn.gameObject);
 				Tap(popup, "closeButton");
 
 				Tap(dlg, "resetButton");
 				UseOrBuyAndUseItemPopup reset = Open<UseOrBuyAndUseItemPopup>();
 				Assert.Equal("500", reset.priceLabel.text);
+				Assert.Equal("Resets all of your dragon's skills and gives back their points.", reset.itemDesc.text);
 				sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(reset.transform.Find("confirmBtn").gameObject)));
 				Assert.Equal(4802, Convert.ToInt32(sent["shop_id"]));
 			});
@@ -102,8 +111,14 @@ namespace Game.Tests
 				CityJobTests.TapCircle(11, "id_dragon_skills");
 				Tap(Open<DragonSkillDlg>(), "assignButton");
 				DragonSkillConfigDialog dialog = Open<DragonSkillConfigDialog>();
+				// The fourth slot opens at dragon level 4.
+				Assert.Equal("Lv. 4", dialog.m_SkillBar.m_Slots[3].m_SlotUnlockLevel.text);
 				Assert.True(UICamera.Tap(dialog.m_Toggles[1].gameObject));
 				Assert.Equal(0, dialog.m_LightPanel.m_Grid.transform.childCount);
+				Tap(dialog.m_DarkPanel.m_Grid, "m_ItemPrefab(Clone)");
+				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<DragonSkillDetailPopup>() != null);
+				Tap(Open<DragonSkillDetailPopup>(), "closeBtn");
+				Assert.Null(Open<DragonSkillDetailPopup>());
 				Tap(dialog.m_DarkPanel.m_Grid, "m_ItemPrefab(Clone)");
 				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<DragonSkillDetailPopup>() != null);
 				DragonSkillDetailPopup detail = Open<DragonSkillDetailPopup>();
@@ -201,6 +216,9 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(treasury.tabBar.bar.buttons[2].gameObject));
 				Assert.Equal("Iron Sword", treasury.equipmentContent.info.equipComponent.equipmentScrollName.text);
 				Tap(treasury.equipmentContent, "btns/decomposeBtn");
+				Tap(Open<EquipmentDecomposePopup>(), "closeBtn");
+				Assert.Null(Open<EquipmentDecomposePopup>());
+				Tap(treasury.equipmentContent, "btns/decomposeBtn");
 				EquipmentDecomposePopup decompose = Open<EquipmentDecomposePopup>();
 				sent = CityJobTests.Sent("Blacksmith:disassemble", () => Tap(decompose, "decomposeBtn"));
 				Assert.Equal(501, Convert.ToInt32(sent["item_id"]));
@@ -222,6 +240,8 @@ namespace Game.Tests
 				// The seed answers an instant forge with the piece made.
 				Assert.Equal(9003, Convert.ToInt32(sent["equip_id"]));
 				Assert.Equal("Leather Boots", Open<EquipmentForgeSuccessfullyPopup>().equipmentName.text);
+				Tap(Open<EquipmentForgeSuccessfullyPopup>(), "closeBtn");
+				Assert.Null(Open<EquipmentForgeSuccessfullyPopup>());
 			});
 		}
 	}

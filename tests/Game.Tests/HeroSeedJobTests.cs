@@ -34,6 +34,7 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("city:collectTroop", () => Assert.True(UICamera.Tap(prompt.gameObject)));
 				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<DragonNamePopup>() != null);
 				DragonNamePopup popup = UnityEngine.Object.FindObjectOfType<DragonNamePopup>();
+				Assert.Equal("Dragon", popup.mCityNameInput.value);
 				popup.mCityNameInput.value = "ab";
 				Assert.Equal("2/15", popup.mCharsRemainingValue.text);
 				Assert.False(popup.mOkBtn.isEnabled);
@@ -92,6 +93,10 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(dlg.transform.Find("researchingUI/cancelBtn").gameObject));
 				Assert.True(dlg.mCancelBuildPopup.activeSelf);
 				Assert.StartsWith("Do you really want to cancel researching Construction Speed Lv.1?", dlg.concelPanelContent.text);
+				// No keeps the research; yes cancels it.
+				Assert.True(UICamera.Tap(dlg.mCancelBuildPopup.transform.Find("noBtn").gameObject));
+				Assert.False(dlg.mCancelBuildPopup.activeSelf);
+				Assert.True(UICamera.Tap(dlg.transform.Find("researchingUI/cancelBtn").gameObject));
 				sent = CityJobTests.Sent("Research:cancelResearch", () => Assert.True(UICamera.Tap(dlg.mCancelBuildPopup.transform.Find("yesBtn").gameObject)));
 				Assert.Equal(8101, Convert.ToInt32(sent["research_id"]));
 			});

@@ -24,6 +24,14 @@ namespace Game.Tests
 			return Object.FindObjectOfType<T>();
 		}
 
+		// Opens T by a tap on opener and closes it by its close button.
+		internal static void OpensAndCloses<T>(GameObject opener) where T : Component
+		{
+			Assert.True(UICamera.Tap(Tapped<T>(opener).transform.Find("closeBtn").gameObject));
+			PlayerLoop.Frame();
+			Assert.Null(Object.FindObjectOfType<T>());
+		}
+
 		internal static Hashtable Sent(string action, GameObject button)
 		{
 			Hashtable sent = CityJobTests.Sent(action, () => Assert.True(UICamera.Tap(button)));
@@ -206,6 +214,9 @@ namespace Game.Tests
 				Assert.Equal("79001", sent["job_id"].ToString());
 				Assert.Equal("10005", sent["item_id"].ToString());
 				Assert.Equal("5", sent["amount"].ToString());
+				Assert.True(UICamera.Tap(popup.transform.Find("closeBtn").gameObject));
+				PlayerLoop.Frame();
+				Assert.Null(Object.FindObjectOfType<SpeedUpPopUp>());
 			});
 		}
 
@@ -219,6 +230,7 @@ namespace Game.Tests
 				ItemGroupRenderer row = store.itemStoreDlg.table.GetComponentsInChildren<ItemGroupRenderer>().Single();
 				Assert.True(UICamera.Tap(row.itemRenderers[0].gameObject));
 				Assert.False(row.useBt.gameObject.activeSelf);
+				ItemJobTests.OpensAndCloses<ItemComposePopup>(row.composeBt.gameObject);
 				ItemComposePopup popup = ItemJobTests.Tapped<ItemComposePopup>(row.composeBt.gameObject);
 				Assert.Equal("1-Hour Speed Up", popup.tarItem.labels[0].text);
 				Assert.Equal("25/10", popup.notscrollroot.GetComponentInChildren<Icon>().labels[0].text);
@@ -299,6 +311,7 @@ namespace Game.Tests
 				Assert.Equal("2", dlg.DifficultyLevelLabel.text);
 				dlg.DecreaseDifficultyLevel();
 
+				ItemJobTests.OpensAndCloses<ActivityFallenKnightStartPopup>(dlg.AbleToStartR4.transform.Find("startBtn").gameObject);
 				ActivityFallenKnightStartPopup popup = ItemJobTests.Tapped<ActivityFallenKnightStartPopup>(dlg.AbleToStartR4.transform.Find("startBtn").gameObject);
 				Hashtable sent = ItemJobTests.Sent("alliance:startKnightAttack", popup.transform.Find("confirmBtn").gameObject);
 				Assert.Equal("1", sent["difficulty"].ToString());
@@ -351,6 +364,7 @@ namespace Game.Tests
 				Assert.Equal("Builder's Bundle", panel.m_PackageName.text);
 				Assert.Equal("One purchase only", panel.m_Tip.text);
 
+				ItemJobTests.OpensAndCloses<IAPBuyConfirmPopup>(panel.gameObject);
 				IAPBuyConfirmPopup popup = ItemJobTests.Tapped<IAPBuyConfirmPopup>(panel.gameObject);
 				Assert.Equal(new[] { "1-Hour Speed Up 2", "Builder's Hammer 1" }, popup.m_Grid.GetComponentsInChildren<IAPStoreContentRenderer>()
 					.Select(r => r.m_ItemName.text + " " + r.m_ItemCount.text).OrderBy(t => t));
@@ -398,6 +412,7 @@ namespace Game.Tests
 			{
 				CityJobTests.TapCircle(2, "id_upgrade");
 				BuildingConstruction dlg = Object.FindObjectOfType<BuildingConstruction>();
+				ItemJobTests.OpensAndCloses<BuildingResPopUp>(dlg.mBuildBtn.gameObject);
 				Assert.True(UICamera.Tap(dlg.mBuildBtn.gameObject));
 				PlayerLoop.Frame();
 				BuildingResPopUp popup = Object.FindObjectOfType<BuildingResPopUp>();
