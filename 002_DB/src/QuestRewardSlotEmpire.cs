@@ -30,8 +30,7 @@ public class QuestRewardSlotEmpire : MonoBehaviour {
         _reward = reward;
         panel.icon.spriteName = reward.GetRewardIconName();
         panel.amount.text = Utils.FormatShortThousands(reward.GetValue());
-        // The type name is shown as given, without a localization lookup.
-        panel.rewardName.text = reward.GetRewardTypeName();
+        panel.rewardName.text = ScriptLocalization.Get(reward.GetRewardTypeName(), false);
         if (IsTexture)
         {
             BuilderFactory.Instance.HandyBuild(panel.itemIcon, reward.GetRewardIconName());

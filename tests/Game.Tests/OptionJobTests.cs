@@ -55,6 +55,8 @@ namespace Game.Tests
 				SettingDlg dlg = Settings();
 				Assert.True(UICamera.Tap(dlg.tabSettingMenuContent.transform.Find("settingBtn").gameObject));
 				Assert.True(dlg.tabSettingContent.activeSelf);
+				// The page's toggles start with the frame after it shows.
+				PlayerLoop.Frame();
 				Assert.True(dlg.musicOff.value);
 				try
 				{

@@ -36,6 +36,9 @@ namespace Game.Tests
 			// The player switches mail back on: the setting is saved (and sent; no server answers here).
 			Assert.True(UICamera.Tap(rows[2].toggle.gameObject));
 			Assert.True(NotificationManager.Instance.IsOpen(3));
+			Assert.True(UICamera.Tap(popup.transform.Find("closeBtn").gameObject));
+			PlayerLoop.Frame();
+			Assert.False(popup.gameObject.activeInHierarchy);
 			NotificationManager.Instance.SetConfig(new Hashtable());
 			LoaderManager.inst.Dispose();
 			PlayerLoop.Quit();

@@ -80,6 +80,8 @@ namespace Game.Tests
 				Assert.Equal("add", sent["operate"]);
 				Assert.Equal("10004", sent["contact_uid"].ToString());
 
+				// Each section's rows come from its own template: a friend's has no invitation's answers.
+				Assert.Null(Row(contacts, "Bertram").Find("BT_Accept"));
 				Assert.True(UICamera.Tap(Row(contacts, "Bertram").Find("BT_Manage").gameObject));
 				GameObject manager = Part(contacts, "contactManager");
 				Assert.True(manager.activeSelf);

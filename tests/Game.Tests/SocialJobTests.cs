@@ -58,6 +58,7 @@ namespace Game.Tests
 					dlg.commonQuests.Where(q => q.gameObject.activeSelf).Select(q => q.questName.text).ToArray());
 				// The recommended quest is selected first.
 				Assert.Equal("Upgrade the Stronghold to level 3", dlg.questDetail.questInstructionsTitle.text);
+				Assert.Equal(new[] { "1K Food", "Food" }, dlg.questDetail.rewardContainer.GetComponentsInChildren<UILabel>().Where(l => l.name == "rewardName").Select(l => l.text));
 
 				Assert.True(UICamera.Tap(dlg.commonQuests[1].gameObject));
 				Assert.Equal("Build a second farm", dlg.questDetail.questInstructionsTitle.text);

@@ -118,6 +118,10 @@ namespace Game.Tests
 				ClipboardPopup copy = Tap<ClipboardPopup>(line.contentLabel.gameObject);
 				Assert.True(UICamera.Tap(Part(copy, "copyBtn")));
 				Assert.Equal("Iron for grain?", GUIUtility.systemCopyBuffer);
+				copy = Tap<ClipboardPopup>(line.contentLabel.gameObject);
+				Assert.True(UICamera.Tap(Part(copy, "closeBtn")));
+				BootTests.Until(() => Shown<ClipboardPopup>() == null);
+				Assert.Null(Shown<ClipboardPopup>());
 
 				Assert.True(UICamera.Tap(line.translateTip.gameObject));
 				BootTests.Until(() => line.translateTip.text != "Original");
@@ -183,6 +187,11 @@ namespace Game.Tests
 
 				LeaderBoardPlayerInfo card = Tap<LeaderBoardPlayerInfo>(board.GetComponentsInChildren<LeaderDetailItem>()[0].gameObject);
 				Assert.Equal("Bertram", card.playerName.text);
+				Assert.Equal("3400", card.playerPower.text);
+				Assert.False(card.blockLabel.gameObject.activeInHierarchy);
+				Assert.True(UICamera.Tap(Part(card, "closeBtn")));
+				BootTests.Until(() => Shown<LeaderBoardPlayerInfo>() == null);
+				card = Tap<LeaderBoardPlayerInfo>(board.GetComponentsInChildren<LeaderDetailItem>()[0].gameObject);
 				MailComposeDlg compose = Tap<MailComposeDlg>(card.emailBtn.gameObject);
 				Assert.Equal(new[] { "Bertram" }, compose.GetComponentsInChildren<RecipientEntry>().Select(r => r.recipient.text));
 			});
@@ -197,10 +206,12 @@ namespace Game.Tests
 				Mailbox(out row);
 				MailEntryView line = Tap<MailHistrotyDlg>(row("Bertram")).contentTable.GetComponentsInChildren<MailEntryView>().Last();
 				MailContactFunctionPopUp functions = Tap<MailContactFunctionPopUp>(line.portraitBtn.gameObject);
+				Assert.Equal(new[] { "PROFILE", "ADD CONTACT", "BLOCK" }, new[] { functions.btn1, functions.btn2, functions.btn3 }.Select(b => b.GetComponentInChildren<UILabel>().text));
 				PlayerProfileDlgDetail detail = Tap<PlayerProfileDlgDetail>(functions.btn1.gameObject);
 				BootTests.Until(() => detail.info.nameValue.text == "Bertram");
 				Assert.Equal("Iron for grain", detail.info.mottoValue.text);
 				Assert.Equal("3400", detail.info.powerValue.text);
+				Assert.Equal("Kingdom #1", detail.info.kingdomValue.text);
 				Assert.True(detail.otherView.activeSelf);
 			});
 		}
@@ -246,6 +257,7 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(Part(settings, "tabSettingMenuContent/languageBtn")));
 				PlayerLoop.Frame();
 				UIToggle[] languages = settings.languageGrid.GetComponentsInChildren<UIToggle>();
+				Assert.False(settings.musicOff.gameObject.activeInHierarchy);
 				Assert.Equal(new[] { "English", "Deutsch" }, languages.Select(t => t.GetComponentInChildren<UILabel>().text));
 
 				Assert.True(UICamera.Tap(languages[1].gameObject));
@@ -280,6 +292,8 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(Part(chat, "roomSettingBtn")));
 				Assert.True(chat.roomSetting.gameObject.activeSelf);
 				Assert.Equal("Welcome, knights", chat.roomSetting.transform.Find("welText").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Tap(Part(chat.roomSetting, "closeBtn")));
+				Assert.False(chat.roomSetting.gameObject.activeSelf);
 				Assert.True(UICamera.Tap(Part(chat, "roomMembersBtn")));
 				Assert.Equal(new[] { "Aldric", "Cedric", "Bertram" }, chat.roomMembers.GetComponentsInChildren<ChatRoomMemberBar>().Select(b => b.transform.Find("playerName").GetComponent<UILabel>().text));
 			});
