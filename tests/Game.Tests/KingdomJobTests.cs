@@ -102,6 +102,7 @@ namespace Game.Tests
 				PlayerLoop.Frame();
 				BookmarkPopup popup = UnityEngine.Object.FindObjectOfType<BookmarkPopup>();
 				Assert.Equal(4, popup.m_Grid.GetComponentsInChildren<BookmarkItemRenderer>().Length);
+				Assert.Equal(new[] { "ALL", "ALLIANCE", "ENEMY", "LANDMARK" }, popup.m_Categories.Select(t => t.GetComponentInChildren<UILabel>().text).ToArray());
 				// Each tab shows its own: the alliance tab the fields, the landmark tab the hills.
 				Assert.True(UICamera.Tap(popup.m_Categories[1].gameObject));
 				Assert.Equal("Wheat Fields", popup.m_Grid.GetComponentInChildren<BookmarkItemRenderer>().m_TileName.text);
@@ -129,6 +130,9 @@ namespace Game.Tests
 				row = new System.Collections.Hashtable { { "uid", 10001 }, { "k", 1 }, { "x", 141 }, { "y", 260 }, { "name", "Camp" }, { "type", 2 } };
 				DB.DBManager.inst.DB_Bookmark.UpdateDatas(new System.Collections.ArrayList { row }, 1);
 				Assert.Equal(new[] { "Goblin Den", "Iron Hills", "Salt Lake" }, popup.m_Grid.GetComponentsInChildren<BookmarkItemRenderer>().Select(r => r.m_TileName.text).OrderBy(n => n).ToArray());
+				Assert.True(UICamera.Tap(popup.transform.Find("closeBtn").gameObject));
+				PlayerLoop.Frame();
+				Assert.False(popup && popup.gameObject.activeInHierarchy);
 			});
 		}
 	}

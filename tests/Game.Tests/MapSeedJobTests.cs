@@ -92,6 +92,7 @@ namespace Game.Tests
 			{
 				TimerRenderer[] rows = TimerRows();
 				Assert.Equal(new[] { JobEvent.JOB_PVP_GATHERING, JobEvent.JOB_PVP_MARCHING }, rows.Select(r => r.Job.GetJobEvent()).ToArray());
+				Assert.Equal("GATHERING", rows[0].transform.Find("m_Description").GetComponent<UILabel>().text);
 				Assert.True(UICamera.Tap(rows[1].transform.Find("m_Speedup").gameObject));
 				PlayerLoop.Frame();
 				MarchSpeedUpPopup popup = UnityEngine.Object.FindObjectOfType<MarchSpeedUpPopup>();
@@ -102,6 +103,9 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(popup.m_Items[0].m_BuyButton.gameObject)));
 				Assert.Equal(50005L, Convert.ToInt64(sent["march_id"]));
 				Assert.Equal(4123L, Convert.ToInt64(sent["shop_id"]));
+				Assert.True(UICamera.Tap(popup.transform.Find("closeBtn").gameObject));
+				PlayerLoop.Frame();
+				Assert.False(popup && popup.gameObject.activeInHierarchy);
 
 				sent = CityJobTests.Sent("PVP:recallMarch", () => Assert.True(UICamera.Tap(rows[0].transform.Find("m_Return").gameObject)));
 				Assert.Equal(50003L, Convert.ToInt64(sent["march_id"]));
@@ -131,6 +135,9 @@ namespace Game.Tests
 			{
 				GameObject attack = WatchtowerRow(0);
 				Assert.Equal("Dorian", attack.transform.Find("ownerNameLable").GetComponent<UILabel>().text);
+				Assert.Equal("Attack", attack.transform.Find("m_PurposeLabel").GetComponent<UILabel>().text);
+				Assert.StartsWith("Target K:", attack.transform.Find("m_ToLabel").GetComponent<UILabel>().text);
+				Assert.Equal("Arrival time: watchtower level 3", attack.transform.Find("m_LeftTimeLabel").GetComponent<UILabel>().text);
 				Assert.True(UICamera.Tap(attack.transform.Find("m_InfoButton").gameObject));
 				BootTests.Until(() => UnityEngine.Object.FindObjectOfType<WatchTowerDetailPopup>() != null);
 				// The seed answers the details of march 60001 only.
@@ -145,6 +152,7 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				GameObject reinforcement = WatchtowerRow(1);
+				Assert.Equal("Reinforcement", reinforcement.transform.Find("m_PurposeLabel").GetComponent<UILabel>().text);
 				Assert.True(UICamera.Tap(reinforcement.transform.Find("repatriateBtn").gameObject));
 				PlayerLoop.Frame();
 				DoubleButtonPopup popup = UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>();
@@ -169,6 +177,8 @@ namespace Game.Tests
 				PlayerLoop.Run(2.5f);
 				PlayerLoop.Frame();
 				Assert.Single(dlg.GetComponentsInChildren<MarchTroopContainer>());
+				// The row's icon template stays hidden: one icon, the troop's.
+				Assert.Single(dlg.GetComponentInChildren<MarchTroopContainer>().GetComponentsInChildren<Icon>());
 			});
 		}
 			[Fact]
@@ -180,6 +190,7 @@ namespace Game.Tests
 				PlayerLoop.Frame();
 				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
 				// The time popup opens with the dialog at 300 s; the second time is 900 s.
+				Assert.Equal("15 min", dlg.transform.Find("timePopup/time1").GetComponentInChildren<UILabel>().text);
 				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/time1").gameObject));
 				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/BT_set").gameObject));
 				Assert.False(dlg.transform.Find("timePopup").gameObject.activeSelf);

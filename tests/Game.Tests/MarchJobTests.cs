@@ -94,6 +94,7 @@ namespace Game.Tests
 				PlayerLoop.Run(0.5f);
 				// A tap moves one troop and the release stops the bar there.
 				Assert.Equal("49", infantry.GetComponent<TroopSlider>().LB_troopCurrentCount.text);
+				Assert.Equal("Infantry I / Troop", infantry.GetComponent<TroopSlider>().LB_troopName.text);
 				Assert.Equal("59/60", dlg.transform.Find("troopsCount").GetComponent<UILabel>().text);
 			});
 		}
@@ -129,6 +130,52 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("Player:modifyBookmark", () => Assert.True(UICamera.Tap(popup.transform.Find("updateBtn").gameObject)));
 				Assert.Equal("Copper Hills", sent["name"]);
 				Assert.Equal("2", sent["type"].ToString());
+			});
+		}
+
+		[Fact]
+		public void BookmarkAddedOnTheCitysTileIsListedAndADeleteAsksYesOrNo()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				Coordinate city = new Coordinate(1, 120, 240);
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(city) != null && PVPMapData.Instance.GetReferenceAt(city).TileType == TileType.City);
+				PVPSystem.inst.Map.ShowCircleAt(city);
+				PlayerLoop.Run(0.5f);
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.addButton));
+				PlayerLoop.Frame();
+				BookmarkCreatePopup create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
+				Assert.Equal(new[] { "ALLIANCE", "ENEMY", "LANDMARK" }, create.m_Toggles.Select(t => t.GetComponentInChildren<UILabel>().text).ToArray());
+				create.m_Input.value = "Home";
+				Assert.True(UICamera.Tap(create.m_Toggles[2].gameObject));
+				Assert.True(UICamera.Tap(create.transform.Find("createBtn").gameObject));
+				// The server sends the new row back; the list then shows it.
+				BootTests.Until(() => DB.DBManager.inst.DB_Bookmark.data.Values.Any(b => b.markName == "Home"));
+				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.partKingdom.transform.Find("BookmarkBtn").gameObject));
+				PlayerLoop.Frame();
+				BookmarkItemRenderer[] rows = UnityEngine.Object.FindObjectOfType<BookmarkPopup>().m_Grid.GetComponentsInChildren<BookmarkItemRenderer>();
+				Assert.Contains("Home", rows.Select(r => r.m_TileName.text));
+
+				Assert.True(UICamera.Tap(rows.First(r => r.m_TileName.text == "Iron Hills").transform.Find("deleteBtn").gameObject));
+				PlayerLoop.Frame();
+				BookmarkDeletePopup delete = UnityEngine.Object.FindObjectOfType<BookmarkDeletePopup>();
+				Assert.Equal("YES", delete.transform.Find("yesBtn/label").GetComponent<UILabel>().text);
+				Assert.Equal("NO", delete.transform.Find("noBtn/label").GetComponent<UILabel>().text);
+				Hashtable sent = CityJobTests.Sent("Player:deleteBookmark", () => Assert.True(UICamera.Tap(delete.transform.Find("yesBtn").gameObject)));
+				Assert.Equal("130", sent["x"].ToString());
+			});
+		}
+
+		[Fact]
+		public void RallyOutsideAnAllianceIsRefusedWithItsWarning()
+		{
+			AtTheBookmarkCircle(server, 2, () =>
+			{
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_rally").gameObject));
+				BootTests.Until(() => UI.UIManager.inst.toast.label.text != "");
+				Assert.Equal("Join an alliance first.", UI.UIManager.inst.toast.label.text);
 			});
 		}
 			[Fact]
