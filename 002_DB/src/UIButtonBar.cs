@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// A row of tab buttons of which one is selected. A click on a button selects it; each change of
-/// the selection, by click or by SelectedIndex, is reported through OnSelectedHandler.
+/// the selection, by click or by SelectedIndex, is reported through OnSelectedHandler (the selected
+/// index set again is no change).
 /// </summary>
 public class UIButtonBar : MonoBehaviour
 {
@@ -21,6 +22,10 @@ public class UIButtonBar : MonoBehaviour
 		}
 		set
 		{
+			if (_selectedIndex == value)
+			{
+				return;
+			}
 			_selectedIndex = value;
 			if (OnSelectedHandler != null)
 			{

@@ -30,6 +30,7 @@ namespace Game.Tests
 				PVPSystem.inst.Map.ShowCircleAt(new Coordinate(1, 130, 250));
 				PVPSystem.inst.Map.ShowCircleAt(new Coordinate(1, 130, 250));
 				PlayerLoop.Run(0.5f);
+				Assert.Equal("Invite to Teleport", AllianceTests.Label(KingdomTouchCircle.Instance, "id_invite_teleport"));
 				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_uppercase_place").gameObject));
 				AllianceCityDlg city = AllianceTests.Opened<AllianceCityDlg>();
 				BootTests.Until(() => city.grid.GetComponentInChildren<AllianceBuildingItem>() != null);
@@ -39,6 +40,8 @@ namespace Game.Tests
 				TeleportHighlight highlight = AllianceTests.Opened<TeleportHighlight>();
 				PlayerLoop.Frame();
 				Assert.NotNull(highlight.CityRoot.GetComponentInChildren<AllianceFortressController>());
+				Assert.Equal("PLACE", AllianceTests.Label(highlight, "PlaceFortress"));
+				Assert.Equal("CANCEL", AllianceTests.Label(highlight, "cancelBtn"));
 				Assert.True(UICamera.Tap(highlight.PlaceFortress.gameObject));
 				MessageBoxWith1Button confirm = AllianceTests.Opened<MessageBoxWith1Button>();
 				Hashtable sent = CityJobTests.Sent("Map:placeAllianceFortress", () => Assert.True(UICamera.Tap(confirm.okay.gameObject)));

@@ -41,6 +41,12 @@ namespace Game.Tests
 				for (int i = 0; i < 4; i++)
 					shown[i] = rows.GetChild(i).GetComponent<AllianceFeedComponent>().content.text;
 				Assert.Equal(new[] { "Announcement: Rally at dawn; help each other build.", "Dagny joined the alliance.", "Hrolf left the alliance.", "Dorian pillaged Dagny's Farm." }, shown);
+				// The pillage row lands the map on the pillaged city.
+				Assert.True(UICamera.Tap(rows.GetChild(3).gameObject));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				PlayerLoop.Run(0.5f);
+				Coordinate farm = DB.DBManager.inst.DB_City.GetByUid(10013).cityLocation;
+				Assert.Equal(new[] { farm.X.ToString(), farm.Y.ToString() }, new[] { UI.UIManager.inst.publicHUD.CurrentX.text, UI.UIManager.inst.publicHUD.CurrentY.text });
 			});
 		}
 
@@ -108,6 +114,8 @@ namespace Game.Tests
 				Assert.False(dlg.mManageRoot.m_OfficerButtons.activeSelf);
 				LeaveAllianceDlg leave = AllianceTests.Opened<LeaveAllianceDlg>();
 				Assert.Equal("[IWF] Iron Wolves", leave.m_AllianceName.text);
+				Assert.Equal("LEAVE", AllianceTests.Label(leave, "leaveBtn"));
+				Assert.Equal("CANCEL", AllianceTests.Label(leave, "cancelBtn"));
 				Hashtable sent = CityJobTests.Sent("Alliance:leaveAlliance", () => Assert.True(UICamera.Tap(leave.transform.Find("leaveBtn").gameObject)));
 				Assert.Equal("30001", sent["alliance_id"].ToString());
 				PlayerLoop.Frame();

@@ -62,6 +62,9 @@ namespace Game.Tests
 		{
 			AtHome(dlg =>
 			{
+				// Its close button closes it unsent; the button opens it again.
+				Assert.True(UICamera.Tap(dlg.mOverviewRoot.m_ChangeAnnouncementBtn.gameObject));
+				AllianceTests.TapClose(AllianceTests.Opened<AllianceChangePublicMessagePopup>());
 				Assert.True(UICamera.Tap(dlg.mOverviewRoot.m_ChangeAnnouncementBtn.gameObject));
 				AllianceChangePublicMessagePopup popup = AllianceTests.Opened<AllianceChangePublicMessagePopup>();
 				popup.inputLabel.value = "Rally at noon";
@@ -85,13 +88,15 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("Alliance:allianceSendInvite", () => Assert.True(UICamera.Tap(found.transform.Find("inviteBtn").gameObject)));
 				Assert.Equal("10016", sent["invite_uid"].ToString());
 
-				// The sent page lists the invited lord, the applicants' page the applicant.
+				// The sent page lists the invited lord, the applicants' page the applicant; each page shows its own rows.
 				Assert.True(UICamera.Tap(recruit.mPageTabsMonitor.buttons[1].gameObject));
+				Assert.False(found.gameObject.activeInHierarchy);
 				Assert.Equal("Garrick", recruit.mSentInvitesPage.mSearchResultList[0].GetComponent<AllianceInvitesRevokePanel>().mName.text);
 				Assert.Single(recruit.mSentInvitesPage.mSearchResultList);
 				Assert.True(UICamera.Tap(recruit.mPageTabsMonitor.buttons[2].gameObject));
 				AllianceApplicantsPanel applicant = recruit.mApplicantsPage.mSearchResultList[0].GetComponent<AllianceApplicantsPanel>();
 				Assert.Equal("Fenna", applicant.mName.text);
+				Assert.Equal("ACCEPT", AllianceTests.Label(applicant, "acceptBtn"));
 				sent = CityJobTests.Sent("Alliance:AcceptOrDenyApplyByAlliance", () => Assert.True(UICamera.Tap(applicant.transform.Find("acceptBtn").gameObject)));
 				Assert.Equal("accept", sent["operate"].ToString());
 			});
@@ -108,10 +113,13 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(block.mMembersSearchPage.mSearchButton.gameObject));
 				BootTests.Until(() => block.mMembersSearchPage.mSearchResultList.Count == 1);
 				AllianceBlockUnblockItem found = block.mMembersSearchPage.mSearchResultList[0].GetComponent<AllianceBlockUnblockItem>();
+				// A result hides the no-result item with its label.
+				Assert.False(block.mMembersSearchPage.mNoDataLabel.gameObject.activeInHierarchy);
 				Hashtable sent = CityJobTests.Sent("Alliance:banByAdmin", () => Assert.True(UICamera.Tap(found.transform.Find("blockBtn").gameObject)));
 				Assert.Equal("ban", sent["operate"].ToString());
 
 				Assert.True(UICamera.Tap(block.mTabs.buttons[1].gameObject));
+				Assert.False(found.gameObject.activeInHierarchy);
 				AllianceBlockUnblockItem blocked = block.mMemberBlockListPage.mSearchResultList[0].GetComponent<AllianceBlockUnblockItem>();
 				Assert.Equal("Hrolf", blocked.mName.text);
 				sent = CityJobTests.Sent("Alliance:banByAdmin", () => Assert.True(UICamera.Tap(blocked.transform.Find("unblockBtn").gameObject)));
@@ -160,7 +168,10 @@ namespace Game.Tests
 				BootTests.Until(() => board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>().Length == 2);
 				AllianceBoardItemRenderer brenna = Array.Find(board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>(), r => r.m_UserName.text == "Brenna");
 				Assert.True(UICamera.Tap(brenna.gameObject));
+				AllianceTests.TapClose(AllianceTests.Opened<AllianceBoardMenuPopup>());
+				Assert.True(UICamera.Tap(brenna.gameObject));
 				AllianceBoardMenuPopup menu = AllianceTests.Opened<AllianceBoardMenuPopup>();
+				Assert.Equal("KICK", AllianceTests.Label(menu, "m_Kick"));
 				// The leader may kick an officer, and need not invite one who is in the alliance.
 				Assert.True(menu.m_Kick.gameObject.activeSelf);
 				Assert.False(menu.m_Invite.gameObject.activeSelf);
@@ -236,6 +247,8 @@ namespace Game.Tests
 				AllianceStoreHonorItem food = store.m_HonorPanel.m_Grid.GetComponentInChildren<AllianceStoreHonorItem>();
 				Assert.Equal("6", food.m_ItemQuantity.text);
 				Assert.True(UICamera.Tap(food.gameObject));
+				AllianceTests.TapClose(AllianceTests.Opened<AllianceHonorBuyDialog>());
+				Assert.True(UICamera.Tap(food.gameObject));
 				AllianceHonorBuyDialog buy = AllianceTests.Opened<AllianceHonorBuyDialog>();
 				buy.m_Input.value = "3";
 				Hashtable sent = CityJobTests.Sent("AllianceStore:buyAllianceStoreItem", () => Assert.True(UICamera.Tap(buy.m_BuyButton.gameObject)));
@@ -245,6 +258,8 @@ namespace Game.Tests
 				AllianceStoreFundItem[] shop = store.m_FundPanel.m_Grid.GetComponentsInChildren<AllianceStoreFundItem>();
 				// The wood needs alliance level 5: locked at level 3.
 				Assert.True(Array.Find(shop, i => i.m_ItemName.text == "1K Wood").m_LockPanel.activeSelf);
+				Assert.True(UICamera.Tap(Array.Find(shop, i => i.m_ItemName.text == "1K Food").gameObject));
+				AllianceTests.TapClose(AllianceTests.Opened<AllianceFundBuyDialog>());
 				Assert.True(UICamera.Tap(Array.Find(shop, i => i.m_ItemName.text == "1K Food").gameObject));
 				AllianceFundBuyDialog stock = AllianceTests.Opened<AllianceFundBuyDialog>();
 				stock.m_Input.value = "5";
@@ -310,10 +325,11 @@ namespace Game.Tests
 				Assert.Equal(0.75f, donate.progressbar.value, 3);
 				Assert.Equal("March Size +500", donate.currentValue.text);
 				Assert.Equal("March Size +1,000", donate.nextValue.text);
+				Assert.Equal("Raises the number of troops each member sends in a march.", donate.allianceDesc.text);
 				Hashtable sent = CityJobTests.Sent("AllianceTech:donate", () => Assert.True(UICamera.Tap(donate.donateItems[1].transform.Find("donateBtn").gameObject)));
 				Assert.Equal("1", sent["index"].ToString());
 				Assert.Equal("14101", sent["research_id"].ToString());
-				donate.OnCloseHandler();
+				AllianceTests.TapClose(donate);
 				UI.UIManager.inst.CloseDlg();
 				PlayerLoop.Frame();
 
@@ -321,6 +337,11 @@ namespace Game.Tests
 				AllianceDonateRankPopUp ranking = AllianceTests.Opened<AllianceDonateRankPopUp>();
 				BootTests.Until(() => ranking.tableContainer.GetComponentsInChildren<AllianceDonateRankItem>().Length == 2);
 				Assert.Equal("Brenna", ranking.tableContainer.GetComponentsInChildren<AllianceDonateRankItem>()[0].playerName.text);
+				// The weekly tab asks for its ranking; the close button closes it.
+				Assert.Equal("WEEKLY", AllianceTests.Label(ranking.bar, "buttons1"));
+				CityJobTests.Sent("Alliance:getRank", () => Assert.True(UICamera.Tap(ranking.bar.buttons[1].gameObject)));
+				Assert.Equal(1, ranking.bar.SelectedIndex);
+				AllianceTests.TapClose(ranking);
 			});
 		}
 
@@ -419,6 +440,7 @@ namespace Game.Tests
 				Assert.Equal("Brenna", rows[0].mPlayerName.text);
 				// The seed's stronghold (level 2) unlocks food, wood and ore, not silver.
 				Assert.Equal(3, dlg.mRequestType.GetComponentsInChildren<UIButton>().Length);
+				Assert.Equal("WOOD", AllianceTests.Label(dlg.mRequestType, "buttons1"));
 				Assert.True(UICamera.Tap(dlg.mRequestType.buttons[1].gameObject));
 				Hashtable sent = CityJobTests.Sent("Alliance:askForTradeHelp", () => Assert.True(UICamera.Tap(dlg.mRequestBtn.gameObject)));
 				Assert.Equal("wood", sent["class"].ToString());
@@ -434,6 +456,8 @@ namespace Game.Tests
 		{
 			AtTheMarket((dlg, rows) =>
 			{
+				Assert.True(UICamera.Tap(rows[0].mSendBtn));
+				AllianceTests.TapClose(AllianceTests.Opened<AllianceSendResources>());
 				Assert.True(UICamera.Tap(rows[0].mSendBtn));
 				AllianceSendResources popup = AllianceTests.Opened<AllianceSendResources>();
 				UIInput[] inputs = popup.GetComponentsInChildren<UIInput>();

@@ -41,6 +41,20 @@ namespace Game.Tests
 			return UnityEngine.Object.FindObjectOfType<T>();
 		}
 
+		// A tap on the popup's close button closes it.
+		internal static void TapClose<T>(T popup) where T : Component
+		{
+			Assert.True(UICamera.Tap(popup.transform.Find("closeBtn").gameObject));
+			PlayerLoop.Frame();
+			Assert.Null(UnityEngine.Object.FindObjectOfType<T>());
+		}
+
+		// The text on the button at that path.
+		internal static string Label(Component on, string button)
+		{
+			return on.transform.Find(button + "/label").GetComponent<UILabel>().text;
+		}
+
 		[Fact]
 		public void FindListsTheRecommendedAlliancesTheirCardAndMembersByRank()
 		{
@@ -114,11 +128,14 @@ namespace Game.Tests
 				Assert.Equal("Silver Hawks", application.mAllianceName.text);
 				Hashtable sent = CityJobTests.Sent("Alliance:revokeApplyByUser", () => Assert.True(UICamera.Tap(application.transform.Find("revokeBtn").gameObject)));
 				Assert.Equal("30003", sent["alliance_id"].ToString());
+				// The answer deletes the application: its row and the tab's count go.
+				BootTests.Until(() => dlg.mApplicationsSentPage.mSearchResultList.Count == 0);
+				Assert.False(dlg.mApplicationsSentPage.mBadge.activeSelf);
 			});
 		}
 
 		[Fact]
-		public void InvitationsDialogListsTheInvitationAndAcceptingItSendsTheAnswer()
+		public void InvitationsDialogListsTheInvitationAndDenyingItRemovesIt()
 		{
 			InTheJoinDialog(join =>
 			{
@@ -131,10 +148,15 @@ namespace Game.Tests
 				Assert.Equal("1", dlg.mAllianceInvitesPage.mBadge.GetComponent<LabelBinder>().labels[0].text);
 				AllianceInvitesPanel invitation = dlg.mAllianceInvitesPage.mSearchResultList[0].GetComponent<AllianceInvitesPanel>();
 				Assert.Equal("Silver Hawks", invitation.mAllianceName.text);
+				Assert.Equal("ACCEPT", Label(invitation, "acceptBtn"));
+				Assert.Equal("DENY", Label(invitation, "denyBtn"));
 
-				Hashtable sent = CityJobTests.Sent("Alliance:denyOrAcceptInviteByUser", () => Assert.True(UICamera.Tap(invitation.transform.Find("acceptBtn").gameObject)));
+				Hashtable sent = CityJobTests.Sent("Alliance:denyOrAcceptInviteByUser", () => Assert.True(UICamera.Tap(invitation.transform.Find("denyBtn").gameObject)));
 				Assert.Equal("30003", sent["alliance_id"].ToString());
-				Assert.Equal("accept", sent["operate"].ToString());
+				Assert.Equal("deny", sent["operate"].ToString());
+				// The answer deletes the invitation: its row goes, the empty note shows.
+				BootTests.Until(() => dlg.mAllianceInvitesPage.mSearchResultList.Count == 0);
+				Assert.True(dlg.mAllianceInvitesPage.mNoDataMessage.activeSelf);
 			});
 		}
 
