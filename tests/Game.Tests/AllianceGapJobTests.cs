@@ -61,8 +61,11 @@ namespace Game.Tests
 				Assert.True(dlg.timerHUDUIItem.mHelpBar.activeSelf);
 				Hashtable sent = CityJobTests.Sent("Alliance:askForHelp", () => Assert.True(UICamera.Tap(dlg.timerHUDUIItem.mHelpBar.transform.Find("helpBt").gameObject)));
 				Assert.Equal(71801, Convert.ToInt64(sent["job_id"]));
-				// Asked once, the timer offers the speed-up instead.
+				// Asked once (the answer's help row for the job), the timer offers the speed-up instead, and keeps it.
 				BootTests.Until(() => !dlg.timerHUDUIItem.mHelpBar.activeSelf);
+				PlayerLoop.Run(1.5f);
+				Assert.False(dlg.timerHUDUIItem.mHelpBar.activeSelf);
+				Assert.True(dlg.timerHUDUIItem.speedUpBt.gameObject.activeInHierarchy);
 			});
 		}
 
