@@ -12,7 +12,8 @@
 // also carry the seed player as "data":{"set":...}, sign-in its account and the first load its "load"
 // part (who the player is, the city ids) as the payload. A query that lists what the server holds is
 // answered from the seed's "answers": "Class:method" (or the nearer "Class:method?param=value") maps
-// to the keys that replace the echo's ("payload", "data"). A seed is data/NAME.json deep-merged with
+// to the keys that replace the echo's ("payload", "data"); a string "params.NAME" in an answer is the
+// command's parameter NAME (with " as text" after it, as a string), so a row carries what was asked. A seed is data/NAME.json deep-merged with
 // each data/NAME/*.json in name order (objects by key, arrays appended), over the seed that its "base"
 // names if it names one (the rows it adds come after the base's); a string "now", "now+N" or
 // "now-N" in it is the server's unix time in seconds plus N (with " as text" after it, that number
@@ -219,7 +220,7 @@ namespace GameServer
 				if (fragment != null)
 				{
 					foreach (KeyValuePair<string, JsonNode> part in fragment)
-						answer[part.Key] = part.Value != null ? part.Value.DeepClone() : null;
+						answer[part.Key] = part.Value != null ? Asked(part.Value.DeepClone(), parameters as JsonObject) : null;
 				}
 			}
 			return answer;
@@ -245,6 +246,26 @@ namespace GameServer
 					return entry.Value as JsonObject;
 			}
 			return answers[action] as JsonObject;
+		}
+
+		/// <summary>The answer with each "params.NAME" string replaced by the command's parameter NAME.</summary>
+		static JsonNode Asked(JsonNode node, JsonObject parameters)
+		{
+			string text = node is JsonValue value && value.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)value : null;
+			if (text == null || !text.StartsWith("params."))
+			{
+				List<JsonNode> children = node is JsonObject obj ? obj.Select(e => e.Value).ToList() : node is JsonArray array ? array.ToList() : new List<JsonNode>();
+				foreach (JsonNode child in children)
+				{
+					JsonNode asked = child != null ? Asked(child, parameters) : null;
+					if (asked != child)
+						child.ReplaceWith(asked);
+				}
+				return node;
+			}
+			bool asText = text.EndsWith(" as text");
+			JsonNode given = parameters?[(asText ? text.Substring(0, text.Length - 8) : text).Substring(7)];
+			return given == null ? node : asText ? JsonValue.Create(Plain(given)) : given.DeepClone();
 		}
 
 		static string Plain(JsonNode value)
