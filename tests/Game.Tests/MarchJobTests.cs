@@ -134,7 +134,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void BookmarkAddedOnTheCitysTileIsListedAndADeleteAsksYesOrNo()
+		public void RallyOutsideAnAllianceIsRefusedWithItsWarning()
+		{
+			AtTheBookmarkCircle(server, 2, () =>
+			{
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_rally").gameObject));
+				BootTests.Until(() => UI.UIManager.inst.toast.label.text != "");
+				Assert.Equal("Join an alliance first.", UI.UIManager.inst.toast.label.text);
+			});
+		}
+			[Fact]
+		public void CitysOwnTileCircleOffersProfileBoostsEnterAndABookmarkAddedIsListedAndADeleteAsksYesOrNo()
 		{
 			BootTests.InTheCity(server, () =>
 			{
@@ -142,8 +152,15 @@ namespace Game.Tests
 				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
 				Coordinate city = new Coordinate(1, 120, 240);
 				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(city) != null && PVPMapData.Instance.GetReferenceAt(city).TileType == TileType.City);
+				// The tile a touch picks (PVPMap.TapInNormalMode).
 				PVPSystem.inst.Map.ShowCircleAt(city);
 				PlayerLoop.Run(0.5f);
+				KingdomTouchCircle circle = KingdomTouchCircle.Instance;
+				Assert.Equal("X:120,Y:240", circle.lblCoord.text);
+				Assert.Equal(new[] { "id_profile", "id_city_buff", "id_enter_city" }, circle.GetComponentsInChildren<KingdomTouchCircleBtn>().Select(b => b.name).ToArray());
+				// No bookmark there: the add button shows.
+				Assert.True(circle.addButton.activeInHierarchy);
+
 				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.addButton));
 				PlayerLoop.Frame();
 				BookmarkCreatePopup create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
@@ -165,36 +182,6 @@ namespace Game.Tests
 				Assert.Equal("NO", delete.transform.Find("noBtn/label").GetComponent<UILabel>().text);
 				Hashtable sent = CityJobTests.Sent("Player:deleteBookmark", () => Assert.True(UICamera.Tap(delete.transform.Find("yesBtn").gameObject)));
 				Assert.Equal("130", sent["x"].ToString());
-			});
-		}
-
-		[Fact]
-		public void RallyOutsideAnAllianceIsRefusedWithItsWarning()
-		{
-			AtTheBookmarkCircle(server, 2, () =>
-			{
-				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_rally").gameObject));
-				BootTests.Until(() => UI.UIManager.inst.toast.label.text != "");
-				Assert.Equal("Join an alliance first.", UI.UIManager.inst.toast.label.text);
-			});
-		}
-			[Fact]
-		public void CitysOwnTileCircleOffersProfileBoostsEnterAndBookmarkAdd()
-		{
-			BootTests.InTheCity(server, () =>
-			{
-				Assert.True(UICamera.Tap(UI.UIManager.inst.publicHUD.mKingdomBtn));
-				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
-				Coordinate city = new Coordinate(1, 120, 240);
-				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(city) != null && PVPMapData.Instance.GetReferenceAt(city).TileType == TileType.City);
-				// The tile a touch picks (PVPMap.TapInNormalMode).
-				PVPSystem.inst.Map.ShowCircleAt(city);
-				PlayerLoop.Run(0.5f);
-				KingdomTouchCircle circle = KingdomTouchCircle.Instance;
-				Assert.Equal("X:120,Y:240", circle.lblCoord.text);
-				Assert.Equal(new[] { "id_profile", "id_city_buff", "id_enter_city" }, circle.GetComponentsInChildren<KingdomTouchCircleBtn>().Select(b => b.name).ToArray());
-				// No bookmark there: the add button shows.
-				Assert.True(circle.addButton.activeInHierarchy);
 			});
 		}
 
