@@ -3,8 +3,9 @@ using UI;
 
 /// <summary>
 /// One row of a quick item list: an item the player owns, with its count and a use button, or a
-/// shop offer for one the player lacks, with its price and a buy button. Both open
-/// ItemUseOrBuyPopup, where the count is chosen and an offer is bought and used at once.
+/// shop offer for one the player lacks, with its price and a buy button. The use goes through the
+/// item's ItemBaseUse, as the item store's does (a running boost's replacement asks first); the buy
+/// opens ItemUseOrBuyPopup, where the count is chosen and the offer is bought and used at once.
 /// </summary>
 public class ShortCutItemRenderer : MonoBehaviour
 {
@@ -66,10 +67,7 @@ public class ShortCutItemRenderer : MonoBehaviour
 
 	private void OnUseClick()
 	{
-		ItemUseOrBuyPopup.Parameter p = new ItemUseOrBuyPopup.Parameter();
-		p.item_id = m_Item.internalId;
-		p.type = ItemUseOrBuyPopup.Parameter.Type.UseItem;
-		UIManager.inst.OpenPopup("ItemUseOrBuyPopup", p);
+		ItemBaseUse.Create(m_Item.internalId).UseItem();
 	}
 
 	/// <summary>

@@ -132,5 +132,23 @@ namespace Game.Tests
 				Assert.Equal("10402", sent["item_id"].ToString());
 			});
 		}
+
+		[Fact]
+		public void BoostMenusUseWhileOneOfItsKindRunsAsksToReplaceItFirst()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				UI.UIManager.inst.CloseAllPopup(null);
+				Assert.True(UICamera.Tap(CitadelSystem.inst.MStronghold.gameObject));
+				BoostMenuDlg menu = ItemJobTests.Tapped<BoostMenuDlg>(CityTouchCircle.Instance.transform.Find("id_city_buff").gameObject);
+				BoostsItemsDlg items = ItemJobTests.Tapped<BoostsItemsDlg>(menu.container.GetComponentsInChildren<BoostMenuItem>()[3].gameObject);
+				ShortCutItemRenderer item = items.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
+				Assert.Equal("4-Hour Anti-Scout", item.itemName.text);
+				DoubleButtonPopup ask = ItemJobTests.Tapped<DoubleButtonPopup>(item.useBtn.gameObject);
+				Assert.Equal("A boost of this kind is running. Replace it with the new one?", CityJobTests2.Child(ask, "LB_description").GetComponent<UILabel>().text);
+				Hashtable sent = ItemJobTests.Sent("Item:useConsumableItem", CityJobTests2.Child(ask, "BTN_rightButton"));
+				Assert.Equal("10402", sent["item_id"].ToString());
+			});
+		}
 	}
 }

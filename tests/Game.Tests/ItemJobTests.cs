@@ -46,6 +46,10 @@ namespace Game.Tests
 			{
 				ItemStore store = Tapped<ItemStore>(UI.UIManager.inst.publicHUD.mInventoryBtn.gameObject);
 				ItemGroupRenderer row = store.itemStoreDlg.table.GetComponentInChildren<ItemGroupRenderer>();
+				// A speed-up is used on a timer, not from the bag: it shows no use button.
+				Assert.True(UICamera.Tap(row.itemRenderers[1].gameObject));
+				Assert.Equal("1-Minute Speed Up", row.itemName.text);
+				Assert.False(row.useBt.gameObject.activeSelf);
 				Assert.True(UICamera.Tap(row.itemRenderers[0].gameObject));
 				ItemUseOrBuyPopup popup = Tapped<ItemUseOrBuyPopup>(row.useBt.gameObject);
 				// A count over the 3 owned is held to 3.

@@ -236,6 +236,8 @@ namespace Game.Tests
 				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
 				// Brenna's embassy (level 2) holds 2,000; none of it is taken.
 				Assert.Equal("0/2,000", dlg.transform.Find("reinforcePopup/reinforceContainer/reinforceCount").GetComponent<UILabel>().text);
+				Assert.Equal("CANCEL", dlg.transform.Find("reinforcePopup/BT_cancel/label").GetComponent<UILabel>().text);
+				Assert.Equal("REINFORCE", dlg.transform.Find("reinforcePopup/BT_reinforce/label").GetComponent<UILabel>().text);
 				Assert.True(UICamera.Tap(dlg.transform.Find("reinforcePopup/BT_reinforce").gameObject));
 				Assert.False(dlg.transform.Find("reinforcePopup").gameObject.activeSelf);
 				Hashtable sent = CityJobTests.Sent("PVP:startReinforce", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));

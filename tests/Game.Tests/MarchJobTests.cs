@@ -204,7 +204,7 @@ namespace Game.Tests
 			});
 		}
 			[Fact]
-		public void MonsterDetailsAttackSendsAMonsterMarch()
+		public void MonsterDetailsAndMiniWonderCircleAttacksSendTheirMarches()
 		{
 			BootTests.InTheCity(server, () =>
 			{
@@ -223,6 +223,19 @@ namespace Game.Tests
 				Hashtable sent = CityJobTests.Sent("PVP:startMarch", () => Assert.True(UICamera.Tap(march.transform.Find("BT_March").gameObject)));
 				Assert.Equal("monster_attack", sent["type"]);
 				Assert.Equal("118", sent["x"].ToString());
+
+				// A mini-wonder's circle offers the attack, a march of its own kind.
+				Coordinate wonder = new Coordinate(1, 134, 242);
+				PVPSystem.inst.Map.GotoLocation(wonder, false);
+				BootTests.Until(() => PVPMapData.Instance.GetReferenceAt(wonder) != null && PVPMapData.Instance.GetReferenceAt(wonder).TileType == TileType.WonderTree);
+				PVPSystem.inst.Map.ShowCircleAt(wonder);
+				PlayerLoop.Run(0.5f);
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_attack").gameObject));
+				PlayerLoop.Frame();
+				march = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
+				sent = CityJobTests.Sent("PVP:startMarch", () => Assert.True(UICamera.Tap(march.transform.Find("BT_March").gameObject)));
+				Assert.Equal("wonder_attack", sent["type"]);
+				Assert.Equal("134", sent["x"].ToString());
 			});
 		}
 	}
