@@ -96,6 +96,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void GarrisonedMembersTroopsAreSentHomeFromTheDetails()
+		{
+			AtTheFortressCircle(126, 246, buttons =>
+			{
+				Assert.True(UICamera.Tap(KingdomTouchCircle.Instance.transform.Find("id_view_details").gameObject));
+				AllianceFortressDetailDlg details = AllianceTests.Opened<AllianceFortressDetailDlg>();
+				// Brenna's garrison holds the first place; the leader may send it home.
+				BootTests.Until(() => details.GetComponentInChildren<AllianceFortressJoinedSlotItem>() != null);
+				AllianceFortressJoinedSlotItem brenna = details.GetComponentInChildren<AllianceFortressJoinedSlotItem>();
+				Assert.Equal("Brenna", brenna.playerName.text);
+				Assert.Equal("SEND BACK", brenna.btnsts.text);
+				Hashtable sent = CityJobTests.Sent("Alliance:sendFortressTroopsBack", () => Assert.True(UICamera.Tap(brenna.speedUpBt.gameObject)));
+				Assert.Equal("10011", sent["back_uid"].ToString());
+				Assert.Equal("1", sent["fortress_id"].ToString());
+			});
+		}
+
+		[Fact]
 		public void EnemyFortressWithoutTroopsIsDemolished()
 		{
 			AtTheFortressCircle(136, 250, buttons =>

@@ -412,10 +412,19 @@ namespace Game.Tests
 				rally = AllianceTests.Opened<PopupRallyDlg>();
 				BootTests.Until(() => rally.rallyInfo.leaderName.text.Length > 0);
 				Assert.Equal("[IWF] Aldric", rally.rallyInfo.leaderName.text);
-				Assert.Equal("0/4,000", rally.rallyInfo.troopsCount.text);
+				Assert.Equal("300/4,000", rally.rallyInfo.troopsCount.text);
+				// Brenna's joined row opens to its send-home button, which asks first.
+				AllianceRallyJoinedSlotItem brenna = rally.GetComponentInChildren<AllianceRallyJoinedSlotItem>();
+				Assert.Equal("Brenna", brenna.playerName.text);
+				Assert.True(UICamera.Tap(brenna.gameObject));
+				Assert.True(UICamera.Tap(brenna.disband.gameObject));
+				DoubleButtonPopup ask = AllianceTests.Opened<DoubleButtonPopup>();
+				Hashtable sent = CityJobTests.Sent("rally:repatriate", () => Assert.True(UICamera.Tap(ask.transform.Find("BTN_rightButton").gameObject)));
+				Assert.Equal("10011", sent["cancel_uid"].ToString());
+				PlayerLoop.Frame();
 				Assert.True(UICamera.Tap(rally.rallyInfo.disband.gameObject));
 				DoubleButtonPopup confirm = AllianceTests.Opened<DoubleButtonPopup>();
-				Hashtable sent = CityJobTests.Sent("Rally:cancelRally", () => Assert.True(UICamera.Tap(confirm.transform.Find("BTN_rightButton").gameObject)));
+				sent = CityJobTests.Sent("Rally:cancelRally", () => Assert.True(UICamera.Tap(confirm.transform.Find("BTN_rightButton").gameObject)));
 				Assert.Equal("70002", sent["rally_id"].ToString());
 			});
 		}
@@ -441,11 +450,12 @@ namespace Game.Tests
 				// The seed's stronghold (level 2) unlocks food, wood and ore, not silver.
 				Assert.Equal(3, dlg.mRequestType.GetComponentsInChildren<UIButton>().Length);
 				Assert.Equal("WOOD", AllianceTests.Label(dlg.mRequestType, "buttons1"));
-				Assert.True(UICamera.Tap(dlg.mRequestType.buttons[1].gameObject));
+				Assert.True(UICamera.Tap(dlg.mRequestType.buttons[0].gameObject));
 				Hashtable sent = CityJobTests.Sent("Alliance:askForTradeHelp", () => Assert.True(UICamera.Tap(dlg.mRequestBtn.gameObject)));
-				Assert.Equal("wood", sent["class"].ToString());
+				Assert.Equal("food", sent["class"].ToString());
 				BootTests.Until(() => dlg.mRequestBoxUsed.activeSelf);
 				AllianceTradeRequestItem mine = dlg.mRequestItem.transform.parent.GetComponentsInChildren<AllianceTradeRequestItem>()[1];
+				Assert.Equal("food_icon", mine.mNeedIcon.spriteName);
 				sent = CityJobTests.Sent("Alliance:cancelTradeHelp", () => Assert.True(UICamera.Tap(mine.mCancelBtn)));
 				Assert.Equal("92002", sent["job_id"].ToString());
 			});

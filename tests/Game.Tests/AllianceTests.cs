@@ -161,20 +161,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AcceptingTheInvitationJoinsTheInvitingAlliance()
+		{
+			InTheJoinDialog(join =>
+			{
+				Assert.True(UICamera.Tap(join.transform.Find("invitesBtn").gameObject));
+				AllianceMoreInvitesApplicantsDlg dlg = Opened<AllianceMoreInvitesApplicantsDlg>();
+				AllianceInvitesPanel invitation = dlg.mAllianceInvitesPage.mSearchResultList[0].GetComponent<AllianceInvitesPanel>();
+				Hashtable sent = CityJobTests.Sent("Alliance:denyOrAcceptInviteByUser", () => Assert.True(UICamera.Tap(invitation.transform.Find("acceptBtn").gameObject)));
+				Assert.Equal("accept", sent["operate"].ToString());
+				// The answer makes the player a member of the inviting alliance.
+				BootTests.Until(() => PlayerData.inst.allianceId != 0);
+				Assert.Equal(30003, PlayerData.inst.allianceId);
+				Assert.Equal("Silver Hawks", PlayerData.inst.allianceData.allianceName);
+			});
+		}
+
+		[Fact]
 		public void CreatingSendsTheNameAndTheNewAllianceBecomesThePlayers()
 		{
 			InTheJoinDialog(join =>
 			{
 				Assert.True(UICamera.Tap(join.m_CreateGoldButton.gameObject));
 				AllianceCreatePopup popup = Opened<AllianceCreatePopup>();
-				popup.m_NameInput.value = "Dawn Riders";
+				popup.m_NameInput.value = "Ember Guard";
 				BootTests.Until(() => popup.m_CreateGoldButton.isEnabled);
 				Hashtable sent = CityJobTests.Sent("Alliance:createAlliance", () => Assert.True(UICamera.Tap(popup.m_CreateGoldButton.gameObject)));
-				Assert.Equal("Dawn Riders", sent["name"].ToString());
+				Assert.Equal("Ember Guard", sent["name"].ToString());
 				// The reply's user row comes before its alliance row; the HUD's badge waits for the alliance.
 				BootTests.Until(() => PlayerData.inst.allianceData != null);
 				Assert.Equal(30009, PlayerData.inst.allianceId);
-				Assert.Equal("Dawn Riders", PlayerData.inst.allianceData.allianceName);
+				Assert.Equal("Ember Guard", PlayerData.inst.allianceData.allianceName);
 			});
 		}
 
