@@ -105,7 +105,8 @@ namespace Game.Tests
 		}
 	}
 
-	// The busy city's boost: using a boost item while a boost of its kind runs asks whether to replace it.
+	// The busy city's boost: using a boost item while a boost of its kind runs asks whether to replace it; the
+	// marches' armies drawn again on a return to the map.
 	[Collection("PlayerLoop")]
 	public class BusyCityGapJobTests : IClassFixture<AllianceSeedFixture>
 	{
@@ -130,6 +131,72 @@ namespace Game.Tests
 				Assert.Equal("A boost of this kind is running. Replace it with the new one?", CityJobTests2.Child(ask, "LB_description").GetComponent<UILabel>().text);
 				Hashtable sent = ItemJobTests.Sent("Item:useConsumableItem", CityJobTests2.Child(ask, "BTN_rightButton"));
 				Assert.Equal("10402", sent["item_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void BackOnTheMapTheMarchesArmiesAreDrawnAgainFromTheirTroopModels()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				PublicHUD hud = UI.UIManager.inst.publicHUD;
+				Assert.True(UICamera.Tap(hud.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				Assert.True(UICamera.Tap(hud.CityBtn.gameObject));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode && !UI.UIManager.inst.cloud.HadCloud);
+				Assert.True(UICamera.Tap(hud.mKingdomBtn));
+				BootTests.Until(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && !UI.UIManager.inst.cloud.gameObject.activeSelf);
+				PlayerLoop.Run(0.5f);
+				Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<ArmyUnitView>());
+				// No exception's "Fatal Error" box.
+				Assert.Null(UnityEngine.Object.FindObjectOfType<CommonBlocker>());
+			});
+		}
+	}
+
+	// The young player's city (seed hero): the beginner's shield asks before the stronghold's level 6; the build
+	// queue's icon finishes a build within the free speed-up time.
+	[Collection("PlayerLoop")]
+	public class ShieldedCityGapJobTests : IClassFixture<HeroSeedFixture>
+	{
+		readonly GameServerFixture server;
+
+		public ShieldedCityGapJobTests(HeroSeedFixture server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void UnderTheBeginnersShieldTheStrongholdsLevel6AsksFirstNoKeepsItAndYesGoesOn()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				UI.UIManager.inst.CloseAllPopup(null);
+				CityJobTests.TapCircle(1, "id_upgrade");
+				DoubleButtonPopup ask = UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>();
+				Assert.Equal("BEGINNER'S SHIELD", CityJobTests2.Child(ask, "LB_title").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Tap(CityJobTests2.Child(ask, "BTN_leftButton")));
+				PlayerLoop.Frame();
+				Assert.Null(UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>());
+
+				CityJobTests.TapCircle(1, "id_upgrade");
+				ask = UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>();
+				BuildingConstruction dlg = CityJobTests2.TapFor<BuildingConstruction>(CityJobTests2.Child(ask, "BTN_rightButton"));
+				Assert.Equal("6", dlg.mTargetLevel.text);
+				Hashtable sent = CityJobTests.Sent("City:upgradeObject", () => Assert.True(UICamera.Tap(dlg.mBuildBtn.gameObject)));
+				Assert.Equal("1", sent["building_id"].ToString());
+			});
+		}
+
+		[Fact]
+		public void TheBuildQueuesFreeIconFinishesABuildWithinTheFreeSpeedUpTime()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				BuildQueueIcon icon = UI.UIManager.inst.publicHUD.buildQueueUI.addition;
+				Assert.Equal("FREE", icon.content.text);
+				Hashtable sent = CityJobTests.Sent("City:freeSpeedup", () => Assert.True(UICamera.Tap(icon.gameObject)));
+				Assert.Equal("9503", sent["job_id"].ToString());
 			});
 		}
 	}

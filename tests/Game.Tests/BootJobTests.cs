@@ -179,7 +179,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PostedPushesReachTheirHandlersAHealingToastAndTheVipLostPopup()
+		public void PostedPushesReachTheirHandlersAHealingToastTheVipLostAndThePaymentSuccessPopups()
 		{
 			BootTests.InTheCity(server, () =>
 			{
@@ -195,6 +195,16 @@ namespace Game.Tests
 				BootTests.Until(() => (lost = UnityEngine.Object.FindObjectOfType<VIPLosePopup>()) != null);
 				Assert.Equal("1", lost.levelLabe.text);
 				Assert.Equal("Construction Speed", lost.entriesGrid.GetComponentInChildren<VIPEntryRender>().descriptionLabel.text);
+
+				// The payment service's push of a bought package: the success popup with its gold, closed by its button.
+				UI.UIManager.inst.CloseAllPopup(null);
+				push("{\"cmd\":\"payment_success\",\"payload\":{\"package_id\":\"package_builder_1\",\"group_id\":\"group_builder\"}}");
+				IAPBuySuccessPopup bought = null;
+				BootTests.Until(() => (bought = UnityEngine.Object.FindObjectOfType<IAPBuySuccessPopup>()) != null);
+				Assert.Equal("Gold +1,000", bought.m_GoldCount.text);
+				Assert.True(UICamera.Tap(CityJobTests2.Child(bought, "closeBtn")));
+				PlayerLoop.Frame();
+				Assert.Null(UnityEngine.Object.FindObjectOfType<IAPBuySuccessPopup>());
 			});
 		}
 

@@ -5,9 +5,9 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The busy city's jobs: cancelling the running training, heal and upgrade; a second builder when the
-	// queue is busy; collecting the trained troops; collecting and boosting a farm; the
-	// embassy's reinforcements; the burning walls.
+	// The busy city's jobs: speeding up and cancelling the running training and heal, cancelling the upgrade;
+	// a second builder when the queue is busy; collecting the trained troops; collecting and boosting a farm;
+	// the embassy's reinforcements; the burning walls.
 	[Collection("PlayerLoop")]
 	public class CityBusyJobTests : IClassFixture<AllianceSeedFixture>
 	{
@@ -31,13 +31,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CancellingTheTrainingSendsItsJob()
+		public void SpeedingUpAndCancellingTheTrainingSendItsJob()
 		{
 			BootTests.InTheCity(server, () =>
 			{
 				CityJobTests.TapCircle(6, "id_train");
 				TrainTroopDlg dlg = UnityEngine.Object.FindObjectOfType<TrainTroopDlg>();
 				PlayerLoop.Run(0.1f);
+				Hashtable gold = CityJobTests.Sent("City:speedUpByGold", () => Assert.True(UICamera.Tap(dlg.timerHUDUIItem.speedUpBt.gameObject)));
+				Assert.Equal("9002", gold["job_id"].ToString());
 				CancelTrainPopup confirm = CityJobTests2.TapFor<CancelTrainPopup>(CityJobTests2.Child(dlg, "rightBottomBusyGameOject/cancelBtn"));
 				Hashtable sent = CityJobTests.Sent("City:cancelTrain", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "m_OkayButton"))));
 				Assert.Equal("9002", sent["job_id"].ToString());
@@ -45,12 +47,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CancellingTheHealSendsItsJob()
+		public void SpeedingUpAndCancellingTheHealSendItsJob()
 		{
 			BootTests.InTheCity(server, () =>
 			{
 				CityJobTests.TapCircle(7, "id_heal");
 				HospitalHealDlg dlg = UnityEngine.Object.FindObjectOfType<HospitalHealDlg>();
+				GoldConsumePopup spend = CityJobTests2.TapFor<GoldConsumePopup>(dlg.actionPanel.busyPanel.timerHUDUIItem.speedUpBt.gameObject);
+				Hashtable gold = CityJobTests.Sent("City:speedUpByGold", () => Assert.True(UICamera.Tap(CityJobTests2.Child(spend, "ConfirmButton"))));
+				Assert.Equal("9003", gold["job_id"].ToString());
 				CancelHealConfirmPopup confirm = CityJobTests2.TapFor<CancelHealConfirmPopup>(CityJobTests2.Child(dlg.actionPanel.busyPanel, "cancelBtn"));
 				Assert.Equal("YES", CityJobTests2.Child(confirm, "yesBtn/label").GetComponent<UILabel>().text);
 				Hashtable sent = CityJobTests.Sent("City:cancelHealing", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "yesBtn"))));

@@ -74,6 +74,11 @@ namespace Game.Tests
 			{
 				CityJobTests.TapCircle(5, "id_info");
 				BuildingInfoBaseDlg info = UnityEngine.Object.FindObjectOfType<BuildingInfoBaseDlg>();
+				// Its MORE INFO popup closes by its button.
+				BuildingInfoMoreInfoBasePopup more = TapFor<BuildingInfoMoreInfoBasePopup>(info.rightBtn.gameObject);
+				Assert.True(UICamera.Tap(Child(more, "closeBtn")));
+				PlayerLoop.Frame();
+				Assert.Null(UnityEngine.Object.FindObjectOfType<BuildingInfoMoreInfoBasePopup>());
 				DestroyConfirmPopup first = TapFor<DestroyConfirmPopup>(info.leftBtn.gameObject);
 				FinalDeconstructConfirmPopup last = TapFor<FinalDeconstructConfirmPopup>(Child(first, "destroyBtn"));
 				Assert.NotNull(last.mIcon.GetComponentInChildren<UI2DSprite>());

@@ -180,6 +180,9 @@ namespace Game.Tests
 				Tap(combined, "closeBtn");
 
 				Tap(chips, "sellBtn");
+				Tap(Open<SellScrollChipPopup>(), "closeBtn");
+				Assert.Null(Open<SellScrollChipPopup>());
+				Tap(chips, "sellBtn");
 				SellScrollChipPopup sell = Open<SellScrollChipPopup>();
 				Assert.Equal("10", sell.woodLabel.text);
 				// A typed count over the 6 owned is held to 6; the + and - step it.
@@ -203,6 +206,9 @@ namespace Game.Tests
 				EquipmentTreasuryDlg treasury = Treasury();
 				Assert.True(UICamera.Tap(treasury.tabBar.bar.buttons[1].gameObject));
 				Assert.Equal("March Speed", treasury.scrollContent.content.info.benefitContent.grid.transform.GetChild(0).Find("descriptionLabel").GetComponent<UILabel>().text);
+				Tap(treasury.scrollContent, "sellBtn");
+				Tap(Open<SellScrollPopup>(), "closeBtn");
+				Assert.Null(Open<SellScrollPopup>());
 				Tap(treasury.scrollContent, "sellBtn");
 				SellScrollPopup sell = Open<SellScrollPopup>();
 				Assert.Equal("Leather Boots Blueprint", sell.itemNameLabel.text);
