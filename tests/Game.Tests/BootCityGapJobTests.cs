@@ -105,8 +105,8 @@ namespace Game.Tests
 		}
 	}
 
-	// The busy city's boost: using a boost item while a boost of its kind runs asks whether to replace it; the
-	// marches' armies drawn again on a return to the map.
+	// The busy city's boost: using a boost item, from the store or the boost menu, while a boost of its kind runs asks
+	// whether to replace it; the marches' armies drawn again on a return to the map.
 	[Collection("PlayerLoop")]
 	public class BusyCityGapJobTests : IClassFixture<AllianceSeedFixture>
 	{
@@ -118,7 +118,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void UsingABoostWhileOneOfItsKindRunsAsksToReplaceItFirst()
+		public void UsingABoostFromTheStoreOrTheBoostMenuWhileOneOfItsKindRunsAsksToReplaceItFirst()
 		{
 			BootTests.InTheCity(server, () =>
 			{
@@ -131,23 +131,17 @@ namespace Game.Tests
 				Assert.Equal("A boost of this kind is running. Replace it with the new one?", CityJobTests2.Child(ask, "LB_description").GetComponent<UILabel>().text);
 				Hashtable sent = ItemJobTests.Sent("Item:useConsumableItem", CityJobTests2.Child(ask, "BTN_rightButton"));
 				Assert.Equal("10402", sent["item_id"].ToString());
-			});
-		}
 
-		[Fact]
-		public void BoostMenusUseWhileOneOfItsKindRunsAsksToReplaceItFirst()
-		{
-			BootTests.InTheCity(server, () =>
-			{
+				// The boost menu's use asks the same.
 				UI.UIManager.inst.CloseAllPopup(null);
 				Assert.True(UICamera.Tap(CitadelSystem.inst.MStronghold.gameObject));
 				BoostMenuDlg menu = ItemJobTests.Tapped<BoostMenuDlg>(CityTouchCircle.Instance.transform.Find("id_city_buff").gameObject);
 				BoostsItemsDlg items = ItemJobTests.Tapped<BoostsItemsDlg>(menu.container.GetComponentsInChildren<BoostMenuItem>()[3].gameObject);
 				ShortCutItemRenderer item = items.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
 				Assert.Equal("4-Hour Anti-Scout", item.itemName.text);
-				DoubleButtonPopup ask = ItemJobTests.Tapped<DoubleButtonPopup>(item.useBtn.gameObject);
+				ask = ItemJobTests.Tapped<DoubleButtonPopup>(item.useBtn.gameObject);
 				Assert.Equal("A boost of this kind is running. Replace it with the new one?", CityJobTests2.Child(ask, "LB_description").GetComponent<UILabel>().text);
-				Hashtable sent = ItemJobTests.Sent("Item:useConsumableItem", CityJobTests2.Child(ask, "BTN_rightButton"));
+				sent = ItemJobTests.Sent("Item:useConsumableItem", CityJobTests2.Child(ask, "BTN_rightButton"));
 				Assert.Equal("10402", sent["item_id"].ToString());
 			});
 		}
