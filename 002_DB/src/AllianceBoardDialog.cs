@@ -48,6 +48,8 @@ public class AllianceBoardDialog : Dialog
         MessageHub.inst.GetPortByAction("Alliance:loadComments").SendRequest(param, (ret, data) =>
         {
             ArrayList dataList = data as ArrayList;
+            if (dataList == null)
+                return;
             for (int i = 0; i < dataList.Count; i++)
             {
                 AllianceBoardPayload payload = new AllianceBoardPayload();
