@@ -119,9 +119,10 @@ public class AllianceChangeFortressHeader : AllianceCustomizeHeader
     {
         get
         {
-            // With no rows the button stays disabled. Otherwise every row must pass, and a blank
-            // row counts as passing.
-            if (m_ItemList.Count == 0)
+            // With no rows, or no fortress in the first row (owned fortresses fill the first rows),
+            // the button stays disabled. Otherwise every fortress row must pass, and a blank row
+            // counts as passing. Placeholder rows with no fortress are skipped.
+            if (m_ItemList.Count == 0 || m_ItemList[0].FortressId == 0)
             {
                 return false;
             }
@@ -129,7 +130,7 @@ public class AllianceChangeFortressHeader : AllianceCustomizeHeader
             bool result = true;
             for (int i = 0; i < m_ItemList.Count; ++i)
             {
-                result &= m_ItemList[i].isOkay;
+                result &= m_ItemList[i].FortressId == 0 || m_ItemList[i].isOkay;
             }
             return result;
         }
