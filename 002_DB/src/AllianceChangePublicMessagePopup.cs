@@ -42,8 +42,8 @@ public class AllianceChangePublicMessagePopup : Popup
     {
         Hashtable postData = new Hashtable();
         postData.Add("uid",PlayerData.inst.uid);
-        // The text is read from the label, not from the input field.
-        postData.Add("content",mottonLabel.text);
+        // The text is read from the input field, not from the label.
+        postData.Add("content",inputLabel.value);
         MessageHub.inst.GetPortByAction("Alliance:updateAnnouncement").SendRequest(postData, UpdageAnnouncementCallback, true);
     }
 
