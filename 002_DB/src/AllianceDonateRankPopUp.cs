@@ -22,6 +22,7 @@ public class AllianceDonateRankPopUp : Popup{
 	private Stack<AllianceDonateRankItem> pools = new Stack<AllianceDonateRankItem>();
 	List<AllianceDonateRankItemData> totals = new List<AllianceDonateRankItemData>();
 	List<GameObject> items = new List<GameObject>();
+	int requestSerial;
 
 	public override void OnShow(UIControler.UIParameter orgParam){
 		base.OnShow (orgParam);
@@ -31,6 +32,7 @@ public class AllianceDonateRankPopUp : Popup{
 	public override void OnHide (UIControler.UIParameter orgParam)
 	{
 		base.OnHide (orgParam);
+		requestSerial++;
 		Clear ();
 		RemoveEventHandler ();
 	}
@@ -74,7 +76,8 @@ public class AllianceDonateRankPopUp : Popup{
 		Hashtable postData = new Hashtable();
 		postData.Add(AllianceDonateRankItemData.Params.UID, PlayerData.inst.uid);
 		postData.Add ("index", index);
-		RequestManager.inst.SendRequest("Alliance:getRank", postData, LoadDataCallBack,true);
+		int serial = ++requestSerial;
+		RequestManager.inst.SendRequest("Alliance:getRank", postData, (ok, res) => { if (serial == requestSerial) LoadDataCallBack(ok, res); },true);
 		// The tab is marked at once, before the reply arrives, so UpdateUI reads this index.
 		bar.SelectedIndex = index;
 	}
@@ -111,6 +114,7 @@ public class AllianceDonateRankPopUp : Popup{
                     ArrayList rankList = data["rank"] as ArrayList;
                     if (rankList != null)
                     {
+                        Clear();
                         totals.Clear();
                         for (int i = 0; i < rankList.Count; i++)
                         {
