@@ -166,8 +166,8 @@ public class AllianceFortressJoinedSlotItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Called every second through Refresh; it shows speedUpBt again each time, which undoes the
-    /// hiding done in UpdateCallBackBtnState.
+    /// Also called every second through Refresh, which keeps speedUpBt's visibility as
+    /// UpdateCallBackBtnState left it.
     /// </summary>
     private void RefreshUI()
     {
@@ -309,7 +309,9 @@ public class AllianceFortressJoinedSlotItem : MonoBehaviour
 
     public void Refresh()
     {
+        bool speedUpBtActive = speedUpBt.gameObject.activeSelf;
         RefreshUI();
+        NGUITools.SetActive(speedUpBt.gameObject, speedUpBtActive);
     }
 
     public void Speeduphandler()
