@@ -162,9 +162,8 @@ public class AllianceFortressSlotContainer : MonoBehaviour
             items[i].Clear();
             NGUITools.SetActive(items[i].gameObject, false);
             items[i].transform.parent = this.transform;
-            // Destroys only the component; its GameObject is deactivated and moved under this
-            // container but stays in the scene.
-            Object.Destroy(items[i]);
+            // Deactivates the row, moves it under this container and destroys its GameObject.
+            Object.Destroy(items[i].gameObject);
         }
         items.Clear();
     }
