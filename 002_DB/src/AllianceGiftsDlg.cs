@@ -49,9 +49,10 @@ public class AllianceGiftsDlg : UI.Dialog
         }
         AllianceData alliance = DBManager.inst.DB_Alliance.Get(PlayerData.inst.allianceId);
         int levelNumber = ConfigManager.inst.DB_Gift_Level.GetLevelByPoints((int)(alliance.giftPoints));
-        // The target is the next level's Total_Gift_Value; at the highest level GetDataByLevel may
-        // return null.
-        int upgradeValue = ConfigManager.inst.DB_Gift_Level.GetDataByLevel(levelNumber + 1).Total_Gift_Value;
+        // The target is the next level's Total_Gift_Value; at the highest level there is none, and
+        // the alliance's own points stand in, so the bar is full.
+        var nextLevelData = ConfigManager.inst.DB_Gift_Level.GetDataByLevel(levelNumber + 1);
+        int upgradeValue = nextLevelData != null ? nextLevelData.Total_Gift_Value : (int)(alliance.giftPoints);
         mGiftLevelLabel.text = string.Format("Gift Level {0} : {1} / {2}", levelNumber, Utils.FormatThousands(alliance.giftPoints.ToString()), upgradeValue);
         // The fraction of the next level's total; for example, 1500 points toward 3000 gives 0.5.
         mGiftLevelBar.fillAmount = alliance.giftPoints / (float)upgradeValue;
