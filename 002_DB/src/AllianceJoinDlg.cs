@@ -44,6 +44,7 @@ public class AllianceJoinDlg : Dialog
     private bool m_ShouldResetPosition;
     private ArrayList m_ServerData;
     private TweenPosition m_Tween;
+    private int m_RequestId;
 
     private void StopTween()
     {
@@ -101,9 +102,14 @@ public class AllianceJoinDlg : Dialog
         postData["lang_type"] = m_LanguageType;
         postData["page"] = m_CurrentPage;
 
+        int requestId = m_RequestId;
         MessageHub.inst.GetPortByAction("Alliance:recommendAllianceList").SendRequest(postData,
         delegate (bool ret, object orgData)
         {
+            if (requestId != m_RequestId)
+            {
+                return;
+            }
             Hashtable result = orgData as Hashtable;
             if (result != null)
             {
@@ -114,6 +120,10 @@ public class AllianceJoinDlg : Dialog
                     // next pull asks for the same page again.
                     ++m_CurrentPage;
                     m_ServerData = list;
+                }
+                else if (m_ItemDict.Count == 0)
+                {
+                    EndSendRequest();
                 }
                 // Paging, offset and lang_type come back from the server and go out unchanged with
                 // the next request.
@@ -133,14 +143,23 @@ public class AllianceJoinDlg : Dialog
         postData["context"] = m_SearchInput.value;
         postData["page"] = m_CurrentPage;   
 
+        int requestId = m_RequestId;
         MessageHub.inst.GetPortByAction("Alliance:searchAllianceByUser").SendRequest(postData,
         delegate (bool ret, object orgData)
         {
+            if (requestId != m_RequestId)
+            {
+                return;
+            }
             ArrayList list = orgData as ArrayList;
             if (list != null && list.Count > 0)
             {
                 ++m_CurrentPage;
                 m_ServerData = list;
+            }
+            else if (m_ItemDict.Count == 0)
+            {
+                EndSendRequest();
             }
         }, true
         );
@@ -281,6 +300,8 @@ public class AllianceJoinDlg : Dialog
         m_Paging = true;
         m_Offset = 0;
         m_LanguageType = 1;
+        ++m_RequestId;
+        m_ServerData = null;
         foreach (AllianceSearchItemRenderer renderer in m_ItemDict.Values)
         {
             // Destroy takes effect at the end of the frame, so the row is detached first to keep
