@@ -33,6 +33,8 @@ public class AllianceOverview : Popup
 
         MessageHub.inst.GetPortByAction("Alliance:getAllianceDetailInfo").SendRequest(postData, (bool ret, object data) =>
         {
+            if (DB.DBManager.inst.DB_Alliance.Get(param.allianceId) == null)
+                return;
             m_RootNode.SetActive(true);
             UpdateUI(param.allianceId);
         }, true);
