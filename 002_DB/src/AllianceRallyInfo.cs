@@ -101,7 +101,8 @@ public class AllianceRallyInfo : MonoBehaviour {
 			if (rallyData.targetCityId == 0) {
 				if (rallyData != null) {
 					AllianceFortressData fortress = DBManager.inst.DB_AllianceFortress.Get (rallyData.fortressId);
-					slot.SetFortress (fortress.fortressId);
+					if (fortress != null)
+						slot.SetFortress (fortress.fortressId);
 				}
 			} else {
 				slot.SetCity (rallyData.targetCityId);
@@ -136,7 +137,7 @@ public class AllianceRallyInfo : MonoBehaviour {
 				marchList = AllianceBuildUtils.GetMarchsByFortressID(rallyData.fortressId);
 			}
 			number.text = marchList.Count.ToString ();
-			maxCount = warData.defenseCapacity;
+			maxCount = warData != null ? warData.defenseCapacity : 0;
 			// The reinforce button shows only while the target has no reinforcement from this
 			// player, and never to the target itself.
 			bool isBeReinforced = DBManager.inst.DB_March.IsTargetUserBeReinforced (rallyData.targetUid);
@@ -189,7 +190,7 @@ public class AllianceRallyInfo : MonoBehaviour {
 
 
 			number.text = rallyData.slotsInfo_joined.Count.ToString ();
-			maxCount = warData.rallyCapacity;
+			maxCount = warData != null ? warData.rallyCapacity : 0;
 			// Attack totals come from the joined slots; the march-list loop below runs only while
 			// this is still zero.
 			currentCount = GetTotalMarchCountByRallyId ();
@@ -294,6 +295,7 @@ public class AllianceRallyInfo : MonoBehaviour {
 	void RefreshProgressBar()
 	{
 		RallyData rallyData = DBManager.inst.DB_Rally.Get (rally_id);
+		if (rallyData == null) return;
 		switch (rallyData.state)
 		{
 		case RallyData.RallyState.waitRallying:
