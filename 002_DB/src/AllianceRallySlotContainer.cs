@@ -207,7 +207,7 @@ public class AllianceRallySlotContainer : MonoBehaviour {
 			NGUITools.SetActive(items[i].gameObject, false);
 			// Old rows move out from under the table so its next reposition ignores them.
 			items [i].transform.parent = this.transform;
-			Destroy (items [i]);
+			Destroy (items [i].gameObject);
 		}
 		items.Clear ();
 	}
