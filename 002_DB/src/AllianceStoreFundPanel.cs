@@ -33,6 +33,8 @@ public class AllianceStoreFundPanel : MonoBehaviour
 	/// </summary>
 	private void OnAllianceStoreChanged(AllianceStoreDataKey dataKey)
 	{
+		if (PlayerData.inst == null || PlayerData.inst.allianceData == null)
+			return;
 		foreach(var kvp in m_ItemDict)
 		{
 			var itemRender = kvp.Value;
