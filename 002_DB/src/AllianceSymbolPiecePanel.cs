@@ -110,6 +110,7 @@ public class AllianceSymbolPiecePanel : MonoBehaviour
 
             delta.z = 0f;
             panelTrans.localPosition -= delta;
+            m_ScrollView.panel.clipOffset += new Vector2(delta.x, delta.y);
 
             OnCenter(target.gameObject);
         }
