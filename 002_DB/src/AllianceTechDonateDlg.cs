@@ -240,14 +240,14 @@ public class AllianceTechDonateDlg : Popup
 
         AllianceTechInfo info_next =
             ConfigManager.inst.DB_AllianceTech.GetNextAllianceTechInfo(researchId);
-        // The next-effect label is shown only when there is no next level, and then it keeps
-        // whatever text it had.
+        // The next-effect label is hidden when there is no next level.
         if (info_next == null)
         {
-            NGUITools.SetActive(nextValue.gameObject, info_next == null);
+            NGUITools.SetActive(nextValue.gameObject, false);
         }
         else
         {
+            NGUITools.SetActive(nextValue.gameObject, true);
             string nextEffect = Utils.GetBenefitsOneDesc(info_next.Benefits);
             nextValue.text = nextEffect;
         }
