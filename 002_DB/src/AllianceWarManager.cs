@@ -214,8 +214,8 @@ public class AllianceWarManager
                         warMarchs.Clear();
                         for(int i=0; i<tmp.Count; ++i)
                         {
-                            // Ids go through int.Parse, so a march id above int range throws here.
-                            warMarchs.Add(int.Parse(tmp[i].ToString()));
+                            // Ids go through long.Parse, matching the long march ids in the list.
+                            warMarchs.Add(long.Parse(tmp[i].ToString()));
                         }
                     }
                 }
@@ -276,7 +276,7 @@ public class AllianceWarManager
                         warMarchs.Clear();
                         for(int i=0; i<tmp.Count; ++i)
                         {
-                            warMarchs.Add(int.Parse(tmp[i].ToString()));
+                            warMarchs.Add(long.Parse(tmp[i].ToString()));
                         }
                     }
                 }
@@ -357,7 +357,7 @@ public class AllianceWarManager
             warMarchs.Clear();
             for(int i =0; i<arrayList.Count;++i)
             {
-                warMarchs.Add(int.Parse(arrayList[i].ToString()));
+                warMarchs.Add(long.Parse(arrayList[i].ToString()));
             }
         }
         // Cleared before the check, so a response without "knight_limit" empties the list.
