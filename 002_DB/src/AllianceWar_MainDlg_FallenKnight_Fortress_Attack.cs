@@ -30,9 +30,10 @@ public class AllianceWar_MainDlg_FallenKnight_Fortress_Attack : AllianceWar_Main
             AllianceWar_MainDlg_RallyList.param.rallyType = AllianceWar_MainDlg_RallyList.Params.RallyListType.FALLEN_KNIGHT;
             panel.memberList.Setup(AllianceWar_MainDlg_RallyList.param);
 
-            DB.AllianceFortressData dbData = DB.DBManager.inst.DB_AllianceFortress.GetDataByCoordinate(marchData.targetLocation);
+            DB.AllianceFortressData dbData = marchData != null ? DB.DBManager.inst.DB_AllianceFortress.GetDataByCoordinate(marchData.targetLocation) : null;
             panel.targetSlot.layerIndex = LayerMask.NameToLayer("SmallViewport");
-            panel.targetSlot.SetFortress(dbData.fortressId);
+            if (dbData != null)
+                panel.targetSlot.SetFortress(dbData.fortressId);
 
             OnSecond(NetServerTime.inst.ServerTimestamp);
         }
