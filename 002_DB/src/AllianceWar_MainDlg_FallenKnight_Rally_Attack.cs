@@ -20,9 +20,8 @@ public class AllianceWar_MainDlg_FallenKnight_Rally_Attack : AllianceWar_MainDlg
         if (null != marchData)
         {
             data.marchId = marchId;
-            // Every knight march is visited, but the lists are filled only for the entry whose
-            // marchId matches; the target slot is reset on each pass, so the last entry's para_2
-            // decides fortress or city.
+            // Every knight march is visited, but the lists and the target slot are filled only for
+            // the entry whose marchId matches, so that entry's para_2 decides fortress or city.
             for (int i = 0; i < PlayerData.inst.allianceWarManager.knightMarches.Count; i++ )
             {
                 AllianceWarManager.KnightWarData knightData = PlayerData.inst.allianceWarManager.knightMarches[i];
@@ -30,6 +29,10 @@ public class AllianceWar_MainDlg_FallenKnight_Rally_Attack : AllianceWar_MainDlg
                 {
                     SetupAboveListByMarchData(marchData, marchData.targetUid, marchData.targetAllianceId, knightData.defenseCount);
                     SetupBelowListByMarchData(knightData);
+                }
+                else
+                {
+                    continue;
                 }
 
                 // The target slot renders on the SmallViewport layer so the small-map camera draws
