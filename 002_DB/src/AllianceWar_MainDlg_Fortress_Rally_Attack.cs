@@ -65,7 +65,10 @@ public class AllianceWar_MainDlg_Fortress_Rally_Attack : AllianceWar_MainDlg_Ral
             AllianceFortressData fortressData = DBManager.inst.DB_AllianceFortress.Get(rallyData.fortressId);
 
             panel.targetSlot.layerIndex = LayerMask.NameToLayer("SmallViewport");
-            panel.targetSlot.SetFortress(fortressData.fortressId);
+            if (fortressData != null)
+            {
+                panel.targetSlot.SetFortress(fortressData.fortressId);
+            }
         }
     }
 }
