@@ -127,7 +127,10 @@ public class AllianceWar_MainDlg_Fortress_Rally_Defense : AllianceWar_MainDlg_Ra
             AllianceFortressData fortressData = DBManager.inst.DB_AllianceFortress.Get(rallyData.fortressId);
 
             panel.targetSlot.layerIndex = LayerMask.NameToLayer("SmallViewport");
-            panel.targetSlot.SetFortress(fortressData.fortressId);
+            if (fortressData != null)
+            {
+                panel.targetSlot.SetFortress(fortressData.fortressId);
+            }
         }
     }
 }
