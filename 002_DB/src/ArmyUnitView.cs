@@ -174,7 +174,7 @@ public class ArmyUnitView : MonoBehaviour{
         TweenAlpha.Begin(gameObject, 0.3f, 1f, delayTime);
     }
     protected virtual void _FadeOut(float delayTime = 0){
-        TweenAlpha.Begin(gameObject, 0.3f, 1f, delayTime);
+        TweenAlpha.Begin(gameObject, 0.3f, 0f, delayTime);
     }
 
     public virtual void SetTo(Vector3 desPos){
