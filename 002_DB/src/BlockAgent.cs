@@ -248,6 +248,10 @@ public class BlockAgent
 			BlockNode curNode = cur as BlockNode;
 			BlockData block = curNode.m_Block;
 			TileData tile = block.GetNearEmptyTileForCity(location);
+			if(null == tile)
+			{
+				continue;
+			}
 			WorldCoordinate tileWorldCoordinate = PVPMapData.ConvertTileKXYToWorldCoordinate( tile.Location );
 			float disSquare = WorldCoordinate.DistanceSquared( targetWorldCoordinate, tileWorldCoordinate );
 			if( disSquare < distance )
