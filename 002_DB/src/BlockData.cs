@@ -443,7 +443,12 @@ public class BlockData
 
 	private void LoadTerrain()
 	{
-		AssetManager.Instance.LoadAsync(m_JsonFilePath, OnTerrainLoaded, null);
+		string requestedPath = m_JsonFilePath;
+		AssetManager.Instance.LoadAsync(m_JsonFilePath, (o, ret) =>
+		{
+			if (requestedPath == m_JsonFilePath)
+				OnTerrainLoaded(o, ret);
+		}, null);
 	}
 
 	/// <summary>
