@@ -39,6 +39,7 @@ public class BookmarkPopup : Popup
 		// rebuilt on every show.
 		m_SelectedIndex = -1;
 		m_Categories [0].Set (true);
+		OnToggleValueChanged ();
 	}
 
 	public override void OnHide(UIControler.UIParameter orgParam)
