@@ -29,8 +29,8 @@ public class BookmarkUpdatePopup : Popup
 		Parameter param = orgParam as Parameter;
 		m_Bookmark	= param.bookmark;
 
-		m_SelectedIndex = -1;
 		UpdateUI();
+		m_SelectedIndex = GetIndex(m_Bookmark.type);
 	}
 
 	public void UpdateUI()
@@ -57,8 +57,8 @@ public class BookmarkUpdatePopup : Popup
 		// Changes the cached bookmark object itself before the request is sent, so the local copy
 		// changes even if the server rejects it.
 		m_Bookmark.markName = m_Input.value;
-		// If no toggle change fired since opening, m_SelectedIndex is -1 and the type is saved as
-		// alliance.
+		// If no toggle change fired since opening, m_SelectedIndex still holds the bookmark's own
+		// type, so the type is kept.
 		m_Bookmark.type = GetBookmarkType ();
 
 		Hashtable request = m_Bookmark.Encode ();
