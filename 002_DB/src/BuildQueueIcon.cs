@@ -75,6 +75,7 @@ public class BuildQueueIcon : MonoBehaviour
     public void Dispose()
     {
         Oscillator.Instance.secondEvent -= OnSecond;
+        JobManager.Instance.OnJobRemove -= OnJobRemove;
     }
 
     /// <summary>
