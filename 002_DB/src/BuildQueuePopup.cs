@@ -23,7 +23,7 @@ public class BuildQueuePopup : Popup
     private List<string> items = new List<string>() { "shopitem_build_queue_middle" };
 
     /// <summary>
-    /// Persists across openings; only the showLimit path overwrites it.
+    /// Set on each opening: the showLimit path takes it from the parameter, the normal path uses 1.
     /// </summary>
     private int buyCount = 1;
 
@@ -61,6 +61,7 @@ public class BuildQueuePopup : Popup
         {
             buildLimit.SetActive(false);
             normal.SetActive(true);
+            buyCount = 1;
         }
 
         DrawBtn();
