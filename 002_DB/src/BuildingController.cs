@@ -393,9 +393,8 @@ public class BuildingController : MonoBehaviour
 
 	public void OnClick()
 	{
-		// Input is ignored only when buildings are locked and the engine is not available
-		// together.
-		if (GameDataManager.inst.IsBuildingLocked() && !GameEngine.IsAvailable)
+		// Input is ignored when buildings are locked or the engine is not available.
+		if (GameDataManager.inst.IsBuildingLocked() || !GameEngine.IsAvailable)
 			return;
 
 		// Clears the old selection first so its touch circle closes before this building is
