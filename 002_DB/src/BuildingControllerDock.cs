@@ -22,6 +22,11 @@ public class BuildingControllerDock : BuildingControllerNew
 		}
 	}
 
+	private void OnDestroy()
+	{
+		DB.DBManager.inst.DB_MonthCard.onDataUpdated -= OnDBChanged;
+	}
+
 	/// <summary>
 	/// 如果月卡数据有变化要重新绘制UI
 	/// </summary>
