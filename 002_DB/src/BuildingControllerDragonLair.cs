@@ -49,7 +49,10 @@ public class BuildingControllerDragonLair : BuildingControllerNew
 		if (GameEngine.IsAvailable && !GameEngine.IsShuttingDown)
 		{
 			var dragonController = GetComponentInChildren<DragonCityAnimationController>();
-			dragonController.Dispose();
+			if (dragonController != null)
+			{
+				dragonController.Dispose();
+			}
 			DB.DBManager.inst.DB_CityMap.onDataChanged -= OnCityDataChange;
 		}
 		
