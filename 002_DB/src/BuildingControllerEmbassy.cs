@@ -24,6 +24,11 @@ public class BuildingControllerEmbassy : BuildingControllerNew
         AllianceManager.Instance.onHelpChanged += OnHelpChanged;
     }
 
+    private void OnDestroy()
+    {
+        AllianceManager.Instance.onHelpChanged -= OnHelpChanged;
+    }
+
     private void OnEnable()
     {
         if(m_Start)
