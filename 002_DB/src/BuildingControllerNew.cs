@@ -75,6 +75,7 @@ public class BuildingControllerNew : BuildingController
         string fullanimpath = "Prefab/City/" + prefabName + "_l" + level + "_anim";
         if (!hasloadanim)
         {
+            hasloadanim = true;
             AssetManager.Instance.LoadAsync(fullanimpath, (animobj, ret) =>
             {
                 // The animation prefab is optional; a missing asset leaves the building without
@@ -88,8 +89,12 @@ public class BuildingControllerNew : BuildingController
                     oldlevelbuildanim = bobj;
                     AssetManager.Instance.UnLoadAsset(fullanimpath);
                 }
+                else
+                {
+                    // No animation for this level, so the next level requests its own again.
+                    hasloadanim = false;
+                }
             });
-            hasloadanim = true;
         }
     }
 }
