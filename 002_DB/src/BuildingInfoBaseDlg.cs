@@ -309,6 +309,7 @@ public class BuildingInfoBaseDlg : UI.Dialog
                     long buildingid = long.Parse(hash["building_id"].ToString());
                     if (buildingid == buildingItem.mID)
                     {
+                        buildingInfo = ConfigManager.inst.DB_Building.GetData(buildingItem.mType + "_" + buildingItem.mLevel.ToString());
                         this.UpdateUI();
                     }
                 }
