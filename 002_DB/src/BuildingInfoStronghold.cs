@@ -142,8 +142,9 @@ public class BuildingInfoStronghold : UI.Dialog
         int lv = CityManager.inst.GetHighestBuildingLevelFor("stronghold");
         mStrongholdLevel.text = string.Format("LV. {0}[aaaaaa]/30", lv);
 
-        // Subscribed on every Show and removed only by the back button, so a second Show without
-        // going back adds a second handler.
+        // Any earlier subscription is removed first, so a second Show without going back keeps a
+        // single handler.
+        GameEngine.Instance.events.OnCityRenamed -= OnCityRenamed;
         GameEngine.Instance.events.OnCityRenamed += OnCityRenamed;
     }
 
@@ -180,6 +181,7 @@ public class BuildingInfoStronghold : UI.Dialog
         // finished.
         CityManager.inst.CancelBuild(BuildingController.mSelectedBuildingItem.mID, () =>
         {
+            GameEngine.Instance.events.OnCityRenamed -= OnCityRenamed;
             UIManager.inst.CloseDlg();
         });
     }
