@@ -194,9 +194,9 @@ public class BuildingResPopUp : UI.Popup
             }
             gos = _gos;
         }
-        // The group objects are templates and are hidden after use; OnHide turns them back on so
-        // the next open can read them.
-        ItemGroup.SetActive(false);
+        // The resource group is a template and is hidden after use; the item group stays visible
+        // only while items are missing. OnHide turns them back on so the next open can read them.
+        ItemGroup.SetActive(mlackItem.Count > 0);
         ResGroup.SetActive(false);
     }
 
@@ -272,7 +272,7 @@ public class BuildingResPopUp : UI.Popup
 
     private void ReleaseTexture()
     {
-        UITexture[] textures = ItemGroup.GetComponentsInChildren<UITexture>();
+        UITexture[] textures = ItemGroup.GetComponentsInChildren<UITexture>(true);
         foreach (var var in textures)
         {
             BuilderFactory.Instance.Release(var);
@@ -346,19 +346,21 @@ public class BuildingResPopUp : UI.Popup
         Dictionary<string, int> lackResources = ItemBag.CalculateLackResources( requireRes );
         Dictionary<string, int> lackItems     = ItemBag.CalculateLackItems( requireRes );
 
+        Dictionary<string, int> itemsOnly = new Dictionary<string, int>( lackItems );
+
         // Items and resources are merged into one map; a key found in both throws on Add.
         foreach (var item in lackResources.Keys)
         {
             lackItems.Add( item, lackResources[item] );
         }
 
-        bool hasChange = false;
+        bool hasChange = lackItems.Count != mlackRes.Count + mlackItem.Count;
 
-        // Only keys added or changed count as a change; a key that disappears from the new set is
-        // not detected.
+        // A key added, changed or gone from the new set counts as a change.
         foreach (var item in lackItems.Keys)
         {
-            if (!mlackRes.ContainsKey(item))
+            int old;
+            if (!mlackRes.TryGetValue(item, out old) && !mlackItem.TryGetValue(item, out old))
             {
                 hasChange = true;
                 break;
@@ -366,7 +368,7 @@ public class BuildingResPopUp : UI.Popup
 
             int count = lackItems[item];
 
-            if (mlackRes[item] != count)
+            if (old != count)
             {
                 hasChange = true;
                 break;
@@ -375,8 +377,9 @@ public class BuildingResPopUp : UI.Popup
 
         if (hasChange)
         {
-            // The merged map replaces mlackRes, so after a change it also holds items.
-            mlackRes = lackItems;
+            // Items and resources are stored apart so each keeps its own display.
+            mlackRes = lackResources;
+            mlackItem = itemsOnly;
             Clear();
             Init();
         }
