@@ -405,7 +405,7 @@ public class BundleManager : MonoBehaviour
             batch.AddAsset(filename, NetApi.inst.BuildBundleUrl(filename), null, true);
             batch.finishedEvent += (LoaderBatch b) => {
                 LoaderInfo info = b.GetResultInfo(filename);
-                if (info != null)
+                if (info != null && info.ResData != null)
                 {
                     States state = new States();
                     state.bundlename = bundlename;
@@ -417,6 +417,7 @@ public class BundleManager : MonoBehaviour
                 }
                 else 
                 {
+                    updatingBundle.Remove(bundlename);
                     if (onBundleLoaded != null)
                         onBundleLoaded(filename, false);
                 }
@@ -467,6 +468,7 @@ public class BundleManager : MonoBehaviour
                             }
                             else
                             {
+                                updatingBundle.Remove(bundlename);
                                 if (onBundleLoaded != null)
                                     onBundleLoaded(filename, false);
                             }
@@ -481,6 +483,7 @@ public class BundleManager : MonoBehaviour
                 }
                 else
                 {
+                    updatingBundle.Remove(bundlename);
                     if (onBundleLoaded != null)
                         onBundleLoaded(filename, false);
                 }
@@ -544,8 +547,8 @@ public class BundleManager : MonoBehaviour
         string fullname = GetFullBundleName(bundlename);
         string path = NetApi.inst.BuildLocalBundlePath(fullname);
         var inStream = new MemoryStream(bytes);
-        // The file is created before the branch, so the uncompressed path truncates it and then
-        // WriteToCache rewrites it.
+        // The file is created before the branch; both paths write into it before the record is
+        // queued.
         var fileStream = new FileStream(path, FileMode.Create);
 
         if (AssetConfig.USE_COMPRESS)
@@ -561,6 +564,7 @@ public class BundleManager : MonoBehaviour
 
             ldecoder.SetDecoderProperties(properties);
 
+            bool corrupt = false;
             try
             {
                 ldecoder.Code(inStream, fileStream, inStream.Length, fileLength, null);
@@ -572,17 +576,33 @@ public class BundleManager : MonoBehaviour
                 // on the main thread.
                 needrestart = true;
             }
+            catch (Exception)
+            {
+                corrupt = true;
+            }
 
             fileStream.Close();
             inStream.Close();
 
-            CacheManager.Instance.Add2CacheMap(filename, md5);
+            if (corrupt)
+                File.Delete(path);
+            else
+                CacheManager.Instance.Add2CacheMap(filename, md5);
         }
         else
         {
+            try
+            {
+                fileStream.Write(bytes, 0, bytes.Length);
+                fileStream.Flush();
+            }
+            catch (IOException)
+            {
+                needrestart = true;
+            }
             fileStream.Close();
             inStream.Close();
-            CacheManager.Instance.WriteToCache(bundlename, bytes);
+            CacheManager.Instance.Add2CacheMap(filename, md5);
         }
 
         UnzipRecord record = new UnzipRecord();
