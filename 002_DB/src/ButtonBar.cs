@@ -135,8 +135,7 @@ public class ButtonBar : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears every toggle, then sets only the selected one. With no children, the index lookup
-    /// throws.
+    /// Clears every toggle, then sets only the selected one. With no children, nothing is selected.
     /// </summary>
     void ResetSelected()
     {
@@ -147,9 +146,16 @@ public class ButtonBar : MonoBehaviour
             toggle.Set(false);
             SetButtonLabelColor(i, normalColor);
         }
-        UIToggle obj = GetToggle(_children[_selectedIndex]);
-        SetButtonLabelColor(_selectedIndex, selectedColor);
-        obj.Set(true);
+        if (_selectedIndex >= _children.Count)
+        {
+            _selectedIndex = Mathf.Max(0, _children.Count - 1);
+        }
+        if (_children.Count > 0)
+        {
+            UIToggle obj = GetToggle(_children[_selectedIndex]);
+            SetButtonLabelColor(_selectedIndex, selectedColor);
+            obj.Set(true);
+        }
 
         // Stores the colours that were applied so that Update can tell when they change again.
         _currentNomalColor = normalColor;
