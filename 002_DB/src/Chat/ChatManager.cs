@@ -155,8 +155,8 @@ namespace Chat
         }
 
         /// <summary>
-        /// The argument is the room key in the room table, and GroupJoin receives that key, while
-        /// the channel is stored under the room's channelId.
+        /// The argument is the room key in the room table, while the channel is stored and joined
+        /// under the room's channelId.
         /// </summary>
         private void RoomJoined(long chatRoomId)
         {
@@ -170,7 +170,7 @@ namespace Chat
                     cl.channelWelcomeMsg = chatRoom.roomTitle;
                     _AddChannel(cl.channelId, cl);
                     _roomChannels.Add(cl.channelId);
-                    _pushManager.GroupJoin(chatRoomId);
+                    _pushManager.GroupJoin(chatRoom.channelId);
                     Publish_RoomChangedMessage();
                 }
             }
@@ -216,7 +216,9 @@ namespace Chat
         public bool SendPersonalMessage(long personalChannelId, ChatMessage message)
         {
             message.receiveChannelId = personalChannelId;
-            userChannel.MessageSend(message);
+            ChatChannel ownChannel = userChannel;
+            if (ownChannel != null)
+                ownChannel.MessageSend(message);
             _pushManager.Send("chat_message", personalChannelId, message.Encode());
             return true;
         }
