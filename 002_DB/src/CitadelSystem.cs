@@ -664,6 +664,10 @@ public class CitadelSystem : MonoBehaviour
 				PrefabManager.Instance.SpawnAsync (CMP.mRangeBuilding, buildingRoot, SpawnBuildingCallback, buildingItem);
 				break;
 				
+			case "sanctum":
+				PrefabManager.Instance.SpawnAsync (CMP.mSanctumBuilding, buildingRoot, SpawnBuildingCallback, buildingItem);
+				break;
+				
 			case "workshop":
 				PrefabManager.Instance.SpawnAsync (CMP.mWorkshopBuilding, buildingRoot, SpawnBuildingCallback, buildingItem);
 				break;
