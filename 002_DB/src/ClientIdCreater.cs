@@ -34,7 +34,7 @@ public class ClientIdCreater{
 		if(_idCreateCount>UInt16.MaxValue)
 			_idCreateCount = 0;
 		// Example: timestamp 100, count 1, ITEM gives (100 << 32) + (1 << 16) + 1 = 429496795137.
-		result += (_idCreateCount<<16) + (int)inType;
+		result += ((long)_idCreateCount<<16) + (int)inType;
 		return result;
 	}
 
