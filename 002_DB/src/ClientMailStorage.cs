@@ -89,11 +89,13 @@ public class ClientMailStorage : IMailStorage
 
     public AbstractMailEntry RetrieveMail(long mailId)
     {
-        // Rows[0] is taken without checking the count. The null check below covers only a null
-        // row, not an empty result.
-        DataRow query = db.ExecuteQuery("SELECT * FROM "
+        // An empty result returns null. The null check below covers a null row.
+        var rows = db.ExecuteQuery("SELECT * FROM "
                                         + mailTableName
-                                        + " WHERE id=" + mailId).Rows[0];
+                                        + " WHERE id=" + mailId).Rows;
+        if (rows.Count == 0)
+            return null;
+        DataRow query = rows[0];
         if (query == null)
             return null;
         return GetMailFromDataRow(query);
