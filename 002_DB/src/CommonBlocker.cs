@@ -175,8 +175,8 @@ using UI;
                 return;
             }
 			
-			// Shows the close button when hideCloseButton is true.
-			panel.BT_Close.gameObject.SetActive(p.hideCloseButton);
+			// Hides the close button when hideCloseButton is true.
+			panel.BT_Close.gameObject.SetActive(!p.hideCloseButton);
 			onCloseButtonClick = p.closeButtonCallbackEvent;
 			
 			panel.ErrorWarningContainer.gameObject.SetActive(p.type == CommonBlockerType.error);
@@ -255,11 +255,11 @@ using UI;
 				if ((p.displayType & PanelChangeType.ChoiceWarning) > 0)
 				{
 					panel.Choice_Warning.text = p.warningText;
+					panel.Choice_Warning.gameObject.SetActive(true);
 				}
 				else
 				{
-					// The warning label is only hidden here and never shown again, so it stays
-					// hidden on later shows until something else activates it.
+					// The warning label is hidden here and shown again when the warning bit is set.
 					panel.Choice_Warning.gameObject.SetActive(false);
 				}
 				if ((p.displayType & PanelChangeType.ChoiceLeftButton) > 0)
