@@ -70,8 +70,8 @@ public class ConfigLegend
 	List<LegendInfo> legends = new List<LegendInfo>();
 	bool isinited = false;
 	/// <summary>
-	/// Sorting is deferred to first access and happens once; legends added by a later BuildDB stay
-	/// unsorted.
+	/// Sorting is deferred to first access and happens once per build; Clear resets it so legends
+	/// added by a later BuildDB are sorted again.
 	/// </summary>
 	public List<LegendInfo> Legends{
 		get{ 
@@ -110,8 +110,7 @@ public class ConfigLegend
 	public void BuildDB(object res) {
         parse.Parse<LegendInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
 		
-		// BuildDB appends to legends without clearing it, and Clear leaves it intact, so a rebuild
-		// lists each legend twice.
+		// BuildDB appends to legends without clearing it; Clear empties it before a rebuild.
 		foreach( KeyValuePair<string, LegendInfo> pair in datas)
 		{		
 			legends.Add(pair.Value);
@@ -119,6 +118,8 @@ public class ConfigLegend
 	}
 	
 	public void Clear() {
+		legends.Clear();
+		isinited = false;
 		if (datas != null) {
             datas.Clear();
             datas = null;
