@@ -133,17 +133,20 @@ public class ContactData
     }
 
     /// <summary>
-    /// Only acts when the player is not yet blocked, so the block flag false still adds to blockeds
-    /// while sending "unblock".
+    /// Only acts when the blocked state would change; the block flag false removes from blockeds
+    /// and sends "unblock".
     /// </summary>
     public void BlockUser(PlayerInfo player, bool block = true)
     {
         // A uid of -1 is skipped here and in RemoveUser.
         if (player != null && player.uid != -1)
         {
-            if (!blockeds.ContainsKey(player.uid))
+            if (block != blockeds.ContainsKey(player.uid))
             {
-                blockeds.Add(player.uid, player);
+                if (!block)
+                    blockeds.Remove(player.uid);
+                else
+                    blockeds.Add(player.uid, player);
                 if (friends.ContainsKey(player.uid))
                     friends.Remove(player.uid);
                 if (inviteds.ContainsKey(player.uid))
