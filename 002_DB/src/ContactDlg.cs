@@ -218,6 +218,16 @@ public class ContactDlg : Dialog
                     inviteExpander.ResetExpandArea(SearchContainer.height + (data.Count < resultNumber ? data.Count : resultNumber) * detailBarOrg.GetComponent<UIWidget>().height);
                     inviteExpander.isExpanded = true;
                 }
+                else
+                {
+                    for (int i = 0; i < inviteBarList.Count; ++i)
+                    {
+                        inviteBarList[i].gameObject.SetActive(false);
+                    }
+                    noResultContainer.gameObject.SetActive(true);
+                    inviteExpander.ResetExpandArea(SearchContainer.height + noResultContainer.height);
+                    inviteExpander.isExpanded = true;
+                }
             }
             else
             {
