@@ -142,9 +142,12 @@ namespace DB
         {
             List<CityMapData> list = new List<CityMapData>();
 
-            foreach (CityMapData cmd in _datas.Values)
+            foreach (KeyValuePair<CityMapKey, CityMapData> pair in _datas)
             {
-                list.Add(cmd);
+                if (pair.Key.uid == uid && pair.Key.cityId == cityId)
+                {
+                    list.Add(pair.Value);
+                }
             }
             return list;
         }
