@@ -6,7 +6,7 @@ namespace DB
 {
     /// <summary>
     /// Keeps inventory items of every user keyed by (uid, itemId); the "My" queries filter by the
-    /// current player's uid, but HasMyEquipmentByType does not.
+    /// current player's uid.
     /// </summary>
     public class InventoryDB
     {
@@ -245,7 +245,7 @@ namespace DB
         }
 
         /// <summary>
-        /// Looks at every user's items, not only the current player's.
+        /// Looks only at the current player's items.
         /// </summary>
         public bool HasMyEquipmentByType(int type)//根据装备类型判断用户是否有这样一个类型的装备
         {
@@ -253,7 +253,7 @@ namespace DB
             while (iter.MoveNext())
             {
                 InventoryItemData d = iter.Current.Value;
-                if (d.equipment.type == type)
+                if (d.uid == PlayerData.inst.uid && d.equipment.type == type)
                 {
                     return true;
                 }
