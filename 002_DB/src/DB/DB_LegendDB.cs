@@ -362,10 +362,11 @@ namespace DB
         /// <param name="updateTime">Update time.</param>
         private bool Remove(long id, long updateTime = 0)
         {
-            // No remove event is published here, so subscribers are not told when a hero leaves.
+            // A remove event is published here, so subscribers are told when a hero leaves.
             if (datas.ContainsKey(id) && datas[id].CheckUpdateTime(updateTime))
             {
                 datas.Remove(id);
+                Publish_OnDataRemove(id);
                 return true;
             }
             return false;
