@@ -128,7 +128,7 @@ namespace DB
         }
 
         /// <summary>
-        /// Drops the entry without raising any remove event.
+        /// Drops the entry and raises the remove event.
         /// </summary>
         private bool Remove(long id, long updateTime)
         {
@@ -137,6 +137,7 @@ namespace DB
                 if (datas[id].CheckUpdateTime(updateTime))
                 {
                     datas.Remove(id);
+                    Publish_OnDataRemove(id);
                     return true;
                 }
             }
