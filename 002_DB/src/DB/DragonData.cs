@@ -178,9 +178,9 @@ namespace DB
             _updateTime = updateTime;
             if (updateTime < _updateTime) return false;
             if (orgData == null) return false;
-            // A payload that parses as a plain number is rejected, but TryParse writes 0 to _uid
-            // while doing so.
-            if (long.TryParse(orgData.ToString(), out _uid))
+            // A payload that parses as a plain number is rejected.
+            long parsedUid;
+            if (long.TryParse(orgData.ToString(), out parsedUid))
             {
                 return false;
             }
