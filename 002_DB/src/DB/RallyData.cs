@@ -273,10 +273,12 @@ namespace DB
 
             if (orgData == null) return false;
 
-            // long.TryParse writes _rallyId even when it fails (it writes 0), so the id must be
-            // read again from rally_id below.
-            if (long.TryParse(orgData.ToString(), out _rallyId))
+            // A bare number payload is taken as the id and rejected. Otherwise the id is read from
+            // rally_id below.
+            long parsedId;
+            if (long.TryParse(orgData.ToString(), out parsedId))
             {
+                _rallyId = parsedId;
                 return false;
             }
 
