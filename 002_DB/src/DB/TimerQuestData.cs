@@ -125,7 +125,7 @@ namespace DB
             ret |= DatabaseTools.UpdateData(data, Params.TIMER_QUEST_TYPE, ref _type);
             // Read into a local so the previous status is still available for the transition check
             // below.
-            int newStatus = 0;
+            int newStatus = _status;
             ret |= DatabaseTools.UpdateData(data, Params.TIMER_QUEST_STATUS, ref newStatus);
             // Only an ACTIVE to COMPLETED change notifies the quest manager. Repeated COMPLETED
             // updates do not fire again.
