@@ -552,9 +552,9 @@ public class DebugMenu : MonoBehaviour
                 GUI.Label(new Rect(215, 290, 200, 20), _eqpQualityName);
             }
 
-            // typeIndex stays 0 when the lists are empty. This branch is then entered even though
-            // nothing was looked up.
-            if (typeIndex >= 0)
+            // typeIndex stays 0 when the lists are empty, so the lists are checked again here
+            // before anything is added.
+            if (typeIndex >= 0 && _eqpType != null && _eqpType.Count > 0 && _eqps != null && _eqps.Count > 0)
                 AddEquipment(GetCurEquipmentInfo().ID);
         }
 
