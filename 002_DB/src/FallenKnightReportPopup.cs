@@ -227,6 +227,7 @@ public class FallenKnightReportPopup : BaseReportPopup
             wrc.npc_score.TryGetValue(td.uid, out kill);
             // Each row is a copy of the hidden template placed under the same parent.
             GameObject obj = Utils.DuplicateGOB(defenderDetail.gameObject, defenderDetail.transform.parent);
+            pool.Add(obj);
             Icon ioc = obj.GetComponent<Icon>();
 
             ioc.SetData(portraitt, username, kill.ToString(), td.CalculatePowerLost().ToString(), lostTroopt.ToString(), td.CalculateTroopWounded().ToString(), killRate + "%");
