@@ -33,13 +33,13 @@ public class GameConfigInfo : IGameData
 	}
 	
 	/// <summary>
-	/// Parsed on every access with the current culture; throws when the stored text is not numeric.
+	/// Parsed on every access with the invariant culture; throws when the stored text is not numeric.
 	/// </summary>
 	public double Value
 	{
 		get
 		{
-			return double.Parse(_value);
+			return double.Parse(_value, System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 	
