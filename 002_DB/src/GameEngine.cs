@@ -911,7 +911,7 @@ public class GameEngine : MonoBehaviour
 			return;
 
 		Type argsType = args.ExceptionObject.GetType();
-		if (argsType != typeof(System.Exception))
+		if (!typeof(System.Exception).IsAssignableFrom(argsType))
 		{
 			return;
 		}
