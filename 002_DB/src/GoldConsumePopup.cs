@@ -67,6 +67,7 @@ public class GoldConsumePopup : Popup
 		if (onCloseButtonClick != null)
 		{
 			onCloseButtonClick();
+			onCloseButtonClick = null;
 		}
 		// Unsubscribes only when OnShow subscribed, which happens only when lefttime was positive.
 		// This keeps += and -= paired.
@@ -87,6 +88,7 @@ public class GoldConsumePopup : Popup
 			{
 				onConfirmButtonClick();
 			}
+			onCloseButtonClick = null;
 			UIManager.inst.ClosePopup(ID, null);
 		}
 		else
@@ -179,7 +181,8 @@ public class GoldConsumePopup : Popup
 	public override void OnHide(UIParameter orgParam)
 	{
 		base.OnHide(orgParam);
-		// Hiding fires the close callback and detaches the tick handler, so the Oscillator stops
+		// Hiding fires the close callback (unless it already ran or the user confirmed) and
+		// detaches the tick handler, so the Oscillator stops
 		// updating a hidden popup.
 		if (onCloseButtonClick != null)
 		{
