@@ -25,6 +25,12 @@ public class HealBusyPanel : MonoBehaviour
 
 	public void Dispose()
 	{
+		Oscillator.Instance.secondEvent -= OnSecondHandler;
+	}
+
+	private void OnDestroy()
+	{
+		Dispose();
 	}
 
     public void SetWaitState()
@@ -35,14 +41,13 @@ public class HealBusyPanel : MonoBehaviour
 		double baseTime = 0;
 
         timerHUDUIItem.gameObject.SetActive(true);
-		// This dereferences job even though job may be null, so it assumes a heal job exists
-		// whenever this panel is shown.
-		timerHUDUIItem.mJobID = job.GetJobID();
+		// The job may be null if no heal job exists when this panel is shown.
+		timerHUDUIItem.mJobID = job == null ? 0 : job.GetJobID();
 		timerHUDUIItem.mFreeTimeSecs = baseTime;
 		timerHUDUIItem.SetDetails(Utils.XLAT("time_bar_healing"), string.Empty, TimerType.TIMER_HEAL, timeLeft, totalTime, 1, null, null);
         timerHUDUIItem.gameObject.SetActive(true);
-        // This subscribes on every call. Nothing shown unsubscribes, so calling Init repeatedly
-        // adds more handlers.
+        // Any earlier subscription is removed first, so calling Init repeatedly keeps one handler.
+        Oscillator.Instance.secondEvent -= OnSecondHandler;
         Oscillator.Instance.secondEvent += OnSecondHandler;
 		// Runs once right away so the label is filled without waiting a second.
 		OnSecondHandler(0);
