@@ -32,6 +32,7 @@ public class HeroPreview : MonoBehaviour
             m_HeroInstance.transform.localPosition = Vector3.zero;
             m_HeroInstance.transform.localRotation = Quaternion.Euler(0, 180, 0);
             m_HeroInstance.transform.localScale = Vector3.one;
+            m_HeroEquipments = m_HeroInstance.GetComponent<HeroEquipments>();
             // Only the root and its direct children get the UI3D layer; deeper children keep their
             // own layer.
             m_HeroInstance.layer = LayerMask.NameToLayer("UI3D");
