@@ -270,13 +270,13 @@ public class HospitalHealDlg : Dialog
 		for (int i = 0; i < healList.Count; i++)
 		{
 			string id = healList[i].ID;
-			// Integer division by a per-unit cost of 0 would throw.
+			// A per-unit cost of 0 places no limit from that resource.
 			int heal = (int)Mathf.Min(
                 (int)cData.hospitalTroops.GetTotalCount(healList[i].ID),
-				(int)food / ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Food_Benifit,
-				(int)wood / ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Wood_Benifit,
-				(int)ore / ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Ore_Benifit,
-				(int)silver / ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Silver_Benifit);
+				AffordableCount((int)food, ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Food_Benifit),
+				AffordableCount((int)wood, ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Wood_Benifit),
+				AffordableCount((int)ore, ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Ore_Benifit),
+				AffordableCount((int)silver, ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Silver_Benifit));
 			food -= (long)(heal * ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Food_Benifit);
 			wood -= (long)(heal * ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Wood_Benifit);
 			ore -= (long)(heal * ConfigManager.inst.DB_Unit_Statistics.GetData(id).Heal_Ore_Benifit);
@@ -284,5 +284,10 @@ public class HospitalHealDlg : Dialog
 
 			healList[i].healing = heal;
 		}
+	}
+
+	private static int AffordableCount(int amount, int cost)
+	{
+		return cost == 0 ? int.MaxValue : amount / cost;
 	}
 }
