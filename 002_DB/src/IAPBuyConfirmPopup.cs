@@ -22,7 +22,7 @@ public class IAPBuyConfirmPopup : Popup
 
     private Parameter m_Parameter;
     /// <summary>
-    /// Keyed by item id, so two rewards with the same item across both groups make Add throw.
+    /// Keyed by row index, so rewards with the same item across both groups each get their own row.
     /// </summary>
     private Dictionary<int, IAPStoreContentRenderer> m_ItemList = new Dictionary<int, IAPStoreContentRenderer>();
 
@@ -117,7 +117,7 @@ public class IAPBuyConfirmPopup : Popup
             var renderer = rendererObject.GetComponent<IAPStoreContentRenderer>();
             renderer.SetData(itemInfo, value);
 
-            m_ItemList.Add(item, renderer);
+            m_ItemList.Add(m_ItemList.Count, renderer);
         }
     }
 }
