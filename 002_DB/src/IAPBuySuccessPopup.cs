@@ -24,7 +24,7 @@ public class IAPBuySuccessPopup : Popup
 
     private Parameter m_Parameter;
     /// <summary>
-    /// Keyed by item id; a duplicate item across the two groups makes Add throw.
+    /// Keyed by row order, so an item present in both groups gets its own row.
     /// </summary>
     private Dictionary<int, IAPStoreContentRenderer> m_ItemList = new Dictionary<int, IAPStoreContentRenderer>();
 
@@ -84,8 +84,8 @@ public class IAPBuySuccessPopup : Popup
 
     private void UpdateData(IAPRewardInfo rewardInfo)
     {
-        // Unlike the confirm popup, a group with null Rewards is not guarded and throws.
-        if (rewardInfo == null)
+        // As in the confirm popup, a group with null Rewards is skipped.
+        if (rewardInfo == null || rewardInfo.Rewards == null)
         {
             return;
         }
@@ -107,7 +107,7 @@ public class IAPBuySuccessPopup : Popup
             var renderer = rendererObject.GetComponent<IAPStoreContentRenderer>();
             renderer.SetData(itemInfo, value);
 
-            m_ItemList.Add(item, renderer);
+            m_ItemList.Add(m_ItemList.Count, renderer);
         }
     }
 }
