@@ -33,7 +33,9 @@ public class IAPStoreRotator : MonoBehaviour
 	{
 		IAPBuyConfirmPopup.Parameter param = new IAPBuyConfirmPopup.Parameter();
 		// Index comes from the checked knob; with no knob checked it is -1.
-		param.package = m_Packages[GetSelectedIndex()];
+		int index = GetSelectedIndex();
+		if (index < 0) return;
+		param.package = m_Packages[index];
 		UIManager.inst.OpenPopup("IAPBuyConfirmPopup", param);
 	}
 
