@@ -98,9 +98,10 @@ public class IconGroup:MonoBehaviour
     {
         for (int i = 0; i < list.Count; i++)
         {
-            // Each icon's texture is released before the icon goes back to the pool.
+            // Each icon's texture is released; only pooled icons go back to the pool, the preset ones stay.
             list[i].Dispose();
-            pools.Release(list[i].gameObject);
+            if (i >= icons.Length)
+                pools.Release(list[i].gameObject);
         }
 
         if(table != null){
