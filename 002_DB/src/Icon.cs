@@ -92,9 +92,11 @@ public class ComplexTypeIcon:MonoBehaviour
         NGUITools.SetActive(gameObjectIcon,true);
         if (go != null)
         {
-            // Only the texture icon is released here; children added earlier under gameObjectIcon
-            // stay in place.
+            // The texture icon is released and children added earlier under gameObjectIcon
+            // are removed.
             Clear();
+            for (int i = gameObjectIcon.transform.childCount - 1; i >= 0; i--)
+                Destroy(gameObjectIcon.transform.GetChild(i).gameObject);
             GameObject resGo= NGUITools.AddChild(gameObjectIcon, go);
             resGo.GetComponent<UI2DSprite>().depth = 3;
             var sprite = resGo.GetComponent<UI2DSprite>();
