@@ -23,6 +23,7 @@ public class InfoBoard : MonoBehaviour
 		boardwidth = (int)banner.printedSize.x;
 		// The board adds 85 px of padding around the measured text width.
 		board.width = boardwidth + 85;
+		Oscillator.Instance.secondEvent -= Ticks;
 		Oscillator.Instance.secondEvent += Ticks;
 		// Starts the hide coroutine at once, so the banner is hidden until the first cycle begins.
 		OnShiftComplete();
@@ -50,6 +51,11 @@ public class InfoBoard : MonoBehaviour
 	void OnShiftComplete()
 	{
 		StartCoroutine(HideHint());
+	}
+
+	void OnDestroy()
+	{
+		Oscillator.Instance.secondEvent -= Ticks;
 	}
 
 	IEnumerator HideHint()
