@@ -158,4 +158,9 @@ public class InteractiveTimerBar : MonoBehaviour
 	{
 		mCancelTimerPopup.SetActive(false);
 	}
+
+	void OnDestroy()
+	{
+		MessageHub.inst.GetPortByAction("job_complete").RemoveEvent(OnJobCompleted);
+	}
 }
