@@ -48,6 +48,8 @@ public class ItemComposePopup:Popup{
 
     void ArrangeItems()
     {
+        ClearClones(scrollroot.transform);
+        ClearClones(notscrollroot.transform);
         // More than three ingredients use the scrolling grid. Three or fewer use the fixed grid.
         if (composeInfo.ComposeItems.Count > 3)
         {
@@ -63,8 +65,21 @@ public class ItemComposePopup:Popup{
             itemsless.SetActive(true);
             GenerateItems(notscrollroot.transform);
         }
-        // The template is hidden only after cloning, so the clones copy its active state.
+        // The template is hidden after cloning; each clone is activated when it is created.
         itemtemplate.gameObject.SetActive(false);
+    }
+
+    private void ClearClones(Transform parent)
+    {
+        for (int i = parent.childCount - 1; i >= 0; i--)
+        {
+            Transform child = parent.GetChild(i);
+            if (child != itemtemplate.transform)
+            {
+                child.parent = null;
+                GameObject.Destroy(child.gameObject);
+            }
+        }
     }
 
     void GenerateItems(Transform parent)
@@ -82,6 +97,7 @@ public class ItemComposePopup:Popup{
                 sb.Append("[-]");
             }
             GameObject obj = GameObject.Instantiate(itemtemplate.gameObject) as GameObject;
+            obj.SetActive(true);
             obj.transform.parent = parent;
             obj.transform.localScale = Vector3.one;
             obj.GetComponent<Icon>().SetData(have.ImagePath,new string[]{sb.ToString()});
