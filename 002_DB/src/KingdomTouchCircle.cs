@@ -206,11 +206,10 @@ public class KingdomTouchCircle : SceneUI {
             // local player's own uid hides it.
             if (para.tData.OwnerID != PlayerData.inst.uid && para.tData.OwnerID != 0) {
                 ownerG.SetActive(true);
-                // This assumes the owner is in the user DB; occupant is dereferenced without a
-                // null check.
+                // The owner may be missing from the user DB; then the owner text stays blank.
                 DB.UserData occupant = DB.DBManager.inst.DB_User.Get(para.tData.OwnerID);
                 string allianceName = null;
-                if (occupant.allianceId != 0) {
+                if (occupant != null && occupant.allianceId != 0) {
                     var occupantAlliance = DB.DBManager.inst.DB_Alliance.Get(occupant.allianceId);
                     if (occupantAlliance != null) {
                         allianceName = occupantAlliance.allianceAcronym;
@@ -219,7 +218,7 @@ public class KingdomTouchCircle : SceneUI {
 
                 string strOccupant = " ";
                 if (allianceName == null) {
-                    strOccupant = occupant.userName;
+                    strOccupant = occupant != null ? occupant.userName : " ";
                 }
                 else {
                     strOccupant = "(" + allianceName + ")" + occupant.userName;
