@@ -178,6 +178,7 @@ public class LeaderBoardDetailDlg : UI.Dialog
 
         RankData rank = RankData.Parse(sources["mine"] as Hashtable);
 
+        _datas.RemoveAll(d => d.Rank == rank.Rank && d.UID == rank.UID && d.Name == rank.Name);
         _datas.Add(rank);
         // Overrides any rank ParseData found in the list, because the server's "mine" entry is the
         // caller's own.
@@ -274,7 +275,7 @@ public class LeaderBoardDetailDlg : UI.Dialog
 
     public override void OnClose(UIControler.UIParameter orgParam)
     {
-        base.OnHide(orgParam);
+        base.OnClose(orgParam);
         Clear();
         m_DraggableCamera.gameObject.SetActive(false);
     }
@@ -307,6 +308,7 @@ public class LeaderBoardDetailDlg : UI.Dialog
 
     void CreateLegendItems()
     {
+        Clear();
         totalNum = _datas.Count;
 
         for (int i = 0; i < totalNum; ++i)
