@@ -59,8 +59,26 @@ public class ConfigLegendTower
 	{		
 		ConfigParse parse = new ConfigParse();
         parse.Parse<LegendTowerInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
-		// Created empty here and not filled from the parsed rows.
+		// Grouped by tower type from the parsed rows, each list sorted by reqHeroPower.
 		towerList = new Dictionary<string, List<LegendTowerInfo>>();
+		foreach (LegendTowerInfo info in datas.Values)
+		{
+			if (info.type == null)
+			{
+				continue;
+			}
+			List<LegendTowerInfo> list;
+			if (!towerList.TryGetValue(info.type, out list))
+			{
+				list = new List<LegendTowerInfo>();
+				towerList[info.type] = list;
+			}
+			list.Add(info);
+		}
+		foreach (List<LegendTowerInfo> list in towerList.Values)
+		{
+			list.Sort();
+		}
 	}
 
 	public LegendTowerInfo GetData(string id)
