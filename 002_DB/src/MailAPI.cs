@@ -248,7 +248,7 @@ public class MailAPI
                 }
             }
 
-            if (callBack != null)
+            if (ret && callBack != null)
             {
                 callBack();
             }
