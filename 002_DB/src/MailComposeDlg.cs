@@ -108,6 +108,10 @@ public class MailComposeDlg : Dialog
             controller.ValidateRecipient(recipentsArray, (succeeded, response) =>
             {
                 Hashtable result = response as Hashtable;
+                if (result == null)
+                {
+                    return;
+                }
 
                 string message = string.Empty;
                 List<string> verifiedRecipients = new List<string>();
@@ -325,6 +329,8 @@ public class MailComposeDlg : Dialog
         if (sender.recipient.text == string.Empty)
         {
             recipients.RemoveAt(index);
+            recipientEntries.RemoveAt(index);
+            GameObject.Destroy(sender.gameObject);
         }
         else
         {
