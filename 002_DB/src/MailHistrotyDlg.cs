@@ -207,7 +207,9 @@ public class MailHistrotyDlg : Dialog
 
     private void OnMailGet(AbstractMailEntry entry)
     {
+        mail.mailUpdated -= OnMailUpdated;
         mail = entry;
+        mail.mailUpdated += OnMailUpdated;
 
         UpdateUI();
     }
@@ -229,7 +231,9 @@ public class MailHistrotyDlg : Dialog
     {
         // After sending, the thread is reloaded from the controller's cache, because the stored
         // entry holds the new reply.
+        mail.mailUpdated -= OnMailUpdated;
         mail = controller.mailsById[mail.mailID];
+        mail.mailUpdated += OnMailUpdated;
         inputLabel.value = string.Empty;
         contentLabel.text = string.Empty;
   UpdateUI();
