@@ -681,7 +681,7 @@ namespace March
 
                 Debug.Log(Utils.Object2Json(orgData));
 
-                if (resultData.ContainsKey("job_id"))
+                if (resultData != null && resultData.ContainsKey("job_id"))
                 {
                     long jobId = 0;
                     if (long.TryParse(resultData["job_id"].ToString(), out jobId))
@@ -802,7 +802,7 @@ namespace March
             {
                 Hashtable resultData;
                 DatabaseTools.CheckAndParseOrgData(orgData, out resultData);
-                if (resultData.ContainsKey("rally"))
+                if (resultData != null && resultData.ContainsKey("rally"))
                 {
                     Hashtable rallyHashtable;
                     DatabaseTools.CheckAndParseOrgData(resultData["rally"], out rallyHashtable);
@@ -851,7 +851,7 @@ namespace March
                 {
                     Hashtable resultData;
                     DatabaseTools.CheckAndParseOrgData(orgData, out resultData);
-                    if (resultData.ContainsKey("rally"))
+                    if (resultData != null && resultData.ContainsKey("rally"))
                     {
                         Hashtable rallyHashtable;
                         DatabaseTools.CheckAndParseOrgData(resultData["rally"], out rallyHashtable);
