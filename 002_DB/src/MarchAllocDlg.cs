@@ -325,8 +325,11 @@ public class MarchAllocDlg : Dialog
         {
             case MarchType.startRally:
             case MarchType.startGveRally:
-                // Every refresh resets the rally wait to the first option.
-                data.setTimeIndex = 0;
+                // The first refresh after opening resets the rally wait to the first option.
+                if (data.isInit)
+                {
+                    data.setTimeIndex = 0;
+                }
                 panel.timePopup.onSetTime = OnSetTime;
                 break;
             case MarchType.joinRally:
