@@ -7,7 +7,7 @@ public class DarkKnightView : MarchView {
     }
 
     /// <summary>
-    /// Does the same as the base Action: it clears the action flag and does not start an attack.
+    /// Unlike the base Action, it clears the action flag and does not start an attack.
     /// </summary>
     public override void Action(int actionIndex, Vector3 deltaPos, float radius)
     {

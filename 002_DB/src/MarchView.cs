@@ -122,7 +122,7 @@ public class MarchView : MonoBehaviour{
 
     public virtual void Action(int actionIndex, Vector3 deltaPos, float radius = 1){
         if (gameObject.activeSelf && animator != null) {
-            animator.SetBool(ACTION_COMMANDER, false);
+            animator.SetBool(ACTION_COMMANDER, true);
         }
     }
     public virtual void Dispose() {
