@@ -774,6 +774,7 @@ public class MarchViewControler : MonoBehaviour
                 // The first display fades in at the current march speed; later calls just show the
                 // model.
                 _marchView.FadeIn(pos,this.GetMarchSpeed(),true);
+                isShow = true;
             }
         }
         SetPosition(pos);
