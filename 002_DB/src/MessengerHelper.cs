@@ -9,11 +9,15 @@ using UnityEngine;
 public sealed class MessengerHelper : MonoBehaviour {
     void Awake()
     {
-        // Keeping this object across scene loads means Messenger cleanup runs when it is disabled
-        // or destroyed, including on quit.
+        // Keeping this object across scene loads means Messenger cleanup runs on each level load
+        // and when it is disabled or destroyed, including on quit.
         DontDestroyOnLoad(gameObject);
     }
     public void OnDisable()
+    {
+        Messenger.Cleanup();
+    }
+    void OnLevelWasLoaded(int level)
     {
         Messenger.Cleanup();
     }
