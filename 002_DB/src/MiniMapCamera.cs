@@ -284,9 +284,10 @@ public class MiniMapCamera : MonoBehaviour {
         if (m_CameraState == CameraState.ZOOMING) {
             Vector3 scale = RootNode.transform.localScale;
 
-            // Once the threshold is reached, OnClicked is called on every fixed step for as long
-            // as the state stays ZOOMING.
+            // Once the threshold is reached, the state returns to IDLE and OnClicked is called
+            // once.
             if (scale.x >= SCALE_THRESHOLD) {
+                m_CameraState = CameraState.IDLE;
                 if (OnClicked != null) {
                     OnClicked(m_Location);
                 }
