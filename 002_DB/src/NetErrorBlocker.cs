@@ -93,46 +93,50 @@ public class NetErrorBlocker : SystemBlocker
 	}
 
 	/// <summary>
-	/// The blocker hides first, then the handler runs, then m_Parameter is cleared. Each parameter
+	/// The blocker hides first, then m_Parameter is cleared, then the handler runs. Each parameter
 	/// set therefore serves one press, and the next OnShow must supply a new one.
 	/// </summary>
 	public void OnCloseHandler()
 	{
 		Close();
-		if (m_Parameter.closeHandler != null)
-		{
-			m_Parameter.closeHandler();
-		}
+		Parameter param = m_Parameter;
 		m_Parameter = null;
+		if (param.closeHandler != null)
+		{
+			param.closeHandler();
+		}
 	}
 
 	public void OnYesHandler()
 	{
 		Close();
-		if (m_Parameter.noHandler_left != null)
-		{
-			m_Parameter.noHandler_left();
-		}
+		Parameter param = m_Parameter;
 		m_Parameter = null;
+		if (param.noHandler_left != null)
+		{
+			param.noHandler_left();
+		}
 	}
 
 	public void OnNoHandler()
 	{
 		Close();
-		if (m_Parameter.yesOrOkHandler_right != null)
-		{
-			m_Parameter.yesOrOkHandler_right();
-		}
+		Parameter param = m_Parameter;
 		m_Parameter = null;
+		if (param.yesOrOkHandler_right != null)
+		{
+			param.yesOrOkHandler_right();
+		}
 	}
 
 	public void OnCenterHandler()
 	{
 		Close();
-		if (m_Parameter.yesOrOkHandler_right != null)
-		{
-			m_Parameter.yesOrOkHandler_right();
-		}
+		Parameter param = m_Parameter;
 		m_Parameter = null;
+		if (param.yesOrOkHandler_right != null)
+		{
+			param.yesOrOkHandler_right();
+		}
 	}
 }
