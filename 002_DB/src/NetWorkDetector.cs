@@ -364,8 +364,8 @@ public class NetWorkDetector
 
     /// <summary>
     /// The tutorial is resumed and displayTip cleared before the queued handlers run. A handler
-    /// that fails again can then call RetryTip and open a new box, and its handler lands in
-    /// tipsHandler while the loop is still iterating, so it is also run and then cleared.
+    /// that fails again can then call RetryTip and open a new box, and its handler stays queued
+    /// in tipsHandler for that box.
     /// </summary>
     void RetryAgain()
     {
@@ -377,11 +377,12 @@ public class NetWorkDetector
         displayTip = false;
         if (tipsHandler.Count > 0)
         {
-            for (int i = 0; i < tipsHandler.Count; i++)
-            {
-                tipsHandler[i]();
-            }
+            List<Action> handlers = new List<Action>(tipsHandler);
             tipsHandler.Clear();
+            for (int i = 0; i < handlers.Count; i++)
+            {
+                handlers[i]();
+            }
         }
     }
 
