@@ -95,10 +95,9 @@ public class NotificationManager
 
     /// <summary>
     /// An empty id always passes, as used by the return-back reminders. A type switched off blocks
-    /// it. For an id with a send limit, the first check only records nothing, and later checks
-    /// count each pass. For example, with the limit 1 for "resource_building_full", sendTime is
-    /// only created by AddSendTimeCount, which is never reached before it exists, so that id passes
-    /// repeatedly until Clear.
+    /// it. For an id with a send limit, each actual send is counted, and once the count reaches the
+    /// limit the id is blocked until Clear. For example, with the limit 1 for
+    /// "resource_building_full", only one reminder is sent until Clear.
     /// </summary>
     bool CheckIDCanSend(string id)
     {
@@ -124,10 +123,6 @@ public class NotificationManager
             }
             if (sendTime.ContainsKey(id))
             {
-                if (sendTime[id] < sendCount[id])
-                {
-                    AddSendTimeCount(id);
-                }
                 return sendTime[id] < sendCount[id];
             }
         }
@@ -204,6 +199,7 @@ public class NotificationManager
                 // Android Start service
                 nativeObj.Call("startNotificationSerivce");
                 ANDRIOD_REQUEST_CODE = UnityEngine.PlayerPrefs.GetInt("notification_request_code");
+                Clear();
             }
             
         }
@@ -263,6 +259,10 @@ public class NotificationManager
         {
             data.Data = "Test~~~Notification Data~!!!";
             nativeObj.Call("sendNotification", data.MessageName, data.MessageTitle, data.Message, data.Data, data.RemainTime);
+            if (!string.IsNullOrEmpty(data.ID))
+            {
+                AddSendTimeCount(data.ID);
+            }
             // The native side updates REQUEST_CODE after each send. It is saved so the next Clear,
             // even in a later session, can cancel these alarms.
             ANDRIOD_REQUEST_CODE = nativeObj.GetStatic<int>("REQUEST_CODE");
