@@ -13,6 +13,7 @@ public class PVPEncounterBanner : SpriteBanner
     int         m_Level;
     bool        m_UpdateAnchor = false;
     TileData    m_TileData;
+    float       m_GveOffset = 0f;
 
     override public void UpdateUI(TileData tile)
     {
@@ -63,13 +64,15 @@ public class PVPEncounterBanner : SpriteBanner
                 pos.x -= 0.5f * m_Circle.width;
                 m_Circle.transform.localPosition = pos;
             }
-            // GVE camp banners are lowered 80 units each time the text changes; the offset is
-            // applied to the current position.
-            if (m_TileData != null && m_TileData.TileType == TileType.GveCamp)
+            // GVE camp banners are lowered 80 units; the applied offset is tracked so it is
+            // applied only once relative to the unshifted position.
+            float offset = (m_TileData != null && m_TileData.TileType == TileType.GveCamp) ? 80f : 0f;
+            if (offset != m_GveOffset)
             {
                 var oldlocal = transform.localPosition;
-                oldlocal.y -= 80;
+                oldlocal.y += m_GveOffset - offset;
                 transform.localPosition = oldlocal;
+                m_GveOffset = offset;
             }
         }
     }
