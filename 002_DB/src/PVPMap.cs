@@ -1164,7 +1164,8 @@ public class PVPMap : MonoBehaviour
             paramater.Uid = m_SelectedTile.OwnerID;
             paramater.TaxPercent = marketInfo.Benefit_Value_2;
             paramater.MaxResourceLoad = ConfigManager.inst.DB_BenefitCalc.GetFinalData((int)marketInfo.Benefit_Value_1, "calc_trade_capacity");
-            paramater.TargetLocation = city.cityLocation;
+            // Without the city's record loaded, the selected tile's own location stands in.
+            paramater.TargetLocation = city != null ? city.cityLocation : m_SelectedTile.Location;
             UIManager.inst.OpenPopup("AllianceSendTradePopup", paramater);
         }
         else
