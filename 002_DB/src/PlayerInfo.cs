@@ -42,8 +42,8 @@ public class PlayerInfo
 	
 	public void decodeFromString(string data)
 	{
-		// Empty fields are removed, so later fields move into their positions.
-		string[] value = data.Split(new char[]{','}, System.StringSplitOptions.RemoveEmptyEntries);
+		// Empty fields are kept, so later fields stay in their positions.
+		string[] value = data.Split(new char[]{','}, System.StringSplitOptions.None);
 		if (value.Length > 0) {
 			// If parsing fails, uid becomes 0.
 			long.TryParse(value[0], out uid);
