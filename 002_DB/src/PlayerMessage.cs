@@ -75,13 +75,12 @@ public class PlayerMessage : AbstractMailEntry
     }
 
     /// <summary>
-    /// Appends to the cache. If the cache is empty, a later GetPlayerMessageEntries call will not
-    /// parse the body.
+    /// Appends to the cache. If the cache is empty, the body is parsed first.
     /// </summary>
     public void AddMessageEntries(PlayerMessageEntry entry)
     {
         if (playerMessageEntries == null)
-            playerMessageEntries = new List<PlayerMessageEntry>();
+            GetPlayerMessageEntries();
         playerMessageEntries.Add(entry);
         if (mailUpdated != null)
             mailUpdated();
