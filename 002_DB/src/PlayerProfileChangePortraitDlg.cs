@@ -44,9 +44,9 @@ public class PlayerProfileChangePortraitDlg : UI.Dialog
                 Vector3 center1pos = t.InverseTransformPoint(center);
                 if (Mathf.Abs((pppr1pos - center1pos).x) < 300)
                 {
-                    // Throws if nothing has been centred yet, because currentRender stays null
-                    // until Resresh first runs.
-                    if (currentRender.index != pppr.index)
+                    // currentRender stays null until Resresh first runs, so the first render in
+                    // range then becomes current.
+                    if (currentRender == null || currentRender.index != pppr.index)
                     {
                         pppr.HighLight();
                         currentRender = pppr;
