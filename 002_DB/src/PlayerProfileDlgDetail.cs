@@ -148,6 +148,7 @@ public class PlayerProfileDlgDetail : Dialog
     private void UpdateBtns()
     {
         DB.UserData userData = DBManager.inst.DB_User.Get(uid);
+        btn1.isEnabled = true;
         // With a target in an alliance, the button opens either the player's own alliance dialog
         // or a view of the other alliance.
         if(userData.allianceId != 0)
@@ -195,6 +196,15 @@ public class PlayerProfileDlgDetail : Dialog
 
     private void UpdateTable(Hashtable args)
     {
+        for (int i = detailTable.transform.childCount - 1; i >= 0; i--)
+        {
+            GameObject old = detailTable.transform.GetChild(i).gameObject;
+            if (old != contentTemplate.gameObject && old != titleTemplate.gameObject)
+            {
+                old.SetActive(false);
+                UnityEngine.Object.Destroy(old);
+            }
+        }
         // The self view gets six sections, while another player only gets combat stats.
         if(uid == PlayerData.inst.uid)
         {
