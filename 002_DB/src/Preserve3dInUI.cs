@@ -11,7 +11,14 @@ public class Preserve3dInUI : MonoBehaviour {
         // Detaching keeps the object out of the UI parent's transform, while _parent still drives
         // its active state below.
         this.transform.parent = null;
+        // Runs every frame even while this object is inactive, so it can be shown again.
+        Canvas.willRenderCanvases += LateUpdate;
 	}
+
+    void OnDestroy()
+    {
+        Canvas.willRenderCanvases -= LateUpdate;
+    }
 
     void LateUpdate()
     {

@@ -53,6 +53,20 @@ namespace UnityEngine
 		}
 	}
 
+	public class Canvas : Behaviour
+	{
+		public delegate void WillRenderCanvases();
+
+		/// <summary>Raised once a frame, after LateUpdate, where Unity gets ready to draw.</summary>
+		public static event WillRenderCanvases willRenderCanvases;
+
+		internal static void SendWillRenderCanvases()
+		{
+			if (willRenderCanvases != null)
+				willRenderCanvases();
+		}
+	}
+
 	public class Renderer : Component
 	{
 		Material own;

@@ -65,6 +65,7 @@ namespace UnityEngine
 			StepRoutines(false);
 			Animator.UpdateAll(Time.deltaTime);
 			CallAll("LateUpdate");
+			Canvas.SendWillRenderCanvases();
 			StepRoutines(true);
 			RunDestroyQueue(false);
 			Time.EndFrame();
