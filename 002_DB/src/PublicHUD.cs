@@ -275,6 +275,9 @@ public class PublicHUD : UI.Hud
         {
             GameEngine.Instance.events.onResourceClicked -= OnResourceClicked;
             GameEngine.Instance.events.onItemClicked -= OnItemClicked;
+            GameEngine.Instance.events.onHeroStatChanged -= OnHeroStatChanged;
+            GameEngine.Instance.events.onResearchStateChanged -= OnResearchStateChanged;
+            GameEngine.Instance.events.onPlayerStatChanged -= OnPlayerPowerChanged;
         }
 
 		WatchtowerUtilities.onAdded -= OnMarchAdded;
@@ -296,6 +299,12 @@ public class PublicHUD : UI.Hud
 		MessageHub.inst.GetPortByAction("job_complete").RemoveEvent(OnJobCompleted);
 		IAPStorePackagePayload.Instance.OnPurchaseSucceed -= OnPaymentSuccess;
 		AllianceManager.Instance.onPushHelpResponse -= OnPushHelpResponse;
+		DBManager.inst.DB_User.onDataUpdate -= OnPlayerStatChanged;
+		DBManager.inst.DB_City.onDataChanged -= OnCityStatChanged;
+		if (CityManager.inst != null)
+		{
+			CityManager.inst.onResourcesUpdated -= OnResourcesUpdated;
+		}
 
 		// mGroupQuestBtn is initialised in InitPublic and disposed here, so it is assumed to be
 		// assigned for the whole life of the HUD.
@@ -812,26 +821,8 @@ public class PublicHUD : UI.Hud
 
 		onEventsBtnPressed += ActivityManager.Intance.ShowTimeLimitActivity;
 	    
-		// This lambda is never unsubscribed, since an anonymous handler cannot be removed with -=
-		// later.
-		GameEngine.Instance.events.onPlayerStatChanged += (Events.PlayerStatChangedArgs obj) =>
-		{
-			Events.PlayerStatChangedArgs args = (Events.PlayerStatChangedArgs)(obj);
-			if (args.Stat == Events.PlayerStat.Power)
-			{
-
-				// A gain runs the collect animation with the gained amount; a loss plays the
-				// lowered power effect; a change of zero does nothing.
-				if (args.Delta > 0)
-				{
-					RewardsCollectionAnimator.Instance.CollectPower((int)args.Delta, false);
-				}
-				else if (args.Delta < 0)
-				{
-					VfxManager.Instance.CreateAndPlay("Prefab/VFX/fx_Power_lower", heroMiniDlg.effectroot);
-				}
-			}
-		};
+		// A named handler is used so that OnFinalize can remove it with -=.
+		GameEngine.Instance.events.onPlayerStatChanged += OnPlayerPowerChanged;
 
 		//Update Stronghold resource
 		CityManager cm = CityManager.inst;
@@ -859,6 +850,24 @@ public class PublicHUD : UI.Hud
 
         WatchtowerBtn.gameObject.SetActive(false);
     }
+	private void OnPlayerPowerChanged(Events.PlayerStatChangedArgs obj)
+	{
+		Events.PlayerStatChangedArgs args = (Events.PlayerStatChangedArgs)(obj);
+		if (args.Stat == Events.PlayerStat.Power)
+		{
+
+			// A gain runs the collect animation with the gained amount; a loss plays the
+			// lowered power effect; a change of zero does nothing.
+			if (args.Delta > 0)
+			{
+				RewardsCollectionAnimator.Instance.CollectPower((int)args.Delta, false);
+			}
+			else if (args.Delta < 0)
+			{
+				VfxManager.Instance.CreateAndPlay("Prefab/VFX/fx_Power_lower", heroMiniDlg.effectroot);
+			}
+		}
+	}
 	public void SetGold(long gold)
 	{
 		this.mGoldValue.text = Utils.FormatThousands(gold.ToString());
@@ -1001,11 +1010,11 @@ public class PublicHUD : UI.Hud
 	}
 
 	/// <summary>
-	/// With the engine unavailable but not shutting down, the body still runs.
+	/// With the engine unavailable or shutting down, nothing is done.
 	/// </summary>
 	public void SwitchToPart(GAME_LOCATION nextLocation)
 	{
-	    if(!GameEngine.IsAvailable && GameEngine.IsShuttingDown)
+	    if(!GameEngine.IsAvailable || GameEngine.IsShuttingDown)
 	    {
 	        return;
 	    }
