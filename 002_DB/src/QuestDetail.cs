@@ -101,9 +101,10 @@ public class QuestDetail : MonoBehaviour
     /// </summary>
     public void SetData ( long questId )
     {
-        questData = DBManager.inst.DB_Quest.Get(questId);
-        if (questData != null)
+        QuestData2 data = DBManager.inst.DB_Quest.Get(questId);
+        if (data != null)
         {
+            questData = data;
             Setup();
         }
     }
