@@ -63,13 +63,28 @@ public class QuestEmpireDetailsDlg : Dialog
     }
 
     /// <summary>
-    /// This only forgets the slots; the reward objects stay under their tables until the dialog
-    /// itself is torn down.
+    /// Destroys the reward objects under their tables and forgets the slots.
     /// </summary>
     private void DestroyRewards()
     {
         if (_items.Count > 0)
         {
+            for (int i = 0; i < _items.Count; ++i)
+            {
+                if (_items[i] == null)
+                {
+                    continue;
+                }
+                Transform t = _items[i].transform;
+                while (t.parent != null && t.parent != normalRewardContainer.transform && t.parent != itemRewardContainer.transform)
+                {
+                    t = t.parent;
+                }
+                if (t.parent != null)
+                {
+                    NGUITools.Destroy(t.gameObject);
+                }
+            }
             _items.Clear();
         }
     }
