@@ -108,6 +108,7 @@ public class ReinforceAllocPopup : MonoBehaviour
         if (result)
         {
             var data = orgData as Hashtable;
+            totalCapacity = 0;
 
             if (data.ContainsKey("capacity_info"))
             {
@@ -120,8 +121,8 @@ public class ReinforceAllocPopup : MonoBehaviour
                     }
                     if (data.ContainsKey("capacity"))
                     {
-                        // totalCapacity is a field and is not reset here, so a reply without
-                        // capacity keeps the value from an earlier reply.
+                        // totalCapacity is reset for each successful reply, so a reply without
+                        // capacity leaves it at 0.
                         totalCapacity = int.Parse(data["capacity"].ToString());
                     }
                 }
