@@ -163,7 +163,8 @@ public class RenameCity : MonoBehaviour
         Hashtable hashtable = Utils.Hash("buy", buy, "name", mCityNameInput.value);
         ItemBag.Instance.UseItem(idNumber, 1, hashtable, (bool ret, object arg2) => 
         { 
-            // The callback sets the name without looking at the result flag.
+            if (!ret)
+                return;
             CityManager.inst.SetCityName(mCityNameInput.value);
             gameObject.SetActive(false);
             UIManager.inst.toast.Show(Utils.XLAT("CITY_RENAMED_TOAST_MSG"), null, 4f, false);
@@ -178,6 +179,8 @@ public class RenameCity : MonoBehaviour
 
         ItemBag.Instance.BuyAndUseShopItem(CHANGE_NAME_SHOPITEM_ID, hashtable, (arg1, arg2) =>
         {
+            if (!(bool)arg1)
+                return;
             CityManager.inst.SetCityName(mCityNameInput.value);
             UIManager.inst.BackToPreDlg();
             UIManager.inst.toast.Show(Utils.XLAT("CITY_RENAMED_TOAST_MSG"), null, 4f, false);
