@@ -103,8 +103,7 @@ public class ResearchBaseDlg : UI.Dialog
 			
 			long jobHandleID = ResearchManager.inst.GetJobId(currentLevel);
 			JobHandle job = JobManager.Instance.GetJob(jobHandleID);
-			// A missing job shows zero time, but handle.LeftTime() further down still dereferences
-			// the same job.
+			// A missing job shows zero time.
 			double leftTime = job == null ? 0 : job.LeftTime();
 			double totalTime = job == null ? 0 : job.Duration();
 			double freeTime = 0;
@@ -114,8 +113,8 @@ public class ResearchBaseDlg : UI.Dialog
 			timerHUDUIItem.mFreeTimeSecs = freeTime;
 			timerHUDUIItem.SetDetails("researching", string.Empty, TimerType.TIMER_RESEARCH, leftTime, totalTime, 1, null, null);
 
-			// Subscribed on every refresh and removed only once in OnHide. A data change while the
-			// dialog is shown therefore adds another handler.
+			// Removed before subscribing so repeated refreshes keep a single handler.
+			Oscillator.Instance.secondEvent -= OnSecondHandler;
 			Oscillator.Instance.secondEvent += OnSecondHandler;
 			OnSecondHandler(0);
 
@@ -123,7 +122,7 @@ public class ResearchBaseDlg : UI.Dialog
 
 			Hashtable ht = new Hashtable();
 			JobHandle handle = JobManager.Instance.GetJob(jobHandleID);
-			int origintime = handle.LeftTime();
+			int origintime = handle == null ? 0 : handle.LeftTime();
 			
 			int time = origintime;
 			
@@ -162,7 +161,7 @@ public class ResearchBaseDlg : UI.Dialog
 			
 			Hashtable ht = new Hashtable();
 			JobHandle handle = JobManager.Instance.GetJob(jobHandleID);
-			int origintime = handle.LeftTime();
+			int origintime = handle == null ? 0 : handle.LeftTime();
 			
 			int time = origintime;
 			
