@@ -725,7 +725,7 @@ public class ResearchDetailDlg : UI.Dialog
 		}
 		else
 		{			
-			SendRequest();
+			SendRequest(instant ? instBuildAmount : 0);
 		}		
 	}
 
