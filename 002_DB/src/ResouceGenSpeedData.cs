@@ -70,7 +70,8 @@ public class ResouceGenSpeedData
 		var building = ConfigManager.inst.DB_Building.GetData(mBuildingItem.mType, mBuildingItem.mLevel);
         // Converts the configured hourly output to per second, e.g. 3600 per hour gives 1.
         baseGenSpeed = building.GenerateInHour/ONE_HOUR;
-		// Only the first gen_boost entry is used; without one the previous boost value is kept.
+		// Only the first gen_boost entry is used; without one the boost is 0.
+		gen_boost = 0;
 		foreach(var en in  mBuildingItem.inBuildingData)
 		{
 			if ("gen_boost" == en.type)
