@@ -73,6 +73,10 @@ public class RewardNormalItem : MonoBehaviour {
     public void SetData(int count, RewardType type = RewardType.none)
     {
         rewardName.text = count.ToString();
+        if (type != RewardType.none)
+        {
+            rewardType = type;
+        }
         // The widget kind is picked only while DisplayType is still None; once set, later calls
         // keep it even for a different reward type.
         SetDisplaytype(type);
