@@ -37,7 +37,7 @@ public class ScoutReportContent {
 	/// "boost" list.
 	/// </summary>
 	public void SummarizeDefendBoost(ref DefendInfo.Data did){
-		if(battle_boost.Count != 0){
+		if(battle_boost != null && battle_boost.Count != 0){
 			did.tier = new Dictionary<string, List<ScoutBar.Data>>();
 			List<ScoutBar.Data> resList = new List<ScoutBar.Data>();
 			did.tier.Add("boost", resList);
