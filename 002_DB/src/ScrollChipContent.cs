@@ -160,6 +160,7 @@ public class ScrollChipContent : MonoBehaviour
     {
         // Combines one scroll. On success the reply's "item_property_id" names the scroll config
         // shown in the result popup.
+        var selectedChipInfo = current.chipInfo;
         EquipmentManager.Instance.CombinScroll(current.chipInfo.internalId, 1, (arg1, arg2) =>
         {
             if (arg1)
@@ -172,7 +173,7 @@ public class ScrollChipContent : MonoBehaviour
                 UIManager.inst.OpenPopup("Equipment/SynthesizeSuccessfullyPopup", new ScrollChipSynthesizeSuccessfullyPopup.Parameter()
                 {
                     scrollInfo = info,
-                    scrollChipInfo = current.chipInfo,
+                    scrollChipInfo = selectedChipInfo,
                     OnViewScroll = (int obj) =>
                     {
                         GetComponentInParent<EquipmentTreasuryDlg>().ViewScroll(obj);
