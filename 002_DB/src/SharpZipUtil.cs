@@ -42,9 +42,9 @@ public class SharpZipUtil
                 stream.Close();
             }
         }
-        catch(System.Exception)
+        catch(System.Exception ex)
         {
-
+            UnityEngine.Debug.LogException(ex);
         }
     }
 
