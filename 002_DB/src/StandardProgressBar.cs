@@ -66,6 +66,7 @@ public class StandardProgressBar : MonoBehaviour
             Enabled(true);
         }
         this.CurrentCount = initcount;
+        UpdateBarUI(CurrentCount);
     }
 
     public void Enabled(bool sts)
