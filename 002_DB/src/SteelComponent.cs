@@ -11,9 +11,13 @@ public class SteelComponent : MonoBehaviour
     private void OnEnable()
     {
         current.text = Utils.FormatThousands(PlayerData.inst.userData.currency.steel.ToString());
-        // Subscribes on every enable and nothing unsubscribes, so each re-enable adds another
-        // handler.
+        // Subscribes on every enable; OnDisable removes the handler again.
         DB.DBManager.inst.DB_User.onDataUpdate += OnPlayerStatChanged;
+    }
+
+    private void OnDisable()
+    {
+        DB.DBManager.inst.DB_User.onDataUpdate -= OnPlayerStatChanged;
     }
 
     private void OnDestroy()
