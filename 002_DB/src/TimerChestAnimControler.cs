@@ -42,8 +42,8 @@ public class TimerChestAnimControler
         if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode) return;
 
         state = State.coming;
-        //wait show time out
-        GameEngine.Instance.StartCoroutine("Arrived");
+        //show arrived state
+        Arrived();
     }
 
     public void Leaving()
