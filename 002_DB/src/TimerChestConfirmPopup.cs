@@ -41,7 +41,12 @@ public class TimerChestConfirmPopup : Popup
     public void OnButtonClick()
     {
         // Uses the item cached in OnShow. If OnShow returned early or the lookup failed, itemInfo
-        // is null here and this throws.
+        // is null here and the popup just closes.
+        if (this.itemInfo == null)
+        {
+            UIManager.inst.ClosePopup(ID, null);
+            return;
+        }
         ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(this.itemInfo.internalId);
         var data = new ItemRewardInfo.Data();
         data.count = itemCount;
