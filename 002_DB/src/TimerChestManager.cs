@@ -106,6 +106,8 @@ public class TimerChestManager : MonoBehaviour
         if (uid == PlayerData.inst.uid)
         {
             refreshTime = PlayerData.inst.userData.timeChestUpdateTime;
+            if (OnRefreshTimeChange != null)
+                OnRefreshTimeChange(refreshTime);
         }
     }
 }
