@@ -37,8 +37,8 @@ public class TouchKeyboardAdaptor : UIWidget
     {
         Rect keyboardArea = TouchScreenKeyboard.area;
         // Converts the keyboard's pixel height into widget units. For example, a 400 px keyboard
-        // on an 800 px screen with height 600 gives -300.
-        bottomAnchor.Set(0, (-keyboardArea.height / Screen.height) * height);
+        // on an 800 px screen with height 600 gives 300.
+        bottomAnchor.Set(0, (keyboardArea.height / Screen.height) * height);
     }
 
     void Revert()
