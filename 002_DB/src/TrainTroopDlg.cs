@@ -509,6 +509,7 @@ public class TrainTroopDlg : Dialog
         bottomScrollView.onMomentumMove -= OnScrollMoving;
         DBManager.inst.DB_City.onDataChanged -= RefreshTroop;
         DBManager.inst.DB_City.onDataRemoved -= UpdateUI;
+        Oscillator.Instance.secondEvent -= OnSecondHandler;
 
 		BuilderFactory.Instance.Release(troopClassIcon);
 
@@ -609,7 +610,7 @@ public class TrainTroopDlg : Dialog
 			UnitRender centerRender = uiCenterOnChild.centeredObject.GetComponent<UnitRender>();
 			int index = Mathf.Min(units.Count - 1, unitRenders.IndexOf(centerRender) + 1);
 			onDragStarted();
-			currentUnitID = unitRenders[index].Unit.ID;
+			TSC = unitRenders[index].Unit;
 			currentRender = unitRenders[index];
             UpdateUI();
             uiCenterOnChild.CenterOn(unitRenders[index].transform);
@@ -623,7 +624,7 @@ public class TrainTroopDlg : Dialog
 			UnitRender centerRender = uiCenterOnChild.centeredObject.GetComponent<UnitRender>();
 			int index = Mathf.Max(0, unitRenders.IndexOf(centerRender) - 1);
 			onDragStarted();
-			currentUnitID = unitRenders[index].Unit.ID;
+			TSC = unitRenders[index].Unit;
 			currentRender = unitRenders[index];
 			UpdateUI();
 			uiCenterOnChild.CenterOn(unitRenders[index].transform);
@@ -910,8 +911,9 @@ public class TrainTroopDlg : Dialog
             timerHUDUIItem.SetDetails(Utils.XLAT("time_bar_training"), string.Empty, TimerType.TIMER_TRAIN, leftTime, maxValue,1, null, null, false);
             timerHUDUIItem.gameObject.SetActive(true);
 
-            // The handler is added on every refresh while training. OnSecondHandler refreshes the
+            // The handler is attached once while training. OnSecondHandler refreshes the
             // speed-up price shown in goldLabel each second.
+            Oscillator.Instance.secondEvent -= OnSecondHandler;
             Oscillator.Instance.secondEvent += OnSecondHandler;
             OnSecondHandler(0);
         }
