@@ -106,8 +106,8 @@ public class TroopSlider : MonoBehaviour
                 // The change handler is detached while the value is set so setting the count does
                 // not re-enter OnSliderValueChanged.
                 SLD_troopSlider.onChange.Clear();
-                // With a max count of 0 this divides by zero.
-                SLD_troopSlider.value = (float)_troopCount / (float)_troopMaxCount;
+                // With a max count of 0 the slider is set to zero.
+                SLD_troopSlider.value = (_troopMaxCount > 0) ? (float)_troopCount / (float)_troopMaxCount : 0f;
                 SLD_troopSlider.onChange.Add(onChangeEvent);
             }
 		}
