@@ -86,7 +86,7 @@ public class WatchTowerDetailPopup : Popup
 
         // Reposition runs after every section is added so the table lays out the full set of
         // children once.
-        this.container.GetComponent<UITable>().Reposition();
+        contentTable.Reposition();
     }
 
     /// <summary>
