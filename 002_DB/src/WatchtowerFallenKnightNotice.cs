@@ -22,8 +22,14 @@ public class WatchtowerFallenKnightNotice : MonoBehaviour {
         label3.text = Utils.XLAT("watchtower_fallen_knight_description");
         btnLabel.text = Utils.XLAT("watchtower_fallen_knight_help_button");
 
-        // Each call adds another subscription, and nothing here removes it.
+        // Each call keeps a single subscription; it is removed when this object is destroyed.
+        Oscillator.Instance.secondEvent -= UpdateTime;
         Oscillator.Instance.secondEvent += UpdateTime;
+    }
+
+    private void OnDestroy()
+    {
+        Oscillator.Instance.secondEvent -= UpdateTime;
     }
 
     private void UpdateTime(int time)
