@@ -177,6 +177,9 @@ public class WatchtowerMarchListPanel : MonoBehaviour {
         List<WatchEntity> list = WatchtowerUtilities.Entities;
         for (int i = 0, max = list.Count; i <= max - 1; i++) {
             WatchEntity entity = list[i];
+            if (m_RendererDict.ContainsKey(entity)) {
+                continue;
+            }
 
             DB.MarchData marchData = null;
 
@@ -218,10 +221,9 @@ public class WatchtowerMarchListPanel : MonoBehaviour {
                 }
                 
             } else {
-                // Unlike the march branch, this has no null check, so a rally id missing from the
-                // DB throws here.
+                // As in the march branch, a rally id missing from the DB is skipped.
                 DB.RallyData rallyData = DB.DBManager.inst.DB_Rally.Get(item.m_Id);
-                if (!list.Contains(rallyData.ownerUid)) {
+                if (rallyData != null && !list.Contains(rallyData.ownerUid)) {
                     list.Add(rallyData.ownerUid);
                 }
             }
