@@ -373,7 +373,7 @@ public class WatchtowerMarchesItemRenderer : MonoBehaviour {
     }
 
     public void OnRepatriateBtnClick() {
-        SendTroopHome(marchData.marchId);
+        SendTroopHome(marchData.ownerUid);
     }
 
     /// <summary>
