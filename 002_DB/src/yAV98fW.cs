@@ -90,8 +90,13 @@ public class EquipmentManager
 			if (callBack != null)
 			{
 				// The caller's callback runs first. The forge chat message is sent only when a
-				// callback was passed, and it expects data to be a Hashtable holding "equip_id".
+				// callback was passed and the request succeeded, and it expects data to be a
+				// Hashtable holding "equip_id".
 				callBack(ret, data);
+				if (!ret)
+				{
+					return;
+				}
 				Hashtable result = data as Hashtable;
 				int equipID = int.Parse(result["equip_id"].ToString());
 				ConfigEquipmentMainInfo mainInfo = ConfigManager.inst.DB_EquipmentMain.GetData(equipID);
