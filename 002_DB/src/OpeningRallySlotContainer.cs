@@ -50,9 +50,8 @@ public class OpeningRallySlotContainer : MonoBehaviour {
 			items[i].Clear();
 			NGUITools.SetActive(items[i].gameObject,false);
 			items[i].transform.parent = this.transform;
-			// This destroys the slot component, not its GameObject, which stays deactivated under
-			// this container.
-			GameObject.Destroy(items[i]);
+			// This destroys the slot's GameObject, deactivated and moved under this container.
+			GameObject.Destroy(items[i].gameObject);
 		}
 		items.Clear();
 	}
