@@ -283,6 +283,16 @@ namespace Game.Tests
 				AllianceGiftItem closed = Array.Find(gifts.GetComponentsInChildren<AllianceGiftItem>(), g => g.mOpenBtn.activeSelf);
 				Hashtable sent = CityJobTests.Sent("Gift:openAllianceGift", () => Assert.True(UICamera.Tap(closed.mOpenBtn)));
 				Assert.Equal("1", sent["gift_id"].ToString());
+
+				// At the highest gift level (3 from 3,000 points) there is no next level: the bar is full.
+				UI.UIManager.inst.CloseDlg();
+				PlayerLoop.Frame();
+				DB.DBManager.inst.DB_Alliance.Get(30001).giftPoints = 3000;
+				Assert.True(UICamera.Tap(dlg.mOverviewRoot.transform.Find("giftsBtn").gameObject));
+				gifts = AllianceTests.Opened<AllianceGiftsDlg>();
+				BootTests.Until(() => gifts.GetComponentsInChildren<AllianceGiftItem>().Length == 2);
+				Assert.Equal("Gift Level 3 : 3,000 / 3000", gifts.mGiftLevelLabel.text);
+				Assert.Equal(1f, gifts.mGiftLevelBar.fillAmount);
 			});
 		}
 
