@@ -351,6 +351,15 @@ namespace Game.Tests
 				Assert.Equal("WEEKLY", AllianceTests.Label(ranking.bar, "buttons1"));
 				CityJobTests.Sent("Alliance:getRank", () => Assert.True(UICamera.Tap(ranking.bar.buttons[1].gameObject)));
 				Assert.Equal(1, ranking.bar.SelectedIndex);
+				// Two tabs tapped before their answers come: only the last one's rows are listed.
+				int answers = 0;
+				Action<object> heard = payload => answers++;
+				MessageHub.inst.GetPortByAction("Alliance:getRank").AddEvent(heard);
+				Assert.True(UICamera.Tap(ranking.bar.buttons[2].gameObject));
+				Assert.True(UICamera.Tap(ranking.bar.buttons[0].gameObject));
+				BootTests.Until(() => answers == 2);
+				MessageHub.inst.GetPortByAction("Alliance:getRank").RemoveEvent(heard);
+				Assert.Equal(2, ranking.tableContainer.GetComponentsInChildren<AllianceDonateRankItem>().Length);
 				AllianceTests.TapClose(ranking);
 			});
 		}
