@@ -16,6 +16,11 @@ public class BuildingControllerDailyReward : BuildingControllerNew
 		NGUITools.SetActive(chest, DB.DBManager.inst.DB_DailyActives.HadReadyOpenChest());
 	}
 
+	private void OnDestroy()
+	{
+		DB.DBManager.inst.DB_User.onDataChanged -= OnUseDataChange;
+	}
+
 	private void OnUseDataChange(long uid)
 	{
 		// Changes to other users' data are ignored.
