@@ -24,6 +24,11 @@ public class BuildingControllerWishWell : BuildingControllerNew
 		RequestWishWellData();
 	}
 
+	private void OnDestroy()
+	{
+		WishWellPayload.Instance.onWishWellDataUpdated -= OnWishWellDataUpdated;
+	}
+
 	public override void AddActionButton(ref System.Collections.Generic.List<CityCircleBtnPara> ftl)
 	{
 		base.AddActionButton(ref ftl);
