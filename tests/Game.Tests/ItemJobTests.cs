@@ -430,5 +430,23 @@ namespace Game.Tests
 				Assert.Equal("2", sent["building_id"].ToString());
 			});
 		}
+
+		[Fact]
+		public void ShortfallPopupDropsTheFoodOnceThePlayerHasEnough()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				CityJobTests.TapCircle(2, "id_upgrade");
+				BuildingConstruction dlg = Object.FindObjectOfType<BuildingConstruction>();
+				BuildingResPopUp popup = ItemJobTests.Tapped<BuildingResPopUp>(dlg.mBuildBtn.gameObject);
+				Assert.Equal(new[] { "500" }, popup.GetComponentsInChildren<UILabel>().Where(l => l.name == "num").Select(l => l.text));
+				// The food comes in while the popup is open: the next second's check takes the shortfall away.
+				Hashtable city = new Hashtable { { "city_id", 20001 }, { "uid", 10001 }, { "resources", new Hashtable { { "food", 2000 } } } };
+				DB.DBManager.inst.ReciveDatas(new Hashtable { { "set", new Hashtable { { "user_city", new ArrayList { city } } } } }, (long)NetServerTime.inst.ServerTimestamp * 1000);
+				PlayerLoop.Run(1.5f);
+				Assert.DoesNotContain(popup.GetComponentsInChildren<UILabel>(), l => l.name == "num");
+				Assert.Equal("0", popup.needGold.text);
+			});
+		}
 	}
 }
