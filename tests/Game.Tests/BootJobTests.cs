@@ -26,7 +26,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The exceptions that the game logs while the action runs.</summary>
-		static List<string> Exceptions(Action action)
+		internal static List<string> Exceptions(Action action)
 		{
 			List<string> thrown = new List<string>();
 			Application.LogCallback listen = (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text + stack); };

@@ -45,6 +45,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RestartWithTheDragonStillAnEggRunsWithoutExceptions()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Assert.Empty(BootJobTests.Exceptions(() =>
+				{
+					GameEngine.Instance.MarkRestartGame();
+					PlayerLoop.Frame();
+					PlayerLoop.Quit();
+					UnityPlayer.Program.LoadBootScene();
+					BootTests.Until(() => GameEngine.IsReady());
+				}));
+				Assert.Equal(GameEngine.GameMode.CityMode, GameEngine.Instance.CurrentGameMode);
+			});
+		}
+
+		[Fact]
 		public void LordsNewLevelShowsItsPowerTalentPointAndRewardAndIsRecordedAsNotified()
 		{
 			BootTests.InTheCity(server, () =>
