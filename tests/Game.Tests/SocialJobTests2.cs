@@ -300,6 +300,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RoomJoinedInTheGameHearsWhatItsMembersSay()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				// The room Traders (channel 40701) comes in while the game runs, as a join brings it.
+				Hashtable room = new Hashtable { { "room_id", 701 }, { "uid", 10001 }, { "name", "Traders" }, { "title", "Buy and sell" }, { "chat_channel", 40701 } };
+				DB.DBManager.inst.ReciveDatas(new Hashtable { { "set", new Hashtable { { "chat_room", new ArrayList { room } } } } }, (long)NetServerTime.inst.ServerTimestamp * 1000);
+				Chat.ChatChannel channel = GameEngine.Instance.ChatManager.GetChannel(40701);
+				Assert.NotNull(channel);
+				// Bertram, on his own connection, says something in the room.
+				Rtm.RtmClient bertram = new Rtm.RtmClient((string)NetApi.inst.PushSystemHosts[0], 10002);
+				bertram.Connect(null);
+				Chat.ChatMessage line = new Chat.ChatMessage { senderUid = 10002, senderName = "Bertram", receiveChannelId = 40701, chatText = "Salt for sale" };
+				bertram.SendGroupMessage(40701, Utils.Object2Json(new Hashtable { { "cmd", "chat_message" }, { "payload", line.Encode() } }));
+				PlayerLoop.Run(0.5f);
+				bertram.Close();
+				Assert.Contains(channel.messages, m => m.chatText == "Salt for sale");
+			});
+		}
+
+		[Fact]
 		public void NewRoomsNameIsCheckedThenTheRoomIsAskedFor()
 		{
 			BootTests.InTheCity(server, () =>
