@@ -154,9 +154,9 @@ namespace DB
                 return false;
             }
             // Data that prints as a number is rejected. A Hashtable's ToString is not numeric, so
-            // normal rows pass, but a failed TryParse still sets _uid to 0 until the UID key
-            // refills it.
-            if (long.TryParse(orgData.ToString(), out _uid))
+            // normal rows pass.
+            long parsedUid;
+            if (long.TryParse(orgData.ToString(), out parsedUid))
             {
                 return false;
             }
