@@ -89,6 +89,7 @@ namespace Game.Tests
 			CommonBlocker blocker = ui.uiRoot.GetComponentInChildren<CommonBlocker>();
 			Assert.Equal("Lost connection", Child<UILabel>(blocker, "ErrorWarning_Description").text);
 			Assert.True(ui.OnEscapeHandler());
+			Assert.True(Child<UIButton>(blocker, "BT_Close").gameObject.activeInHierarchy);
 
 			blocker.gameObject.SendMessage("OnCloseClick");
 
