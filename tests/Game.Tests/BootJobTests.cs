@@ -102,6 +102,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnUnhandledNullReferenceShowsTheFatalErrorBox()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				Exception thrown = null;
+				try
+				{
+					string none = null;
+					none.Trim();
+				}
+				catch (Exception e)
+				{
+					thrown = e;
+				}
+				GameEngine.Instance.OnHandleUnresolvedException(null, new UnhandledExceptionEventArgs(thrown, false));
+				CommonBlocker box = UnityEngine.Object.FindObjectOfType<CommonBlocker>();
+				Assert.NotNull(box);
+				Assert.Equal("Fatal Error", box.transform.Find("title").GetComponent<UILabel>().text);
+			});
+		}
+
+		[Fact]
 		public void WorldButtonOpensTheMiniMapAtTheCitysKingdomAndItsKingdomButtonClosesIt()
 		{
 			BootTests.InTheCity(server, () =>
