@@ -129,6 +129,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RecipientsRemovedOneAfterAnotherLeaveTheComposeDialog()
+		{
+			InTheMailbox((mailbox, rows) =>
+			{
+				Assert.True(UICamera.Tap(mailbox.transform.Find("composeBtn").gameObject));
+				MailComposeDlg compose = Shown<MailComposeDlg>();
+				foreach (string name in new[] { "Cedric", "Bertram" })
+				{
+					compose.inputLabel.value = name;
+					compose.inputLabel.Submit();
+				}
+				PlayerLoop.Frame();
+				Func<string[]> shown = () => compose.GetComponentsInChildren<RecipientEntry>().Select(r => r.recipient.text).ToArray();
+
+				Assert.True(UICamera.Tap(compose.GetComponentsInChildren<RecipientEntry>()[0].removeBtn.gameObject));
+				PlayerLoop.Frame();
+				Assert.Equal(new[] { "Bertram" }, shown());
+				Assert.True(UICamera.Tap(compose.GetComponentsInChildren<RecipientEntry>()[0].removeBtn.gameObject));
+				PlayerLoop.Frame();
+				Assert.Empty(shown());
+			});
+		}
+
+		[Fact]
 		public void ChatLineSentInTheKingdomChannelShowsAndReachesItsListeners()
 		{
 			BootTests.InTheCity(server, () =>
