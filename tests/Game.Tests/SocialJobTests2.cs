@@ -249,6 +249,41 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ProfileDetailsShownAgainAfterABoughtPortraitListTheirRowsOnce()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				PlayerProfileDlg profile = Tap<PlayerProfileDlg>(UIManager.inst.publicHUD.heroMiniDlg.gameObject);
+				bool answered = false;
+				System.Action<object> seen = _ => answered = true;
+				HubPort port = MessageHub.inst.GetPortByAction("player:loadUserProfile");
+				port.AddEvent(seen);
+				try
+				{
+					PlayerProfileDlgDetail detail = Tap<PlayerProfileDlgDetail>(Part(profile, "moreInfoBtn"));
+					System.Func<int> rows = () => detail.detailTableSelf.GetComponentsInChildren<Icon>().Length;
+					BootTests.Until(() => answered);
+					int count = rows();
+					Assert.True(count > 0);
+
+					PlayerProfileChangePortraitDlg portraits = Tap<PlayerProfileChangePortraitDlg>(Part(detail, "selfView/portraitBtn"));
+					Assert.True(UICamera.Tap(portraits.galleryGrid.transform.Find("3").gameObject));
+					GoldConsumePopup confirm = Tap<GoldConsumePopup>(portraits.mGetAndUseBtn.gameObject);
+					answered = false;
+					Assert.True(UICamera.Tap(Part(confirm, "ConfirmButton")));
+					BootTests.Until(() => answered);
+					PlayerLoop.Frame();
+					Assert.Same(detail, Shown<PlayerProfileDlgDetail>());
+					Assert.Equal(count, rows());
+				}
+				finally
+				{
+					port.RemoveEvent(seen);
+				}
+			});
+		}
+
+		[Fact]
 		public void LanguageChangeAskedAndDeclinedKeepsTheLanguage()
 		{
 			BootTests.InTheCity(server, () =>
