@@ -75,7 +75,7 @@ public class AllianceFortressDetailDlg : Dialog
 
 	public override void OnClose (UIControler.UIParameter UIParam)
 	{
-		base.OnHide (UIParam);
+		base.OnClose (UIParam);
 
 		Clear ();
 
