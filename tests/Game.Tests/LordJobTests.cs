@@ -76,6 +76,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void InstantResearchWithTheResourcesAtHandSendsTheGoldItAskedFor()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				TapCircleButton(CitadelSystem.inst.GetUniversity(), "id_research");
+				Assert.True(UICamera.Tap(UnityEngine.Object.FindObjectOfType<ResearchBaseDlg>().transform.Find("ResearchBaseSlot0").gameObject));
+				PlayerLoop.Frame();
+				Assert.True(UICamera.Tap(UnityEngine.Object.FindObjectOfType<ResearchTreeDlg>().grid.transform.Find("research_construction_speed").gameObject));
+				PlayerLoop.Frame();
+				ResearchDetailDlg detail = UnityEngine.Object.FindObjectOfType<ResearchDetailDlg>();
+				string price = Label(detail, "mBuildingInfoDlg/mInstantValue");
+				Assert.True(UICamera.Tap(detail.transform.Find("mBuildingInfoDlg/mInstBuidBtn").gameObject));
+				PlayerLoop.Frame();
+				GoldConsumePopup ask = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
+				Hashtable sent = CityJobTests.Sent("Research:startResearch", () => Assert.True(UICamera.Tap(ask.transform.Find("ConfirmButton").gameObject)));
+				Assert.True(Convert.ToBoolean(sent["instant"]));
+				// The seed player holds the resources; the gold is still the instant price shown.
+				Assert.Equal(price.Replace(",", ""), sent["gold"].ToString());
+			});
+		}
+
+		[Fact]
 		public void ForgeListsTheOwnedBlueprintAndForgesItWithAForgeRequest()
 		{
 			BootTests.InTheCity(server, () =>
