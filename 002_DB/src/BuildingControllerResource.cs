@@ -364,8 +364,9 @@ public class BuildingControllerResource : BuildingControllerNew
 		baseStorage = data.Storage; 
 		collectionMin = data.CollectionMin; 
 		speedupCost = data.SpeedupGold; 
-		// Boost and time values keep their previous values when the building data lacks an entry
-		// of that type.
+		// The store boost and time values keep their previous values when the building data lacks
+		// an entry of that type; without a gen_boost entry the generation boost is 0.
+		gen_boost = 0;
 		foreach(InBuildingData inBuildingData in mBuildingItem.inBuildingData)
 		{
 			if("gen_boost" == inBuildingData.type)
