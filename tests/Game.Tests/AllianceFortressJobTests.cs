@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The alliance's fortress (job 67): its founder places a new alliance's fortress on empty land.
+	// The alliance's fortress: its founder places a new alliance's fortress on empty land.
 	[Collection("PlayerLoop")]
 	public class AllianceFortressJobTests : IClassFixture<GameServerFixture>
 	{
