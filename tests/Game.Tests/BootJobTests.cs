@@ -224,7 +224,7 @@ namespace Game.Tests
 				IAPBuySuccessPopup bought = null;
 				BootTests.Until(() => (bought = UnityEngine.Object.FindObjectOfType<IAPBuySuccessPopup>()) != null);
 				Assert.Equal("Gold +1,000", bought.m_GoldCount.text);
-				Assert.True(UICamera.Tap(CityJobTests2.Child(bought, "closeBtn")));
+				Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(bought, "closeBtn")));
 				PlayerLoop.Frame();
 				Assert.Null(UnityEngine.Object.FindObjectOfType<IAPBuySuccessPopup>());
 			});

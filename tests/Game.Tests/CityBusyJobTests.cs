@@ -40,8 +40,8 @@ namespace Game.Tests
 				PlayerLoop.Run(0.1f);
 				Hashtable gold = CityJobTests.Sent("City:speedUpByGold", () => Assert.True(UICamera.Tap(dlg.timerHUDUIItem.speedUpBt.gameObject)));
 				Assert.Equal("9002", gold["job_id"].ToString());
-				CancelTrainPopup confirm = CityJobTests2.TapFor<CancelTrainPopup>(CityJobTests2.Child(dlg, "rightBottomBusyGameOject/cancelBtn"));
-				Hashtable sent = CityJobTests.Sent("City:cancelTrain", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "m_OkayButton"))));
+				CancelTrainPopup confirm = CityBuildingInfoJobTests.TapFor<CancelTrainPopup>(CityBuildingInfoJobTests.Child(dlg, "rightBottomBusyGameOject/cancelBtn"));
+				Hashtable sent = CityJobTests.Sent("City:cancelTrain", () => Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(confirm, "m_OkayButton"))));
 				Assert.Equal("9002", sent["job_id"].ToString());
 			});
 		}
@@ -53,12 +53,12 @@ namespace Game.Tests
 			{
 				CityJobTests.TapCircle(7, "id_heal");
 				HospitalHealDlg dlg = UnityEngine.Object.FindObjectOfType<HospitalHealDlg>();
-				GoldConsumePopup spend = CityJobTests2.TapFor<GoldConsumePopup>(dlg.actionPanel.busyPanel.timerHUDUIItem.speedUpBt.gameObject);
-				Hashtable gold = CityJobTests.Sent("City:speedUpByGold", () => Assert.True(UICamera.Tap(CityJobTests2.Child(spend, "ConfirmButton"))));
+				GoldConsumePopup spend = CityBuildingInfoJobTests.TapFor<GoldConsumePopup>(dlg.actionPanel.busyPanel.timerHUDUIItem.speedUpBt.gameObject);
+				Hashtable gold = CityJobTests.Sent("City:speedUpByGold", () => Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(spend, "ConfirmButton"))));
 				Assert.Equal("9003", gold["job_id"].ToString());
-				CancelHealConfirmPopup confirm = CityJobTests2.TapFor<CancelHealConfirmPopup>(CityJobTests2.Child(dlg.actionPanel.busyPanel, "cancelBtn"));
-				Assert.Equal("YES", CityJobTests2.Child(confirm, "yesBtn/label").GetComponent<UILabel>().text);
-				Hashtable sent = CityJobTests.Sent("City:cancelHealing", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "yesBtn"))));
+				CancelHealConfirmPopup confirm = CityBuildingInfoJobTests.TapFor<CancelHealConfirmPopup>(CityBuildingInfoJobTests.Child(dlg.actionPanel.busyPanel, "cancelBtn"));
+				Assert.Equal("YES", CityBuildingInfoJobTests.Child(confirm, "yesBtn/label").GetComponent<UILabel>().text);
+				Hashtable sent = CityJobTests.Sent("City:cancelHealing", () => Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(confirm, "yesBtn"))));
 				Assert.Equal("9003", sent["job_id"].ToString());
 			});
 		}
@@ -70,8 +70,8 @@ namespace Game.Tests
 			{
 				CityJobTests.TapCircle(5, "id_info");
 				BuildingInfoBaseDlg info = UnityEngine.Object.FindObjectOfType<BuildingInfoBaseDlg>();
-				MessageBoxWithIconAnd2Buttons box = CityJobTests2.TapFor<MessageBoxWithIconAnd2Buttons>(info.leftBtn.gameObject);
-				Hashtable sent = CityJobTests.Sent("City:cancelBuild", () => Assert.True(UICamera.Tap(CityJobTests2.Child(box, "yesBtn"))));
+				MessageBoxWithIconAnd2Buttons box = CityBuildingInfoJobTests.TapFor<MessageBoxWithIconAnd2Buttons>(info.leftBtn.gameObject);
+				Hashtable sent = CityJobTests.Sent("City:cancelBuild", () => Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(box, "yesBtn"))));
 				Assert.Equal("5", sent["building_id"].ToString());
 			});
 		}
@@ -83,10 +83,10 @@ namespace Game.Tests
 			{
 				CityJobTests.TapCircle(2, "id_upgrade");
 				BuildingConstruction dlg = UnityEngine.Object.FindObjectOfType<BuildingConstruction>();
-				BuildQueuePopup offer = CityJobTests2.TapFor<BuildQueuePopup>(dlg.mBuildBtn.gameObject);
+				BuildQueuePopup offer = CityBuildingInfoJobTests.TapFor<BuildQueuePopup>(dlg.mBuildBtn.gameObject);
 				Assert.Equal("00:00:40", offer.needTime.text);
 				Assert.Equal("250", offer.goldCostLabel.text);
-				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(CityJobTests2.Child(offer, "buyBtn"))));
+				Hashtable sent = CityJobTests.Sent("Item:buyAndUseConsumableGoods", () => Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(offer, "buyBtn"))));
 				Assert.Equal("1", sent["amount"].ToString());
 				Assert.Equal("4004", sent["shop_id"].ToString());
 			});
@@ -125,8 +125,8 @@ namespace Game.Tests
 			{
 				CityJobTests.TapCircle(2, "Boost");
 				GoldConsumePopup confirm = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
-				Assert.StartsWith("Spend 10 gold to boost your ", CityJobTests2.Child(confirm, "LB_description").GetComponent<UILabel>().text);
-				Hashtable sent = CityJobTests.Sent("City:boostResourceBuilding", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "ConfirmButton"))));
+				Assert.StartsWith("Spend 10 gold to boost your ", CityBuildingInfoJobTests.Child(confirm, "LB_description").GetComponent<UILabel>().text);
+				Hashtable sent = CityJobTests.Sent("City:boostResourceBuilding", () => Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(confirm, "ConfirmButton"))));
 				Assert.Equal("2", sent["building_id"].ToString());
 			});
 		}
@@ -143,9 +143,9 @@ namespace Game.Tests
 				Assert.Equal("250", march.Find("countLabel").GetComponent<UILabel>().text);
 				Assert.Equal(2, dlg.grid.GetComponentsInChildren<EmbassySlotBarDetail>().Length);
 
-				DoubleButtonPopup confirm = CityJobTests2.TapFor<DoubleButtonPopup>(march.Find("sendBackBtn").gameObject);
-				Assert.Equal("CONFIRM", CityJobTests2.Child(confirm, "LB_rightButtonText").GetComponent<UILabel>().text);
-				Hashtable sent = CityJobTests.Sent("City:sendEmbassyTroopsBack", () => Assert.True(UICamera.Tap(CityJobTests2.Child(confirm, "BTN_rightButton"))));
+				DoubleButtonPopup confirm = CityBuildingInfoJobTests.TapFor<DoubleButtonPopup>(march.Find("sendBackBtn").gameObject);
+				Assert.Equal("CONFIRM", CityBuildingInfoJobTests.Child(confirm, "LB_rightButtonText").GetComponent<UILabel>().text);
+				Hashtable sent = CityJobTests.Sent("City:sendEmbassyTroopsBack", () => Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(confirm, "BTN_rightButton"))));
 				Assert.Equal("10011", sent["back_uid"].ToString());
 			});
 		}

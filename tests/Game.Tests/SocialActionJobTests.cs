@@ -11,18 +11,18 @@ namespace Game.Tests
 	// icons and the integral-reward mail, each reached from the city by taps against the seed player
 	// and its social overlay (stubs/GameServer/data/player/social.json).
 	[Collection("PlayerLoop")]
-	public class SocialGapJobTests : IClassFixture<GameServerFixture>
+	public class SocialActionJobTests : IClassFixture<GameServerFixture>
 	{
 		readonly GameServerFixture server;
 
-		public SocialGapJobTests(GameServerFixture server)
+		public SocialActionJobTests(GameServerFixture server)
 		{
 			this.server = server;
 		}
 
 		static GameObject Part(Component view, string path)
 		{
-			return SocialJobTests2.Part(view, path);
+			return MailProfileChatJobTests.Part(view, path);
 		}
 
 		// The row under the view whose label reads the text: the list's bar or the mailbox's row.
@@ -37,7 +37,7 @@ namespace Game.Tests
 		{
 			BootTests.InTheCity(server, () =>
 			{
-				Chat.ChatDlg chat = SocialJobTests2.Tap<Chat.ChatDlg>(UIManager.inst.publicHUD.chatMiniDlg.gameObject);
+				Chat.ChatDlg chat = MailProfileChatJobTests.Tap<Chat.ChatDlg>(UIManager.inst.publicHUD.chatMiniDlg.gameObject);
 				Assert.True(UICamera.Tap(Part(chat, "roomBtn")));
 				Assert.True(UICamera.Tap(Part(chat, "roomSettingBtn")));
 				Part(chat.roomSetting, "welInput").GetComponent<UIInput>().value = "Shields up, knights";
@@ -63,8 +63,8 @@ namespace Game.Tests
 		{
 			BootTests.InTheCity(server, () =>
 			{
-				Chat.ChatDlg chat = SocialJobTests2.Tap<Chat.ChatDlg>(UIManager.inst.publicHUD.chatMiniDlg.gameObject);
-				ContactDlg contacts = SocialJobTests2.Tap<ContactDlg>(Part(chat, "contactsBtn"));
+				Chat.ChatDlg chat = MailProfileChatJobTests.Tap<Chat.ChatDlg>(UIManager.inst.publicHUD.chatMiniDlg.gameObject);
+				ContactDlg contacts = MailProfileChatJobTests.Tap<ContactDlg>(Part(chat, "contactsBtn"));
 				BootTests.Until(() => contacts.GetComponentsInChildren<UILabel>().Any(l => l.text == "Cedric"));
 				Hashtable sent = CityJobTests.Sent("Player:acceptOrDenyContactsInvite", () => Assert.True(UICamera.Tap(Row(contacts, "Cedric").Find("BT_Accept").gameObject)));
 				Assert.Equal("accept", sent["operate"]);
@@ -98,8 +98,8 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				Func<string, GameObject> row;
-				MailMainDlg mailbox = SocialJobTests2.Mailbox(out row);
-				AllianceMailPopup battle = SocialJobTests2.Tap<AllianceMailPopup>(Row(mailbox, "attacked").gameObject);
+				MailMainDlg mailbox = MailProfileChatJobTests.Mailbox(out row);
+				AllianceMailPopup battle = MailProfileChatJobTests.Tap<AllianceMailPopup>(Row(mailbox, "attacked").gameObject);
 				Assert.DoesNotContain("1970", battle.time.text);
 				Hashtable sent = CityJobTests.Sent("Mail:tagFavorite", () => Assert.True(UICamera.Tap(battle.favBaseIcon)));
 				Assert.Equal("1", (sent["mails"] as Hashtable)["504"].ToString());
@@ -109,11 +109,11 @@ namespace Game.Tests
 				Assert.Equal("Join an alliance to share reports.", UIManager.inst.toast.label.text);
 				battle.OnCloseBtnPressed();
 
-				OtherReportPopup gathering = SocialJobTests2.Tap<OtherReportPopup>(Row(mailbox, "gathered").gameObject);
-				DoubleButtonPopup confirm = SocialJobTests2.Tap<DoubleButtonPopup>(gathering.delIcon);
+				OtherReportPopup gathering = MailProfileChatJobTests.Tap<OtherReportPopup>(Row(mailbox, "gathered").gameObject);
+				DoubleButtonPopup confirm = MailProfileChatJobTests.Tap<DoubleButtonPopup>(gathering.delIcon);
 				sent = CityJobTests.Sent("Mail:deleteMail", () => Assert.True(UICamera.Tap(Part(confirm, "BTN_rightButton"))));
 				Assert.Equal(new object[] { 505L }, (sent["mail_ids"] as ArrayList).Cast<object>().Select(id => (object)Convert.ToInt64(id)));
-				BootTests.Until(() => SocialJobTests2.Shown<OtherReportPopup>() == null);
+				BootTests.Until(() => MailProfileChatJobTests.Shown<OtherReportPopup>() == null);
 				Assert.False(PlayerData.inst.mail.mailsById.ContainsKey(505));
 			});
 		}
@@ -124,8 +124,8 @@ namespace Game.Tests
 			BootTests.InTheCity(server, () =>
 			{
 				Func<string, GameObject> row;
-				MailMainDlg mailbox = SocialJobTests2.Mailbox(out row);
-				ActivityRewardsPopup rewards = SocialJobTests2.Tap<ActivityRewardsPopup>(Row(mailbox, "tournament").gameObject);
+				MailMainDlg mailbox = MailProfileChatJobTests.Mailbox(out row);
+				ActivityRewardsPopup rewards = MailProfileChatJobTests.Tap<ActivityRewardsPopup>(Row(mailbox, "tournament").gameObject);
 				Assert.Equal(new[] { "Megaphone", "X1", "Gold", "+20" }, rewards.ric.icons.GetComponentsInChildren<UILabel>().Select(l => l.text));
 				UIButton claim = rewards.btnCollection.GetComponent<UIButton>();
 				Hashtable sent = CityJobTests.Sent("Mail:gainAttachment", () => Assert.True(UICamera.Tap(claim.gameObject)));
@@ -134,7 +134,7 @@ namespace Game.Tests
 				Assert.False(claim.isEnabled);
 
 				Assert.True(UICamera.Tap(Part(rewards, "closeBtn")));
-				Assert.Null(SocialJobTests2.Shown<ActivityRewardsPopup>());
+				Assert.Null(MailProfileChatJobTests.Shown<ActivityRewardsPopup>());
 			});
 		}
 	}

@@ -8,11 +8,11 @@ namespace Game.Tests
 	// The alliance seed's jobs that the home's buttons, the research timer's help button and the war
 	// room's log button reach: the news feed, asking for help, the war log.
 	[Collection("PlayerLoop")]
-	public class AllianceGapJobTests : IClassFixture<AllianceSeedFixture>
+	public class AllianceActivityJobTests : IClassFixture<AllianceSeedFixture>
 	{
 		readonly AllianceSeedFixture server;
 
-		public AllianceGapJobTests(AllianceSeedFixture server)
+		public AllianceActivityJobTests(AllianceSeedFixture server)
 		{
 			this.server = server;
 		}
@@ -110,7 +110,7 @@ namespace Game.Tests
 		[Fact]
 		public void MemberLeavesThroughTheLeaveDialogAndTheHomeCloses()
 		{
-			AllianceGapJobTests.AtHome(server, dlg =>
+			AllianceActivityJobTests.AtHome(server, dlg =>
 			{
 				AllianceHomeTests.TapHome(dlg, "mManageRoot/leaveBtn");
 				// A plain member sees no officer's or leader's buttons.
@@ -130,7 +130,7 @@ namespace Game.Tests
 		[Fact]
 		public void UsurpingAsksForTheGoldThenAppliesForTheLeadership()
 		{
-			AllianceGapJobTests.AtHome(server, dlg =>
+			AllianceActivityJobTests.AtHome(server, dlg =>
 			{
 				Assert.Equal("Brenna", dlg.mOverviewRoot.m_HighlordName.text);
 				AllianceHomeTests.TapHome(dlg, "mManageRoot/usurpBtn");

@@ -10,11 +10,11 @@ namespace Game.Tests
 	// lord's level-up button with its reward, the four buildings without a collider on an urban plot,
 	// instant training and traps.
 	[Collection("PlayerLoop")]
-	public class BootCityGapJobTests : IClassFixture<GameServerFixture>
+	public class BootCityJobTests : IClassFixture<GameServerFixture>
 	{
 		readonly GameServerFixture server;
 
-		public BootCityGapJobTests(GameServerFixture server)
+		public BootCityJobTests(GameServerFixture server)
 		{
 			this.server = server;
 		}
@@ -29,9 +29,9 @@ namespace Game.Tests
 					new System.Net.Http.StringContent("{\"cmd\":\"marchCollision\",\"payload\":{\"player\":\"Godwin\",\"x\":77,\"y\":412}}")).Result.EnsureSuccessStatusCode();
 				SingleButtonPopup warning = null;
 				BootTests.Until(() => (warning = UnityEngine.Object.FindObjectOfType<SingleButtonPopup>()) != null);
-				Assert.Equal("Attention, The player Godwin is marching to X : 77 Y : 412", CityJobTests2.Child(warning, "LB_description").GetComponent<UILabel>().text);
-				Assert.Equal("OK", CityJobTests2.Child(warning, "LB_buttonText").GetComponent<UILabel>().text);
-				Assert.True(UICamera.Tap(CityJobTests2.Child(warning, "BTN_button")));
+				Assert.Equal("Attention, The player Godwin is marching to X : 77 Y : 412", CityBuildingInfoJobTests.Child(warning, "LB_description").GetComponent<UILabel>().text);
+				Assert.Equal("OK", CityBuildingInfoJobTests.Child(warning, "LB_buttonText").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(warning, "BTN_button")));
 				PlayerLoop.Frame();
 				Assert.Null(UnityEngine.Object.FindObjectOfType<SingleButtonPopup>());
 			});
@@ -48,9 +48,9 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(UnityEngine.Object.FindObjectOfType<SignPopup>().transform.Find("CloseButton").gameObject));
 				PlayerLoop.Frame();
 				LordLevelUp popup = UnityEngine.Object.FindObjectOfType<LordLevelUp>();
-				Assert.Equal("LEVEL 3", CityJobTests2.Child(popup, "level").GetComponent<UILabel>().text);
+				Assert.Equal("LEVEL 3", CityBuildingInfoJobTests.Child(popup, "level").GetComponent<UILabel>().text);
 
-				Assert.True(UICamera.Tap(CityJobTests2.Child(popup, "closeButton")));
+				Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(popup, "closeButton")));
 				// The level's reward, a 5-minute speed-up, is handed to the collect animation.
 				Assert.Equal(ConfigManager.inst.DB_Items.GetItem(10006).ImagePath, RewardsCollectionAnimator.Instance.items.Single().icon);
 				PlayerLoop.Frame();
@@ -66,8 +66,8 @@ namespace Game.Tests
 				UI.UIManager.inst.CloseAllPopup(null);
 				foreach (string kind in new[] { "forge", "university", "war_rally", "wish_well" })
 				{
-					ConstructionSelectDlg menu = CityJobTests2.TapFor<ConstructionSelectDlg>(CitadelSystem.inst.MapRoot.transform.Find("Plot15").gameObject);
-					BuildingConstruction dlg = CityJobTests2.TapFor<BuildingConstruction>(CityJobTests2.Child(menu.grid, kind));
+					ConstructionSelectDlg menu = CityBuildingInfoJobTests.TapFor<ConstructionSelectDlg>(CitadelSystem.inst.MapRoot.transform.Find("Plot15").gameObject);
+					BuildingConstruction dlg = CityBuildingInfoJobTests.TapFor<BuildingConstruction>(CityBuildingInfoJobTests.Child(menu.grid, kind));
 					Hashtable sent = CityJobTests.Sent("City:addObject", () => Assert.True(UICamera.Tap(dlg.mBuildBtn.gameObject)));
 					Assert.Equal(kind, sent["type"].ToString());
 					Assert.Equal("15", sent["slot_id"].ToString());
@@ -108,11 +108,11 @@ namespace Game.Tests
 	// The busy city's boost: using a boost item, from the store or the boost menu, while a boost of its kind runs asks
 	// whether to replace it; the marches' armies drawn again on a return to the map.
 	[Collection("PlayerLoop")]
-	public class BusyCityGapJobTests : IClassFixture<AllianceSeedFixture>
+	public class BusyCityBoostAndMarchJobTests : IClassFixture<AllianceSeedFixture>
 	{
 		readonly GameServerFixture server;
 
-		public BusyCityGapJobTests(AllianceSeedFixture server)
+		public BusyCityBoostAndMarchJobTests(AllianceSeedFixture server)
 		{
 			this.server = server;
 		}
@@ -128,8 +128,8 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(row.itemRenderers[1].gameObject));
 				Assert.Equal("4-Hour Anti-Scout", row.itemName.text);
 				DoubleButtonPopup ask = ItemJobTests.Tapped<DoubleButtonPopup>(row.useBt.gameObject);
-				Assert.Equal("A boost of this kind is running. Replace it with the new one?", CityJobTests2.Child(ask, "LB_description").GetComponent<UILabel>().text);
-				Hashtable sent = ItemJobTests.Sent("Item:useConsumableItem", CityJobTests2.Child(ask, "BTN_rightButton"));
+				Assert.Equal("A boost of this kind is running. Replace it with the new one?", CityBuildingInfoJobTests.Child(ask, "LB_description").GetComponent<UILabel>().text);
+				Hashtable sent = ItemJobTests.Sent("Item:useConsumableItem", CityBuildingInfoJobTests.Child(ask, "BTN_rightButton"));
 				Assert.Equal("10402", sent["item_id"].ToString());
 
 				// The boost menu's use asks the same.
@@ -140,8 +140,8 @@ namespace Game.Tests
 				ShortCutItemRenderer item = items.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
 				Assert.Equal("4-Hour Anti-Scout", item.itemName.text);
 				ask = ItemJobTests.Tapped<DoubleButtonPopup>(item.useBtn.gameObject);
-				Assert.Equal("A boost of this kind is running. Replace it with the new one?", CityJobTests2.Child(ask, "LB_description").GetComponent<UILabel>().text);
-				sent = ItemJobTests.Sent("Item:useConsumableItem", CityJobTests2.Child(ask, "BTN_rightButton"));
+				Assert.Equal("A boost of this kind is running. Replace it with the new one?", CityBuildingInfoJobTests.Child(ask, "LB_description").GetComponent<UILabel>().text);
+				sent = ItemJobTests.Sent("Item:useConsumableItem", CityBuildingInfoJobTests.Child(ask, "BTN_rightButton"));
 				Assert.Equal("10402", sent["item_id"].ToString());
 			});
 		}
@@ -169,11 +169,11 @@ namespace Game.Tests
 	// The young player's city (seed hero): the beginner's shield asks before the stronghold's level 6; the build
 	// queue's icon finishes a build within the free speed-up time.
 	[Collection("PlayerLoop")]
-	public class ShieldedCityGapJobTests : IClassFixture<HeroSeedFixture>
+	public class ShieldedCityJobTests : IClassFixture<HeroSeedFixture>
 	{
 		readonly GameServerFixture server;
 
-		public ShieldedCityGapJobTests(HeroSeedFixture server)
+		public ShieldedCityJobTests(HeroSeedFixture server)
 		{
 			this.server = server;
 		}
@@ -186,14 +186,14 @@ namespace Game.Tests
 				UI.UIManager.inst.CloseAllPopup(null);
 				CityJobTests.TapCircle(1, "id_upgrade");
 				DoubleButtonPopup ask = UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>();
-				Assert.Equal("BEGINNER'S SHIELD", CityJobTests2.Child(ask, "LB_title").GetComponent<UILabel>().text);
-				Assert.True(UICamera.Tap(CityJobTests2.Child(ask, "BTN_leftButton")));
+				Assert.Equal("BEGINNER'S SHIELD", CityBuildingInfoJobTests.Child(ask, "LB_title").GetComponent<UILabel>().text);
+				Assert.True(UICamera.Tap(CityBuildingInfoJobTests.Child(ask, "BTN_leftButton")));
 				PlayerLoop.Frame();
 				Assert.Null(UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>());
 
 				CityJobTests.TapCircle(1, "id_upgrade");
 				ask = UnityEngine.Object.FindObjectOfType<DoubleButtonPopup>();
-				BuildingConstruction dlg = CityJobTests2.TapFor<BuildingConstruction>(CityJobTests2.Child(ask, "BTN_rightButton"));
+				BuildingConstruction dlg = CityBuildingInfoJobTests.TapFor<BuildingConstruction>(CityBuildingInfoJobTests.Child(ask, "BTN_rightButton"));
 				Assert.Equal("6", dlg.mTargetLevel.text);
 				Hashtable sent = CityJobTests.Sent("City:upgradeObject", () => Assert.True(UICamera.Tap(dlg.mBuildBtn.gameObject)));
 				Assert.Equal("1", sent["building_id"].ToString());

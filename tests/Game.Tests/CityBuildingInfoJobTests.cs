@@ -10,11 +10,11 @@ namespace Game.Tests
 	// parade ground's army, building on an empty plot, the city's
 	// new name, the fortress's traps.
 	[Collection("PlayerLoop")]
-	public class CityJobTests2 : IClassFixture<GameServerFixture>
+	public class CityBuildingInfoJobTests : IClassFixture<GameServerFixture>
 	{
 		readonly GameServerFixture server;
 
-		public CityJobTests2(GameServerFixture server)
+		public CityBuildingInfoJobTests(GameServerFixture server)
 		{
 			this.server = server;
 		}

@@ -11,11 +11,11 @@ namespace Game.Tests
 	// the account, the chat's rooms and contacts and the broadcasts, each reached from the city as a
 	// player reaches them, against the seed player and its social overlay (stubs/GameServer/data/player/social.json).
 	[Collection("PlayerLoop")]
-	public class SocialJobTests2 : IClassFixture<GameServerFixture>
+	public class MailProfileChatJobTests : IClassFixture<GameServerFixture>
 	{
 		readonly GameServerFixture server;
 
-		public SocialJobTests2(GameServerFixture server)
+		public MailProfileChatJobTests(GameServerFixture server)
 		{
 			this.server = server;
 		}
