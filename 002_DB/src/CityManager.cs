@@ -287,10 +287,10 @@ public class CityManager
 			gold = user.currency.gold;
 		}
 		onResourcesUpdated(
-			(long)city.resources.GetCurrentResource(CityResourceInfo.ResourceType.FOOD),
-			(long)city.resources.GetCurrentResource(CityResourceInfo.ResourceType.WOOD),
-			(long)city.resources.GetCurrentResource(CityResourceInfo.ResourceType.SILVER),
-			(long)city.resources.GetCurrentResource(CityResourceInfo.ResourceType.ORE),
+			city.resources.GetCurrentResource(CityResourceInfo.ResourceType.FOOD),
+			city.resources.GetCurrentResource(CityResourceInfo.ResourceType.WOOD),
+			city.resources.GetCurrentResource(CityResourceInfo.ResourceType.SILVER),
+			city.resources.GetCurrentResource(CityResourceInfo.ResourceType.ORE),
 			gold);
 	}
 

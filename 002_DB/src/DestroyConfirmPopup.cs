@@ -27,7 +27,7 @@ public class DestroyConfirmPopup : Popup
 		param = orgParam as Parameter;
 		mTitle.text = Utils.XLAT(param.info.Building_LOC_ID);
 		mLevel.text = string.Format("LV. {0}[aaaaaa]/30", param.info.Building_Lvl);
-		mTime.text = Utils.ConvertSecsToString((double)param.info.Build_Time / 2.0);
+		mTime.text = Utils.ConvertSecsToString(param.info.Build_Time / 2.0);
 	}
 
 	public void OnCloseBtnPressed()

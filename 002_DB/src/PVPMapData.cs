@@ -332,12 +332,12 @@ public class PVPMapData
 	/// </summary>
 	public static int GetBlockXIndexByTileX(int x)
 	{
-		return Mathf.FloorToInt((float)x / TilesPerBlock.x);
+		return Mathf.FloorToInt(x / TilesPerBlock.x);
 	}
 
 	public static int GetBlockYIndexByTileY(int y)
 	{
-		return Mathf.FloorToInt((float)y / TilesPerBlock.y);
+		return Mathf.FloorToInt(y / TilesPerBlock.y);
 	}
 
 	public static WorldCoordinate ConvertTileKXYToWorldCoordinate(Coordinate location)

@@ -53,7 +53,7 @@ namespace DB
 
 		public static bool CheckOrgDataAndUpdateTime(object orgData, long updateTime, out ArrayList inData)
 		{
-			return CheckAndParseOrgData(orgData, out inData) && CheckUpdateTime((ICollection)inData, updateTime);
+			return CheckAndParseOrgData(orgData, out inData) && CheckUpdateTime(inData, updateTime);
 		}
 
 		public static bool CheckOrgDataAndModifyTime(object orgData, long modifyTime, out Hashtable inData)
@@ -63,7 +63,7 @@ namespace DB
 
 		public static bool CheckOrgDataAndModifyTime(object orgData, long modifyTime, out ArrayList inData)
 		{
-			return CheckAndParseOrgData(orgData, out inData) && CheckModifyTime((ICollection)inData, modifyTime);
+			return CheckAndParseOrgData(orgData, out inData) && CheckModifyTime(inData, modifyTime);
 		}
 
 		public static bool UpdateData(Hashtable data, string key, ref string value)
