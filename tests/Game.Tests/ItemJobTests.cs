@@ -68,6 +68,12 @@ namespace Game.Tests
 				Hashtable sent = Sent("Item:useConsumableItem", popup.useBtn.gameObject);
 				Assert.Equal("10001", sent["item_id"].ToString());
 				Assert.Equal("2", sent["amount"].ToString());
+
+				// A row of the item without its quantity keeps the count.
+				int owned = ItemBag.Instance.GetItemCount(10001);
+				Assert.NotEqual(0, owned);
+				DB.DBManager.inst.ReciveDatas(Utils.Json2Object("{\"set\":{\"user_consumable\":[{\"uid\":10001,\"item_property_id\":10001}]}}", true), ((long)NetServerTime.inst.ServerTimestamp + 1) * 1000);
+				Assert.Equal(owned, ItemBag.Instance.GetItemCount(10001));
 			});
 		}
 
@@ -334,6 +340,10 @@ namespace Game.Tests
 				TimerChestConfirmPopup popup = Object.FindObjectOfType<TimerChestConfirmPopup>();
 				Assert.Equal("5-Minute Speed Up", popup.LB_Name.text);
 				Assert.Equal("X 2", popup.LB_Count.text);
+
+				// Another player's row ahead of the player's in one batch leaves the player's chest time to the player's row.
+				DB.DBManager.inst.ReciveDatas(Utils.Json2Object("{\"set\":{\"user_timer_chest\":[{\"uid\":10002,\"active_time\":5},{\"uid\":10001,\"active_time\":7}]}}", true), (long)NetServerTime.inst.ServerTimestamp * 1000);
+				Assert.Equal(7, DB.DBManager.inst.DB_Local_TimerChest.chestUpdateTime);
 			});
 		}
 

@@ -74,9 +74,9 @@ namespace DB
             bool result = false;
             result |= DatabaseTools.UpdateData(_orgData, Params.ITEM_INTERNAL_ID, ref _internalId);
 
-            // newQuantity starts at 0, so a packet without quantity sets the stock to 0 and
+            // newQuantity starts at the stock, so a packet without quantity keeps it and sets
             // IsIncrease to false. For example, 5 then 8 gives true, and 8 then 8 gives false.
-            int newQuantity = 0;
+            int newQuantity = _quantity;
 			result |= DatabaseTools.UpdateData(_orgData, Params.ITEM_QUANTITY,  ref newQuantity);
 			if (_quantity < newQuantity) {
 				IsIncrease = true;

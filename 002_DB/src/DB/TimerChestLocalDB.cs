@@ -28,19 +28,18 @@ namespace DB
         }
 
         /// <summary>
-        /// The update time must strictly increase. It is stored before the uid check, so in
-        /// UpdateDatas, where every row shares one time, only the first row is examined.
+        /// The update time must strictly increase. It is stored only for the current player's row,
+        /// so other players' rows in the same batch do not use it up.
         /// </summary>
         public bool Update(object orgData, long updateTime)
         {
             if (_updateTime >= updateTime)
                 return false;
 
-            _updateTime = updateTime;
-
             Hashtable data;
             if (DatabaseTools.CheckAndParseOrgData(orgData, out data) && CheckUid(data))
             {
+                _updateTime = updateTime;
                 return DatabaseTools.UpdateData(data, UPDATE_TIME_KEY, ref _chestUpdateTime);
             }
             return false;
