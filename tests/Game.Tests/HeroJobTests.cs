@@ -125,6 +125,16 @@ namespace Game.Tests
 				Assert.Equal("Healing Breath", detail.m_SkillName.text);
 				Hashtable sent = CityJobTests.Sent("dragon:updateSkillColumn", () => Assert.True(UICamera.Tap(detail.m_Distribute.gameObject)));
 				Assert.Equal(new[] { "7711" }, ((ArrayList)((Hashtable)sent["skill_column"])["defend"]).Cast<object>().Select(id => id.ToString()).ToArray());
+
+				// The dark skill sent again, then taken away: its group is no longer learned, and the tab lists it no more.
+				ArrayList row = new ArrayList { Utils.Hash("uid", 10001, "skill_id", 7711) };
+				long now = (long)NetServerTime.inst.ServerTimestamp * 1000;
+				DB.DBManager.inst.ReciveDatas(Utils.Hash("set", Utils.Hash("dragon_skill", row)), now);
+				DB.DBManager.inst.ReciveDatas(Utils.Hash("del", Utils.Hash("dragon_skill", row)), now + 1);
+				Assert.True(UICamera.Tap(dialog.m_Toggles[0].gameObject));
+				Assert.True(UICamera.Tap(dialog.m_Toggles[1].gameObject));
+				PlayerLoop.Frame();
+				Assert.Equal(0, dialog.m_DarkPanel.m_Grid.transform.childCount);
 			});
 		}
 

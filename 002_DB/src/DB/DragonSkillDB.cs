@@ -68,8 +68,8 @@ namespace DB
         }
 
         /// <summary>
-        /// Returns false for a skill the dragon already has, but it still appends the skill to its
-        /// group list and raises onDataCreate.
+        /// Returns false for a skill the dragon already has, leaving its group list and events
+        /// alone.
         /// </summary>
         private bool Add(long uid, long skillID)
         {
@@ -86,7 +86,7 @@ namespace DB
             }
             else
             {
-                ret = false;
+                return false;
             }
 
             // Assumes the config has an entry for every skill id. A null result makes the next
@@ -96,8 +96,6 @@ namespace DB
             {
                 groups2Skills.Add(cfg.group_id, new List<long>());
             }
-            // The group list is not checked for duplicates, so repeated payloads can list the same
-            // skill id more than once in a group.
             groups2Skills[cfg.group_id].Add(itemInfo.SkillId);
 
             Publish_OnDataCreate(itemInfo.Uid);
@@ -149,10 +147,11 @@ namespace DB
                 {
                     dragonSkillByUid[ItemID].Remove(skillID);
                     ConfigDragonSkillMainInfo cfg = ConfigManager.inst.DB_ConfigDragonSkillMain.GetSkillMainInfo((int)itemInfo.SkillId);
-                    // Removes only one occurrence from the group list. A group whose list becomes
-                    // empty stays in the index, so GetLearnedDragonSkillGroupsByTypeAndUsability
-                    // still returns it.
+                    // A group whose list becomes empty leaves the index, so
+                    // GetLearnedDragonSkillGroupsByTypeAndUsability no longer returns it.
                     groups2Skills[cfg.group_id].Remove(itemInfo.SkillId);
+                    if (groups2Skills[cfg.group_id].Count == 0)
+                        groups2Skills.Remove(cfg.group_id);
 
                     Publish_OnDataRemove(ItemID);
                     return true;
