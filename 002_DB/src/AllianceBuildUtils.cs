@@ -170,8 +170,8 @@ public class AllianceBuildUtils
 
     /// <summary>
     /// Estimates durability between server updates by linear interpolation. While building, it adds
-    /// (max − stored) ÷ (finish − now) per elapsed second. For example, with max 1000, stored 400,
-    /// 60 s left and 10 s since the update, it adds 100 and gives 500.
+    /// (max − stored) ÷ (finish − update) per elapsed second. For example, with max 1000, stored 400,
+    /// 60 s from the update to the finish and 10 s since the update, it adds 100 and gives 500.
     /// </summary>
     internal static long CalcCurrentFortressDurabilityByFortressData(AllianceFortressData data)
     {
@@ -204,9 +204,9 @@ public class AllianceBuildUtils
             j = data.FinishTime;
         }
         int timeGap = NetServerTime.inst.ServerTimestamp - data.UpdateDurationTime;
-        int f = j - NetServerTime.inst.ServerTimestamp;
-        // Once the end time has passed, f ≤ 0 and the stored value is used unchanged, which avoids
-        // division by zero.
+        int f = j - data.UpdateDurationTime;
+        // When the update came at or after the end time, f ≤ 0 and the stored value is used
+        // unchanged, which avoids division by zero.
         if (f > 0) {
             per = ((double)i) / ((double)f);
             d += (long)Math.Round(timeGap * per);

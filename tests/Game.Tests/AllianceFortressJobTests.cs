@@ -114,6 +114,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FortressUnderConstructionGainsDurabilityEvenlyFromItsLastUpdateToItsFinish()
+		{
+			BootTests.InTheCity(server, () =>
+			{
+				// Wolf Den at 40,000 of 100,000, updated 1,000 s ago and finished in 1,000 s: 30 a second, about 70,000 now.
+				int now = NetServerTime.inst.ServerTimestamp;
+				Hashtable row = Utils.Hash("fortress_id", 1, "state", "building", "durability", 40000, "durability_time", now - 1000, "finish_time", now + 1000);
+				DB.DBManager.inst.ReciveDatas(Utils.Hash("set", Utils.Hash("alliance_fortress", new ArrayList { row })), (long)now * 1000);
+				Assert.InRange(AllianceBuildUtils.CalcCurrentFortressDurability(1), 69000, 71000);
+			});
+		}
+
+		[Fact]
 		public void EnemyFortressWithoutTroopsIsDemolished()
 		{
 			AtTheFortressCircle(136, 250, buttons =>
