@@ -116,7 +116,7 @@ public class MarchAllocDlg : Dialog
     /// Wait times for starting a rally, picked by setTimeIndex; index 0 is 300 seconds, the default
     /// set in FreshData.
     /// </summary>
-    public static int[] setTimeSecond = new int[] { 300, 900, 10, 1800, 3600, 7200, 14400 };    // 5 min,15 min
+    public static int[] setTimeSecond = new int[] { 300, 900, 1200, 1800, 3600, 7200, 14400 };    // 5 min,15 min
     /// <summary>
     /// Troop totals per unit-type index 0 to 4, used to hide empty section tiles; its size has to
     /// match troopSliderTiles.

@@ -216,11 +216,13 @@ namespace Game.Tests
 				Assert.True(UICamera.Tap(boss.rallyButton.gameObject));
 				PlayerLoop.Frame();
 				MarchAllocDlg_Dragon dlg = UnityEngine.Object.FindObjectOfType<MarchAllocDlg_Dragon>();
-				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/time3").gameObject));
+				// The third time, between the second's 15 and the fourth's 30 minutes.
+				Assert.Equal("20 min", dlg.transform.Find("timePopup/time2").GetComponentInChildren<UILabel>().text);
+				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/time2").gameObject));
 				Assert.True(UICamera.Tap(dlg.transform.Find("timePopup/BT_set").gameObject));
 				Hashtable sent = CityJobTests.Sent("Rally:startGveRally", () => Assert.True(UICamera.Tap(dlg.transform.Find("BT_March").gameObject)));
 				Assert.Equal(0L, Convert.ToInt64(sent["boss_index"]));
-				Assert.Equal(1800L, Convert.ToInt64(sent["rally_time"]));
+				Assert.Equal(1200L, Convert.ToInt64(sent["rally_time"]));
 				Assert.Equal(122L, Convert.ToInt64(sent["x"]));
 				Assert.Equal(60L, ((Hashtable)sent["troops"]).Values.Cast<object>().Sum(Convert.ToInt64));
 			});
