@@ -25,12 +25,12 @@ public class NetErrorBlocker : SystemBlocker
 		public string message;
 
 		/// <summary>
-		/// Invoked by OnNoHandler and OnCenterHandler.
+		/// Invoked by OnYesHandler and OnCenterHandler.
 		/// </summary>
 		public Action yesOrOkHandler_right;
 
 		/// <summary>
-		/// Invoked by OnYesHandler.
+		/// Invoked by OnNoHandler.
 		/// </summary>
 		public Action noHandler_left;
 
@@ -112,9 +112,9 @@ public class NetErrorBlocker : SystemBlocker
 		Close();
 		Parameter param = m_Parameter;
 		m_Parameter = null;
-		if (param.noHandler_left != null)
+		if (param.yesOrOkHandler_right != null)
 		{
-			param.noHandler_left();
+			param.yesOrOkHandler_right();
 		}
 	}
 
@@ -123,9 +123,9 @@ public class NetErrorBlocker : SystemBlocker
 		Close();
 		Parameter param = m_Parameter;
 		m_Parameter = null;
-		if (param.yesOrOkHandler_right != null)
+		if (param.noHandler_left != null)
 		{
-			param.yesOrOkHandler_right();
+			param.noHandler_left();
 		}
 	}
 
