@@ -153,7 +153,9 @@ public class PlayerProfileDlg : Dialog
 
         }
 
-        // heroData is used here without the null check that guards the exp bar above.
+        // Without the lord's data, as for the exp bar above, the spirit bar is left as it is.
+        if (heroData == null)
+            return;
         vitSlider.contextLable.text = heroData.spirit + "/" + spiritMax;
         vitSlider.slider.value = (float)heroData.spirit / spiritMax;
 
