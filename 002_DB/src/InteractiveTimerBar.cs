@@ -72,9 +72,10 @@ public class InteractiveTimerBar : MonoBehaviour
 		int eventType = 0;
 		if (result != null && result.ContainsKey("event_type")
 			&& int.TryParse(result["event_type"].ToString(), out eventType)
-			&& eventType == (int)JobEvent.JOB_TIMER)
+			&& eventType == (int)JobEvent.JOB_TIMER
+			&& result.ContainsKey("job_id") && result["job_id"].ToString() == _hudItem.mJobID.ToString())
 		{
-			// Only JOB_TIMER completions stop the bar. _onRefresh must be non-null.
+			// Only the watched job's JOB_TIMER completion stops the bar. _onRefresh must be non-null.
 			_running = false;
 		    _onRefresh();
 		}
