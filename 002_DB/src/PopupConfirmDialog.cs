@@ -28,10 +28,10 @@ public class PopupConfirmDialog : MonoBehaviour
         if (onCloseButtonClick != null)
         {
             onCloseButtonClick();
-            // Both events are cleared after either button fires, so a dialog that is shown again
-            // needs fresh handlers.
-            this.Dispose();
         }
+        // Both events are cleared after either button is pressed, so a dialog that is shown again
+        // needs fresh handlers.
+        this.Dispose();
         this.gameObject.SetActive(false);
     }
 
@@ -40,8 +40,8 @@ public class PopupConfirmDialog : MonoBehaviour
         if (onOkeyButtonClick != null)
         {
             onOkeyButtonClick();
-            this.Dispose();
         }
+        this.Dispose();
         this.gameObject.SetActive(false);
     }
 
