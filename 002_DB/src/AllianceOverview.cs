@@ -48,6 +48,11 @@ public class AllianceOverview : Popup
         m_MemberCountLabel.text = string.Format("{0}/{1}", allianceData.memberCount, allianceData.memberMax);
         int level = ConfigManager.inst.DB_Gift_Level.GetLevelByPoints((int)allianceData.giftPoints);
         m_GiftLevelLabel.text = level.ToString();
+        DB.UserData ownerData = DB.DBManager.inst.DB_User.Get(allianceData.creatorId);
+        if (ownerData != null)
+        {
+            m_HighlordNameLabel.text = ownerData.userName;
+        }
         m_AllianceSymbol.SetSymbols(allianceData.allianceSymbolCode);
     }
 
