@@ -64,13 +64,13 @@ public class SystemMessage : AbstractMailEntry
 		if(contentHash != null)
 		{
 			string versionString = contentHash["version"].ToString();
-            // Each part is weighted by a power of ten from the right, e.g. "1.2.3" gives 100 + 20
-            // + 3 = 123. A part above 9 overlaps the next place up, so "1.10" equals "2.0".
-            // targetVersion is never reset, so a repeated apply keeps adding to it.
+            // Each part is weighted by a power of 1000 from the right, e.g. "1.2.3" gives
+            // 1000000 + 2000 + 3 = 1002003, so parts up to 999 keep their order.
+            targetVersion = 0;
             string[] arr = versionString.Split(new char[]{'.'}, int.MaxValue);
             for (int i = arr.Length - 1; i >= 0; i--)
             {
-                targetVersion +=(int)Math.Pow(10,arr.Length - i -1) * int.Parse(arr[i]);
+                targetVersion +=(int)Math.Pow(1000,arr.Length - i -1) * int.Parse(arr[i]);
             }
 		}
 	}
