@@ -91,7 +91,6 @@ public class NewTutorial
 
         if (count > 0)
         {
-            TutorialManager.Instance.DataQueue.Clear();
             // Only the part before the first '.' is used to find where to resume in the pipeline.
             string[] bstr = begin.Split(new char[] { '.' });
 
@@ -114,10 +113,11 @@ public class NewTutorial
             if (alldata.Count == 0) return;
 
             // If the first step is already queued, nothing is added, so a repeated trigger does
-            // not start it twice.
+            // not start it twice. Otherwise the queue is replaced by these steps.
             TutorialData f_result = TutorialManager.Instance.DataQueue.Find(m => m.name == alldata[0].name);
             if (f_result == null)
             {
+                TutorialManager.Instance.DataQueue.Clear();
                 TutorialManager.Instance.DataQueue.AddRange(alldata);
                 TutorialManager.Instance.Startup();
             }
