@@ -13,8 +13,8 @@ using System.Text.RegularExpressions;
 public class ClientMailStorage : IMailStorage
 {
     private const string mailDb = "mail.db";
-    private const string interactedUsersTableName = "users";
-    private const string lastMailTimeTable = "lastMailTime";
+    private string interactedUsersTableName = "users";
+    private string lastMailTimeTable = "lastMailTime";
     private const string idKey = "id";
     private const string timeKey = "time";
     private const string typeKey = "type";
@@ -33,7 +33,7 @@ public class ClientMailStorage : IMailStorage
     /// <summary>
     /// The base name is changed in ConfigVersion by appending the config version and the player
     /// uid. For example, version "1" and uid 42 give "mail142". Because of this, each player and
-    /// each table version gets its own table.
+    /// each table version gets its own table; the contacts and the last mail time get the uid too.
     /// </summary>
     private string mailTableName = "mail";
     private string initSQL;
@@ -428,6 +428,8 @@ public class ClientMailStorage : IMailStorage
     private void ConfigVersion()
     {
         mailTableName += MailTableVersion() + PlayerData.inst.uid;
+        interactedUsersTableName += PlayerData.inst.uid;
+        lastMailTimeTable += PlayerData.inst.uid;
         initSQL = MailInitSQL();
     }
 
