@@ -248,6 +248,8 @@ namespace Game.Tests
 				try
 				{
 					UI.UIManager.inst.CloseAllPopup(null);
+					// The wait over a request still out takes the back key until its answer.
+					BootTests.Until(() => !UI.UIManager.inst.HasSystemBlocker);
 					UI.UIManager.inst.OpenPopup("SingleButtonPopup", new SingleButtonPopup.Parameter());
 					back();
 					Assert.Null(UnityEngine.Object.FindObjectOfType<SingleButtonPopup>());
